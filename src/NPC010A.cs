@@ -1,0 +1,198 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Patrols the grid, chases a player it sees ahead, and sprays poison when in range.
+/// </summary>
+public class NPC010A : NPC {
+
+	public PosionLiquid pae;
+	public ParticleSystem posionlq;
+	public ParticleSystem ps;
+	public Vector3 tgrpos;
+	public DeadZone dz;
+	public float speed =1f;
+	public float Attackspeed = 2f;
+	public float signlength =4.5f;
+	public float attackrange = 1.5f;
+	private float smoothTime = 0.3f;
+	private float velocity;
+
+	private void DeadZonehit(Collider c)
+	{
+		if(c.tag =="Player")
+		{
+			Player p = c.GetComponent<Player>();
+			p.OnHit(0);
+		}
+	}
+
+
+	public override void UpdateObj(float dt)
+	{
+		if (updateCommonAction (dt))
+						return;
+
+
+		if((int)state == (int)AIState.IDLE)
+		{
+			List<Path_node> pl = isFindEnemy(signlength);
+            // Chases only when the player is one to three path nodes away, within 60 degrees of
+            // facing, and neither hidden nor iced.
+            if (pl != null && AngleOfMe() <60 && pl.Count >=1 && pl.Count <=3 && 
+			    !PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN,StateEffect.EFFECTTYPE.ICED))
+			{
+				if(pl.Count == 1)
+				{
+					// With a single node the target is that node's position.
+					tgrpos = pl[0].gameObject.transform.position;
+				}
+				else{
+					tgrpos = pl[1].gameObject.transform.position;
+				}
+				tgrpos.y = gameObject.transform.position.y;
+				gotostage(AIState.TRACEING);
+				anim.Play(namepuffix+"Run");
+			}
+			else
+			{
+				MazeGrid currentGrid = GetCurrentGrid();
+				Player player = PlayerControl.instance.mainplayer.GetComponent<Player> ();
+				MazeGrid playGrid = player.GetCurrentGrid();
+				if(currentGrid == null || playGrid == null)
+				{
+					return;
+				}
+				int dir = RandomAExsitPath(currentGrid);
+				
+				MazeGrid dGrid = currentGrid.GetNeighbourGrid((WALLDIRECTION)dir);
+				if(dGrid == null)
+				{
+					if(randomjumpcount < 5)
+					{
+						randomjumpcount++;
+						RandomPosition();
+						return;
+					}
+					dGrid = GetCurrentGrid();
+					tgrpos =dGrid.gameObject.transform.position;
+					tgrpos.y = gameObject.transform.position.y;
+					float bound = MazeGenerator.grid_size*0.3f;
+					tgrpos += new Vector3(Random.Range(-bound,bound),0,Random.Range(-bound,bound));
+					
+					
+				}
+				else
+				{	
+					tgrpos = dGrid.gameObject.transform.position;
+					tgrpos.y = gameObject.transform.position.y;
+					
+					
+				}
+
+				
+				lastdir  = dir;
+				gotostage(AIState.PARTOL);
+				anim.Play(namepuffix+"Walk");
+
+            }
+		}
+
+		// Not an else-if, so a target chosen in idle starts moving in the same frame.
+		if(state == AIState.PARTOL || state == AIState.TRACEING)
+		{
+			Vector3 p = gameObject.transform.position;
+			Vector3 dir = tgrpos - p;
+			float length = dir.magnitude;
+			float movlen = speed*dt; 
+			if(state == AIState.TRACEING)
+			{
+				movlen = Attackspeed*dt;
+				if(PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN,StateEffect.EFFECTTYPE.ICED))
+				{
+					gotostage(AIState.IDLE);
+					return ;
+				}
+				// The attack range uses the true 3D distance to the player, not the path.
+				Vector3 tdir = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
+				if(tdir.magnitude < attackrange)
+				{
+					ps.Play();
+					GameObject e = (GameObject)GameObject.Instantiate(pae.gameObject);
+					e.transform.position = dz.transform.position;
+					posionlq.Play();
+					anim.Play(namepuffix+"Attack");
+					// Set directly, not through gotostage, and the code below still runs for this
+					// frame.
+					state = AIState.ATTACKING;
+					dz.setactive(0.5f);
+					MajorAudio.Playsfx(gameObject, "SFX/MainGame/NPC005_10attack");
+				}
+			}else {
+				// While patrolling it keeps looking and switches to a chase mid-walk.
+				List<Path_node> pl = isFindEnemy(signlength);
+	            if (pl != null && pl != null && AngleOfMe() <60 && pl.Count >=1 && pl.Count <=3 && 
+				    !PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN,StateEffect.EFFECTTYPE.ICED))
+				{
+					if(pl.Count == 1)
+					{
+						tgrpos = pl[0].gameObject.transform.position;
+					}
+					else{
+						tgrpos = pl[1].gameObject.transform.position;
+					}
+					tgrpos.y = gameObject.transform.position.y;
+					gotostage(AIState.TRACEING);
+					anim.Play(namepuffix+"Run");
+				}
+
+
+			}
+			if(length >= movlen)
+			{
+
+				float dirx = dir.x;
+				float dirz = -dir.z;
+				float rad = Mathf.Atan2(dirz,dirx);
+				float tgr = rad*180f/Mathf.PI+90;
+                // It turns before moving: while more than 10 degrees off, it only rotates that
+                // frame. Rotation eases in over about smoothTime seconds.
+                if(Mathf.Abs(Mathf.DeltaAngle (angle, tgr))>10)
+                {
+                	angle = Mathf.SmoothDampAngle(angle, tgr, ref velocity , smoothTime);
+    			    gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,angle,0));
+    			    return;
+                }
+                else{
+					angle = tgr;
+					gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,angle,0));
+					gameObject.transform.position = new Vector3((p.x*(length-movlen)+tgrpos.x*movlen)/length,
+					                                            p.y,
+					                                            (p.z*(length-movlen)+tgrpos.z*movlen)/length);
+                }
+				
+			}
+			else
+			{
+				gameObject.transform.position = tgrpos;
+				
+				gotostage(AIState.IDLE);
+			}
+			icon.transform.eulerAngles = new Vector3(90,0,0);
+		}
+		if(state == AIState.ATTACKING)
+		{
+			// The attack lasts as long as the particle system ps; Simulate(0) then resets that
+			// effect.
+			if(ps.isStopped)
+			{
+				gotostage(AIState.IDLE);
+				ps.Simulate(0f);
+			}
+            dz.UpdateObj(dt);
+		}
+
+		
+	}
+	
+}

@@ -1,0 +1,145 @@
+using UnityEngine;
+
+public class Player008A : Player {
+
+	public float rushspeed = 3;
+	public float rushtime = 3;
+	
+	
+	/// <summary>
+	/// Static, so the cooldown is shared by every instance of this class.
+	/// </summary>
+	static float cooldowncount = 0;
+	void UseSkillCallback()
+	{
+		if(cooldowncount>0)
+			return;
+		
+
+	}
+	
+	float rushx,rushy;
+	float substate;
+	float getcooldown()
+	{
+		if(level<=1)
+			return 5;
+		if(level<=2)
+			return 4;
+		if(level<=3)
+			return 3;
+		if(level<=4)
+			return 2;
+		return 5;
+	}
+	
+	
+	
+	
+	void OnTriggerStay(Collider c)
+	{
+		if(!alive)
+			return;
+		
+		// This test runs before the enemy test, so a wall contact takes priority over stunning in
+		// the same call.
+		if(state == global::Player.PLAYERSTATE.RUSHING && c.tag == "Wall")
+		{
+			PlayerControl.instance.mainplayer.PlayAnimation("Impact_In");
+			state = global::Player.PLAYERSTATE.IMPACT;
+			substate = 0;
+		}
+		
+		if(state == global::Player.PLAYERSTATE.RUSHING  && c.tag == "Enemy")
+		{
+			NPC npc = c.gameObject.GetComponent<NPC>();
+			// The already-stunned check keeps the mission counter from rising on every frame of
+			// contact.
+			if(npc.acon != NPC.AICondition.STUN)
+			{
+				npc.stun(6f);
+				MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.USESKILL,MT_SUBTARGET.MTS_SKILLC5, 
+				                                             MissionControl.GetMonsterSub(npc.npcid));			
+			}
+		}			
+	}
+	
+	public override void UpdateObj(float dt)
+	{
+		if(cooldowncount>0)
+		{
+			cooldowncount-= dt;
+			if(cooldowncount<0)
+				cooldowncount = 0;
+			// Button alpha goes from 0.25 to 1. For example, with a cooldown of 3 and 1.5 seconds
+			// left: 0.25 + 0.5*0.75 = 0.625.
+			PlayerControl.instance.playerSkillbn.SetAlpha(0.25f+ (1-cooldowncount/getcooldown())*0.75f);
+		}
+		if(!alive)
+		{
+			t-=dt;
+			// Lose is sent only if the game is still Playing, and only once thanks to the GAMEOVER
+			// state.
+			if(t<=0 && state != PLAYERSTATE.GAMEOVER)
+			{	
+				if(Ingame.MainGameManager.instance.statusCurr == Ingame.GameManager.Status.Playing)
+				{
+					Ingame.MainGameManager.instance.statusNext = Ingame.GameManager.Status.Lose;
+					Ingame.MainGameManager.instance.statusCurr = Ingame.GameManager.Status.End;
+				}
+				state = global::Player.PLAYERSTATE.GAMEOVER;
+			}
+			return;
+		}
+		
+		
+		if(state == global::Player.PLAYERSTATE.IMPACT)
+		{
+			if(substate == 0 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
+			{
+				PlayerControl.instance.mainplayer.PlayAnimation("Impact_Out");
+				substate = 1;
+			}
+			if(substate == 1 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
+			{
+				state = global::Player.PLAYERSTATE.NORMAL;
+				cooldowncount = getcooldown();
+			}
+			return;
+		}
+		if(state == global::Player.PLAYERSTATE.RUSHING )
+		{
+			// Movement and the countdown wait for the Rush_Decrease_In wind-up to finish.
+			if(! PlayerControl.instance.mainplayer.anim.IsPlaying("Rush_Decrease_In"))
+			{
+				t-=dt;
+				if(t<0)
+				{
+					PlayerControl.instance.mainplayer.PlayAnimation("Idle1");					
+					state = global::Player.PLAYERSTATE.NORMAL;
+					cooldowncount = getcooldown();
+				}
+				else
+				{
+					PlayerControl.instance.mainplayer.PlayAnimation("Rush");
+					float sp = rushspeed*dt;
+					// Zeroing the rotation makes the local Translate use world axes; the facing is
+					// restored after the move.
+					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, 0, 0));
+					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*sp,0,rushy*sp);
+					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, angle, 0));
+					PlayerControl.instance.iconpack.transform.position = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(0,0.7f,0);
+				}
+			}
+			return;
+		}
+		
+		
+		UpdateObj2(dt);
+		if(!PlayerControl.instance.playerSkillbn.gameObject.active)
+		{
+			PlayerControl.instance.playerSkillbn.gameObject.SetActive(true);
+			PlayerControl.instance.playerSkillbn.SetCallBacK(this.gameObject, playerid);
+		}
+	}
+}

@@ -1,0 +1,20 @@
+namespace RequestLocal
+{
+	public class GetCompositeItemListRequest : UserRequest
+	{
+		public GetCompositeItemListRequest()
+		{
+		}
+
+		public GetCompositeItemListRequest(
+			uint userId,
+			string accessToken
+		)
+			: base(
+				userId,
+				accessToken
+			)
+		{
+		}
+	}
+}

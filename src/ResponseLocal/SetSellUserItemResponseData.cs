@@ -1,0 +1,16 @@
+namespace ResponseLocal
+{
+	public class SetSellUserItemResponseData : BaseSetterResponseData
+	{
+		public SetSellUserItemResponseData()
+		{
+		}
+
+		public new static SetSellUserItemResponseData Default()
+		{
+			SetSellUserItemResponseData newData = new SetSellUserItemResponseData();
+			newData.DefaultSetup();
+			return newData;
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class cloud2 : MonoBehaviour {
+
+	/// <summary>
+	/// Static, so setting it stops every cloud2 and disables its slow together.
+	/// </summary>
+	public static bool stop = false;
+	void Update () {
+		if (stop && particleSystem.isPlaying)
+		{
+			particleSystem.Stop();
+		}	
+	}
+	
+	/// <summary>
+	/// Runs every physics step while inside, reapplying the slow as soon as the previous one wears
+	/// off.
+	/// </summary>
+	void OnTriggerStay(Collider c)
+	{
+		if (c.tag == "Player" && !stop) 
+		{		
+			Player pc = c.GetComponent<Player>();
+			
+			if (!pc.HasEffect (StateEffect.EFFECTTYPE.SPEEDDOWN))
+			{
+				pc.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.SPEEDDOWN));
+			}
+		}
+		
+	}
+}
