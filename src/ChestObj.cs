@@ -82,7 +82,7 @@ public class Chest001 : ChestObj
 					);
 				}
 				else
-					Connection.RAMClient.instance.SetBonusItem(itemid);
+					Connection.RAMClient.instance.SetBonusItem(itemid, null);
 			}
 		}
 	}

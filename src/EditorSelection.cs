@@ -55,8 +55,8 @@ public class EditorSelection : MonoBehaviour {
 				WALLDIRECTION WALLDIRECTION=WALLDIRECTION.NONE;
 				if(ob.size==MazeObstacle.TRAPSIZE.LARGE){
 					if(ob.hasdirection){
-						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ANYWHERE){
-							// ANYWHERE traps pick a side only where a wall exists. If the matching
+						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONWALL){
+							// ONWALL traps pick a side only where a wall exists. If the matching
 							// side has no wall the direction stays NONE and nothing is set.
 							if (s.z > s.x && s.z >= 0f && mg.hasWall(WALLDIRECTION.UPPER)) {
 								WALLDIRECTION=WALLDIRECTION.UPPER;
@@ -69,7 +69,7 @@ public class EditorSelection : MonoBehaviour {
 							}
 						}else if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONPATH){
 
-							// ONPATH traps are the reverse of ANYWHERE: they only take a side that
+							// ONPATH traps are the reverse of ONWALL: they only take a side that
 							// has no wall.
 							if (s.z > s.x && s.z >= 0f && !mg.hasWall(WALLDIRECTION.UPPER)) {
 								WALLDIRECTION=WALLDIRECTION.UPPER;
@@ -159,7 +159,7 @@ public class EditorSelection : MonoBehaviour {
 							   return 1;
 						}
 
-						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ANYWHERE && !mg.hasWall(WALLDIRECTION)){
+						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONWALL && !mg.hasWall(WALLDIRECTION)){
 							return 1;
 						}else if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONPATH && mg.hasWall(WALLDIRECTION)){
 							return 1;

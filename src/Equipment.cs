@@ -195,7 +195,7 @@ public class Equipment : MonoBehaviour{
             DestroyObject(ggcam);
             ggcam = null;
         }
-        if (hd == EQ_HEAD.none) {
+        if (hd == EQ_HEAD.CL_NONE) {
 			 return;
 		}
         if (MazeZoneEnvironmentHandler.instance != null)
@@ -240,7 +240,7 @@ public class Equipment : MonoBehaviour{
 	/// </summary>
 	public void eqCloth(EQ_CLOTH cl) {
 		Texture2D nt;
-		if (cl == EQ_CLOTH.none) {
+		if (cl == EQ_CLOTH.EQ_NONE) {
             // charname ends with an underscore; it is stripped to get the base texture name, so
             // "CHA005_" gives "CHA005".
             string rawname = charname.Remove(charname.Length - 1); 

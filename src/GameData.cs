@@ -504,9 +504,9 @@ public class GameData : MonoBehaviour
             {
                 PlayerPrefs.SetInt("lvstarserverdata" + index, star);
             }
-            if (htime < time)
+            if (htime == 0 || time < htime)
             {
-                PlayerPrefs.SetFloat("besttimeserverdata" + index, time);
+                PlayerPrefs.SetInt("besttimeserverdata" + index, (int)time);
             }
             // Reloads the cached arrays so lvstar, lvdone and besttime show the new result.
             GetDataFromZone(currentZone);

@@ -212,7 +212,7 @@ public class MainGameUiHandler : UIHandler
 				// and open nothing.
 				if(dist <= 8.0f)
 				{
-					if(PlayerControl.instance.mainplayer.alive && PlayerControl.instance.mainplayer.state == Player.State.IDLE)
+					if(PlayerControl.instance.mainplayer.alive && PlayerControl.instance.mainplayer.state == Player.PLAYERSTATE.NORMAL)
 					{
 						Ray ray = PlayerControl.instance.mainplayercam.ScreenPointToRay(Input.mousePosition);
 
@@ -591,7 +591,7 @@ public class MainGameUiHandler : UIHandler
 	public void OnCharacterSelectTrigger()
 	{
 		if(!PlayerControl.instance.mainplayer.alive ||
-		   PlayerControl.instance.mainplayer.state != Player.State.IDLE ||
+		   PlayerControl.instance.mainplayer.state != Player.PLAYERSTATE.NORMAL ||
 		   MazeGenerator.instance.isPause() || buttonSelectChar != null)return;
 
 		Debug.Log("Trigger character select");

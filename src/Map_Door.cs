@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Plugins.FBConnect.Misc;
 using Plugins.FBConnect;
 
 public class Map_Door : MonoBehaviour {

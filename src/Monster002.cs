@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using StateEffect;
+using EFFECTTYPE = StateEffect.EFFECTTYPE;
 
 /// <summary>
 /// Maze monster driven by UpdateObj each tick: idle, patrol one cell at a time, chase a player

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using StateEffect;
+using EFFECTTYPE = StateEffect.EFFECTTYPE;
 
 /// <summary>
 /// Shared monster logic: state changes reported to missions, grid lookup, random placement, path

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using StateEffect;
+using EFFECTTYPE = StateEffect.EFFECTTYPE;
 
 /// <summary>
 /// Monster variant that updates stun and death timers, sees only within 60 degrees of its facing,

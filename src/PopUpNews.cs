@@ -78,7 +78,7 @@ public class PopUpNews : MonoBehaviour {
 						
 						if( sz[0] == 'C' && !GameData.isUnlockClothSlot( (EQ_CLOTH) ret ) )
 						{
-							GameData.isUnlockClothSlot( (EQ_CLOTH) ret );
+							GameData.UnlockClothSlot( (EQ_CLOTH) ret );
 							freeitem = sz;
 						}
 					}
@@ -110,7 +110,7 @@ public class PopUpNews : MonoBehaviour {
 	
 	void	ShowEQCLOTHPopUp( EQ_CLOTH ecloth )
 	{
-		if( ecloth == EQ_CLOTH.NONE )
+		if( ecloth == EQ_CLOTH.EQ_NONE )
 			return;
 		
 		GameObject 	eventObj = (GameObject)Resources.Load("prefabs/event/popup_reward" );
@@ -134,7 +134,7 @@ public class PopUpNews : MonoBehaviour {
 	}
 	void	ShowEQPopUp( EQ_HEAD eqhead )
 	{
-		if( eqhead == EQ_HEAD.NONE )
+		if( eqhead == EQ_HEAD.CL_NONE )
 			return;
 		
 		GameObject 	eventObj = (GameObject)Resources.Load("prefabs/event/popup_reward" );

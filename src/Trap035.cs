@@ -210,7 +210,7 @@ public class Trap035:MazeObstacle {
 						PlayerControl.instance.mainplayer.Alram();
 						attackrdy = true;
 						anim.Play("OB035_Attack_In");
-						MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.ACTIVETRAP,MT_SUBTARGET.MTS_TRAP035);
+						MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.ACTIVETRAP,MT_SUBTARGET.MTS_TRAP035,MissionControl.GetPlayerSub(PlayerControl.instance.mainplayer.playerid));
 					}
 					
 				} 

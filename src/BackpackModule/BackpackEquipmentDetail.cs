@@ -26,7 +26,7 @@ namespace BackpackModule
         {
             Texture texture = null;
             // Cloth is checked first; if both ids were set, the head would be ignored.
-            if (clothId != EQ_CLOTH.NONE)
+            if (clothId != EQ_CLOTH.EQ_NONE)
             {
                 texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", clothId.ToString()));
                 EqClothData.GetData(obj =>
@@ -38,7 +38,7 @@ namespace BackpackModule
                         l_desc.text = data.function;
                     });
             }
-            else if (headId != EQ_HEAD.NONE)
+            else if (headId != EQ_HEAD.CL_NONE)
             {
                 texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", headId.ToString()));
                 EqHeadData.GetData(obj =>
@@ -57,11 +57,11 @@ namespace BackpackModule
         /// <param name="gO"></param>
         public void ButtonSuccss(GameObject gO)
         {
-            if (clothId != EQ_CLOTH.NONE)
+            if (clothId != EQ_CLOTH.EQ_NONE)
             {
                 clothDelegate(clothId);
             }
-            else if (headId != EQ_HEAD.NONE)
+            else if (headId != EQ_HEAD.CL_NONE)
             {
                 headDelegate(headId);
             }

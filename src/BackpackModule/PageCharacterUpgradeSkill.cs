@@ -83,7 +83,7 @@ namespace BackpackModule
         /// </summary>
         public bool IsAvailable()
         {
-            if (itemId == Constant.ITEMID.None)
+            if (itemId == Constant.ITEMID.ITEM_NONE)
                 return true;
             else
                 return amountContain >= amountNeeded;

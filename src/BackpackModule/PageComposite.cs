@@ -387,7 +387,7 @@ namespace BackpackModule
                 for (int materialIndex = 1; materialIndex <= 4; materialIndex++)
                 {
                     Constant.ITEMID materialType = compositeItemList[i].GetMaterialType(materialIndex);
-                    if (materialType == Constant.ITEMID.None)
+                    if (materialType == Constant.ITEMID.ITEM_NONE)
                         continue;
 
                     var items = System.Array.FindAll(userItems,
@@ -539,7 +539,7 @@ namespace BackpackModule
                         currSelectedComposite.GetMaterialType(i + 1),
                         currSelectedComposite.GetMaterialAmount(i + 1) * quantity,
                         items.Length);
-                    if (currSelectedComposite.GetMaterialType(i + 1) == Constant.ITEMID.None)
+                    if (currSelectedComposite.GetMaterialType(i + 1) == Constant.ITEMID.ITEM_NONE)
                     {
                         // A None slot adds nothing to the check, since hasNoNotify is always true.
                         hasMaterial &= hasNoNotify;
@@ -602,7 +602,7 @@ namespace BackpackModule
                         {
                             return userI.itemType == currSelectedComposite.GetMaterialType(i + 1);
                         });
-                if (currSelectedComposite.GetMaterialType(i + 1) == Constant.ITEMID.None)
+                if (currSelectedComposite.GetMaterialType(i + 1) == Constant.ITEMID.ITEM_NONE)
                 {
                     hasMaterial &= hasNoNotify;
                 }
@@ -663,7 +663,7 @@ namespace BackpackModule
             /// </summary>
             public void Set(Constant.ITEMID itemId, int required, int have)
             {
-                if (itemId == Constant.ITEMID.None)
+                if (itemId == Constant.ITEMID.ITEM_NONE)
                 {
                     if (goPlus != null)
                         goPlus.SetActive(false);

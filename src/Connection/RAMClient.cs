@@ -1,8 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Connection.RequestLocal;
-using Connection.ResponseLocal;
+using RequestLocal;
+using ResponseLocal;
 using Plugins.Json;
 
 namespace Connection

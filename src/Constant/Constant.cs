@@ -81,6 +81,9 @@ namespace Constant
         IT102 = 102,
         IT103 = 103,
         IT104 = 104,
+        // Bounds of the item types kept in the user's item list: every ITxxx, not coins or ITEM_EMPTY.
+        LIFE_GAME_PLAY = -1,
+        _MONSTER_MAX = 999,
 
         /// <summary>
         /// Coins and the empty marker sit at 1000 and up, clear of the numbered items.

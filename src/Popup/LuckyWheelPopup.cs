@@ -15,11 +15,11 @@ namespace Popup
         [SerializeField] private UISprite spriteX;
         [SerializeField] private UISprite spriteAmount;
 
-        Constant.ITEMID _itemId = Constant.ITEMID.NON;
+        Constant.ITEMID _itemId = Constant.ITEMID.ITEM_NONE;
 
-        EQ_CLOTH _eqCloth = EQ_CLOTH.NON;
+        EQ_CLOTH _eqCloth = EQ_CLOTH.EQ_NONE;
 
-        EQ_HEAD _eqHead = EQ_HEAD.NON;
+        EQ_HEAD _eqHead = EQ_HEAD.CL_NONE;
 
         bool _isHead = false;
 
@@ -33,11 +33,11 @@ namespace Popup
             }
             private set
             {
-                // The backing field is stored before the NON check, so NON clears the value
+                // The backing field is stored before the ITEM_NONE check, so ITEM_NONE clears the value
                 // without adding any icon.
                 _itemId = value;
 
-                if (itemId == Constant.ITEMID.NON)
+                if (itemId == Constant.ITEMID.ITEM_NONE)
                     return;
 
                 // The prefab name is the enum member's name, so renaming an ITEMID member needs
@@ -62,7 +62,7 @@ namespace Popup
             {
                 _eqCloth = value;
 
-                if (eqCloth == EQ_CLOTH.NON)
+                if (eqCloth == EQ_CLOTH.EQ_NONE)
                     return;
 
                 // Cloth and head pieces load a Texture by enum name from the same UI/Equipment
@@ -86,7 +86,7 @@ namespace Popup
             {
                 _eqHead = value;
 
-                if (eqHead == EQ_HEAD.NON)
+                if (eqHead == EQ_HEAD.CL_NONE)
                     return;
 
                 Texture texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", value.ToString()));
@@ -150,7 +150,7 @@ namespace Popup
         }
 
         /// <summary>
-        /// Each argument that is not NON (or isHeart true) adds its own icon, in head, cloth, item,
+        /// Each argument that is not the empty value (or isHeart true) adds its own icon, in head, cloth, item,
         /// heart order, each one depth above the background.
         /// </summary>
         public static Popup.LuckyWheelPopup Create(GameObject parent, string text, string desc, Constant.ITEMID itemId, EQ_CLOTH eqCloth, EQ_HEAD eqHead, bool isHeart, DialogDidDismissDelegate dismissCallback)

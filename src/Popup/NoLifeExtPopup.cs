@@ -1,7 +1,6 @@
 using System;
 using LocalData;
 using Plugins.FBConnect;
-using Plugins.Http;
 using UnityEngine;
 
 namespace Popup
@@ -174,7 +173,7 @@ namespace Popup
             // Labels are filled only after the opening animation and only if the popup is still
             // open.
             lCoin.text = string.Format(GameData.GetTranslate("{0} coins refill all hearts"), COIN_FILL);
-            lShop.text = string.Format(GameData.GetTranslate("Pay {0} refill all hearts."));
+            lShop.text = string.Format(GameData.GetTranslate("Pay {0} refill all hearts."), StoreData.GetData("inapp10").price);
         }
 
         public delegate void ButtonSelectDelegate(ConfirmPopup dialog, bool result);

@@ -144,7 +144,7 @@ public class FBInterface : MonoBehaviour
         PermissionDelegate def = delegate(bool success) { };
         def += callback;
 		if(FB.IsLoggedIn){
-			FB.API(FB.UserId + "/permissions", HttpMethod.GET, result => {				
+			FB.API(FB.UserId + "/permissions", Facebook.HttpMethod.GET, result => {				
 				bool success = true;
 				success &= string.IsNullOrEmpty(result.Error);
 				if(success)
