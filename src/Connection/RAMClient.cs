@@ -702,7 +702,7 @@ namespace Connection
                     UserItemData[] userItems = userItemsResponse.items;
                     bool hasEnough = true;
                     // Check if the user has enough materials
-                    for (int i = 1; i < 4; ++i)
+                    for (int i = 1; i <= 4; ++i)
                     {
                         if (item.GetMaterialType(i) != (Constant.ITEMID)0)
                         {

@@ -23,7 +23,7 @@ namespace Servers
 
         class User
         {
-            public UserData data;
+            public LocalData.UserData data;
             public bool invited;
             public int totalInvited;
             public int newInvites;
@@ -119,13 +119,13 @@ namespace Servers
         }
 
         /// <summary>An unknown or empty id gets a new user with its own invite code.</summary>
-        UserData UserInfo(string userId)
+        LocalData.UserData UserInfo(string userId)
         {
             User user = Find(userId);
             if (user == null)
             {
                 int id = users.Count + 1;
-                user = new User { data = new UserData { userId = id.ToString(), inviteCode = id.ToString("000000") } };
+                user = new User { data = new LocalData.UserData { userId = id.ToString(), inviteCode = id.ToString("000000") } };
                 users.Add(user);
             }
             return user.data;

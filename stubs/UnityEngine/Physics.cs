@@ -43,14 +43,17 @@ namespace UnityEngine
         {
             Vector3 c, s;
             LocalBox(out c, out s);
-            min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-            max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+            Vector3 wc = transform.TransformPoint(c);
+            Quaternion r = transform.rotation;
+            Vector3 ls = transform.lossyScale;
+            min = wc;
+            max = wc;
             for (int i = 0; i < 8; i++)
             {
-                Vector3 p = transform.TransformPoint(new Vector3(
-                    c.x + ((i & 1) == 0 ? -0.5f : 0.5f) * s.x,
-                    c.y + ((i & 2) == 0 ? -0.5f : 0.5f) * s.y,
-                    c.z + ((i & 4) == 0 ? -0.5f : 0.5f) * s.z));
+                Vector3 p = wc + r * new Vector3(
+                    ((i & 1) == 0 ? -0.5f : 0.5f) * s.x * ls.x,
+                    ((i & 2) == 0 ? -0.5f : 0.5f) * s.y * ls.y,
+                    ((i & 4) == 0 ? -0.5f : 0.5f) * s.z * ls.z);
                 min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
                 max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
             }
@@ -82,16 +85,6 @@ namespace UnityEngine
             distance = enter;
             return true;
         }
-
-        internal virtual bool Overlaps(Collider other)
-        {
-            if (other is SphereCollider) return other.Overlaps(this);
-            Vector3 amin, amax, bmin, bmax;
-            WorldBox(out amin, out amax);
-            other.WorldBox(out bmin, out bmax);
-            return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y
-                && amin.z <= bmax.z && bmin.z <= amax.z;
-        }
     }
 
     public class BoxCollider : Collider
@@ -111,7 +104,7 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
 
-        void World(out Vector3 c, out float r)
+        internal void World(out Vector3 c, out float r)
         {
             c = transform.TransformPoint(center);
             Vector3 s = transform.lossyScale;
@@ -142,24 +135,6 @@ namespace UnityEngine
             if (b > 0f || disc < 0f) return false;
             distance = -b - (float)Math.Sqrt(disc);
             return true;
-        }
-
-        internal override bool Overlaps(Collider other)
-        {
-            Vector3 c;
-            float r;
-            World(out c, out r);
-            if (other is SphereCollider)
-            {
-                Vector3 oc;
-                float or;
-                ((SphereCollider)other).World(out oc, out or);
-                return (c - oc).magnitude <= r + or;
-            }
-            Vector3 min, max;
-            other.WorldBox(out min, out max);
-            Vector3 p = new Vector3(Mathf.Clamp(c.x, min.x, max.x), Mathf.Clamp(c.y, min.y, max.y), Mathf.Clamp(c.z, min.z, max.z));
-            return (p - c).magnitude <= r;
         }
     }
 
@@ -286,24 +261,53 @@ namespace UnityEngine
             return list;
         }
 
+        // Where a collider stands this frame: its world box, and its sphere if it is one.
+        class Shape
+        {
+            public Collider collider;
+            public Rigidbody body;
+            public Vector3 min, max, center;
+            public float radius = -1f;
+
+            public Shape(Collider c)
+            {
+                collider = c;
+                body = c.Body();
+                c.WorldBox(out min, out max);
+                if (c is SphereCollider) ((SphereCollider)c).World(out center, out radius);
+            }
+
+            public bool Overlaps(Shape o)
+            {
+                if (radius >= 0f && o.radius >= 0f) return (center - o.center).magnitude <= radius + o.radius;
+                if (o.radius >= 0f) return o.Overlaps(this);
+                if (radius >= 0f)
+                {
+                    Vector3 p = new Vector3(Mathf.Clamp(center.x, o.min.x, o.max.x), Mathf.Clamp(center.y, o.min.y, o.max.y), Mathf.Clamp(center.z, o.min.z, o.max.z));
+                    return (p - center).magnitude <= radius;
+                }
+                return min.x <= o.max.x && o.min.x <= max.x && min.y <= o.max.y && o.min.y <= max.y
+                    && min.z <= o.max.z && o.min.z <= max.z;
+            }
+        }
+
         // Called by the frame loop after FixedUpdate. A pair counts when one side has a rigidbody
         // (a non-kinematic one for a collision) and the two are on different bodies.
         internal static void UpdateTriggers()
         {
-            List<Collider> all = ActiveColliders();
+            List<Shape> all = ActiveColliders().ConvertAll(c => new Shape(c));
             var now = new Dictionary<Tuple<Collider, Collider>, bool>();
             for (int i = 0; i < all.Count; i++)
             {
                 for (int j = i + 1; j < all.Count; j++)
                 {
-                    Collider a = all[i], b = all[j];
-                    if (!a.Active || !b.Active) continue;
-                    Rigidbody ra = a.Body(), rb = b.Body();
-                    if (ra == null && rb == null) continue;
-                    if (ra == rb || a.gameObject == b.gameObject) continue;
+                    Shape sa = all[i], sb = all[j];
+                    if (sa.body == null && sb.body == null) continue;
+                    Collider a = sa.collider, b = sb.collider;
+                    if (sa.body == sb.body || a.gameObject == b.gameObject) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && !(ra != null && !ra.isKinematic) && !(rb != null && !rb.isKinematic)) continue;
-                    if (!a.Overlaps(b)) continue;
+                    if (!trigger && !(sa.body != null && !sa.body.isKinematic) && !(sb.body != null && !sb.body.isKinematic)) continue;
+                    if (!a.Active || !b.Active || !sa.Overlaps(sb)) continue;
                     if (a.GetInstanceID() > b.GetInstanceID()) { Collider t = a; a = b; b = t; }
                     var key = Tuple.Create(a, b);
                     bool before = touching.ContainsKey(key);
