@@ -7,7 +7,7 @@ public class PopUpNews : MonoBehaviour {
 	public UILabel		content;
 	public UIScrollView	uiscr;
 	private string 		freeitem;
-	private string 		hostip = "http://game-news.example/";
+	private string 		hostip = "http://" + (System.Environment.GetEnvironmentVariable("NEWS_SERVER_HOST") ?? "game-news.example") + "/";
 
 	public static PopUpNews instance = null;
 	void Awake(){

@@ -40,7 +40,7 @@ namespace Connection
 
         protected override string HOST_LOGIN
         {
-            get { return "192.168.1.115"; }
+            get { return Constant.Server.IP_AUTHORIZATION; }
         }
         #endregion
 

@@ -106,7 +106,7 @@ namespace Constant
         /// Only one address is defined. The authorization and data ports below are both paired with
         /// it.
         /// </summary>
-        public const string IP_AUTHORIZATION = "192.168.1.115";
+        public static readonly string IP_AUTHORIZATION = System.Environment.GetEnvironmentVariable("LOGIN_SERVER_HOST") ?? "192.168.1.115";
         public const int PORT_AUTHORIZATION = 25001;
         public const int PORT_DATA = 25002;
     }

@@ -186,6 +186,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = dt;
             Time.time += dt;
+            Network.Deliver();
             foreach (MonoBehaviour b in Live().ToArray())
                 if (!b.started && !b.destroyed && b.enabledValue && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start", null); }
             fixedAccumulator += dt;
@@ -248,8 +249,12 @@ namespace UnityEngine
             Application.loadedLevelName = Levels[0];
             Application.loadedLevel = 0;
             PlayerPrefs.DeleteAll();
+            Network.Reset();
             Resources.ClearCache();
             Physics.Reset();
+            Input.Reset();
+            GUI.Reset();
+            Social.Reset();
         }
     }
 }

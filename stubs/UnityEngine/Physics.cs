@@ -26,7 +26,7 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.parent)
             {
                 Rigidbody r = t.GetComponent<Rigidbody>();
-                if (r != null) return r;
+                if (!ReferenceEquals(r, null)) return r;
             }
             return null;
         }
@@ -229,7 +229,13 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
         // Pairs touching at the end of the last update, and whether each is a trigger pair.
-        static Dictionary<Tuple<Collider, Collider>, bool> touching = new Dictionary<Tuple<Collider, Collider>, bool>();
+        static Dictionary<Tuple<int, int>, Contact> touching = new Dictionary<Tuple<int, int>, Contact>();
+
+        class Contact
+        {
+            public Collider a, b;
+            public bool trigger;
+        }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
@@ -296,22 +302,23 @@ namespace UnityEngine
         internal static void UpdateTriggers()
         {
             List<Shape> all = ActiveColliders().ConvertAll(c => new Shape(c));
-            var now = new Dictionary<Tuple<Collider, Collider>, bool>();
+            var now = new Dictionary<Tuple<int, int>, Contact>();
             for (int i = 0; i < all.Count; i++)
             {
-                for (int j = i + 1; j < all.Count; j++)
+                Shape sa = all[i];
+                if (ReferenceEquals(sa.body, null)) continue;
+                for (int j = 0; j < all.Count; j++)
                 {
-                    Shape sa = all[i], sb = all[j];
-                    if (sa.body == null && sb.body == null) continue;
+                    Shape sb = all[j];
+                    if (ReferenceEquals(sa.body, sb.body) || !ReferenceEquals(sb.body, null) && j < i) continue;
                     Collider a = sa.collider, b = sb.collider;
-                    if (sa.body == sb.body || a.gameObject == b.gameObject) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && !(sa.body != null && !sa.body.isKinematic) && !(sb.body != null && !sb.body.isKinematic)) continue;
-                    if (!a.Active || !b.Active || !sa.Overlaps(sb)) continue;
+                    if (!trigger && sa.body.isKinematic && (ReferenceEquals(sb.body, null) || sb.body.isKinematic)) continue;
+                    if (!sa.Overlaps(sb) || ReferenceEquals(a.gameObject, b.gameObject) || !a.Active || !b.Active) continue;
                     if (a.GetInstanceID() > b.GetInstanceID()) { Collider t = a; a = b; b = t; }
-                    var key = Tuple.Create(a, b);
+                    var key = Tuple.Create(a.GetInstanceID(), b.GetInstanceID());
                     bool before = touching.ContainsKey(key);
-                    now[key] = trigger;
+                    now[key] = new Contact { a = a, b = b, trigger = trigger };
                     if (trigger) Notify(a, b, before ? "OnTriggerStay" : "OnTriggerEnter");
                     else if (!before) Notify(a, b, "OnCollisionEnter");
                 }
@@ -319,7 +326,7 @@ namespace UnityEngine
             foreach (var pair in touching)
             {
                 if (now.ContainsKey(pair.Key)) continue;
-                Notify(pair.Key.Item1, pair.Key.Item2, pair.Value ? "OnTriggerExit" : "OnCollisionExit");
+                Notify(pair.Value.a, pair.Value.b, pair.Value.trigger ? "OnTriggerExit" : "OnCollisionExit");
             }
             touching = now;
         }
