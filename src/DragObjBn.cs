@@ -20,6 +20,8 @@ public class DragObjBn : MonoBehaviour {
 				curobj = ((GameObject)Instantiate(dragobj)).GetComponent<MazeObstacle>();
 				curobj.genNotAllowIcon();
 				curobj.gameObject.SetActive(false);
+				// Layer 2 (Ignore Raycast), as for the doors, so the copy does not hide the cell under it.
+				foreach (Collider c in curobj.GetComponentsInChildren<Collider>(true)) c.gameObject.layer = 2;
 			}
 			return;
 		}

@@ -28,11 +28,12 @@ public class MainGameItemButton : MainGameButton {
     }
 
     /// <summary>
-    /// An empty slot, or an item the backpack no longer holds, cannot be used.
+    /// An empty slot, an item the backpack no longer holds, or one whose effect is still running
+    /// (PlayerControl.checkItem) cannot be used.
     /// </summary>
     public bool canUse {
         get {
-            return item != Constant.ITEMID.ITEM_NONE && numOfItem > 0;
+            return item != Constant.ITEMID.ITEM_NONE && numOfItem > 0 && PlayerControl.instance.checkItem(item);
         }
     }
 

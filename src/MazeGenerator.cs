@@ -75,9 +75,14 @@ public class MazeGenerator : MonoBehaviour
 
         float dt = Time.deltaTime;
 
-        // Input first: the player uses the move given this frame and then clears it.
+        // Input first: the keys while one is held, then the touch pad, which wins while it shows;
+        // the player uses the move given this frame and then clears it.
         if (NGUIINputControl.instance != null)
+        {
+            if (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.D))
+                NGUIINputControl.instance.UpdateObjWeb(dt);
             NGUIINputControl.instance.UpdateObj(dt);
+        }
         player.UpdateObj(dt);
 
         // A copy, since an obstacle may delete itself or add another while it updates.

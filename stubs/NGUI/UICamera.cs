@@ -1,5 +1,5 @@
 // Stand-in for NGUI: UICamera, the UI input camera. Its eventReceiverMask (and being enabled)
-// decides which objects get input; the static Click/Press/DoubleClick are how the host and tests
+// decides which objects get input; the static Click/Press/DoubleClick/Drag are how the host and tests
 // touch an object.
 using UnityEngine;
 
@@ -20,6 +20,11 @@ public class UICamera : MonoBehaviour
     public static void Press(GameObject go, bool pressed)
     {
         Send(go, "OnPress", pressed);
+    }
+
+    public static void Drag(GameObject go, Vector2 delta)
+    {
+        Send(go, "OnDrag", delta);
     }
 
     static void Send(GameObject go, string message, object arg)

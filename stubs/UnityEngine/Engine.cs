@@ -49,6 +49,14 @@ namespace UnityEngine
             Type t;
             if (types.TryGetValue(name, out t)) return t;
             t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
+            if (t == null)
+            {
+                // An assembly nothing has touched yet (e.g. NGUI) is not loaded: load the referenced ones and look again.
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                    foreach (AssemblyName r in a.GetReferencedAssemblies())
+                        try { Assembly.Load(r); } catch (Exception) { }
+                t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
+            }
             return types[name] = t;
         }
 

@@ -11,6 +11,10 @@ namespace Game.Tests
             Engine.Reset();
             UserData.Clear();
             UserItemData.Clear();
+            // GameData caches hearts and translations in statics; these calls of its own clear both.
+            GameData.UseHeart();
+            GameData.SetLanguage(Constant.Language.EN);
+            PlayerPrefs.DeleteAll();
         }
 
         protected static void Frames(int count, float dt = 0.1f)
