@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animation, Animator and ParticleSystem: plain state holders. A clip, state or
-// particle system reports playing from Play until the frame after it.
+// particle system reports playing from Play until the frame after it, or, when a prefab gives it a
+// length (a clip) or duration (a non-looping particle system), for that many seconds.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -17,14 +18,16 @@ namespace UnityEngine
         public string name;
         public float speed = 1f;
         public WrapMode wrapMode;
+        public float length;
     }
 
     public class Animation : Behaviour, IEnumerable
     {
         public WrapMode wrapMode;
-        readonly List<AnimationState> states = new List<AnimationState>();
+        List<AnimationState> states = new List<AnimationState>();
         string current = "";
         int playedFrame = -1;
+        float playedTime;
 
         // A state is made for any name asked for: clips are not written.
         public AnimationState this[string name]
@@ -41,7 +44,15 @@ namespace UnityEngine
             }
         }
 
-        public bool isPlaying { get { return playedFrame >= 0 && Time.frameCount <= playedFrame; } }
+        public bool isPlaying
+        {
+            get
+            {
+                if (playedFrame < 0) return false;
+                AnimationState s = states.Find(x => x.name == current);
+                return s != null && s.length > 0f ? Time.time < playedTime + s.length : Time.frameCount <= playedFrame;
+            }
+        }
 
         public bool IsPlaying(string name) { return isPlaying && current == name; }
 
@@ -52,6 +63,7 @@ namespace UnityEngine
             AnimationState s = this[animation];
             current = animation;
             playedFrame = Time.frameCount;
+            playedTime = Time.time;
             return true;
         }
 
@@ -116,10 +128,19 @@ namespace UnityEngine
         public float emissionRate = 10f;
         public int maxParticles = 1000;
         public float startSize = 1f;
+        public float duration;
         int playedFrame = -1;
+        float playedTime;
         bool paused;
 
-        public bool isPlaying { get { return !paused && playedFrame >= 0 && Time.frameCount <= playedFrame; } }
+        public bool isPlaying
+        {
+            get
+            {
+                if (paused || playedFrame < 0) return false;
+                return duration > 0f && !loop ? Time.time < playedTime + duration : Time.frameCount <= playedFrame;
+            }
+        }
 
         public bool isStopped { get { return !paused && !isPlaying; } }
 
@@ -129,6 +150,7 @@ namespace UnityEngine
         {
             paused = false;
             playedFrame = Time.frameCount;
+            playedTime = Time.time;
         }
 
         public void Stop()

@@ -58,7 +58,7 @@ namespace Game.Tests
         internal static void Confirm(bool yes)
         {
             var popup = Object.FindObjectOfType<ConfirmPopup>();
-            UICamera.Click(popup.transform.Find(yes ? "ButtonOK" : "ButtonCancel").gameObject);
+            UICamera.Click(popup.transform.Find(yes ? "btn_ok" : "ButtonCancel").gameObject);
             Frames(4);
         }
 
@@ -68,7 +68,7 @@ namespace Game.Tests
             var popup = Object.FindObjectOfType<PractiscMorePopup>();
             if (popup == null) return null;
             string text = popup.transform.Find("Label").GetComponent<UILabel>().text;
-            UICamera.Click(popup.transform.Find("ButtonOK").gameObject);
+            UICamera.Click(popup.transform.Find("btn_ok").gameObject);
             Frames(4);
             return text;
         }

@@ -191,7 +191,8 @@ namespace Game.Tests
             Frames(10, Dt);
             Assert.True((s.MainCamera.transform.position - (p.transform.position + s.Control.camoffset)).magnitude < 0.05f);
 
-            // Falling below the floor: the player dies, the level is lost and a heart is spent.
+            // Falling below the floor (put there, as the stand-in has no gravity): the player dies,
+            // the level is lost and a heart is spent.
             int heart, wait;
             GameData.GetHeart(out heart, out wait);
             p.transform.position = new Vector3(c.x, -4, c.z);
@@ -523,8 +524,12 @@ namespace Game.Tests
             Assert.True(s.Desui.activeSelf);
             Assert.True(s.Generator.isPause());
             Assert.True(s.Events.notutorial);
+            Assert.Equal("Target", s.Desui.transform.Find("title").GetComponent<UILabel>().text);
             UICamera.Click(s.BtnBackpack);
             Assert.Equal(GameManager.Status.Playing, s.Manager.statusCurr);
+            UICamera.Click(s.Desui);
+            Assert.False(s.Desui.activeSelf);
+            Assert.False(s.Generator.isPause());
             Assert.Empty(Engine.Errors);
         }
     }

@@ -95,13 +95,13 @@ namespace Game.Tests
 
             UILabel name = GameObject.Find("Input/Label").GetComponent<UILabel>();
             name.text = " ";
-            MainMenuScene.Click("ButtonOK");
+            MainMenuScene.Click("btn_ok");
             Assert.Equal("Name must be 1 to 15 characters.", Text("popup_inputName(Clone)/Feedback"));
             name.text = "idiot";
-            MainMenuScene.Click("ButtonOK");
+            MainMenuScene.Click("btn_ok");
             Assert.Equal("Please do not use bad words.", Text("popup_inputName(Clone)/Feedback"));
             name.text = " Maze Runner ";
-            MainMenuScene.Click("ButtonOK");
+            MainMenuScene.Click("btn_ok");
             Assert.Equal("Processing...", Text("popup_inputName(Clone)/Feedback"));
             Until(() => UnityEngine.Object.FindObjectOfType<InputNamePopup>() == null);
             Assert.Equal("Maze Runner", ServerUser("1").displayName);
@@ -212,7 +212,7 @@ namespace Game.Tests
             Assert.False(Engine.QuitRequested);
 
             Escape();
-            MainMenuScene.Click("ButtonOK");
+            MainMenuScene.Click("btn_ok");
             Assert.True(Engine.QuitRequested);
             Assert.Empty(Engine.Errors);
         }
@@ -224,7 +224,7 @@ namespace Game.Tests
             MainMenuScene.Build();
             Frames(1);
             Assert.Equal("Retrieving data...", Text("popup_loading(Clone)/Label"));
-            MainMenuScene.Click("ButtonOK");
+            MainMenuScene.Click("btn_ok");
             Until(() => UnityEngine.Object.FindObjectOfType<PractiscMorePopup>() != null);
             Assert.Equal("Offline mode.", Text("popup_practiseMore(Clone)/Label"));
             Assert.False(LocalData.UserData.HaveUserId());

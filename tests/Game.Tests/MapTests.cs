@@ -139,7 +139,7 @@ namespace Game.Tests
             Map_Door[] doors = s.map.mz.door;
             Assert.Equal("Grassland", s.map.title.text);
             Assert.Equal("6", s.map.starttext.text);
-            Assert.Equal("10", s.map.hearttext.text);
+            Assert.Equal(Heart.HEART_MAX.ToString(), s.map.hearttext.text);
             Assert.False(s.map.heartTimeText.gameObject.activeSelf);
             Assert.Equal(new[] { 3, 2, 1, 0, 0 }, doors.Take(5).Select(StarsOn));
             Assert.All(doors.Take(4), d => Assert.True(d.opened && d.current.activeSelf && !d.doorfront.activeSelf));
@@ -239,7 +239,7 @@ namespace Game.Tests
             GameData.UseHeart();
             Scene s = Build();
             Frames(1);
-            Assert.Equal("9", s.map.hearttext.text);
+            Assert.Equal((Heart.HEART_MAX - 1).ToString(), s.map.hearttext.text);
             Assert.True(s.map.heartTimeText.gameObject.activeSelf);
             Assert.Matches("^0[45]:[0-5][0-9]$", s.map.heartTimeText.text);
             string first = s.map.heartTimeText.text;
@@ -335,9 +335,9 @@ namespace Game.Tests
             for (int i = 1; i <= 21; i++) UserItemData.AddItemData((ITEMID)i, null);
             UICamera.Click(s.play);
             Frames(3);
-            PractiscMorePopup full = UnityEngine.Object.FindObjectsOfType<PractiscMorePopup>().Last();
+            PractiscMorePopup full = Find<PractiscMorePopup>();
             Assert.Equal(GameData.GetTranslate("Your backpack is full.  Please clear you backpack first."), full.GetComponentInChildren<UILabel>().text);
-            UICamera.Click(full.transform.Find("ButtonOK").gameObject);
+            UICamera.Click(full.transform.Find("btn_ok").gameObject);
             Frames(5);
             Assert.NotNull(Find<Backpack>());
             Assert.Equal("MainMenu", Application.loadedLevelName);

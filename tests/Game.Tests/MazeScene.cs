@@ -71,6 +71,11 @@ namespace Game.Tests
             s.Targetpanel = Child(s.UiRoot, "Targetpanel");
             s.Desui = Child(s.UiRoot, "desui");
             s.Desui.SetActive(false);
+            s.Desui.AddComponent<BoxCollider>();
+            TargetDescription description = s.Desui.AddComponent<TargetDescription>();
+            description.title = Child(s.Desui, "title").AddComponent<UILabel>();
+            description.content = Child(s.Desui, "content").AddComponent<UILabel>();
+            description.tabToContinue = Child(s.Desui, "tabToContinue").AddComponent<UILabel>();
             GameObject minimap = Child(s.UiRoot, "minimap");
             GameObject skill = Child(s.UiRoot, "btnSkill");
             skill.AddComponent<BoxCollider>();

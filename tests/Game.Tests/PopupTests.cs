@@ -67,7 +67,7 @@ namespace Game.Tests
             Frames(3);
             Assert.Equal(Vector3.one, popup.transform.localScale);
 
-            Click(popup, "ButtonOK");
+            Click(popup, "btn_ok");
             Click(popup, "ButtonCancel");
             Frames(4);
             Assert.Equal(1, dismissed);
@@ -83,7 +83,7 @@ namespace Game.Tests
             PractiscMorePopup popup = PractiscMorePopup.Create(root, "Well done", d => { closed = true; UnityEngine.Object.Destroy(d.gameObject); });
             Frames(3);
             Assert.Equal("Well done", Text(popup, "Label"));
-            Click(popup, "ButtonOK");
+            Click(popup, "btn_ok");
             Frames(4);
             Assert.True(closed);
             Assert.True(popup == null);
@@ -96,14 +96,14 @@ namespace Game.Tests
             int closed = 0;
             LoadingPopup cancellable = LoadingPopup.Create(root, "Loading...", d => { closed++; UnityEngine.Object.Destroy(d.gameObject); });
             Frames(3);
-            Click(cancellable, "ButtonOK");
+            Click(cancellable, "btn_ok");
             Frames(4);
             Assert.Equal(1, closed);
             Assert.True(cancellable == null);
 
             LoadingPopup fixedPopup = LoadingPopup.Create(root, "Loading...", false, d => { closed++; UnityEngine.Object.Destroy(d.gameObject); });
             Frames(3);
-            Assert.Null(fixedPopup.transform.Find("ButtonOK"));
+            Assert.Null(fixedPopup.transform.Find("btn_ok"));
             fixedPopup.Close();
             Frames(4);
             Assert.Equal(2, closed);
@@ -140,7 +140,7 @@ namespace Game.Tests
             Click(popup, "ButtonCoin");
             ConfirmPopup confirm = popup.GetComponentInChildren<ConfirmPopup>();
             Assert.Equal("Refill all hearts?", Text(confirm, "Label"));
-            Click(confirm, "ButtonOK");
+            Click(confirm, "btn_ok");
             Frames(4);
 
             Assert.Equal(Constant.Heart.HEART_MAX, Hearts());
@@ -159,7 +159,7 @@ namespace Game.Tests
             Click(popup, "ButtonCoin");
             PractiscMorePopup message = popup.GetComponentInChildren<PractiscMorePopup>();
             Assert.Equal("Your hearts are full.", Text(message, "Label"));
-            Click(message, "ButtonOK");
+            Click(message, "btn_ok");
             Frames(4);
 
             GameData.UseHeart();
@@ -185,7 +185,7 @@ namespace Game.Tests
             Assert.Equal(InAppManager.lasterror, Text(message, "Label"));
             Assert.NotEmpty(InAppManager.lasterror);
             Assert.Equal(0, Hearts());
-            Click(message, "ButtonOK");
+            Click(message, "btn_ok");
             Frames(4);
 
             InAppManager.AnswerPaidForTest("inapp10");

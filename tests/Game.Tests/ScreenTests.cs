@@ -25,7 +25,7 @@ namespace Game.Tests
             ConfirmPopup first = ConfirmPopup.Create(root, "Sell?", (d, ok) => answers.Add(ok), d => { });
             ConfirmPopup second = ConfirmPopup.Create(root, "Buy?", (d, ok) => answers.Add(ok), d => { });
             Frames(3);
-            UICamera.Click(first.transform.Find("ButtonOK").gameObject);
+            UICamera.Click(first.transform.Find("btn_ok").gameObject);
             UICamera.Click(second.transform.Find("ButtonCancel").gameObject);
             Assert.Equal(new[] { true, false }, answers);
             Assert.Equal("Sell?", first.transform.Find("Label").GetComponent<UILabel>().text);
