@@ -15,6 +15,7 @@ namespace Game.Tests
             GameData.UseHeart();
             GameData.SetLanguage(Constant.Language.EN);
             PlayerPrefs.DeleteAll();
+            FB.Reset();
         }
 
         protected static void Frames(int count, float dt = 0.1f)

@@ -32,20 +32,16 @@ namespace Game.Tests
         {
             Environment.SetEnvironmentVariable("NEWS_SERVER_HOST", "127.0.0.1:" + newsPort);
             web.newsPages["/news_en.php"] = "H0007BG000A new hat waits in your wardrobe.";
-            GameData.SetLanguage(Constant.Language.EN);
             GameData.isFadeIn = true;
             MainMenuHandler.friststart = true;
             PopUpNews.instance = null;
             MazeGenerator.instance = null;
-            FB.Reset();
             scores.Start();
         }
 
         public override void Dispose()
         {
             scores.Stop();
-            FB.Reset();
-            GameData.SetLanguage(Constant.Language.EN);
             base.Dispose();
         }
 

@@ -14,8 +14,6 @@ namespace Game.Tests
     {
         public MapTests()
         {
-            FB.Reset();
-            GameData.SetLanguage(Language.EN);
             MotionManager.Clear();
             MapControl.zoom = true;
             MapControl.walkanim = false;

@@ -34,10 +34,6 @@ namespace Game.Tests
 
         public OnlineTests()
         {
-            // The heart count and the translations are cached beside PlayerPrefs; start afresh.
-            ForgetHearts();
-            GameData.SetLanguage(Language.EN);
-            FB.Reset();
             UnityEngine.Debug.Output = logs.Add;
             scores.Start();
         }
@@ -45,15 +41,8 @@ namespace Game.Tests
         public override void Dispose()
         {
             scores.Stop();
-            FB.Reset();
             UnityEngine.Debug.Output = output;
             base.Dispose();
-            ForgetHearts();
-        }
-
-        static void ForgetHearts()
-        {
-            typeof(GameData).GetField("heart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, int.MinValue);
         }
 
         /// <summary>Steps frames, with short real sleeps for HTTP, until done (at most ten seconds).</summary>

@@ -11,14 +11,7 @@ namespace Game.Tests
     {
         public PopupTests()
         {
-            // GameData caches the heart count; saving one clears that cache, then no saved heart
-            // reads as full.
-            GameData.UseHeart();
-            PlayerPrefs.DeleteAll();
-            FB.Reset();
             InAppManager.lasterror = string.Empty;
-            // The translations are cached in the language last chosen.
-            GameData.SetLanguage(Constant.Language.EN);
         }
 
         public override void Dispose()

@@ -11,10 +11,7 @@ namespace Game.Tests
     {
         public ScreenTests()
         {
-            FB.Reset();
             InAppManager.lasterror = string.Empty;
-            // The translations are cached in the language last chosen.
-            GameData.SetLanguage(Constant.Language.EN);
         }
 
         [Fact]

@@ -13,8 +13,6 @@ namespace Game.Tests
     {
         public SmallScreenTests()
         {
-            FB.Reset();
-            GameData.SetLanguage(Language.EN);
             MazeGenerator.hotkeyactive = true;
         }
 
