@@ -45,8 +45,6 @@ public class MazeEditorUIScorller_Maze : MonoBehaviour {
 		int ch2=0;
 		for (int i=0;i<mazeinfolist.Count;i++) {
 			MazeInfo mi = mazeinfolist[i] as MazeInfo;
-			// An unlocked maze gets its locked marker shown, because the flag is applied inverted
-			// here.
 			if(mz_==mi.zone ||mz_==MAZEZONE.MAX){
 				GameObject pvt_obj = NGUITools.AddChild(scrollroot, icon);
 				UIDragScrollView dv = pvt_obj.GetComponent<UIDragScrollView>();
@@ -55,9 +53,9 @@ public class MazeEditorUIScorller_Maze : MonoBehaviour {
 				MazePackIcon ob= pvt_obj.GetComponent<MazePackIcon>();
 				ob.title.text=mi.mazename;
 				if(mi.locked){
-					ob.locked.enabled=false;
-				}else{
 					ob.locked.enabled=true;
+				}else{
+					ob.locked.enabled=false;
 				}
 				ob.mp=mi;
 				ch2++;

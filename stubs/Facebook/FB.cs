@@ -1,11 +1,13 @@
 // Stand-in for the Facebook SDK: an in-memory sign-in. The local user logs in at once; friends and
 // app requests addressed to the user are kept in memory and filled by tests (AddFriend,
-// AddIncomingRequest); sent app requests are recorded in SentRequests.
+// AddIncomingRequest); sent app requests are recorded in SentRequests. As the SDK does, every call
+// answers its callback on a later frame of the engine's loop, never inside the call.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Facebook;
 using Facebook.MiniJSON;
+using UnityEngine;
 
 public static class FB
 {
@@ -79,7 +81,7 @@ public static class FB
 
     public static void Init(InitDelegate onInitComplete, object onHideUnity, string authResponse)
     {
-        onInitComplete();
+        Engine.NextFrame(() => onInitComplete());
     }
 
     public static void Login(string scope, FacebookDelegate callback)
@@ -244,7 +246,8 @@ public static class FB
     {
         if (callback != null)
         {
-            callback(new FBResult(Json.Serialize(answer), null));
+            FBResult result = new FBResult(Json.Serialize(answer), null);
+            Engine.NextFrame(() => callback(result));
         }
     }
 
@@ -252,7 +255,7 @@ public static class FB
     {
         if (callback != null)
         {
-            callback(new FBResult(string.Empty, error));
+            Engine.NextFrame(() => callback(new FBResult(string.Empty, error)));
         }
     }
 }

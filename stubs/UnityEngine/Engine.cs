@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Pending> invokes = new List<Pending>();
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         static float fixedAccumulator;
@@ -107,6 +108,9 @@ namespace UnityEngine
             return m.Invoke(m.IsStatic ? null : c, args);
         }
 
+        /// <summary>Runs a at the start of the next frame: the stand-ins of outside services answer so.</summary>
+        public static void NextFrame(Action a) { nextFrame.Add(a); }
+
         internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
         {
             invokes.Add(new Pending { target = target, method = method, at = Time.time + time, repeat = repeat });
@@ -195,6 +199,13 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
             Network.Deliver();
+            Action[] due = nextFrame.ToArray();
+            nextFrame.Clear();
+            foreach (Action a in due)
+            {
+                try { a(); }
+                catch (Exception e) { Report(e); }
+            }
             foreach (MonoBehaviour b in Live().ToArray())
                 if (!b.started && !b.destroyed && b.enabledValue && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start", null); }
             fixedAccumulator += dt;
@@ -248,6 +259,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroys.Clear();
+            nextFrame.Clear();
             Errors.Clear();
             pendingLevel = null;
             QuitRequested = false;

@@ -135,6 +135,7 @@ namespace Game.Tests
             MazePackIcon[] icons = packs.scrollroot.GetComponentsInChildren<MazePackIcon>();
             Assert.Equal(9, icons.Length);
             Assert.Equal("6x6 Grassland", icons[0].title.text);
+            Assert.All(icons, i => Assert.Equal(i.mp.locked, i.locked.enabled));
             Assert.Equal(new[] { 0f, 150f, 300f }, icons.Take(3).Select(i => i.transform.localPosition.x));
             Assert.True(packs.gameObject.activeSelf);
 

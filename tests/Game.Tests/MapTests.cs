@@ -214,7 +214,7 @@ namespace Game.Tests
                 PlayerPrefs.SetInt("maptutorial", 1);
 
                 Scene s = Build();
-                RunUntil(() => s.map.state == 4);
+                RunUntil(() => s.popupPanel.GetComponentInChildren<PractiscMorePopup>() != null);
                 Assert.Equal(GameData.GetTranslate("Your friend has sent you a heart."),
                     s.popupPanel.GetComponentInChildren<PractiscMorePopup>().GetComponentInChildren<UILabel>().text);
                 RunUntil(() => s.map.mz.door[4].friend[0].activeSelf);

@@ -386,19 +386,45 @@ namespace Game.Tests
             UICamera.Click(popup.transform.Find("ButtonSelectAll").gameObject);
             Assert.True(rows.All(b => b.selected));
             UICamera.Click(popup.transform.Find("ButtonAccept").gameObject);
+            // One gift fits; the player is told hearts are full before Facebook answers.
+            Assert.Equal("All hearts are full. Cannot refill more.", Object.FindObjectOfType<PractiscMorePopup>().GetComponentInChildren<UILabel>().text);
+            Frames(1);
 
             FB.SentRequest gift = FB.SentRequests.Single();
             Assert.Equal(new[] { "f1" }, gift.to);
             Assert.Equal(FBHeartHandle.KEY_GIFT, gift.data);
             GameData.GetHeart(out hearts, out wait);
             Assert.Equal(Heart.HEART_MAX, hearts);
-            // One gift fitted; the other stays on Facebook for later, and the player is told hearts are full.
+            // The other gift stays on Facebook for later.
             left = Wait<FBAppRequest[]>(cb => FBInterface.GetAppRequests(r => cb(r)));
             Assert.Equal(FBHeartHandle.KEY_GIFT, left.Single().data);
-            Assert.Equal("All hearts are full. Cannot refill more.", Object.FindObjectOfType<PractiscMorePopup>().GetComponentInChildren<UILabel>().text);
             Frames(4);
             Assert.True(popup == null);
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void MessageModeClaimsEveryGiftThatFits()
+        {
+            FB.AddIncomingRequest("f2", "Bob", FBHeartHandle.KEY_GIFT);
+            FB.AddIncomingRequest("f3", "Cid", FBHeartHandle.KEY_GIFT);
+            LogInToFacebook();
+            GameData.UseHeart();
+            GameData.UseHeart();
+
+            FbRequestPopup popup = FbRequestPopup.Create(new GameObject("root"), FbRequestPopup.PopupType.Message, d => Object.Destroy(d.gameObject));
+            Frames(5);
+            UICamera.Click(popup.transform.Find("ButtonSelectAll").gameObject);
+            UICamera.Click(popup.transform.Find("ButtonAccept").gameObject);
+            Assert.Null(Object.FindObjectOfType<PractiscMorePopup>());
+            Frames(1);
+
+            int hearts, wait;
+            GameData.GetHeart(out hearts, out wait);
+            Assert.Equal(Heart.HEART_MAX, hearts);
+            Assert.Empty(Wait<FBAppRequest[]>(cb => FBInterface.GetAppRequests(r => cb(r))));
+            Frames(4);
+            Assert.True(popup == null);
         }
 
         [Fact]

@@ -60,6 +60,8 @@ namespace Game.Tests
             FBInterface.GetFriendList(f => friends = f);
             FBInvitableFriend[] invitable = null;
             FBInterface.GetInvitableFriendList(f => invitable = f);
+            Assert.Null(loggedIn);
+            Frames(3);
 
             Assert.True(loggedIn);
             Assert.Equal(new[] { "Ann", "Bob" }, friends.Select(f => f.name));

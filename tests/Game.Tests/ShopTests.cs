@@ -69,7 +69,9 @@ namespace Game.Tests
             // Bought gear is unlocked and leaves its tab.
             Click(shop, "Tabs/head");
             Frames(5);
-            Click(Cell(shop, c => c.headId == EQ_HEAD.CL_2), "btn_buy");
+            ShopItemShortUi hat = Cell(shop, c => c.headId == EQ_HEAD.CL_2);
+            Click(hat, "btn_buy");
+            Assert.Equal("Buy " + hat.itemName + "?", Object.FindObjectOfType<ConfirmPopup>().GetComponentInChildren<UILabel>().text);
             Confirm(true);
             Frames(5);
             Assert.True(GameData.isUnlockHeadSlot(EQ_HEAD.CL_2));

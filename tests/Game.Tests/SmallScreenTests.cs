@@ -133,7 +133,7 @@ namespace Game.Tests
                 FB.Login("", null);
                 new GameObject("pay").AddComponent<cc>();
                 GUI.Click("sdsfdsfs");
-                Frames(1);
+                Frames(2);
             }
             finally
             {
