@@ -58,6 +58,7 @@ public class MazeGenerator : MonoBehaviour
             PlayerControl.instance.mainplayer.transform.position = startgrid.transform.position;
             MazeZoneEnvironmentHandler.instance.ApplyEnviromentEffect(mazeinfo);
         }
+        MinMapControl.instance.Setup();
         MissionControl.instance.init();
 
         // MainGameUiHandler asks for Playing only if the maze was finished before its Start ran.

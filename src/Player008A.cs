@@ -7,15 +7,27 @@ public class Player008A : Player {
 	
 	
 	/// <summary>
-	/// Static, so the cooldown is shared by every instance of this class.
+	/// Static, so the cooldown is shared by every instance of this class. A rush may start only
+	/// from NORMAL or HITCOOLDOWN, and runs along the facing angle.
 	/// </summary>
 	static float cooldowncount = 0;
 	void UseSkillCallback()
 	{
 		if(cooldowncount>0)
 			return;
-		
+		if(!alive)
+			return;
+		if(state != global::Player.PLAYERSTATE.NORMAL && state != global::Player.PLAYERSTATE.HITCOOLDOWN)
+			return;
+		state = global::Player.PLAYERSTATE.RUSHING;
+		PlayerControl.instance.mainplayer.PlayAnimation("Rush_Decrease_In");
 
+		float ang = (angle-90)*Mathf.PI/180;
+		rushx = Mathf.Cos(ang);
+		rushy = -Mathf.Sin(ang);
+
+		// The rush lasts rushtime once Rush_Decrease_In has finished.
+		t = rushtime;
 	}
 	
 	float rushx,rushy;

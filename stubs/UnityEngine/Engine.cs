@@ -205,7 +205,7 @@ namespace UnityEngine
                 CallAll("FixedUpdate");
             }
             Time.deltaTime = dt;
-            Physics.UpdateTriggers();
+            Physics.Simulate();
             CallAll("Update");
             foreach (Pending p in invokes.ToArray())
             {

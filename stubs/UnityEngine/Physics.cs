@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: box and sphere colliders placed by their transforms, rigidbodies as
-// plain state, raycasts against the colliders, and trigger/collision messages once per frame.
+// plain state, raycasts against the colliders, and once per frame (the physics step) the
+// trigger/collision messages, then non-kinematic rigidbodies pushed out of the solid colliders.
 using System;
 using System.Collections.Generic;
 
@@ -295,11 +296,38 @@ namespace UnityEngine
                 return min.x <= o.max.x && o.min.x <= max.x && min.y <= o.max.y && o.min.y <= max.y
                     && min.z <= o.max.z && o.min.z <= max.z;
             }
+
+            // The shortest move that takes this shape out of o, zero when they only touch or are
+            // apart: along the centres' line for two spheres, from the nearest point for a sphere
+            // whose centre is outside a box, else out through the nearest face of the boxes.
+            public Vector3 Out(Shape o)
+            {
+                if (radius < 0f && o.radius >= 0f) return -o.Out(this);
+                if (radius >= 0f)
+                {
+                    Vector3 d = center - (o.radius >= 0f ? o.center : new Vector3(Mathf.Clamp(center.x, o.min.x, o.max.x), Mathf.Clamp(center.y, o.min.y, o.max.y), Mathf.Clamp(center.z, o.min.z, o.max.z)));
+                    float dist = d.magnitude, depth = radius + Math.Max(o.radius, 0f) - dist;
+                    if (depth <= 0f) return Vector3.zero;
+                    if (dist > 0f) return d / dist * depth;
+                }
+                // How far this box would go back or on along each axis to clear o's box.
+                float[] back = { max.x - o.min.x, max.y - o.min.y, max.z - o.min.z };
+                float[] on = { o.max.x - min.x, o.max.y - min.y, o.max.z - min.z };
+                int axis = 0;
+                for (int i = 0; i < 3; i++)
+                {
+                    if (back[i] <= 0f || on[i] <= 0f) return Vector3.zero;
+                    if (Math.Min(back[i], on[i]) < Math.Min(back[axis], on[axis])) axis = i;
+                }
+                float m = back[axis] < on[axis] ? -back[axis] : on[axis];
+                return new Vector3(axis == 0 ? m : 0f, axis == 1 ? m : 0f, axis == 2 ? m : 0f);
+            }
         }
 
-        // Called by the frame loop after FixedUpdate. A pair counts when one side has a rigidbody
-        // (a non-kinematic one for a collision) and the two are on different bodies.
-        internal static void UpdateTriggers()
+        // Called by the frame loop after FixedUpdate: the physics step. A pair counts when one side
+        // has a rigidbody (a non-kinematic one for a collision) and the two are on different bodies;
+        // the messages go out for where the game left the colliders, then the bodies are pushed out.
+        internal static void Simulate()
         {
             List<Shape> all = ActiveColliders().ConvertAll(c => new Shape(c));
             var now = new Dictionary<Tuple<int, int>, Contact>();
@@ -329,6 +357,24 @@ namespace UnityEngine
                 Notify(pair.Value.a, pair.Value.b, pair.Value.trigger ? "OnTriggerExit" : "OnCollisionExit");
             }
             touching = now;
+            PushOut();
+        }
+
+        // Each non-kinematic rigidbody is moved out of the other solid colliders that its own solid
+        // colliders overlap, the shortest way.
+        static void PushOut()
+        {
+            List<Collider> solid = ActiveColliders().FindAll(c => !c.isTrigger && c.Active);
+            foreach (Collider c in solid)
+            {
+                Rigidbody body = c.Body();
+                if (ReferenceEquals(body, null) || body.isKinematic) continue;
+                foreach (Collider o in solid)
+                {
+                    if (ReferenceEquals(o.Body(), body)) continue;
+                    body.transform.position += new Shape(c).Out(new Shape(o));
+                }
+            }
         }
 
         static void Notify(Collider a, Collider b, string message)

@@ -21,9 +21,9 @@ namespace Game.Tests
 
         /// <summary>
         /// The MainGame scene with its HUD, as MazeScene builds it, plus the HUD parts these jobs
-        /// touch: the minimap's three stars, the goal panel's button and a UIPanel on the HUD root
-        /// (the quit popup opens on one). slots fill the user's item slots; the zone's results are
-        /// read first, as the map does.
+        /// touch: the goal panel's button and a UIPanel on the HUD root (the quit popup opens on
+        /// one). slots fill the user's item slots; the zone's results are read first, as the map
+        /// does.
         /// </summary>
         void Play(int level = 0, params ITEMID[] slots)
         {
@@ -37,18 +37,7 @@ namespace Game.Tests
             s.Targetpanel.AddComponent<BoxCollider>();
             s.Targetpanel.AddComponent<TargetPanel>();
 
-            minimap = new GameObject("minmap").AddComponent<MinMapControl>();
-            minimap.maincam = new GameObject("minmapcam").AddComponent<Camera>();
-            minimap.star = new GameObject[3];
-            minimap.starps = new ParticleSystem[3];
-            for (int i = 0; i < 3; i++)
-            {
-                minimap.star[i] = new GameObject("star" + i);
-                minimap.star[i].transform.parent = minimap.transform;
-                minimap.star[i].AddComponent<UISprite>().color = new Color(0, 0, 0, 1);
-                minimap.starps[i] = minimap.star[i].AddComponent<ParticleSystem>();
-                minimap.star[i].SetActive(false);
-            }
+            minimap = s.Minimap;
             Frames(1, Dt);
         }
 
@@ -102,7 +91,8 @@ namespace Game.Tests
             return v.x * axis.x + v.y * axis.y + v.z * axis.z;
         }
 
-        // On an obstacle's far side from its cell's centre, clear of the coin laid there.
+        // On an obstacle's far side from its cell's centre, clear of the coin laid there (unless
+        // walls there push the player back toward it).
         static Vector3 Beside(MazeObstacle mo)
         {
             Vector3 d = mo.transform.position - mo.trapgrid.transform.position;
@@ -188,6 +178,9 @@ namespace Game.Tests
             UICamera.Press(s.Joystick.gameObject, false);
             Assert.False(s.Joystick.contorlbn.activeSelf);
 
+            // Let go, the player slides on against the border, which pushes it back each frame;
+            // standing still, the camera settles on it.
+            p.StopScratch();
             Frames(10, Dt);
             Assert.True((s.MainCamera.transform.position - (p.transform.position + s.Control.camoffset)).magnitude < 0.05f);
 
@@ -387,7 +380,8 @@ namespace Game.Tests
         {
             Play();
             Starobj star = ((GameObject)Object.Instantiate(Resources.Load("prefabs/misObj/Star"))).GetComponent<Starobj>();
-            s.Generator.GetGrid(3, 3).SetTrap(star, WALLDIRECTION.NONE, 0);
+            // A star in the start cell, which holds no coin.
+            s.Generator.startgrid.SetTrap(star, WALLDIRECTION.NONE, 2);
             Step(Beside(star));
             Frames(20, Dt);
 

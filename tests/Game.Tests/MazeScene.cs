@@ -6,9 +6,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// Builds the MainGame scene's objects as the scene holds them (the maze, its managers, the main
-    /// camera and the HUD root with the joystick, skill button and panels), then lets MazeGenerator
-    /// build the current level. With ui set, MainGameUiHandler sits on the HUD root too; its Start
-    /// makes the item buttons from the UI/MainGame prefabs.
+    /// camera, the minimap and the HUD root with the joystick, skill button and panels), then lets
+    /// MazeGenerator build the current level. With ui set, MainGameUiHandler sits on the HUD root
+    /// too; its Start makes the item buttons from the UI/MainGame prefabs.
     /// </summary>
     public class MazeScene
     {
@@ -28,6 +28,7 @@ namespace Game.Tests
         public EventControl Events;
         public MazeZoneEnvironmentHandler Zone;
         public MotionManager Motion;
+        public MinMapControl Minimap;
         public Camera MainCamera;
         public Camera UiCamera;
         public GameObject UiRoot;
@@ -147,6 +148,23 @@ namespace Game.Tests
                 s.Ui.lab = Child(s.UiRoot, "level").AddComponent<UILabel>();
                 s.Ui.desui = s.Desui;
                 s.Joystick.uiHandler = s.Ui;
+            }
+
+            // The minimap: its camera looks down on the player; its three stars are dark until won.
+            s.Minimap = new GameObject("minmap").AddComponent<MinMapControl>();
+            s.Minimap.osize = 3;
+            GameObject mapcam = new GameObject("minmapcam");
+            mapcam.transform.rotation = Quaternion.Euler(90, 0, 0);
+            s.Minimap.maincam = mapcam.AddComponent<Camera>();
+            s.Minimap.maincam.orthographic = true;
+            s.Minimap.star = new GameObject[3];
+            s.Minimap.starps = new ParticleSystem[3];
+            for (int i = 0; i < 3; i++)
+            {
+                s.Minimap.star[i] = Child(s.Minimap.gameObject, "star" + i);
+                s.Minimap.star[i].AddComponent<UISprite>().color = new Color(0, 0, 0, 1);
+                s.Minimap.starps[i] = s.Minimap.star[i].AddComponent<ParticleSystem>();
+                s.Minimap.star[i].SetActive(false);
             }
 
             s.Generator = new GameObject("MazeGenerator").AddComponent<MazeGenerator>();

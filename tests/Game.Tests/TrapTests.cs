@@ -25,7 +25,7 @@ namespace Game.Tests
         public static MazeScene OpenMaze(MAZEZONE zone = MAZEZONE.PLAIN, params string[] trapsetting)
         {
             // The rush cooldowns are shared by every player of a class.
-            foreach (System.Type t in new[] { typeof(Player005A), typeof(Player007A) })
+            foreach (System.Type t in new[] { typeof(Player005A), typeof(Player007A), typeof(Player008A) })
             {
                 t.GetField("cooldowncount", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
             }
