@@ -7,10 +7,10 @@ public class Player008A : Player {
 	
 	
 	/// <summary>
-	/// Static, so the cooldown is shared by every instance of this class. A rush may start only
-	/// from NORMAL or HITCOOLDOWN, and runs along the facing angle.
+	/// Static, so the cooldown is shared by every instance of this class.
 	/// </summary>
 	static float cooldowncount = 0;
+	// A rush may start only from NORMAL or HITCOOLDOWN, and runs along the facing angle.
 	void UseSkillCallback()
 	{
 		if(cooldowncount>0)
