@@ -195,8 +195,13 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
             Network.Deliver();
-            foreach (MonoBehaviour b in Live().ToArray())
-                if (!b.started && !b.destroyed && b.enabledValue && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start", null); }
+            // What a Start makes (a level laying its obstacles) starts in the same frame before any Update, as in Unity.
+            for (bool any = true; any; )
+            {
+                any = false;
+                foreach (MonoBehaviour b in Live().ToArray())
+                    if (!b.started && !b.destroyed && b.enabledValue && b.gameObject.activeInHierarchy) { any = b.started = true; Send(b, "Start", null); }
+            }
             fixedAccumulator += dt;
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {

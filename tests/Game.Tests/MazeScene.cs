@@ -149,6 +149,18 @@ namespace Game.Tests
                 s.Joystick.uiHandler = s.Ui;
             }
 
+            // The minimap, whose three stars light up as stars are picked up.
+            MinMapControl map = new GameObject("minmap").AddComponent<MinMapControl>();
+            map.maincam = Child(map.gameObject, "minmapcam").AddComponent<Camera>();
+            map.star = new GameObject[3];
+            map.starps = new ParticleSystem[3];
+            for (int i = 0; i < 3; i++)
+            {
+                map.star[i] = Child(map.gameObject, "star" + i);
+                map.star[i].AddComponent<UISprite>();
+                map.starps[i] = map.star[i].AddComponent<ParticleSystem>();
+            }
+
             s.Generator = new GameObject("MazeGenerator").AddComponent<MazeGenerator>();
             s.Generator.desui = s.Desui;
 

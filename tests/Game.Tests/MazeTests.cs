@@ -65,10 +65,10 @@ namespace Game.Tests
             Assert.NotNull(PathFinding.FindPath(g.startgrid, g.exitgrid));
 
             // Both chests of the reward list are laid; a coin lies on every cell but the doors and
-            // the chests' cells.
+            // the chests' and stars' cells.
             Assert.Equal(2, g.mazeinfo.totalchest);
-            int chestCells = g.traplist.OfType<ChestObj>().Select(c => c.trapgrid).Distinct().Count();
-            Assert.Equal(w * h - 2 - chestCells, s.Manager.totalCoin);
+            int taken = g.traplist.Where(o => o is ChestObj || o is Starobj).Select(c => c.trapgrid).Distinct().Count();
+            Assert.Equal(w * h - 2 - taken, s.Manager.totalCoin);
             Assert.Empty(Engine.Errors);
         }
 

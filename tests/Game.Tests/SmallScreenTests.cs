@@ -58,7 +58,7 @@ namespace Game.Tests
             Assert.Null(LangueControl.GetBossContent(0, 99));
             Assert.Null(LangueControl.GetCaveContent(PLAYERID.CHA008, 0));
             Assert.Equal(string.Empty, LangueControl.GetStoryLine(99));
-            Assert.Equal(string.Empty, LangueControl.GetTargetContent(3, 0));
+            Assert.Equal(string.Empty, LangueControl.GetTargetContent(4, 0));
 
             GameData.SetLanguage(Language.CNS);
             Frames(1);
