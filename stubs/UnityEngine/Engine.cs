@@ -206,8 +206,13 @@ namespace UnityEngine
                 try { a(); }
                 catch (Exception e) { Report(e); }
             }
-            foreach (MonoBehaviour b in Live().ToArray())
-                if (!b.started && !b.destroyed && b.enabledValue && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start", null); }
+            // What a Start makes (a level laying its obstacles) starts in the same frame before any Update, as in Unity.
+            for (bool any = true; any; )
+            {
+                any = false;
+                foreach (MonoBehaviour b in Live().ToArray())
+                    if (!b.started && !b.destroyed && b.enabledValue && b.gameObject.activeInHierarchy) { any = b.started = true; Send(b, "Start", null); }
+            }
             fixedAccumulator += dt;
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {

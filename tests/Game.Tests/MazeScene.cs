@@ -111,6 +111,7 @@ namespace Game.Tests
             s.Zone = env.AddComponent<MazeZoneEnvironmentHandler>();
             s.Zone.darkmask = Child(env, "darkmask");
             s.Zone.darkmask.SetActive(false);
+            s.Zone.lava = (GameObject)Resources.Load("prefabs/AE/LavaLiquid");
 
             GameObject pc = new GameObject("PlayerControl");
             s.Control = pc.AddComponent<PlayerControl>();

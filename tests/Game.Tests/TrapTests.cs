@@ -644,7 +644,6 @@ namespace Game.Tests
             // In the lava cave, lava drops next to the player every 8 s and dries up after 3.
             Engine.Reset();
             s = Danger.OpenMaze();
-            s.Zone.lava = (GameObject)Resources.Load("prefabs/AE/LavaLiquid");
             s.Generator.mazeinfo.zone = MAZEZONE.LAVACAVE;
             Danger.Put(s, Danger.Cell(2, 2));
             Danger.Frames(1);
