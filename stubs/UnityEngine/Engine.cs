@@ -198,7 +198,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = dt;
             Time.time += dt;
-            Network.Deliver();
             Action[] due = nextFrame.ToArray();
             nextFrame.Clear();
             foreach (Action a in due)
@@ -206,7 +205,8 @@ namespace UnityEngine
                 try { a(); }
                 catch (Exception e) { Report(e); }
             }
-            // What a Start makes (a level laying its obstacles) starts in the same frame before any Update, as in Unity.
+            // What a Start makes (a level laying its obstacles) starts in the same frame, before any
+            // Update, as in Unity.
             for (bool any = true; any; )
             {
                 any = false;

@@ -57,7 +57,6 @@ namespace UnityEngine
     {
         static readonly NetworkPlayer serverPlayer = new NetworkPlayer(0);
         static readonly NetworkPlayer clientPlayer = new NetworkPlayer(1);
-        static readonly List<Action> outbox = new List<Action>();
         internal static object server;
         internal static string serverType, serverName;
         internal static bool connected;
@@ -130,27 +129,15 @@ namespace UnityEngine
             });
         }
 
-        /// <summary>Engine hook, once a frame: delivers what was sent before this frame.</summary>
-        internal static void Deliver()
-        {
-            Action[] due = outbox.ToArray();
-            outbox.Clear();
-            foreach (Action a in due)
-            {
-                try { a(); }
-                catch (Exception e) { Engine.Report(e); }
-            }
-        }
-
-        /// <summary>Engine hook for Engine.Reset: drops the connection and pending messages; the server stays plugged in.</summary>
+        /// <summary>Engine hook for Engine.Reset: drops the connection (Engine.Reset drops pending messages); the server stays plugged in.</summary>
         internal static void Reset()
         {
-            outbox.Clear();
             connected = false;
             MasterServer.ClearHostList();
         }
 
-        static void Post(Action a) { outbox.Add(a); }
+        // Delivered on the next frame: what was sent before a frame arrives in it.
+        static void Post(Action a) { Engine.NextFrame(a); }
 
         static void SendToAll(string message, object arg)
         {
