@@ -4,8 +4,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The player against the maze's walls along the joystick, CHA008's rush, and the minimap that
-    /// the maze's start sets up.
+    /// The player against the maze's walls along the joystick, the heroes' grip in each zone,
+    /// CHA008's rush, and the minimap that the maze's start sets up.
     /// </summary>
     public class WallAndSkillTests : GameTest
     {
@@ -39,6 +39,33 @@ namespace Game.Tests
             held = s.Player.transform.position;
             Drag(s, new Vector2(160, 288), 40);
             Assert.True(s.Player.transform.position.z > held.z + 1f);
+            Assert.Empty(Engine.Errors);
+        }
+
+        // From cell (0, 2) of an open maze in zone, at 50 frames a second: how far holding D for
+        // 1 s runs the player, and how far it slides on in the 2 s after the key is let go.
+        static float[] HoldAndSlide(MAZEZONE zone)
+        {
+            MazeScene s = Danger.OpenMaze(zone);
+            Danger.Put(s, Danger.Cell(0, 2));
+            float x = s.Player.transform.position.x;
+            Input.SetKey(KeyCode.D, true);
+            Frames(50, 0.02f);
+            Input.SetKey(KeyCode.D, false);
+            float held = s.Player.transform.position.x;
+            Frames(100, 0.02f);
+            return new[] { held - x, s.Player.transform.position.x - held };
+        }
+
+        [Fact]
+        public void Grip_KeysRunAtRealFrameRatesAndTheIceCaveSlidesFurtherThanThePlain()
+        {
+            float[] plain = HoldAndSlide(MAZEZONE.PLAIN);
+            Assert.True(plain[0] > 1f);
+            Assert.InRange(plain[1], 0f, 1f);
+            Engine.Reset();
+            float[] ice = HoldAndSlide(MAZEZONE.ICECAVE);
+            Assert.True(ice[1] > plain[1]);
             Assert.Empty(Engine.Errors);
         }
 
