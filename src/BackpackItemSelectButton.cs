@@ -59,17 +59,19 @@ public class BackpackItemSelectButton : MonoBehaviour
 
         set
         {
+            // canSelect is set before the flag stops it, so locking turns the collider and
+            // colours off; unlocking turns them back on below, once the flag is cleared.
+            canSelect = !value;
             _isLock = value;
 
-            // Locking swaps the backgrounds and hides the count. canSelect is set before the flag
-            // stops it, so the collider and colours reflect the lock.
+            // Locking swaps the backgrounds and hides the count.
             gO_lockPlus.SetActive(isLock);
             gO_lockBg.SetActive(isLock);
             gO_unlockBg.SetActive(!isLock);
             l_number.gameObject.SetActive(!isLock);
 
-            // The flag is already true when locked, so this assignment has no effect then; the
-            // lock state keeps its earlier selectability.
+            // The flag is already true when locked, so this assignment has effect only when
+            // unlocking.
             canSelect = !isLock;
 
             if(isLock == true && gO_item != null)

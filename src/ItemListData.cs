@@ -99,8 +99,8 @@ public class ItemListData : Data{
 	private static ItemListData[] items = null;
 
 	/// <summary>
-	/// If parsing throws, the error is logged and items may stay null or partly filled; the
-	/// callback still runs with it.
+	/// If parsing throws, the error is logged and items stays null, so nothing partial is cached;
+	/// the callback still runs with it.
 	/// </summary>
 	private static IEnumerator RetrieveData(GetItemListDelegate callback){
 		if(items == null){
@@ -116,6 +116,7 @@ public class ItemListData : Data{
 					items [i] = new ItemListData (jsonData [i]);
 			}catch(Exception e){
 				Debug.LogError (e);
+				items = null;
 			}
 		}
 		callback (items);

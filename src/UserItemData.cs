@@ -165,6 +165,7 @@ public class UserItemData : Data
                 {
                     PlayerPrefs.SetString(SAVE_KEY, Plugins.Json.JsonInterface.ObjectToJson(tempList));
                     PlayerPrefs.Save();
+                    Clear();
                 }
 
                 UserData.Clear();

@@ -74,6 +74,12 @@ public class UserSkillData : Data
                     {
                         compositeData = System.Array.Find(list, delegate(CompositeSkillData temp)
                         { return temp.playerId == playerId; });
+                        // A character with no composite entry cannot be upgraded.
+                        if (compositeData == null)
+                        {
+                            upgradeCallback(false);
+                            return;
+                        }
                         
                         iterativeCallback();
                     });

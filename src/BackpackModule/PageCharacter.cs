@@ -149,7 +149,7 @@ namespace BackpackModule {
 			}	
 
 			characterId = PLAYERID.CHA001;
-			labelName.name = string.Empty;
+			labelName.text = string.Empty;
 			// Destroy is wrapped in try because a button's object may already be gone, for example
 			// after SwitchCharacter emptied the grid.
 			for(int i=buttonEquipment.Count-1; i>=0; --i)
@@ -189,16 +189,14 @@ namespace BackpackModule {
 				GameObject.Destroy(characterObject);
 				characterObject = null;
 			}		
-			labelName.name = string.Empty;
+			labelName.text = string.Empty;
 			Load();
 		}
 
 		void Load ()
 		{
 			// Load is a re-entrant chain: each branch fetches one missing piece, stores it, and
-			// calls Load again, so the final else runs only once every field is non-null. The user
-			// fetch is not in the else chain, so the compositeSkillDatas branch below still runs
-			// in the same call.
+			// calls Load again, so the final else runs only once every field is non-null.
 			if(user == null)
 			{ 
 				UserData.GetData(userData => { 
@@ -207,7 +205,7 @@ namespace BackpackModule {
 				});
 			}
 
-			if(compositeSkillDatas == null)
+			else if(compositeSkillDatas == null)
 			{
 				CompositeSkillData.GetData(list => {
 					compositeSkillDatas = list;
@@ -674,9 +672,10 @@ namespace BackpackModule {
 							confirmDialog.Dismiss();
 							if(success)
 							{
-								if(PlayerControl.instance != null) {
-									// The level is raised only when PlayerControl.instance exists,
-									// and it assumes mainplayer is non-null.
+								if(PlayerControl.instance != null && PlayerControl.instance.mainplayer != null
+								&& PlayerControl.instance.mainplayer.playerid == characterId) {
+									// The in-game level is raised only when the upgraded hero is the
+									// main player.
 									PlayerControl.instance.mainplayer.level += 1;
 								}
 								Popup.PractiscMorePopup.Create(gameObject,GameData.GetTranslate("Upgrade success"),successDialog => {

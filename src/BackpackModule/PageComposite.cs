@@ -591,7 +591,8 @@ namespace BackpackModule
         private void Make(GameObject gameObject)
         {
             bool hasNoNotify = true;
-            if (currSelectedComposite == null)
+            // Taps while the user and items are still reloading after a craft are ignored.
+            if (currSelectedComposite == null || user == null || userItems == null)
                 return;
 
             bool hasMaterial = true;

@@ -87,13 +87,14 @@ namespace BackpackModule
         protected override void OnEnable()
         {
             ClearSell();
-            // For the zone 0, level 2 tutorial, an IT004 is granted first. The item cache is then
+            // For the zone 0, level 2 tutorial, an IT004 is granted first. The item caches are then
             // cleared so that LoadItems fetches the list that includes it.
             if (GameData.currentZone == 0 && GameData.currentlv == 2 && isTutorial)
             {
                 UserItemData.AddItemData(Constant.ITEMID.IT004, (success) =>
                 {
                     UserItemData.Clear();
+                    userItems = null;
                     LoadItems();
                     StartTutorial();
                 });

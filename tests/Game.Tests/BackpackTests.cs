@@ -151,8 +151,7 @@ namespace Game.Tests
             GameData.UnlockClothSlot(EQ_CLOTH.EQ_1);
             Backpack pack = Open(Backpack.Page.Character);
             PageCharacter page = pack.pageChar;
-            // The page empties its name label's object name when it loads, so the label is found by that.
-            UILabel heroName = page.GetComponentsInChildren<UILabel>().Single(l => l.name == "");
+            UILabel heroName = page.transform.Find("Name").GetComponent<UILabel>();
             Assert.Equal("Gopher", heroName.text);
             Assert.Equal("1000", Text(page, "Cost"));
             Assert.True(page.transform.Find("Markers/M1/On").gameObject.activeSelf);
@@ -372,6 +371,116 @@ namespace Game.Tests
             Assert.Equal(Heart.HEART_MAX - 1, Hearts());
             Assert.Equal("MainGame", Application.loadedLevelName);
             Assert.True(pack == null);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void LockingAQuickSlotStopsItsTaps()
+        {
+            Give(ITEMID.IT001, 1);
+            Backpack pack = Open(Backpack.Page.Item);
+            PageItem page = pack.pageItem;
+            var slot = page.transform.Find("Selections/Slot1").GetComponent<BackpackItemSelectButton>();
+            slot.isLock = true;
+            UICamera.Click(Cells(pack)[0].gameObject);
+            Click(page, "Selections/Slot1");
+            Assert.Equal(ITEMID.ITEM_EMPTY, User().items[0]);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void CharacterPageBuildsOneSetOfEquipmentButtonsWhenShown()
+        {
+            GameData.UnlockHeadSlot(EQ_HEAD.CL_2);
+            Backpack pack = Open(Backpack.Page.Item);
+            UICamera.Click(pack.pageItem.transform.Find("tab_char").gameObject);
+            Assert.Single(pack.pageChar.GetComponentsInChildren<BackpackEquipHeadButton>());
+            Frames(2);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void CraftingAgainWhileTheCachesReloadIsIgnored()
+        {
+            SetCoins(500);
+            foreach (ITEMID id in new[] { ITEMID.IT009, ITEMID.IT010, ITEMID.IT011, ITEMID.IT013 }) Give(id, 2);
+            Backpack pack = Open(Backpack.Page.Composite);
+            PageComposite page = pack.pageComp;
+            UICamera.Click(page.GetComponentsInChildren<BackpackCompositeItemButton>().Single(b => b.item == ITEMID.IT100).gameObject);
+            Frames(1);
+            UICamera.Click(page.transform.Find("btn_make").gameObject);
+            UICamera.Click(page.transform.Find("btn_make").gameObject);
+            Frames(2);
+            Assert.Empty(Engine.Errors);
+            Assert.Equal(1, Count(ITEMID.IT100));
+            Assert.Equal(300u, User().coin);
+
+            // Once reloaded, the second craft goes through.
+            Click(page, "btn_make");
+            Frames(2);
+            Assert.Equal(2, Count(ITEMID.IT100));
+            Assert.Equal(100u, User().coin);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ItemTutorialShownAgainListsTheNewlyGrantedItem()
+        {
+            GameData.currentZone = 0;
+            GameData.currentlv = 2;
+            Backpack pack = Backpack.CreateWithItemTutorial(UiCamera(), b => Object.Destroy(b.gameObject));
+            Frames(8);
+            Assert.Equal(1, Cells(pack).Single(c => c.item != null && c.item.itemType == ITEMID.IT004).numOfItem);
+
+            Click(pack.pageItem, "tab_char");
+            Click(pack.pageChar, "tab_item");
+            Frames(2);
+            Assert.Equal(2, Count(ITEMID.IT004));
+            Assert.Equal(2, Cells(pack).Single(c => c.item != null && c.item.itemType == ITEMID.IT004).numOfItem);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void SoldItemsLeaveTheOwnedList()
+        {
+            Give(ITEMID.IT001, 3);
+            bool sold = false;
+            UserItemData.SellItems(new[] { ITEMID.IT001 }, s => sold = s);
+            Frames(2);
+            Assert.True(sold);
+            UserItemData[] items = null;
+            UserItemData.GetItemDatas(i => items = i);
+            Assert.Equal(2, items.Length);
+        }
+
+        [Fact]
+        public void UpgradingAHeroWithoutSkillDataFails()
+        {
+            bool? result = null;
+            new UserSkillData(PLAYERID.CHA002, 1, 0).UpgradeAndSave(s => result = s);
+            Assert.False(result);
+        }
+
+        [Fact]
+        public void UpgradingAnotherHeroLeavesTheMainPlayersLevel()
+        {
+            SetCoins(4000);
+            var control = new GameObject("PlayerControl").AddComponent<PlayerControl>();
+            control.enabled = false;
+            control.mainplayer = ((GameObject)Object.Instantiate(Resources.Load<GameObject>("prefabs/Player/Player3"))).GetComponent<Player>();
+            control.mainplayer.level = 1;
+            Backpack pack = Open(Backpack.Page.Character);
+            Click(pack.pageChar, "btn_up");
+            Confirm(true);
+            Assert.Equal(GameData.GetTranslate("Upgrade success"), Notice());
+            Assert.Equal(1, control.mainplayer.level);
+
+            // Without a main player the upgrade still succeeds.
+            control.mainplayer = null;
+            Click(pack.pageChar, "btn_up");
+            Confirm(true);
+            Assert.Equal(GameData.GetTranslate("Upgrade success"), Notice());
+            GameData.GetPlayerLevel(PLAYERID.CHA001, level => Assert.Equal(3, level));
             Assert.Empty(Engine.Errors);
         }
     }
