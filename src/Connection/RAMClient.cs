@@ -281,7 +281,8 @@ namespace Connection
                         if (null == error)
                         {
                             response = responseText.JsonToObject<SelectServerResponseData>();
-                            HOST_DATA = response.ip; /* Set data server host */
+                            if (null != response && null == response.error)
+                                HOST_DATA = response.ip; /* Set data server host */
                         }
                         callback(response);
 
@@ -645,7 +646,7 @@ namespace Connection
                 delegate(CompositeItemData[] list) {
                     GetCompositeItemListResponseData response = GetCompositeItemListResponseData.Default();
                     response.items = list;
-                    callback(response);
+                    defaultResponse(response);
                 }
             );
         }
@@ -718,6 +719,13 @@ namespace Connection
                         user.coin -= (uint)(item.cost * amount);
                         user.Save(
                             delegate(bool success) {
+                                if (false == success)
+                                {
+                                    user.coin += (uint)(item.cost * amount);
+                                    callback(response);
+                                    callback -= defaultResponse;
+                                    return;
+                                }
                                 // Update items
                                 List<UserItemData> newItems = new List<UserItemData>(userItems);
                                 for (int i = 1; i <= 4; ++i)
@@ -790,6 +798,12 @@ namespace Connection
                             callback -= defaultResponse;
                         }
                     }
+                    else
+                    {
+                        response.error = Constant.Error.ERROR_FAIL_REACH_USER;
+                        callback(response);
+                        callback -= defaultResponse;
+                    }
                 }
                 );
 
@@ -801,6 +815,12 @@ namespace Connection
                         if (null != item)
                         {
                             UserData.GetData(getUserDataCallback);
+                        }
+                        else
+                        {
+                            response.error = Constant.Error.ERROR_BAD_REQUEST;
+                            callback(response);
+                            callback -= defaultResponse;
                         }
                     }
                 );

@@ -195,8 +195,8 @@ namespace Popup
 						{
 							if (result == true)
 							{
-								// Coins are deducted in memory before saving; hearts are granted
-								// only when the save reports success.
+								// Coins are deducted in memory before saving and given back if the
+								// save fails; hearts are granted only when the save reports success.
 								userData.coin -= (uint)(numOfItem * 1000);
 								userData.Save((bool coinSuccess) =>
 								{
@@ -204,6 +204,10 @@ namespace Popup
 									{
 										GameData.AddHeart(numOfItem);
 										dialog.Dismiss();
+									}
+									else
+									{
+										userData.coin += (uint)(numOfItem * 1000);
 									}
 								});
 							}
@@ -228,6 +232,9 @@ namespace Popup
 				else
 				{
 					bool isCancel = false;
+					// Items paid for but not added yet; a repeat confirm adds only these and
+					// charges nothing again.
+					int tempNum = 0;
 					confirmPopup = ConfirmPopup.Create(
 						gameObject,
 						string.Format(
@@ -238,8 +245,9 @@ namespace Popup
 						{
 							if (result == true)
 							{
-								// Tutorial purchases save without charging coins.
-								if (!isTutorial)
+								// Tutorial purchases save without charging coins; a failed save
+								// gives the coins back.
+								if (!isTutorial && tempNum <= 0)
 								{
 									userData.coin -= (uint)(numOfItem * itemData.buyValue);
 								}
@@ -249,8 +257,11 @@ namespace Popup
 									{
 										// Counts down one per successful add; the dialog closes
 										// once all have succeeded, and a failed add keeps it open.
-										int tempNum = numOfItem;
-										for (int i = 0; i < numOfItem; i++)
+										if (tempNum <= 0)
+										{
+											tempNum = numOfItem;
+										}
+										for (int i = 0, n = tempNum; i < n; i++)
 										{
 											UserItemData.AddItemData(itemId, (bool success) =>
 											{
@@ -270,6 +281,10 @@ namespace Popup
 												}
 											});
 										}
+									}
+									else if (!isTutorial && tempNum <= 0)
+									{
+										userData.coin += (uint)(numOfItem * itemData.buyValue);
 									}
 								});
 							}

@@ -273,8 +273,8 @@ namespace Shop
 			}
 
 			Vector3 size = grid.GetComponent<BoxCollider>().size;
-			// The +1 adds a cell for the heart entry, which is not part of dataItems.
-			size.x = grid.cellWidth * (dataItems.Length + 1);
+			// counter - 1 cells were made: the heart, the store packs and dataItems.
+			size.x = grid.cellWidth * (counter - 1);
 			grid.GetComponent<BoxCollider>().size = size;
 			Vector3 pos = grid.GetComponent<BoxCollider>().center;
 			pos.x = size.x / 2;
@@ -610,6 +610,7 @@ namespace Shop
                     case 10:    // heart
                         {
                             GameData.AddHeart(Constant.Heart.HEART_MAX);
+                            dialog.Close( );
                             PractiscMorePopup.Create(gameObject, GameData.GetTranslate("purchase success"), del );
                         }
                         break;
@@ -728,8 +729,8 @@ namespace Shop
 						dialog.Dismiss();
 					}
 					else {
-						// The coins are taken off the local copy before Save. The unlock and the
-						// reload happen only when the save succeeds.
+						// The coins are taken off the local copy before Save and given back if it
+						// fails. The unlock and the reload happen only when the save succeeds.
 						dataUser.coin -= (uint)ui.cost;
 						dataUser.Save((bool success)=>{
 							if (success) {
@@ -742,6 +743,7 @@ namespace Shop
 								ButtonSwitch(btnHead[0]);
 							}
 							else {
+								dataUser.coin += (uint)ui.cost;
 								UnknownError();
 							}
 							dialog.Dismiss();
@@ -771,6 +773,7 @@ namespace Shop
 								ButtonSwitch(btnCloth[0]);
 							}
 							else {
+								dataUser.coin += (uint)ui.cost;
 								UnknownError();
 							}
 							dialog.Dismiss();
@@ -882,7 +885,7 @@ namespace Shop
 			int IComparer<ItemListData>.Compare(ItemListData x, ItemListData y)
 			{
 				if (x.itemId == Constant.ITEMID.IT001) {
-					return -1;
+					return y.itemId == Constant.ITEMID.IT001 ? 0 : -1;
 				}
 
 				if (y.itemId == Constant.ITEMID.IT001) {

@@ -168,6 +168,7 @@ namespace Shop {
 					{
 					case 10: //moremove
 						GameData.AddHeart(Constant.Heart.HEART_MAX);
+						dialog.Close();
 						PractiscMorePopup.Create(gameObject, GameData.GetTranslate("purchase success"), del);
 						break;
 					case 9:

@@ -101,6 +101,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CraftingRefusesWhenTheFourthMaterialIsMissing()
+        {
+            CompositeItemData recipe = null;
+            CompositeItemData.GetData(list => recipe = list.First(r => r.type == ITEMID.IT100));
+            Assert.Equal(ITEMID.IT013, recipe.material4);
+            UserData user = User();
+            user.coin = 1000;
+            user.Save(null);
+            Add(ITEMID.IT009, 1);
+            Add(ITEMID.IT010, 1);
+            Add(ITEMID.IT011, 1);
+
+            ResponseLocal.SetComposeItemResponseData answer = null;
+            Connection.RAMClient.instance.SetComposeItem(ITEMID.IT100, 1, r => answer = r);
+            Frames(2);
+            Assert.False(answer.success);
+            Assert.Equal(Error.ERROR_MATERIAL_NOT_ENOUGH, answer.error);
+            UserItemData.Clear();
+            Assert.Equal(3, Items().Length);
+            UserData.Clear();
+            Assert.Equal(1000u, User().coin);
+        }
+
+        [Fact]
         public void HeartsAreSpentAddedAndRefilledFromTheTrustedTime()
         {
             int heart, wait;

@@ -111,6 +111,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PaidHeartPackInTheStoreClosesTheLoadingPopup()
+        {
+            GameData.UseHeart();
+            StoreUiHandler store = StoreUiHandler.Create(UiCamera(), s => { });
+            Frames(2);
+            StoreItemUi pack = store.GetComponentsInChildren<StoreItemUi>()[0];
+            pack.SetStoreData(LocalData.StoreData.GetData(10));
+            InAppManager.AnswerPaidForTest("inapp10");
+            Click(pack, "btn_buy");
+            Assert.Equal(GameData.GetTranslate("purchase success"), Notice());
+            Assert.Null(Object.FindObjectOfType<LoadingPopup>());
+            int hearts, wait;
+            GameData.GetHeart(out hearts, out wait);
+            Assert.True(hearts >= Heart.HEART_MAX);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void QuantityStaysWithinBoundsAndNeedsCoinsAndBackpackRoom()
         {
             SetCoins(250);
