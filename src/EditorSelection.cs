@@ -237,7 +237,7 @@ public class EditorSelection : MonoBehaviour {
 								break;
 							}
 						}
-						if(found>0){
+						if(found==0){
 							
 							return 1;
 						}

@@ -124,6 +124,7 @@ public class MazeEditorFlowControl : MonoBehaviour
 			TwinsUI.SetActive(true);
 			MazeGenerator.instance.SetAllwallIngroneRaycast(true);
 			SetpControlBack.SetActive(false);
+			SetpControlNext.SetActive(false);
 			SetpControlstep1.SetActive(false);
 			SetpControlstep2.SetActive(false);
 			SetpControlstep3.SetActive(true);

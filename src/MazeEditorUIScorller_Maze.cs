@@ -32,7 +32,7 @@ public class MazeEditorUIScorller_Maze : MonoBehaviour {
 	/// units apart on x.
 	/// </summary>
 	public void loadMazeInfo(MAZEZONE mz_){
-		UIScrollView sv= TypeScorllview.GetComponentInChildren<UIScrollView>();
+		UIScrollView sv= MazeScorllview.GetComponentInChildren<UIScrollView>();
 		Transform[] ch=scrollroot.GetComponentsInChildren<Transform>();
 		for (int i=0;i<ch.Length;i++) {
 			if(ch[i].gameObject != scrollroot){

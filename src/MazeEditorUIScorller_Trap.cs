@@ -43,6 +43,8 @@ public class MazeEditorUIScorller_Trap : MonoBehaviour {
 		Transform[] ch=scrollroot.GetComponentsInChildren<Transform>();
 		for (int i=0;i<ch.Length;i++) {
 			if(ch[i].gameObject != scrollroot){
+				DragObjBn dobn=ch[i].GetComponent<DragObjBn>();
+				if(dobn)DestroyObject(dobn.dragicon);
 				DestroyObject(ch[i].gameObject);
 			}
 		}
@@ -57,6 +59,8 @@ public class MazeEditorUIScorller_Trap : MonoBehaviour {
 		Transform[] ch=scrollroot.GetComponentsInChildren<Transform>();
 		for (int i=0;i<ch.Length;i++) {
 			if(ch[i].gameObject != scrollroot){
+				DragObjBn dobn=ch[i].GetComponent<DragObjBn>();
+				if(dobn)DestroyObject(dobn.dragicon);
 				DestroyObject(ch[i].gameObject);
 			}
 		}
@@ -78,7 +82,7 @@ public class MazeEditorUIScorller_Trap : MonoBehaviour {
 				ob.iconsprite.spriteName=mob.spriteName;
 
 				// Each list entry gets a hidden sprite on the drag plane that is shown during a
-				// drag. These sprites are not destroyed when the list rebuilds.
+				// drag. These sprites are destroyed with their entry when the list clears.
 				UISprite draguiicon=NGUITools.AddSprite(DrapPlane,ob.iconsprite.atlas,mob.spriteName);
 				draguiicon.gameObject.SetActive(false);    
 				

@@ -55,6 +55,7 @@ namespace Game.Tests
 
             packs = Node<MazeEditorUIScorller_Maze>(root, "mazepack");
             packs.MazeScorllview = Node(packs.gameObject, "scroll");
+            Node<UIScrollView>(packs.MazeScorllview, "mazeview");
             packs.scrollroot = Node(packs.MazeScorllview, "grid");
             packs.TypeScorllview = Node(packs.gameObject, "types");
             Node<UIScrollView>(packs.TypeScorllview, "view");
@@ -187,6 +188,38 @@ namespace Game.Tests
             Assert.Equal("you r run out of point", flow.Textmsg.text);
             Frames(2);
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void MazeIconsDragTheMazeList()
+        {
+            UIScrollView view = packs.MazeScorllview.GetComponentInChildren<UIScrollView>();
+            Assert.All(packs.scrollroot.GetComponentsInChildren<UIDragScrollView>(), d => Assert.Same(view, d.scrollView));
+        }
+
+        [Fact]
+        public void DoorKeyGoesOnACellTheStartReachesBeforeTheDoor()
+        {
+            ChoosePack();
+            DragTo(enter, Cell(0, 0));
+            DragTo(exit, Cell(5, 5));
+            flow.gotoState(MazeEditorFlowControl.EDITORSTATE.EDITRAP);
+
+            // A door on an open side of an inner cell, dragged from a button of its own.
+            DragObjBn doorbn = Node<DragObjBn>(traps.gameObject, "doorbn");
+            doorbn.dragicon = Node(traps.gameObject, "dragicon");
+            doorbn.dragobj = (GameObject)Resources.Load("prefabs/trap/OB046");
+            MazeGrid doorcell = gen.mazegrids.First(g => g.grid_x > 1 && g.grid_x < 4 && g.grid_y > 1 && g.grid_y < 4 && !(g.hasWall(WALLDIRECTION.UPPER) && g.hasWall(WALLDIRECTION.RIGHT)));
+            WALLDIRECTION side = doorcell.hasWall(WALLDIRECTION.UPPER) ? WALLDIRECTION.RIGHT : WALLDIRECTION.UPPER;
+            DragTo(doorbn.gameObject, doorcell, side == WALLDIRECTION.RIGHT ? 0.3f : 0f, side == WALLDIRECTION.UPPER ? 0.3f : 0f);
+            Assert.Equal(MazeEditorFlowControl.EDITORSTATE.TWINSTRAP, flow.state);
+
+            // Its key goes on a cell the start reaches without passing the door.
+            MazeGrid keycell = MazeAutoGenLogic.FindArea(gen.startgrid, doorcell).Cast<MazeGrid>()
+                .First(g => g != gen.startgrid && g != gen.exitgrid && g.CountTrap() == 0);
+            DragTo(TwinUIControl.instance.dragbn.gameObject, keycell, -0.6f, 0.6f);
+            Assert.Equal(MazeEditorFlowControl.EDITORSTATE.EDITRAP, flow.state);
+            Assert.Same(keycell, gen.traplist.OfType<Key001>().Single().trapgrid);
         }
     }
 }
