@@ -28,6 +28,7 @@ public class HeartHandleButton : MonoBehaviour {
     }
 
     private string _fbId = string.Empty;
+    private IEnumerator loading;
     public string fbId {
         get {
             return _fbId;
@@ -44,9 +45,12 @@ public class HeartHandleButton : MonoBehaviour {
                 textureIcon.mainTexture = null;
             }
             
-            // Each assignment starts its own load; a second assignment before the first finishes
-            // leaves both coroutines running.
-            StartCoroutine(LoadProfilePicture(fbId));
+            // Each assignment starts its own load and stops the one still running, so a late
+            // older picture cannot replace the newer one.
+            if (loading != null)
+                StopCoroutine(loading);
+            loading = LoadProfilePicture(fbId);
+            StartCoroutine(loading);
         }
     }
 
@@ -107,13 +111,15 @@ public class HeartHandleButton : MonoBehaviour {
         
         WWW www = null;
         // With no inviteURL the picture address comes from the user profile; if that profile comes
-        // back null, www stays null and the loop below keeps waiting.
+        // back null, an empty request fails and no picture is shown.
         if (String.IsNullOrEmpty(inviteURL))
         {
             Plugins.FBConnect.FBInterface.GetUserProfile(fbId, delegate(Plugins.FBConnect.FBFriend inFriend)
             {
             	if (inFriend != null) 
                 	www = new WWW(inFriend.picture.data.url);
+                else
+                	www = new WWW(string.Empty);
             });
         }
         else
@@ -145,6 +151,7 @@ public class HeartHandleButton : MonoBehaviour {
             if(Equivalent(textureQuestionByte, textureByte))
             {
                 string filePath = Data.StreamAssetsPath("facebookDefault");
+                Destroy(texture);
                 texture = Resources.Load(filePath, typeof(Texture2D)) as Texture2D;    
             }
             Destroy(textureQuestion);

@@ -45,11 +45,16 @@ public class MainMenuHandler : UIHandler
 						{
 							UnityEngine.Object.Destroy(dialog.gameObject);
 						});
-						// Once login succeeds, the account is bound to the social id and the
-						// returned user id is saved both locally and in the user data before the
-						// popup closes.
+						// Once login succeeds, the account is bound to the social id and, when the
+						// bind succeeds, the returned user id is saved both locally and in the user
+						// data before the popup closes.
 						LocalData.UserData.BoundFb(FB.UserId, delegate(bool boundSuccess, string userId)
 						{
+							if (!boundSuccess)
+							{
+								loadingPopup.Dismiss();
+								return;
+							}
 							UserData.GetData(delegate(UserData user)
 							{
 								LocalData.UserData.UserId(userId);
@@ -238,6 +243,10 @@ public class MainMenuHandler : UIHandler
 		// with no popup.
 		Action<bool, string> boundCallback = delegate(bool success, string userId)
 		{
+			if (!success)
+			{
+				return;
+			}
 			UserData.GetData(delegate(UserData user)
 			{
 				LocalData.UserData.UserId(userId);

@@ -70,7 +70,8 @@ public class MajorAudio : MonoBehaviour {
 			return;
 		}
 		if(Instance().audio.clip==bgm){
-			Instance().audio.Play();
+			if(!Instance().audio.isPlaying)
+				Instance().audio.Play();
 			return;
 		}
 		// The previous music clip is detached before it is unloaded, so the source never holds an

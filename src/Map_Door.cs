@@ -82,7 +82,7 @@ public class Map_Door : MonoBehaviour {
 
         opened = true;
         doorfront.SetActive(false);
-        current.SetActive(true);
+        current.SetActive(false);
     }
 
     public void OpenCurrent() {
@@ -197,11 +197,12 @@ public class Map_Door : MonoBehaviour {
                 // A friend without a profile picture gets the bundled default image instead of the
                 // blank result.
                 string filePath = Data.StreamAssetsPath("facebookDefault");
+                Destroy(texture);
                 texture = Resources.Load<Texture2D>(filePath);
 
             }
-            // Only the comparison texture is destroyed here, because the downloaded texture, or
-            // the loaded default, becomes the shown texture.
+            // The comparison texture is destroyed here; the downloaded texture, or the loaded
+            // default, becomes the shown texture.
             Destroy(textureQuestion);
             uiTexture.mainTexture = texture;
         }

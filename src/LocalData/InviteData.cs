@@ -39,10 +39,9 @@ namespace LocalData
 			RAMScoreClient.Instance().AddRequest(request, delegate (Response response)
 			                                     {
 
-				// Unlike the other requests, a null response isn't checked here, so a failed
-				// request throws in this cast.
+				// A null response means the request failed or timed out.
 				InvitePlayerResponse data_response = (InvitePlayerResponse)response;
-				responseCallback(data_response.success);
+				responseCallback(data_response != null && data_response.success);
 
 
 			});
@@ -63,8 +62,10 @@ namespace LocalData
 			{
 				
 				GetInvitedResponse data_response = (GetInvitedResponse)response;
-				result.addedInvite=data_response.addedInvite;
-				result.totalInvited=data_response.totalInvited;
+				if (data_response != null) {
+					result.addedInvite=data_response.addedInvite;
+					result.totalInvited=data_response.totalInvited;
+				}
 				responseCallback(result);
 
 			});

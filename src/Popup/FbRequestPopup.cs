@@ -162,6 +162,13 @@ namespace Popup
 				});
 			}
 
+			// A null grid means the popup was destroyed before the requests arrived, so no rows
+			// are built.
+			if (this.grid == null)
+			{
+				return;
+			}
+
 			foreach (FBHeartHandle heartHandle in legalHandles)
 			{
 				GameObject inst = null;

@@ -152,6 +152,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FailedFacebookBindKeepsTheStoredUserId()
+        {
+            GameData.isFadeIn = false;
+            MainMenuHandler menu = MainMenuScene.Build();
+            Frames(1);
+            MainMenuScene.Click("btnFacebook");
+            Until(() => menu.useridlabel.text == "000001");
+            scores.Stop();
+            Until(() => GameObject.Find("btnFacebook") == null && UnityEngine.Object.FindObjectOfType<LoadingPopup>() == null);
+            Assert.Equal("1", LocalData.UserData.UserId());
+            Assert.NotEqual(FB.LocalUserId, Profile().fbId);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void NewsShowsItsTextAndGrantsTheClothItNames()
         {
             web.newsPages["/news_en.php"] = "C0003BG000A rubber suit for every runner!";

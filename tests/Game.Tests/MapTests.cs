@@ -140,7 +140,8 @@ namespace Game.Tests
             Assert.Equal(Heart.HEART_MAX.ToString(), s.map.hearttext.text);
             Assert.False(s.map.heartTimeText.gameObject.activeSelf);
             Assert.Equal(new[] { 3, 2, 1, 0, 0 }, doors.Take(5).Select(StarsOn));
-            Assert.All(doors.Take(4), d => Assert.True(d.opened && d.current.activeSelf && !d.doorfront.activeSelf));
+            Assert.All(doors.Take(4), d => Assert.True(d.opened && !d.doorfront.activeSelf));
+            Assert.Equal(new[] { false, false, false, true }, doors.Take(4).Select(d => d.current.activeSelf));
             Assert.All(doors.Skip(4), d => Assert.True(!d.opened && d.doorfront.activeSelf));
             Assert.Equal("4", doors[3].uilabel.text);
             Assert.Equal(3, GameData.currentlv);

@@ -263,6 +263,17 @@ namespace Game.Tests
             Assert.Empty(Engine.Errors);
         }
 
+        [Fact]
+        public void InvitesWithNoAnswerCallBackFailureAndNoCounts()
+        {
+            scores.Stop();
+            Assert.False(Wait<bool>(cb => InviteData.InvitePlayer("000002", cb)));
+            InviteData invited = Wait<InviteData>(cb => InviteData.GetInvited(cb));
+            Assert.Equal(0, invited.totalInvited);
+            Assert.Equal(0, invited.addedInvite);
+            Assert.Empty(Engine.Errors);
+        }
+
         static string Mail(MapMailPopup popup, int i)
         {
             return popup.transform.Find("ScrollView/Grid").GetChild(i).Find("Label").GetComponent<UILabel>().text;
@@ -329,6 +340,34 @@ namespace Game.Tests
         {
             new GameObject("facebook").AddComponent<FBInterface>();
             Assert.True(Wait<bool>(cb => FBInterface.Login(ok => cb(ok))));
+        }
+
+        [Fact]
+        public void LoginMadeWhileFacebookInitIsPendingWaitsForIt()
+        {
+            new GameObject("facebook").AddComponent<FBInterface>();
+            FBInterface.Init();
+            bool? result = null;
+            FBInterface.Login(ok => result = ok);
+            // The SDK is not logged in until its init has completed.
+            Assert.False(FB.IsLoggedIn);
+            Until(() => result != null);
+            Assert.True(result.Value);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void RequestsThatAreNeitherGiftNorAskGetNoRow()
+        {
+            FB.AddIncomingRequest("f2", "Bob", FBHeartHandle.KEY_GIFT);
+            FB.AddIncomingRequest("f3", "Cid", null);
+            FB.AddIncomingRequest("f4", "Dan", "invite");
+            LogInToFacebook();
+
+            FbRequestPopup popup = FbRequestPopup.Create(new GameObject("root"), FbRequestPopup.PopupType.Message, d => Object.Destroy(d.gameObject));
+            Frames(5);
+            Assert.Equal(new[] { "f2" }, Rows(popup).Select(b => b.fbId));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]

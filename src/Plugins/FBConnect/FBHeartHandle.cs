@@ -9,7 +9,8 @@ namespace Plugins.FBConnect{
 public class FBHeartHandle{
 	public enum Type{
 		GIFT,
-		REQUEST
+		REQUEST,
+		OTHER
 	};
 	public const string KEY_GIFT = "heart gift";
 	public const string KEY_REQUEST = "heart request";
@@ -20,7 +21,7 @@ public class FBHeartHandle{
 	public FBHeartHandle(FBAppRequest request){
         requestId = request.id;
         fbId = request.from.id;
-		// Data matching neither key leaves type at the enum default, GIFT.
+		// Data matching neither key, such as a plain invite, is OTHER and neither gift nor request.
 		switch(request.data){
 		case KEY_GIFT:
 			type = Type.GIFT;
@@ -28,6 +29,9 @@ public class FBHeartHandle{
 		case KEY_REQUEST:
 			type = Type.REQUEST;
 			break;		
+		default:
+			type = Type.OTHER;
+			break;
 		}
         createDate = request.GetCreateTime();
     }
