@@ -7,9 +7,9 @@ public class LavaLiquid : MonoBehaviour {
 	
 	void OnTriggerEnter(Collider c)
 	{
-		// Skill-made lava: the main player matches pid at level 2 or higher. When the main player
-		// is CHA007, this branch is taken for any collider, tagged or not.
-		if ((c.tag == "Player" && PlayerControl.instance.mainplayer.playerid == pid &&  PlayerControl.instance.mainplayer.level >= 2 )|| PlayerControl.instance.mainplayer.playerid == PLAYERID.CHA007 ) {//使用技能製造
+		// Skill-made lava: the main player matches pid at level 2 or higher, or is CHA007; only
+		// the player's collider takes this branch.
+		if (c.tag == "Player" && ((PlayerControl.instance.mainplayer.playerid == pid &&  PlayerControl.instance.mainplayer.level >= 2 )|| PlayerControl.instance.mainplayer.playerid == PLAYERID.CHA007 )) {//使用技能製造
 			
 			Player pc = c.gameObject.GetComponent<Player>();
 			// Entering your own skill lava counts toward the skill mission instead of dealing

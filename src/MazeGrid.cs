@@ -962,7 +962,7 @@ public class MazeGrid : Path_node
 
         if (sub == 0)
         {
-            return GetUpperWall() != null && GetRightWall() != null;
+            return GetUpperWall() != null && GetLeftWall() != null;
         }
         else if (sub == 1)
         {

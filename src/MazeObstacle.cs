@@ -402,7 +402,7 @@ public class MazeObstacle : MonoBehaviour {
 				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)!=null  ||
 				    tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT)!=null ) {
 					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LR] ==null ) {
-						if( !Link2Grid || MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (-1f),tgrgrid_.grid_y)!=null   ) {
+						if( !Link2Grid || MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (1f),tgrgrid_.grid_y)!=null   ) {
 							tmplist.Add(TRAPPOSTION.LR);
 						}
 					}
@@ -410,7 +410,7 @@ public class MazeObstacle : MonoBehaviour {
 				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)!=null  ||
 				    tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT)!=null ) {
 					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LL] ==null ) {
-						if( !Link2Grid ||MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (1f),tgrgrid_.grid_y )!=null    ) {
+						if( !Link2Grid ||MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (-1f),tgrgrid_.grid_y )!=null    ) {
 							tmplist.Add(TRAPPOSTION.LL);
 						}
 					}
@@ -435,7 +435,7 @@ public class MazeObstacle : MonoBehaviour {
 				if( tgrgrid_.GetlowerWall()==null ||
 				    tgrgrid_.GetRightWall()==null ) {
 					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LR] ==null ) {
-						if( !Link2Grid || MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (-1f),tgrgrid_.grid_y)!=null    ) {
+						if( !Link2Grid || MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (1f),tgrgrid_.grid_y)!=null    ) {
 							tmplist.Add(TRAPPOSTION.LR);
 						}
 					}
@@ -443,7 +443,7 @@ public class MazeObstacle : MonoBehaviour {
 				if( tgrgrid_.GetlowerWall()==null ||
 				    tgrgrid_.GetLeftWall()==null ) {
 					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LL] ==null ) {
-						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (1f),tgrgrid_.grid_y)) != null   ) {
+						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (-1f),tgrgrid_.grid_y)) != null   ) {
 							tmplist.Add(TRAPPOSTION.LL);
 						}
 					}

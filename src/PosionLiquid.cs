@@ -7,9 +7,8 @@ public class PosionLiquid : MonoBehaviour {
 	
 	void OnTriggerEnter(Collider c)
 	{
-		// Same as lava, but the skill needs level 3. CHA007 makes every collider take this branch,
-		// with no tag check.
-		if ((c.tag == "Player" && PlayerControl.instance.mainplayer.playerid == pid &&  PlayerControl.instance.mainplayer.level >= 3 )|| PlayerControl.instance.mainplayer.playerid == PLAYERID.CHA007 ) {//使用技能製造
+		// Same as lava, but the skill needs level 3; only the player's collider takes this branch.
+		if (c.tag == "Player" && ((PlayerControl.instance.mainplayer.playerid == pid &&  PlayerControl.instance.mainplayer.level >= 3 )|| PlayerControl.instance.mainplayer.playerid == PLAYERID.CHA007 )) {//使用技能製造
 			
 			Player pc = c.gameObject.GetComponent<Player>();
 			// This counts under the same skill subtarget as lava, MTS_SKILLC4.

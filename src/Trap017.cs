@@ -69,10 +69,10 @@ public class Trap017 :  MazeObstacle {
 		} else if (!fire) {
 			t -= dt;
 			// Spark warning ramps up over the last wraningduration seconds of hold. With
-			// fireduration 3 and t 1.5, r is 1 and the rate is 0; it rises toward 50 as t reaches
+			// wraningduration 1.5 and t 1.5, r is 1 and the rate is 0; it rises toward 50 as t reaches
 			// 0.
 			if (t < wraningduration) {
-				float r = t*2 / fireduration;
+				float r = t / wraningduration;
 				pspark.emissionRate = (int) (50*(1 - r));
 			}
 

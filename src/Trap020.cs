@@ -99,7 +99,7 @@ public class Trap020 : MazeObstacle {
 			Vector3 decdis = dis - objdis;
 			decdis.y = 0;
 			if (actived) {
-				gameObject.transform.localPosition += dir;
+				gameObject.transform.localPosition += dir * dt;
 			} else {
 				// Triggers when the player is within a quarter cell on one axis and more than half
 				// a cell away on the other.
@@ -116,18 +116,18 @@ public class Trap020 : MazeObstacle {
 								if (Mathf.Abs (decdis.x) > Mathf.Abs (decdis.z)) {
 										
 										if (decdis.x > 0) {
-												dir = new Vector3 (sp * dt, 0, 0);
+												dir = new Vector3 (sp, 0, 0);
 												gameObject.transform.rotation = Quaternion.Euler (0, 90, 0);
 										} else {
-												dir = new Vector3 (-sp * dt, 0, 0);
+												dir = new Vector3 (-sp, 0, 0);
 												gameObject.transform.rotation = Quaternion.Euler (0, 270, 0);
 										}
 								} else {
 										
 										if (decdis.z > 0) {
-												dir = new Vector3 (0, 0, sp * dt);
+												dir = new Vector3 (0, 0, sp);
 										} else {
-												dir = new Vector3 (0, 0, -sp * dt);
+												dir = new Vector3 (0, 0, -sp);
 												gameObject.transform.rotation = Quaternion.Euler (0, 180, 0);
 										}
 								}

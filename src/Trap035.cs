@@ -178,7 +178,7 @@ public class Trap035:MazeObstacle {
 			}
 			
 				
-			} else {
+			} else if (!attackrdy) {
 				
 				// Player must be nearly aligned on one axis (off by under a quarter cell) and more
 				// than half a cell away on the other.

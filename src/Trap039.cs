@@ -76,7 +76,7 @@ public class Trap039:MazeObstacle {
 			if(t<wraningduration){
 				// Warning sparks ramp up during the last wraningduration seconds of the idle
 				// phase.
-				float ratio = (t*2)/fireduration;
+				float ratio = t/wraningduration;
 				
 				pspark.emissionRate = (int)(50*(1-ratio));
 				

@@ -121,9 +121,8 @@ public class Trap044:MazeObstacle {
 		
 	
 		if (actived) {
-			// dir is fixed when triggered, using that frame's dt, so speed afterwards is per frame
-			// rather than per second.
-			gameObject.transform.localPosition = gameObject.transform.localPosition+dir;
+			// dir is fixed when triggered, per second, and scaled by each frame's dt.
+			gameObject.transform.localPosition = gameObject.transform.localPosition+dir*dt;
 			
 			
 		} else {
@@ -146,19 +145,19 @@ public class Trap044:MazeObstacle {
 						// the sign.
 						if(Mathf.Abs(dif.x) > Mathf.Abs(dif.z)){
 							if(dif.x>0){
-								dir = new Vector3(sp*dt,0,0);
+								dir = new Vector3(sp,0,0);
 								gameObject.transform.rotation = Quaternion.Euler(0,90,0);
 							}else{
-								dir = new Vector3(-sp*dt,0,0);
+								dir = new Vector3(-sp,0,0);
 								gameObject.transform.rotation = Quaternion.Euler(0,270,0);
 							}
 						} else {
 							if(dif.z>0){
 								// Moving toward positive z keeps the current rotation.
-								dir = new Vector3(0,0,sp*dt);
+								dir = new Vector3(0,0,sp);
 					
 							}else{
-								dir = new Vector3(0,0,-sp*dt);	
+								dir = new Vector3(0,0,-sp);	
 								gameObject.transform.rotation = Quaternion.Euler(0,180,0);
 							}
 						}

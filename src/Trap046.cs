@@ -83,8 +83,8 @@ public GameObject keyobj;
 		if (keyid == 4) {
 			b = PlayerControl.instance.key004 > 0;
 				}
-		// At lv 1 without a key, entry shows the next dialogue line instead of opening.
-		if (!b && lv==1) {
+		// At lv 1 without a key, the player's entry shows the next dialogue line instead of opening.
+		if (!b && lv==1 && c.tag=="Player") {
 			popUpbubble();
 			return;
 		}

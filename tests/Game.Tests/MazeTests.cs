@@ -236,5 +236,34 @@ namespace Game.Tests
             Assert.Equal(new[] { g.GetGrid(0, 0), g.GetGrid(1, 0), g.GetGrid(1, 1), g.GetGrid(2, 1), g.GetGrid(2, 0) }, path.Cast<MazeGrid>());
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void FindAllowPosition_ASmallLinkedTrapLinksOnlyTowardACellThatExists()
+        {
+            MazeScene s = Danger.OpenMaze();
+            int w = (int)s.Generator.mazeinfo.maze_w;
+            MazeObstacle fire = ((GameObject)Object.Instantiate(Resources.Load("prefabs/trap/OB017"))).GetComponent<MazeObstacle>();
+            fire.Link2Grid = true;
+            // The lower right corner: only its left slot has a neighbour on that side.
+            MazeGrid corner = s.Generator.GetGrid(w - 1, 0);
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.Equal(TRAPPOSTION.LL, fire.FindAllowPosition(corner));
+            }
+            // On the path, the left slot opens onto its neighbour there too.
+            fire.dirtype = MazeObstacle.TRAPDIRTYPE.ONPATH;
+            Assert.Contains(TRAPPOSTION.LL, Enumerable.Range(0, 10).Select(i => fire.FindAllowPosition(corner)));
+        }
+
+        [Fact]
+        public void HasWallOfASlot_LooksAtTheTwoSidesOfThatCorner()
+        {
+            MazeScene s = Danger.OpenMaze();
+            int w = (int)s.Generator.mazeinfo.maze_w, h = (int)s.Generator.mazeinfo.maze_h;
+            // The upper corners: walled above and on the left, and above and on the right.
+            Assert.True(s.Generator.GetGrid(0, h - 1).hasWall(0));
+            Assert.False(s.Generator.GetGrid(w - 1, h - 1).hasWall(0));
+            Assert.True(s.Generator.GetGrid(w - 1, h - 1).hasWall(1));
+        }
     }
 }

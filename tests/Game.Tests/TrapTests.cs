@@ -658,5 +658,34 @@ namespace Game.Tests
             Assert.NotNull(Object.FindObjectOfType<LavaLiquid>());
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void RollingRock_RollsAtItsSpeedPerSecondWhateverTheFrameRate()
+        {
+            MazeScene s = Danger.OpenMaze();
+            Danger.Put(s, Danger.Cell(1, 2));
+            Trap020 rock = Danger.Place<Trap020>("prefabs/trap/OB020", 1, 4);
+            // It sets off on a long frame, then rolls on short ones: 0.1 s at 1.5 a second.
+            Engine.Step(0.1f);
+            float z = rock.transform.position.z;
+            Frames(10, 0.01f);
+            Assert.Equal(z - 0.15f, rock.transform.position.z, 2);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void BeeBomb_SpotsThePlayerOnceWhileItsIntroPlays()
+        {
+            MazeScene s = Danger.OpenMaze();
+            MissionTarget goal = Danger.Goal(s, MISSION_TARGET.ACTIVETRAP, MT_SUBTARGET.MTS_TRAP035);
+            goal.val = 5;
+            Danger.Put(s, Danger.Cell(1, 2));
+            Trap035 bomb = Danger.Place<Trap035>("prefabs/trap/OB035", 1, 4);
+            bomb.anim["OB035_Attack_In"].length = 1f;
+            Danger.Frames(6);
+            goal.CheckState(0);
+            Assert.Equal("1/5", goal.number.text);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }
