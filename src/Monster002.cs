@@ -131,7 +131,7 @@ public class Monster002 : NPC
                 if (res != null && res.Count >= 1 && res.Count <= 3)
                 {
                     if (res.Count == 1)
-                        tgrpos = res[0].gameObject.transform.position;
+                        tgrpos = PlayerControl.instance.mainplayer.transform.position;
                     else
                         tgrpos = res[1].gameObject.transform.position;
                     tgrpos.y = gameObject.transform.position.y;
@@ -175,7 +175,7 @@ public class Monster002 : NPC
 					float angle = rad * Mathf.Rad2Deg + 90;
 					gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, angle, 0));
 				}
-				else{
+				else if(state == AIState.PARTOL){
 					// A patrol cell is reached by snapping to it, and the next IDLE tick picks the
 					// next cell.
 					gameObject.transform.position = tgrpos;

@@ -254,7 +254,7 @@ public class NPC : MazeObstacle
 	public virtual void UnTrap(){
 		IngorneOpz = oldingnoreopz;
 		acon = AICondition.Normal;
-		state = AIState.IDLE;
+		gotostage(AIState.IDLE);
 	}
 	
 	/// <summary>

@@ -129,7 +129,7 @@ public class NPC001A : NPC
 				if (stage != null && AngleOfMe() < 60 && stage.Count >= 1 && stage.Count <= 3) {
 					
 					if(stage.Count == 1)
-						tgrpos = stage[0].gameObject.transform.position;
+						tgrpos = PlayerControl.instance.mainplayer.transform.position;
 					else
 						tgrpos = stage[1].gameObject.transform.position;
 					
@@ -177,7 +177,7 @@ public class NPC001A : NPC
 					this.angle = rad * Mathf.Rad2Deg + 90;
 					gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
 				}
-				else{
+				else if(state == AIState.PARTOL){
 					gameObject.transform.position = tgrpos;
 					gotostage(AIState.IDLE);
 					

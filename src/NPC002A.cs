@@ -29,7 +29,7 @@ public class NPC002A : NPC
         }
         if (state == AIState.IDLEWAIT)
         {
-            if (!anim.IsPlaying(namepuffix + "Idle3"))
+            if (!anim.IsPlaying(namepuffix + "Idle2"))
                 state = AIState.IDLE;
         }
         else if (state == AIState.IDLE)
@@ -119,6 +119,7 @@ public class NPC002A : NPC
                     // The damage zone is armed for 0.5 seconds and is ticked only while in
                     // ATTACKING.
                     dz.setactive(0.5f);
+                    StartCoroutine(PlayHitEffect());
                 }
             }
             else if (state == AIState.PARTOL)
@@ -130,7 +131,7 @@ public class NPC002A : NPC
                     {
                         if (pnodelist.Count == 1)
                         {
-                            tgrpos = pnodelist[0].gameObject.transform.position;
+                            tgrpos = PlayerControl.instance.mainplayer.transform.position;
                         }
                         else
                         {
@@ -173,7 +174,7 @@ public class NPC002A : NPC
             else
             {
                 // Reaching a chase waypoint plays the look-around idle and faces the player;
-                // IDLEWAIT lasts until Idle3 stops playing.
+                // IDLEWAIT lasts until Idle2 stops playing.
                 if (state == AIState.TRACEING)// if is trace statge, look around
                 {
                     anim.Play(namepuffix + "Idle2");
@@ -186,7 +187,7 @@ public class NPC002A : NPC
                     angle = angler * 180 / 3.1415927f + 90;
                     this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
                 }
-                else
+                else if (state == AIState.PARTOL)
                 {
                     this.gameObject.transform.position = tgrpos;
                     gotostage(AIState.IDLE);

@@ -32,6 +32,7 @@ public class NPC004A : NPC
         MazeGrid playgrid = player.GetCurrentGrid();
         // Stores the current cell in a field shared with the base class, not a local.
         trapgrid = GetCurrentGrid();
+        if (playgrid == null || trapgrid == null) return false;
         if(playgrid.grid_x == trapgrid.grid_x && playgrid.grid_y == trapgrid.grid_y)
         {
             return true;
@@ -111,7 +112,7 @@ public class NPC004A : NPC
     bool goTraceing(List<Path_node> pnode)
     {
         // When the player is inside the view angle it tries to flee first and chases only if no
-        // flight or vanish happened.
+        // flight or vanish happened; either way a new move has been chosen.
         if (AngleOfPlayer() < signtangle)
         {
             if (FindRunningGrid())
@@ -133,7 +134,7 @@ public class NPC004A : NPC
         gotostage(AIState.TRACEING);
         alramicon.gameObject.SetActive(false);
         anim.Play(namepuffix + "Run");
-        return false;
+        return true;
     }
     /// <summary>
     /// Only rearms once the previous alarm has expired, so repeated sightings during the 5 seconds
@@ -317,9 +318,9 @@ public class NPC004A : NPC
                 List<Path_node> pnodelist = isFindPlayer();
                 if (pnodelist != null)
                 {
-                    // The result is ignored, so movement below still runs this frame toward the
-                    // new target or the escape cell.
+                    // The new move starts next frame, from where it stands now.
                     goTraceing(pnodelist);
+                    return;
                 }
             }
 

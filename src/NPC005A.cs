@@ -172,7 +172,7 @@ public class NPC005A : NPC
 
                 
             }
-            else
+            else if (state != AIState.ATTACKING)
             {
                 this.gameObject.transform.position = tgrpos;
                 gotostage(AIState.IDLE);

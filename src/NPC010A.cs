@@ -122,8 +122,8 @@ public class NPC010A : NPC {
 					e.transform.position = dz.transform.position;
 					posionlq.Play();
 					anim.Play(namepuffix+"Attack");
-					// Set directly, not through gotostage, and the code below still runs for this
-					// frame.
+					// Set directly, not through gotostage; the move below still runs for this frame
+					// but no longer ends the attack.
 					state = AIState.ATTACKING;
 					dz.setactive(0.5f);
 					MajorAudio.Playsfx(gameObject, "SFX/MainGame/NPC005_10attack");
@@ -172,7 +172,7 @@ public class NPC010A : NPC {
                 }
 				
 			}
-			else
+			else if(state != AIState.ATTACKING)
 			{
 				gameObject.transform.position = tgrpos;
 				

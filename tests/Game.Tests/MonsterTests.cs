@@ -178,5 +178,58 @@ namespace Game.Tests
             Assert.Equal(NPC.AICondition.DIE, chaser.acon);
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void Chaser_LooksAroundAtAWaypointAndLeavesTheCageNotTracing()
+        {
+            MazeScene s = Danger.OpenMaze();
+            Danger.Put(s, Danger.Cell(1, 4));
+            // At its first waypoint it looks around for as long as the look-around clip plays.
+            NPC002A chaser = Danger.Place<NPC002A>("prefabs/Enemy/NPC002A", 1, 2);
+            chaser.anim["Idle2"].length = 1f;
+            Assert.True(Until(() => chaser.state == NPC.AIState.IDLEWAIT, 30) < 30);
+            Danger.Frames(5);
+            Assert.Equal(NPC.AIState.IDLEWAIT, chaser.state);
+            Danger.Frames(6);
+            Assert.NotEqual(NPC.AIState.IDLEWAIT, chaser.state);
+            chaser.Delete();
+
+            // Caught mid-chase, it leaves the cage idle and no longer counted as tracing.
+            MissionTarget tracing = Danger.Goal(s, MISSION_TARGET.TRACEING, MT_SUBTARGET.MTS_NONE);
+            Danger.Put(s, Danger.Cell(3, 3));
+            s.Control.useItem(Constant.ITEMID.IT100);
+            Danger.Put(s, Danger.Cell(3, 4));
+            chaser = Danger.Place<NPC002A>("prefabs/Enemy/NPC002A", 3, 2);
+            Assert.True(Until(() => chaser.acon == NPC.AICondition.TRAP, 20) < 20);
+            Assert.Equal(NPC.AIState.TRACEING, chaser.state);
+            Assert.True(tracing.CheckState(0));
+            Assert.True(Until(() => chaser.acon == NPC.AICondition.Normal, 40) < 40);
+            Assert.Equal(NPC.AIState.IDLE, chaser.state);
+            Assert.False(tracing.CheckState(0));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ShyMonster_WaitsWhileThePlayerIsOffTheGridAndFleesFromWhereItStands()
+        {
+            MazeScene s = Danger.OpenMaze();
+            // With the player off the grid it stays idle.
+            Danger.Put(s, Danger.Cell(0, 0) + new Vector3(-3, 0, 0));
+            NPC004A shy = Danger.Place<NPC004A>("prefabs/Enemy/NPC004A", 2, 1);
+            Danger.Frames(3);
+            Assert.Empty(Engine.Errors);
+            Assert.Equal(NPC.AIState.IDLE, shy.state);
+
+            // Spotted on the frame it reaches its patrol cell, it starts to flee from there.
+            Danger.Put(s, Danger.Cell(5, 4));
+            Assert.True(Until(() => shy.state == NPC.AIState.PARTOL && Apart(shy.transform.position, shy.tgrpos) < 0.1f, 30) < 30);
+            MazeGrid g = shy.GetCurrentGrid();
+            Danger.Put(s, Danger.Cell((int)g.grid_x, (int)g.grid_y + 1));
+            Vector3 at = shy.transform.position;
+            Danger.Frames(1);
+            Assert.Equal(NPC.AIState.RUNAWAY, shy.state);
+            Assert.True(Apart(at, shy.transform.position) < 0.15f);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }
