@@ -343,6 +343,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoginMadeWhileFacebookInitIsPendingWaitsForIt()
+        {
+            new GameObject("facebook").AddComponent<FBInterface>();
+            FBInterface.Init();
+            bool? result = null;
+            FBInterface.Login(ok => result = ok);
+            // The SDK is not logged in until its init has completed.
+            Assert.False(FB.IsLoggedIn);
+            Until(() => result != null);
+            Assert.True(result.Value);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void RequestsThatAreNeitherGiftNorAskGetNoRow()
         {
             FB.AddIncomingRequest("f2", "Bob", FBHeartHandle.KEY_GIFT);

@@ -56,14 +56,15 @@ namespace Game.Tests
 
             bool? loggedIn = null;
             FBInterface.Login(ok => loggedIn = ok);
+            Assert.Null(loggedIn);
+            Frames(3);
+            Assert.True(loggedIn);
+
             FBFriend[] friends = null;
             FBInterface.GetFriendList(f => friends = f);
             FBInvitableFriend[] invitable = null;
             FBInterface.GetInvitableFriendList(f => invitable = f);
-            Assert.Null(loggedIn);
             Frames(3);
-
-            Assert.True(loggedIn);
             Assert.Equal(new[] { "Ann", "Bob" }, friends.Select(f => f.name));
             Assert.Equal(new[] { "201", "202" }, friends.Select(f => f.id));
             Assert.Equal("Cid", invitable.Single().name);

@@ -32,6 +32,7 @@ public class FBInterface : MonoBehaviour
 	};
     private delegate void PermissionDelegate(bool success);
     private bool isInit;
+    private global::Facebook.InitDelegate initWaiting;
 
     public FBInterface()
 	{
@@ -64,10 +65,15 @@ public class FBInterface : MonoBehaviour
 
         if (!this.isInit)
         {
-            // Set before FB.Init completes, so a second call made meanwhile runs its callback at
-            // once.
-            this.isInit = true;
-			FB.Init (def, null, null);
+            // Calls made while FB.Init is pending wait with the first and run when it completes.
+            bool pending = this.initWaiting != null;
+            this.initWaiting += def;
+            if (!pending)
+				FB.Init (delegate() {
+					global::Facebook.InitDelegate waiting = this.initWaiting;
+					this.initWaiting = null;
+					waiting();
+				}, null, null);
         }
         else
         {
