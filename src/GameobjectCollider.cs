@@ -57,9 +57,9 @@ public class FloorCollider : MonoBehaviour {
 	void OnCollisionExit(Collision c)
 	{
 		
-		if(c.gameObject.tag == checktype)
+		if(c.gameObject.tag == checktype && c.gameObject.transform.parent==gameObject.transform)
 		{			
-			// Clears the parent on any exit, even if the player is now on another floor.
+			// Clears the parent only while it is this floor, not once the player is on another.
 			c.gameObject.transform.parent = null;
 		}
 	}

@@ -229,11 +229,9 @@ public class MainGameUiHandler : UIHandler
 						isselectCharacterTrigger = true;
 					}
 				}
-			
-				// Resets the tap start only when the release was handled here; while paused or
-				// while the picker is open, the old press position stays in place.
-				oldmousepos = new Vector3(-999, -999, -999);
 			}
+			// Every release resets the tap start, so the next press is recorded.
+			oldmousepos = new Vector3(-999, -999, -999);
 		}
 	}
 	

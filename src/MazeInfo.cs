@@ -103,7 +103,7 @@ public class MazeInfo : MonoBehaviour
 		{
 			for (int i=0;i<g.MRS.Length;i++)
 			{
-				MazeRewardSetting m1 = new MazeRewardSetting();
+				MazeRewardSetting m1 = g.gameObject.AddComponent<MazeRewardSetting>();
 				m1.chestobject = g.MRS[i].chestobject;
 				m1.dropweight = g.MRS[i].dropweight;
 				m1.itemid = g.MRS[i].itemid;

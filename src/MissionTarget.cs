@@ -129,7 +129,7 @@ public class MissionTarget : MonoBehaviour
         }
 
         // TRACEING shows Yes when the count is nonzero, or, when NOT is set, when the count is
-        // zero. Otherwise it falls through to the final return.
+        // zero. Otherwise it shows No and is not met.
         if (type == MISSION_TARGET.TRACEING)
         {
             if (NOT == true && goal[0] == 0)
@@ -145,6 +145,7 @@ public class MissionTarget : MonoBehaviour
             else
             {
                 number.text = "No";
+                return false;
             }
         }
         else if (type == MISSION_TARGET.TRACE)
@@ -187,7 +188,7 @@ public class MissionTarget : MonoBehaviour
 
             // Whichever direction is touched first latches its slot to 1 and it is never cleared,
             // so after the first frame with a player the goal stays met.
-            if (PlayerControl.instance.mainplayer.angle <= 45 && PlayerControl.instance.mainplayer.angle <= 315)
+            if (PlayerControl.instance.mainplayer.angle <= 45 || PlayerControl.instance.mainplayer.angle >= 315)
                 goal[0] = 1;
             else if (PlayerControl.instance.mainplayer.angle >= 45 && PlayerControl.instance.mainplayer.angle <= 135)
                 goal[1] = 1;

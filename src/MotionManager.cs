@@ -192,7 +192,7 @@ public class MotionManager : MonoBehaviour
                         Vector3 newy;
 						// Time is doubled here. With delay 0 and duration 2, curtime 0.5 gives
 						// 0.5.
-						float jumpvalue = Mathf.Max(a.curtime * 2 - a.delay, 0) / a.duration;
+						float jumpvalue = Mathf.Max((a.curtime - a.delay) * 2, 0) / a.duration;
                         if (a.reverse)
                         {
                             jumpvalue = 1 - jumpvalue;

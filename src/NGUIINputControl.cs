@@ -110,9 +110,6 @@ public class NGUIINputControl : MonoBehaviour
                     }
                 }
             }
-
-            // This ends the loop after one pass, so only touch 0 is examined.
-            break;
         }
 
     }

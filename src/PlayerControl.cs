@@ -318,9 +318,8 @@ int c=0;
 			
 			
 			
-			// hit.transform is null when the ray hits nothing within 250 units, so the floor below
-			// must have a collider.
-			if(!hit.transform.CompareTag("Wall"))
+			// hit.transform is null when the ray hits nothing within 250 units; no wall is there.
+			if(hit.transform==null || !hit.transform.CompareTag("Wall"))
 			{
 				go.transform.position=  mainplayer.transform.position+new Vector3(zz,0,xx);
 			}else
@@ -350,7 +349,7 @@ int c=0;
 			
 		
 
-			if(!hit.transform.CompareTag("Wall"))
+			if(hit.transform==null || !hit.transform.CompareTag("Wall"))
 			{
 				go.transform.position=  mainplayer.transform.position+new Vector3(zz,0,xx);
 			}else
@@ -389,7 +388,7 @@ int c=0;
 			
 			
 			
-			if(!hit.transform.CompareTag("Wall"))
+			if(hit.transform==null || !hit.transform.CompareTag("Wall"))
 			{
 				go.transform.position=  mainplayer.transform.position+new Vector3(zz,0,xx);
 			}else

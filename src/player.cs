@@ -458,6 +458,7 @@ public class Player : Equipment {
         else if (gameObject.transform.position.y <= -3f)
         {
             die();
+            t = 2f;
         }
         handleeffect(dt);
         if (alramclk > 0)

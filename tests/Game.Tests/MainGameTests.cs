@@ -185,11 +185,11 @@ namespace Game.Tests
             Assert.True((s.MainCamera.transform.position - (p.transform.position + s.Control.camoffset)).magnitude < 0.05f);
 
             // Falling below the floor (put there, as the stand-in has no gravity): the player dies,
-            // the level is lost and a heart is spent.
+            // after its 2 s death the level is lost and a heart is spent.
             int heart, wait;
             GameData.GetHeart(out heart, out wait);
             p.transform.position = new Vector3(c.x, -4, c.z);
-            Frames(3, Dt);
+            Frames(23, Dt);
             Assert.False(p.alive);
             Assert.Equal(GameManager.Status.Lose, s.Manager.statusCurr);
             int left;
@@ -313,6 +313,48 @@ namespace Game.Tests
                 Assert.Equal(0, Count(check.id));
             }
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void Items_PlacedOverACliffGoHalfAUnitAheadOfThePlayer()
+        {
+            s = Danger.OpenMaze();
+            Danger.Place<Trap018>("prefabs/trap/OB018", 2, 1);
+            // Facing +x near the edge of the cell beside the cliff, so the spot ahead is over it.
+            Danger.Walk(KeyCode.D, 1);
+            Danger.Put(s, Danger.Cell(1, 1) + new Vector3(0.45f, 0, 0));
+            Frames(1, Dt);
+            s.Control.useItem(ITEMID.IT100);
+            OB100 block = Object.FindObjectOfType<OB100>();
+            Assert.Equal(s.Player.transform.position.x + 0.5f, block.transform.position.x, 2);
+            Assert.Equal(s.Player.transform.position.z, block.transform.position.z, 2);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void Missions_ANotTracedGoalIsUnmetOnceAMonsterChases()
+        {
+            Play();
+            MissionTarget goal = Danger.Goal(s, MISSION_TARGET.TRACEING, MT_SUBTARGET.MTS_NONE);
+            goal.NOT = true;
+            Assert.True(goal.CheckState(0));
+            s.Missions.SendMissionTargetDone(MISSION_TARGET.TRACEING, MT_SUBTARGET.MTS_NONE, MT_SUBTARGET.MTS_NONE, 1);
+            Assert.False(goal.CheckState(0));
+            Assert.Equal("No", goal.number.text);
+        }
+
+        [Fact]
+        public void LevelRewards_AGroupsEntriesBecomeSettingsOnTheLevel()
+        {
+            GameObject level = new GameObject("Level");
+            GameObject group = new GameObject("rewards");
+            group.transform.parent = level.transform;
+            group.AddComponent<MazeRewardGroup>().MRS = new[] { new MazeRawardGroup_e { itemid = ITEMID.IT001, dropweight = 50, min = 2, max = 3 } };
+            MazeInfo info = level.AddComponent<MazeInfo>();
+            MazeRewardSetting r = info.rewardlist.Single();
+            Assert.True(r.gameObject == group);
+            Assert.Equal(new[] { 50, 2, 3 }, new[] { r.dropweight, r.min, r.max });
+            Assert.Equal(ITEMID.IT001, r.itemid);
         }
 
         [Fact]

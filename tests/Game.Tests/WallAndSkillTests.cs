@@ -102,6 +102,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Joystick_APadFingerSteersAndLetsGoWhileAnotherFingerIsHeld()
+        {
+            MazeScene s = Danger.OpenMaze();
+            Danger.Put(s, Danger.Cell(1, 1));
+            Vector3 before = s.Player.transform.position;
+            Touch other = new Touch(0, new Vector2(600, 400), TouchPhase.Moved);
+            Input.SetTouches(other, new Touch(1, MazeScene.PadScreen, TouchPhase.Began));
+            UICamera.Press(s.Joystick.gameObject, true);
+            Assert.True(s.Joystick.contorlbn.activeSelf);
+            Input.SetTouches(other, new Touch(1, new Vector2(288, 160), TouchPhase.Moved));
+            Danger.Frames(10);
+            Assert.True(s.Player.transform.position.x > before.x + 0.5f);
+
+            Input.SetTouches(other, new Touch(1, new Vector2(288, 160), TouchPhase.Ended));
+            UICamera.Press(s.Joystick.gameObject, false);
+            Assert.False(s.Joystick.contorlbn.activeSelf);
+            Assert.False(NGUIINputControl.showcontrol);
+            Assert.Empty(Engine.Errors);
+        }
+
+        static FloorCollider Floor(Vector3 at)
+        {
+            GameObject go = new GameObject("floor");
+            go.transform.position = at;
+            go.AddComponent<BoxCollider>().size = new Vector3(1, 0.1f, 1);
+            return go.AddComponent<FloorCollider>();
+        }
+
+        [Fact]
+        public void Floors_ThePlayerSteppingOntoTheNextFloorMovesWithIt()
+        {
+            MazeScene s = Danger.OpenMaze();
+            FloorCollider a = Floor(new Vector3(50, -0.05f, 50)), b = Floor(new Vector3(51, -0.05f, 50));
+            Danger.Put(s, a.transform.position);
+            Danger.Frames(1);
+            Danger.Put(s, b.transform.position);
+            Danger.Frames(1);
+            b.transform.position += new Vector3(0, 0, 1);
+            Assert.Equal(51f, s.Player.transform.position.z, 3);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void MazeStart_SetsTheMinimapCameraUpOverThePlayer()
         {
             MazeScene s = MazeScene.Build();
