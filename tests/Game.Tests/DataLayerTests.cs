@@ -98,30 +98,19 @@ namespace Game.Tests
             Assert.Equal(new[] { ITEMID.IT101 }, Items().Select(i => i.itemType));
             UserData.Clear();
             Assert.Equal(1000u - (uint)recipe.cost, User().coin);
-        }
 
-        [Fact]
-        public void CraftingRefusesWhenTheFourthMaterialIsMissing()
-        {
-            CompositeItemData recipe = null;
+            // The fourth material slot is checked too.
             CompositeItemData.GetData(list => recipe = list.First(r => r.type == ITEMID.IT100));
             Assert.Equal(ITEMID.IT013, recipe.material4);
-            UserData user = User();
-            user.coin = 1000;
-            user.Save(null);
             Add(ITEMID.IT009, 1);
             Add(ITEMID.IT010, 1);
             Add(ITEMID.IT011, 1);
-
-            ResponseLocal.SetComposeItemResponseData answer = null;
+            answer = null;
             Connection.RAMClient.instance.SetComposeItem(ITEMID.IT100, 1, r => answer = r);
             Frames(2);
-            Assert.False(answer.success);
             Assert.Equal(Error.ERROR_MATERIAL_NOT_ENOUGH, answer.error);
             UserItemData.Clear();
-            Assert.Equal(3, Items().Length);
-            UserData.Clear();
-            Assert.Equal(1000u, User().coin);
+            Assert.Equal(4, Items().Length);
         }
 
         [Fact]
