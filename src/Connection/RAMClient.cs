@@ -34,9 +34,9 @@ namespace Connection
         #endregion
 
         #region PROPERTIES
-        protected override int PORT_LOGIN { get { return 25001; } }
+        protected override int PORT_LOGIN { get { return Constant.Server.PORT_AUTHORIZATION; } }
 
-        protected override int PORT_DATA { get { return 25002; } }
+        protected override int PORT_DATA { get { return Constant.Server.PORT_DATA; } }
 
         protected override string HOST_LOGIN
         {
@@ -705,12 +705,12 @@ namespace Connection
                     // Check if the user has enough materials
                     for (int i = 1; i <= 4; ++i)
                     {
-                        if (item.GetMaterialType(i) != (Constant.ITEMID)0)
+                        if (item.GetMaterialType(i) != Constant.ITEMID.ITEM_NONE)
                         {
-                            int x = item.GetMaterialAmount(i) * amount;
-                            int curr = Array.FindAll(userItems, 
+                            int required = item.GetMaterialAmount(i) * amount;
+                            int owned = Array.FindAll(userItems, 
                                             new Predicate<UserItemData>((it) => { return it.itemType == item.GetMaterialType(i); })).Length;
-                            hasEnough &= (curr >= x);
+                            hasEnough &= (owned >= required);
                         }
                     }
                     
@@ -732,9 +732,9 @@ namespace Connection
                                 {
                                     Constant.ITEMID currId = item.GetMaterialType(i);
                                     if (currId != Constant.ITEMID.ITEM_EMPTY
-                                        && currId != (Constant.ITEMID)0)
+                                        && currId != Constant.ITEMID.ITEM_NONE)
                                         // both the two are for 'not exist'. 
-                                        // Getting an ITEM_EMPTY or 0 means there is no item required
+                                        // Getting an ITEM_EMPTY or ITEM_NONE means there is no item required
                                     {
                                         int amountOfCurrMaterial = item.GetMaterialAmount(i) * amount;
                                         for (int j = 0; j < amountOfCurrMaterial; ++j)
