@@ -95,11 +95,11 @@ public class GameData : MonoBehaviour
         PlayerPrefs.SetInt("Player_" + pid_ + "_HeadSlot", hd);
     }
 
-    public static void SetClotSlot(PLAYERID pid, EQ_CLOTH hd_)
+    public static void SetClotSlot(PLAYERID pid, EQ_CLOTH cloth_)
     {
         int pid_ = (int)pid;
-        int hd = (int)hd_;
-        PlayerPrefs.SetInt("Player_" + pid_ + "_ClothSlot", hd);
+        int cloth = (int)cloth_;
+        PlayerPrefs.SetInt("Player_" + pid_ + "_ClothSlot", cloth);
     }
 
     public static void UnlockHeadSlot(EQ_HEAD hd)
@@ -149,12 +149,12 @@ public class GameData : MonoBehaviour
         return ok;
     }
 
-    public static bool isUnlockClothSlot(EQ_CLOTH hd)
+    public static bool isUnlockClothSlot(EQ_CLOTH cloth)
     {
         bool ok = false;
         GetUnlockedClothSlot(obj =>
         {
-            if (System.Array.Exists(obj, temp => temp == hd))
+            if (System.Array.Exists(obj, temp => temp == cloth))
             {
                 ok = true;
             }
@@ -162,15 +162,15 @@ public class GameData : MonoBehaviour
         return ok;
     }
 
-    public static void UnlockClothSlot(EQ_CLOTH hd)
+    public static void UnlockClothSlot(EQ_CLOTH cloth)
     {
 
         GetUnlockedClothSlot(obj =>
         {
-            if (System.Array.BinarySearch(obj, hd) < 0)
+            if (System.Array.BinarySearch(obj, cloth) < 0)
             {
                 System.Collections.Generic.List<EQ_CLOTH> temp = new System.Collections.Generic.List<EQ_CLOTH>(obj);
-                temp.Add(hd);
+                temp.Add(cloth);
                 temp.Sort();
                 string json = Plugins.Json.JsonInterface.ObjectToJson(temp, false);
                 PlayerPrefs.SetString("UnlockedClothSlot", json);
@@ -422,19 +422,19 @@ public class GameData : MonoBehaviour
         }
         else
         {
-            int t = Mathf.FloorToInt((float)timeSpan.TotalSeconds);
-            if (t > 0)
+            int elapsedSeconds = Mathf.FloorToInt((float)timeSpan.TotalSeconds);
+            if (elapsedSeconds > 0)
             {
                 // Refill amount from elapsed seconds, e.g. with HEART_MAX 5, 301 seconds gives
                 // ceil(301/300) = 2 hearts.
-                int addHeart = Mathf.CeilToInt((float)t / (60f * Constant.Heart.HEART_MAX));
+                int addHeart = Mathf.CeilToInt(elapsedSeconds / (60f * Constant.Heart.HEART_MAX));
                 print("add heart: " + addHeart);
                 // The count is capped at HEART_MAX, and only the hearts actually added move the
                 // due time, five minutes each.
-                int temp = Mathf.Clamp(heart + addHeart, 0, Constant.Heart.HEART_MAX);
-                addHeart = temp - heart;
+                int newHeart = Mathf.Clamp(heart + addHeart, 0, Constant.Heart.HEART_MAX);
+                addHeart = newHeart - heart;
                 heartTime = heartTime.AddMinutes(addHeart * 5);
-                UpdateHeart(temp, heartTime);
+                UpdateHeart(newHeart, heartTime);
                 // Calls itself after saving so the outputs reflect the new count and the cache
                 // just cleared by UpdateHeart.
                 GetHeart(out _heart, out _heartTime);
@@ -443,7 +443,7 @@ public class GameData : MonoBehaviour
             {
                 _heart = heart;
                 // Returned as positive seconds left until the next heart.
-                _heartTime = -t;
+                _heartTime = -elapsedSeconds;
             }
         }
 
@@ -545,8 +545,8 @@ public class GameData : MonoBehaviour
 
     public static Constant.Language GetLanguage()
     {
-        // With no saved choice, language value 1 is used.
-        int i_language = PlayerPrefs.GetInt("language", 1);
+        // With no saved choice, English is used.
+        int i_language = PlayerPrefs.GetInt("language", (int)Constant.Language.EN);
         return (Constant.Language)i_language;
     }
 
@@ -563,9 +563,9 @@ public class GameData : MonoBehaviour
     {
         if (translate == null)
         {
-            TextAsset t = Resources.Load<TextAsset>("Language/translate");
+            TextAsset textAsset = Resources.Load<TextAsset>("Language/translate");
             //parse string to dictionary
-            string[][] data = Plugins.Json.JsonInterface.JsonToObject<string[][]>(t.text);
+            string[][] data = Plugins.Json.JsonInterface.JsonToObject<string[][]>(textAsset.text);
             translate = new System.Collections.Generic.Dictionary<string, string>();
             //get index of language
             int index = 0;
@@ -583,13 +583,13 @@ public class GameData : MonoBehaviour
                     index = 1;
                     break;
             }
-            foreach (string[] v in data)
+            foreach (string[] row in data)
             {
-                translate[v[0]] = v[index];
+                translate[row[0]] = row[index];
             }
             // The parsed dictionary holds everything needed, so the text asset is unloaded after
             // building it.
-            Resources.UnloadAsset(t);
+            Resources.UnloadAsset(textAsset);
             data = null;
         }
         try
