@@ -27,19 +27,18 @@ public class ReceiveData
                 // The request line is "METHOD path ...", so the path is the second token.
                 if (item.StartsWith("POST") || item.StartsWith("GET"))
                 {
-                    string[] value = item.Split(' ');
-                    HttpMethod method = (HttpMethod)Enum.Parse(typeof(HttpMethod), value[0]);
-                    this.method = method;
-                    this.path = value[1];
+                    string[] tokens = item.Split(' ');
+                    this.method = (HttpMethod)Enum.Parse(typeof(HttpMethod), tokens[0]);
+                    this.path = tokens[1];
                 }
                 else if (item.StartsWith("Host:"))
                 {
                     string[] domainAndPort = item.Split(' ');
                     // The Host value must have an explicit port after the colon, or parsing this
                     // line throws.
-                    string[] value = domainAndPort[1].Split(':');
-                    this.ipAddress = value[0];
-                    this.port = int.Parse(value[1]);
+                    string[] hostAndPort = domainAndPort[1].Split(':');
+                    this.ipAddress = hostAndPort[0];
+                    this.port = int.Parse(hostAndPort[1]);
                 }
                 else if (item.StartsWith("Content-Type:"))
                 {
@@ -52,11 +51,11 @@ public class ReceiveData
                     // Each body line makes a new dictionary, so only the last parsed line's pairs
                     // are kept.
                     parameters = new Dictionary<string, string>();
-                    string[] pair = item.Split('&');
+                    string[] pairs = item.Split('&');
                     
-                    for (int i2 = 0; i2 < pair.Length; i2++)
+                    for (int j = 0; j < pairs.Length; j++)
                     {
-                        string[] keyAndValue = pair[i2].Split('=');
+                        string[] keyAndValue = pairs[j].Split('=');
                         // A repeated key or a pair with no '=' throws and drops the rest of that
                         // line.
                         parameters.Add(WWW.UnEscapeURL(keyAndValue[0]), WWW.UnEscapeURL(keyAndValue[1]));
@@ -106,9 +105,9 @@ public class ReceiveData
         
         if (parameters != null)
         {
-            foreach (var value in parameters)
+            foreach (var parameter in parameters)
             {
-                parametersString += String.Format("---Key: {0}\n---Value: {1}\n", value.Key, value.Value);
+                parametersString += String.Format("---Key: {0}\n---Value: {1}\n", parameter.Key, parameter.Value);
             }
         }
         

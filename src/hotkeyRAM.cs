@@ -30,7 +30,7 @@ public class hotkeyRAM : MonoBehaviour {
 		
 		// The else below pairs with the key2 check, so during a tutorial neither key form fires.
 		if(bp.isTutorial==false)
-		if(key2!=0)
+		if(key2!=KeyCode.None)
 		{
 			if(Input.GetKey(key1) && Input.GetKeyDown(key2))
 			{
