@@ -99,15 +99,15 @@ public class CompositeItemData:Data{
 	/// </summary>
 	private static CompositeItemData[] Parse(string json){
 		CompositeItemDataJson[] data = JsonInterface.JsonToObject<CompositeItemDataJson[]> (json);
-		List<CompositeItemData> temp = new List<CompositeItemData> ();
+		List<CompositeItemData> recipes = new List<CompositeItemData> ();
 		for (int i = 0; i < data.Length; i++) {
 			CompositeItemData itemData = new CompositeItemData (data [i]);
 			if (itemData.material1 != default(Constant.ITEMID))
-				temp.Add (itemData);
+				recipes.Add (itemData);
 		}
 		data = null;
 		GC.Collect ();
-		return temp.ToArray ();
+		return recipes.ToArray ();
 	}
 
 	public class CompositeItemDataJson{

@@ -14,7 +14,7 @@ public class EqClothData : EquipmentData {
 	/// <summary>
 	/// Waits one frame after loading, so the callback always runs on a later frame.
 	/// </summary>
-	private static IEnumerator Example(string filePath, Action<EqClothData[]> callback){
+	private static IEnumerator LoadData(string filePath, Action<EqClothData[]> callback){
 		string str = "[]";
 		var textAsset = Resources.Load<TextAsset>(filePath);
 		str = textAsset.text;
@@ -34,6 +34,6 @@ public class EqClothData : EquipmentData {
 	public static void GetData(Action<EqClothData[]> callback){
 		Action<EqClothData[]> def = (obj) => {};
 		def += callback;
-		CoroutineStarter.Instance().StartCoroutine(Example(StreamAssetsPath ("EQ_CLOTH"), def));
+		CoroutineStarter.Instance().StartCoroutine(LoadData(StreamAssetsPath ("EQ_CLOTH"), def));
 	}
 }

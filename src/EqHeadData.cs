@@ -14,7 +14,7 @@ public class EqHeadData : EquipmentData {
 	/// <summary>
 	/// Waits one frame after loading, so the callback always runs on a later frame.
 	/// </summary>
-	private static IEnumerator Example(string filePath, Action<EqHeadData[]> callback){
+	private static IEnumerator LoadData(string filePath, Action<EqHeadData[]> callback){
 		string str = "[]";
 		var textAsset = Resources.Load<TextAsset>(filePath);
 		str = textAsset.text;
@@ -34,6 +34,6 @@ public class EqHeadData : EquipmentData {
 	public static void GetData(Action<EqHeadData[]> callback){
 		Action<EqHeadData[]> def = (obj) => {};
 		def += callback;
-		CoroutineStarter.Instance().StartCoroutine(Example(StreamAssetsPath ("EQ_HEAD"), def));
+		CoroutineStarter.Instance().StartCoroutine(LoadData(StreamAssetsPath ("EQ_HEAD"), def));
 	}
 }

@@ -85,22 +85,22 @@ public class UserData :Data{
 				string userDataStr = PlayerPrefs.GetString("/getuserdata");
 				user = JsonInterface.JsonToObject<UserData>(userDataStr);
 			}else {
-				UserData ud = new UserData ();
-				ud.userId = LocalData.UserData.UserId ();
-				ud.displayName = "Test 1";
-				ud.fbId = null;
-				ud.backPackSize = 20;
-				ud.coin = 0;
-				ud.email = null;
-				ud.currentZone = 1;
-				ud.currentStage = 0;
-				ud.items [0] = Constant.ITEMID.ITEM_EMPTY;
-				ud.items [1] = Constant.ITEMID.ITEM_EMPTY;
-				ud.items [2] = Constant.ITEMID.ITEM_EMPTY;
-				ud.updatedStr = Data.CurrentTimeString ();
-				PlayerPrefs.SetString ("/getuserdata", ud.ObjectToJson ());
+				UserData newUser = new UserData ();
+				newUser.userId = LocalData.UserData.UserId ();
+				newUser.displayName = "Test 1";
+				newUser.fbId = null;
+				newUser.backPackSize = 20;
+				newUser.coin = 0;
+				newUser.email = null;
+				newUser.currentZone = 1;
+				newUser.currentStage = 0;
+				newUser.items [0] = Constant.ITEMID.ITEM_EMPTY;
+				newUser.items [1] = Constant.ITEMID.ITEM_EMPTY;
+				newUser.items [2] = Constant.ITEMID.ITEM_EMPTY;
+				newUser.updatedStr = Data.CurrentTimeString ();
+				PlayerPrefs.SetString ("/getuserdata", newUser.ObjectToJson ());
 				PlayerPrefs.Save();
-				user = ud;
+				user = newUser;
 			}
 
 			callback (user);

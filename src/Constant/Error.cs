@@ -57,8 +57,7 @@ namespace Constant
 		{
 			try
 			{
-				Error obj = JsonInterface.JsonToObject<Error>(input);
-				return obj;
+				return JsonInterface.JsonToObject<Error>(input);
 			}
 			catch
 			{

@@ -43,12 +43,12 @@ namespace LocalData
                     return;
                 }
                 GetFriendScoreResponse data_response = (GetFriendScoreResponse)response;
-                FriendScoreData[] array = new FriendScoreData[data_response.scoreDatas.Length];
+                FriendScoreData[] scores = new FriendScoreData[data_response.scoreDatas.Length];
                 for (int i = 0; i < data_response.scoreDatas.Length; i++)
                 {
-                    array[i] = data_response.scoreDatas[i].ToPublic();
+                    scores[i] = data_response.scoreDatas[i].ToPublic();
                 }
-                responseCallback(array);
+                responseCallback(scores);
 
             });
         }

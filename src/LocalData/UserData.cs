@@ -191,7 +191,7 @@ namespace LocalData
 				def.Invoke(false);
 				return;
 			}
-			NetworkConnector.RAMScoreClient.ResponseDelegate d = (response) => {
+			NetworkConnector.RAMScoreClient.ResponseDelegate onResponse = (response) => {
 				if(response == null)
 				{
 					def.Invoke(false);
@@ -203,7 +203,7 @@ namespace LocalData
 				}
 			};
 			var request = new NetworkData.InvitePlayerRequest(inviteCode, userCode);
-			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, d);
+			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, onResponse);
 		}
 
 		public static void GetInvite(Action<int, int> callback)
@@ -216,7 +216,7 @@ namespace LocalData
 				def.Invoke(0, 0);
 				return;
 			}
-			NetworkConnector.RAMScoreClient.ResponseDelegate d = (response) => {
+			NetworkConnector.RAMScoreClient.ResponseDelegate onResponse = (response) => {
 				if(response == null)
 				{
 					def.Invoke(0, 0);
@@ -228,7 +228,7 @@ namespace LocalData
 				}
 			};
 			var request = new NetworkData.GetInvitedRequest(userCode);
-			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, d);
+			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, onResponse);
 		}
 
 		public static void AleadyInvited(Action<bool> callback)
@@ -243,7 +243,7 @@ namespace LocalData
 				def.Invoke(true);
 				return;
 			}
-			NetworkConnector.RAMScoreClient.ResponseDelegate d = (response) => {
+			NetworkConnector.RAMScoreClient.ResponseDelegate onResponse = (response) => {
 				if(response == null)
 				{
 					def.Invoke(true);
@@ -255,7 +255,7 @@ namespace LocalData
 				}
 			};
 			var request = new NetworkData.AlreadyInvitedRequest(userCode);
-			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, d);
+			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, onResponse);
 		}
 
 		public static void NumOfNewInvite(Action<int> callback)
@@ -269,7 +269,7 @@ namespace LocalData
 				def.Invoke(0);
 				return;
 			}
-			NetworkConnector.RAMScoreClient.ResponseDelegate d = (response) => {
+			NetworkConnector.RAMScoreClient.ResponseDelegate onResponse = (response) => {
 				if(response == null)
 				{
 					def.Invoke(0);
@@ -281,7 +281,7 @@ namespace LocalData
 				}
 			};
 			var request = new NetworkData.NumOfNewInviteRequest(userCode);
-			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, d);
+			NetworkConnector.RAMScoreClient.Instance().AddRequest(request, onResponse);
 		}
 	}
 }

@@ -211,12 +211,12 @@ namespace NetworkConnector
 
         public void AddRequest(Request request, ResponseDelegate callback)
         {
-            ResponseDelegate __callback = delegate (Response response) { };
-            __callback += callback;
+            ResponseDelegate responseCallback = delegate (Response response) { };
+            responseCallback += callback;
 
             request.GenerateRequestId();
             requestList.Add(request);
-            responseDict[request.requestId] = __callback;
+            responseDict[request.requestId] = responseCallback;
             responseTimeout[request.requestId] = TIMEOUT;
         }
     }
