@@ -110,12 +110,12 @@ public class GameData : MonoBehaviour
         {
             if (System.Array.BinarySearch(obj, hd) < 0)
             {
-                System.Collections.Generic.List<EQ_HEAD> temp = new System.Collections.Generic.List<EQ_HEAD>(obj);
-                temp.Add(hd);
+                System.Collections.Generic.List<EQ_HEAD> unlocked = new System.Collections.Generic.List<EQ_HEAD>(obj);
+                unlocked.Add(hd);
                 // Keeps the saved list sorted so the BinarySearch above stays correct on the next
                 // unlock.
-                temp.Sort();
-                string json = Plugins.Json.JsonInterface.ObjectToJson(temp, false);
+                unlocked.Sort();
+                string json = Plugins.Json.JsonInterface.ObjectToJson(unlocked, false);
                 PlayerPrefs.SetString("UnlockedHeadSlot", json);
                 PlayerPrefs.Save();
             }
@@ -169,10 +169,10 @@ public class GameData : MonoBehaviour
         {
             if (System.Array.BinarySearch(obj, cloth) < 0)
             {
-                System.Collections.Generic.List<EQ_CLOTH> temp = new System.Collections.Generic.List<EQ_CLOTH>(obj);
-                temp.Add(cloth);
-                temp.Sort();
-                string json = Plugins.Json.JsonInterface.ObjectToJson(temp, false);
+                System.Collections.Generic.List<EQ_CLOTH> unlocked = new System.Collections.Generic.List<EQ_CLOTH>(obj);
+                unlocked.Add(cloth);
+                unlocked.Sort();
+                string json = Plugins.Json.JsonInterface.ObjectToJson(unlocked, false);
                 PlayerPrefs.SetString("UnlockedClothSlot", json);
                 PlayerPrefs.Save();
             }

@@ -90,15 +90,15 @@ public class UserItemData : Data
         // Removes just the first item of the given type, even when several items share it.
         GetItemDatasDelegate getUserItemDataCallback = delegate(UserItemData[] items)
         {
-            List<UserItemData> tempList = new List<UserItemData>(items);
-            int index = tempList.FindIndex(delegate(UserItemData temp)
+            List<UserItemData> remainingItems = new List<UserItemData>(items);
+            int index = remainingItems.FindIndex(delegate(UserItemData temp)
             {
                 return (temp.itemType == itemId);
             });
             if (index >= 0)
             {
-                tempList.RemoveAt(index);
-                PlayerPrefs.SetString(SAVE_KEY, Plugins.Json.JsonInterface.ObjectToJson(tempList));
+                remainingItems.RemoveAt(index);
+                PlayerPrefs.SetString(SAVE_KEY, Plugins.Json.JsonInterface.ObjectToJson(remainingItems));
                 PlayerPrefs.Save();
                 // The cache is dropped after the write so the next read picks up the list without
                 // the removed item.
@@ -131,12 +131,12 @@ public class UserItemData : Data
         UserData userData = null;
         GetItemDatasDelegate getUserItemDataCallback = delegate(UserItemData[] items)
         {
-            List<UserItemData> tempList = new List<UserItemData>(items);
+            List<UserItemData> remainingItems = new List<UserItemData>(items);
             // A type repeated in itemIds takes one more owned item each time, so selling two of a
             // type needs two owned.
             foreach (Constant.ITEMID id in itemIds)
             {
-                int index = tempList.FindIndex(delegate(UserItemData temp)
+                int index = remainingItems.FindIndex(delegate(UserItemData temp)
                 {
                     return (temp.itemType == id);
                 });
@@ -146,7 +146,7 @@ public class UserItemData : Data
                     // the user cache is cleared so those coins are thrown away.
                     userData.coin += (uint)System.Array.Find(itemData, delegate(ItemListData temp)
                     { return (temp.itemId == id); }).soldValue;
-                    tempList.RemoveAt(index);
+                    remainingItems.RemoveAt(index);
                 }
                 else
                 {
@@ -163,7 +163,7 @@ public class UserItemData : Data
                 // save user data and in the success callback save the item 
                 if (userSaveSuccess)
                 {
-                    PlayerPrefs.SetString(SAVE_KEY, Plugins.Json.JsonInterface.ObjectToJson(tempList));
+                    PlayerPrefs.SetString(SAVE_KEY, Plugins.Json.JsonInterface.ObjectToJson(remainingItems));
                     PlayerPrefs.Save();
                     Clear();
                 }

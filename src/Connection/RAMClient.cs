@@ -587,26 +587,26 @@ namespace Connection
                                     UserStageData currStage = new UserStageData(uint.Parse(gameId.Split('-')[0]),
                                                                                 uint.Parse(gameId.Split('-')[1]),
                                                                                 timeUsed, star);
-                                    UserStageData tempCurr = userStages.Find(
+                                    UserStageData storedStage = userStages.Find(
                                         new Predicate<UserStageData>((temp) => { return (temp.id == currStage.id); }));
-                                    if (null == tempCurr)
+                                    if (null == storedStage)
                                     {
                                         userStages.Add(currStage);
                                     }
                                     else
                                     {
-                                        UserStageData newCurr = new UserStageData(currStage.zone, currStage.stage,
-                                                                                  (uint)Mathf.Min((int)tempCurr.bestTime, (int)currStage.bestTime),
-                                                                                  (uint)Mathf.Max((int)tempCurr.star, (int)currStage.star));
-                                        userStages.Remove(tempCurr);
+                                        UserStageData bestStage = new UserStageData(currStage.zone, currStage.stage,
+                                                                                  (uint)Mathf.Min((int)storedStage.bestTime, (int)currStage.bestTime),
+                                                                                  (uint)Mathf.Max((int)storedStage.star, (int)currStage.star));
+                                        userStages.Remove(storedStage);
                                         for (int i = userStages.Count - 1; i >= 0; --i)
                                         {
-                                            if (userStages[i].id == newCurr.id)
+                                            if (userStages[i].id == bestStage.id)
                                             {
                                                 userStages.RemoveAt(i);
                                             }
                                         }
-                                        userStages.Add(newCurr);
+                                        userStages.Add(bestStage);
                                     }
                                     PlayerPrefs.SetString("/getuserstage", userStages.ObjectToJson());
 
@@ -686,7 +686,7 @@ namespace Connection
                     List<UserComposedItemData> composedItemList = new List<UserComposedItemData>(composedResponse.items);
                     if (false == composedItemList.Exists(
                         new Predicate<UserComposedItemData>(
-                            (f) => { return f.GetItemId() == itemId; }
+                            (composed) => { return composed.GetItemId() == itemId; }
                         )))
                     {
                         composedItemList.Add(new UserComposedItemData(itemId));
