@@ -81,11 +81,11 @@ public class CompositeItemData:Data{
 	/// lambda lets the delegate be invoked even when callback is null.
 	/// </summary>
 	public static void GetData(GetDataDelegate callback){
-		GetDataDelegate rc = (list) => {};
-		rc += callback;
+		GetDataDelegate def = (list) => {};
+		def += callback;
 		string filePath = StreamAssetsPath("ComposeItem");
 		TextAsset textAsset = Resources.Load<TextAsset>(filePath);
-		rc.Invoke (Parse (textAsset.text));
+		def.Invoke (Parse (textAsset.text));
 	}
 
 	private static IEnumerator WWWCall(WWW www, Action<string, string> callback){

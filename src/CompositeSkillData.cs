@@ -136,13 +136,13 @@ public class CompositeSkillData:Data{
 	/// Synchronous load; the callback runs before return.
 	/// </summary>
 	public static void GetData(GetDataDelegate callback){
-		GetDataDelegate re = (list) => {};
-		re += callback;
+		GetDataDelegate def = (list) => {};
+		def += callback;
 		string filePath = StreamAssetsPath("ComposeSkill");
 		TextAsset textAsset = Resources.Load<TextAsset>(filePath);
 		CompositeSkillDataPrivate[] privateSkills = JsonInterface.JsonToObject<CompositeSkillDataPrivate[]> (textAsset.text);
 		CompositeSkillData[] result = ConvertPrivateToPublic (privateSkills);
-		re (result);
+		def (result);
 	}
 
 	public delegate void GetDataDelegate(CompositeSkillData[] list);
