@@ -122,9 +122,9 @@ namespace BackpackModule
 
             // Moves every child, including inactive ones, onto the backpack's layer so they render
             // with the same camera.
-            Transform[] trans = GetComponentsInChildren<Transform>(true);
-            Array.ForEach(trans,
-                          (temp) => { temp.gameObject.layer = gameObject.layer; });
+            Transform[] children = GetComponentsInChildren<Transform>(true);
+            Array.ForEach(children,
+                          (child) => { child.gameObject.layer = gameObject.layer; });
 
             // Buttons start blocked (animating = true) and only respond once the open animation
             // has finished.
@@ -201,8 +201,8 @@ namespace BackpackModule
             {
                 if (result)
                 {
-                    int heartCurrent = 0, heartMaximum = 0;
-                    GameData.GetHeart(out heartCurrent, out heartMaximum);
+                    int heartCurrent = 0, secondsToNextHeart = 0;
+                    GameData.GetHeart(out heartCurrent, out secondsToNextHeart);
 
                     // Leaving still goes ahead with zero hearts; a heart is only deducted when one
                     // is available.
@@ -234,8 +234,8 @@ namespace BackpackModule
             {
                 if (result)
                 {
-                    int heartCurrent = 0, heartMaximum = 0;
-                    GameData.GetHeart(out heartCurrent, out heartMaximum);
+                    int heartCurrent = 0, secondsToNextHeart = 0;
+                    GameData.GetHeart(out heartCurrent, out secondsToNextHeart);
 
                     if (heartCurrent > 0)
                     {
@@ -275,9 +275,9 @@ namespace BackpackModule
             TweenAlpha[] talphas = gameObject.GetComponentsInChildren<TweenAlpha>();
             // The dimmed background is the child TweenAlpha named "BG"; if none has that name,
             // talpha is null.
-            TweenAlpha talpha = Array.Find(talphas, (temp) => 
+            TweenAlpha talpha = Array.Find(talphas, (tween) => 
             {
-                return temp.name == "BG";
+                return tween.name == "BG";
             });
 
             talpha.PlayReverse();
@@ -311,8 +311,8 @@ namespace BackpackModule
             {
                 if (result)
                 {
-                    int heartCurrent = 0, heartMaximum = 0;
-                    GameData.GetHeart(out heartCurrent, out heartMaximum);
+                    int heartCurrent = 0, secondsToNextHeart = 0;
+                    GameData.GetHeart(out heartCurrent, out secondsToNextHeart);
 
                     // Unlike map and menu, restart needs a heart; with none, the no-life popup
                     // shows and the level is not reloaded.
@@ -396,9 +396,7 @@ namespace BackpackModule
         /// <returns>GameObject 所關聯的 Backpack 實體</returns>
         public static Backpack CreateWithItemTutorial(GameObject parent, OnDialogCloseDelegate callback)
         {
-            Backpack pack = Create(parent, Page.Item, true, false, callback);
-
-            return pack;
+            return Create(parent, Page.Item, true, false, callback);
         }
 
         /// <summary>
@@ -409,9 +407,7 @@ namespace BackpackModule
         /// <returns>GameObject 所關聯的 Backpack 實體</returns>
         public static Backpack CreateWithCompositeTutorial(GameObject parent, OnDialogCloseDelegate callback)
         {
-            Backpack pack = Create(parent, Page.Composite, true, false, callback);
-
-            return pack;
+            return Create(parent, Page.Composite, true, false, callback);
         }
 
         /// <summary>
@@ -422,9 +418,7 @@ namespace BackpackModule
         /// <returns>GameObject 所關聯的 Backpack 實體</returns>
         public static Backpack CreateWithShopTutorial(GameObject parent, OnDialogCloseDelegate callback)
         {
-            Backpack pack = Create(parent, Page.Item, false, true, callback);
-
-            return pack;
+            return Create(parent, Page.Item, false, true, callback);
         }
 
         /// <summary>
@@ -435,9 +429,7 @@ namespace BackpackModule
         /// <returns>GameObject 所關聯的 Backpack 實體</returns>
         public static Backpack CreateWithEquipmentTutorial(GameObject parent, OnDialogCloseDelegate callback)
         {
-            Backpack pack = Create(parent, Page.Character, true, false, callback);
-
-            return pack;
+            return Create(parent, Page.Character, true, false, callback);
         }
 
         

@@ -29,11 +29,11 @@ namespace BackpackModule
             if (clothId != EQ_CLOTH.EQ_NONE)
             {
                 texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", clothId.ToString()));
-                EqClothData.GetData(obj =>
+                EqClothData.GetData(clothes =>
                     {
                         // If the id is missing from the data, data is null and setting the labels
                         // would fail.
-                        EqClothData data = Array.Find(obj, (temp) => { return temp.id == clothId; });
+                        EqClothData data = Array.Find(clothes, (cloth) => { return cloth.id == clothId; });
                         l_title.text = data.name;
                         l_desc.text = data.function;
                     });
@@ -41,9 +41,9 @@ namespace BackpackModule
             else if (headId != EQ_HEAD.CL_NONE)
             {
                 texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", headId.ToString()));
-                EqHeadData.GetData(obj =>
+                EqHeadData.GetData(heads =>
                     {
-                        EqHeadData data = Array.Find(obj, (temp) => { return temp.id == headId; });
+                        EqHeadData data = Array.Find(heads, (head) => { return head.id == headId; });
                         l_title.text = data.name;
                         l_desc.text = data.function;
                     });
@@ -87,23 +87,23 @@ namespace BackpackModule
         /// <returns>使用產生的視窗物件回傳</returns>
         public static BackpackEquipmentDetail Create(GameObject parent, EQ_CLOTH itemId , ClothSelectDelegate clothCallback, Popup.PopupDialog.DialogDidDismissDelegate dismissCallback)
         {
-            UnityEngine.Object resObj = Resources.Load("UI/Popup/popup_backpackItem");
-            GameObject dialog = NGUITools.AddChild(parent, resObj as GameObject);
+            UnityEngine.Object prefab = Resources.Load("UI/Popup/popup_backpackItem");
+            GameObject dialog = NGUITools.AddChild(parent, prefab as GameObject);
 
             // 讓對話窗深度(depth)是父層物件最後一個有包含 UIPanel 所 +3，這是為了「在 backpack隨機獲得衣服」時，父層 backpack 的 target focus 會覆蓋掉 popup_backpackitem 與 Emitter
-            Transform back = dialog.transform;
+            Transform ancestor = dialog.transform;
             UIPanel panel = null;
 
             // Walks up the parents to the nearest UIPanel; if none is found the depth is left as
             // set in the prefab.
             while (panel == null)
             {
-                back = back.parent;
-                if (back == null)
+                ancestor = ancestor.parent;
+                if (ancestor == null)
                 {
                     break;
                 }
-                panel = back.GetComponent<UIPanel>();
+                panel = ancestor.GetComponent<UIPanel>();
             }
 
             if (panel != null)
@@ -129,26 +129,26 @@ namespace BackpackModule
         /// </summary>
         /// <param name="parent">GameObject 物件</param>
         /// <param name="itemId">這次要顯示的身上物品編號</param>
-        /// <param name="clothCallback">按下「戴上」後所呼叫的方法</param>
+        /// <param name="headCallback">按下「戴上」後所呼叫的方法</param>
         /// <param name="dismissCallback">對話視窗被關掉時所呼叫的方法</param>
         /// <returns>使用產生的視窗物件回傳</returns>
-        public static BackpackEquipmentDetail Create(GameObject parent, EQ_HEAD itemId, HeadSelectDelegate clothCallback, Popup.PopupDialog.DialogDidDismissDelegate dismissCallback)
+        public static BackpackEquipmentDetail Create(GameObject parent, EQ_HEAD itemId, HeadSelectDelegate headCallback, Popup.PopupDialog.DialogDidDismissDelegate dismissCallback)
         {
-            UnityEngine.Object resObj = Resources.Load("UI/Popup/popup_backpackItem");
-            GameObject dialog = NGUITools.AddChild(parent, resObj as GameObject);
+            UnityEngine.Object prefab = Resources.Load("UI/Popup/popup_backpackItem");
+            GameObject dialog = NGUITools.AddChild(parent, prefab as GameObject);
 
             // 讓對話窗深度(depth)是父層物件最後一個有包含 UIPanel 所 +3，這是為了「在 backpack隨機獲得衣服」時，父層 backpack 的 target focus 會覆蓋掉 popup_backpackitem 與 Emitter
-            Transform back = dialog.transform;
+            Transform ancestor = dialog.transform;
             UIPanel panel = null;
 
             while (panel == null)
             {
-                back = back.parent;
-                if (back == null)
+                ancestor = ancestor.parent;
+                if (ancestor == null)
                 {
                     break;
                 }
-                panel = back.GetComponent<UIPanel>();
+                panel = ancestor.GetComponent<UIPanel>();
             }
 
             if (panel != null)
@@ -159,7 +159,7 @@ namespace BackpackModule
 
             BackpackEquipmentDetail script = dialog.GetComponent<BackpackEquipmentDetail>();
             script.headId = itemId;
-            script.headDelegate += clothCallback;
+            script.headDelegate += headCallback;
             script.dismissCallback += dismissCallback;
 
             return script;

@@ -45,7 +45,7 @@ namespace BackpackModule
             Clear();
 
             this.itemId = itemId;
-            var itemGo = Resources.Load<GameObject>(string.Format(PATH, itemId.ToString())) as GameObject;
+            var itemGo = Resources.Load<GameObject>(string.Format(PATH, itemId.ToString()));
             if (itemGo == null)
             {
                 this.amountNeeded = 0;

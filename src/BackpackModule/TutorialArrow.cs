@@ -47,39 +47,39 @@ namespace BackpackModule { public class TutorialArrow : MonoBehaviour {
     private void SetLayer()
     {
         int layer = gameObject.layer;
-        Transform[] trans = GetComponentsInChildren<Transform>(true);
-        System.Array.ForEach(trans, temp => temp.gameObject.layer = layer);
+        Transform[] children = GetComponentsInChildren<Transform>(true);
+        System.Array.ForEach(children, child => child.gameObject.layer = layer);
 
 		Transform parent = transform.parent;
-		UIPanel parentWidget = parent.GetComponent<UIPanel>();
+		UIPanel parentPanel = parent.GetComponent<UIPanel>();
 		// Walks up until a UIPanel is found or the root is passed; with none, depths stay as
 		// authored.
-		while (parentWidget == null)
+		while (parentPanel == null)
 		{
 			parent = parent.parent;
 			if (parent == null)
 			{
 				break;
 			}
-			parentWidget = parent.GetComponent<UIPanel>();
+			parentPanel = parent.GetComponent<UIPanel>();
 		}
 
-        if (parentWidget != null)
+        if (parentPanel != null)
         {
             UIWidget[] widgets = GetComponentsInChildren<UIWidget>(true);
             // Depths are offset by the panel's depth, not set to it, so the prefab's own order
             // among its widgets is kept. For example, a widget at depth 2 under a panel at depth
             // 10 ends at 12.
-            System.Array.ForEach(widgets, temp => temp.depth += parentWidget.depth);
+            System.Array.ForEach(widgets, widget => widget.depth += parentPanel.depth);
 
             // Assumes the prefab root has its own UIPanel; without one this line throws.
-            GetComponent<UIPanel>().depth += parentWidget.depth;
+            GetComponent<UIPanel>().depth += parentPanel.depth;
         }
 
-        Camera[] cams = FindObjectsOfType<Camera>();
+        Camera[] cameras = FindObjectsOfType<Camera>();
         // Picks the first camera that renders this layer straight to the screen. Cameras drawing
         // into a render texture are skipped because their viewport would not match the screen.
-        Camera cam = System.Array.Find(cams, temp => (temp.cullingMask & (1<<gameObject.layer)) != 0 && temp.targetTexture == null);
+        Camera cam = System.Array.Find(cameras, camera => (camera.cullingMask & (1<<gameObject.layer)) != 0 && camera.targetTexture == null);
         SetArrowAnimation(cam);
         SetLabelPosition(cam);
     }

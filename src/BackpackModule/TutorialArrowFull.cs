@@ -40,33 +40,33 @@ namespace BackpackModule { public class TutorialArrowFull : MonoBehaviour {
     private void SetLayer()
     {
         int layer = gameObject.layer;
-        Transform[] trans = GetComponentsInChildren<Transform>(true);
-        System.Array.ForEach(trans, temp => temp.gameObject.layer = layer);
+        Transform[] children = GetComponentsInChildren<Transform>(true);
+        System.Array.ForEach(children, child => child.gameObject.layer = layer);
 
 		Transform parent = transform.parent;
-		UIPanel parentWidget = parent.GetComponent<UIPanel>();
-		while (parentWidget == null)
+		UIPanel parentPanel = parent.GetComponent<UIPanel>();
+		while (parentPanel == null)
 		{
 			parent = parent.parent;
 			if (parent == null)
 			{
 				break;
 			}
-			parentWidget = parent.GetComponent<UIPanel>();
+			parentPanel = parent.GetComponent<UIPanel>();
 		}
 
-        if (parentWidget != null)
+        if (parentPanel != null)
         {
             UIWidget[] widgets = GetComponentsInChildren<UIWidget>(true);
-            System.Array.ForEach(widgets, temp => temp.depth += parentWidget.depth);
+            System.Array.ForEach(widgets, widget => widget.depth += parentPanel.depth);
 
-            GetComponent<UIPanel>().depth += parentWidget.depth;
+            GetComponent<UIPanel>().depth += parentPanel.depth;
         }
 
-        Camera[] cams = FindObjectsOfType<Camera>();
+        Camera[] cameras = FindObjectsOfType<Camera>();
         // Only cameras that render to the screen count, since viewport halves decide where things
         // go.
-        Camera cam = System.Array.Find(cams, temp => (temp.cullingMask & (1<<gameObject.layer)) != 0 && temp.targetTexture == null);
+        Camera cam = System.Array.Find(cameras, camera => (camera.cullingMask & (1<<gameObject.layer)) != 0 && camera.targetTexture == null);
         SetArrowAnimation(cam);
         SetLabelPosition(cam);
     }
