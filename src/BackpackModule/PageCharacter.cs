@@ -80,7 +80,7 @@ namespace BackpackModule {
 			Clear();
 			// Stage 7 tutorial setup: it takes the head slot off CHA001 and unlocks CL_13, so the
 			// tutorial's equip step always finds an unworn CL_13 button.
-			if(isTutorial && GameData.currentlv == 7)
+			if(isTutorial && GameData.currentlv == TUTORIAL_EQUIP)
 			{ 
 				GameData.SetHeadSlot(PLAYERID.CHA001,EQ_HEAD.CL_NONE);
 				GameData.UnlockHeadSlot(EQ_HEAD.CL_13);
@@ -102,12 +102,12 @@ namespace BackpackModule {
 				{
 					// Array.Find returns null when no entry matches characterId, so every hero
 					// shown needs a UserSkillData entry or this line throws.
-					if(Array.Find(userSkillDatas, temp => temp.playerId == characterId).currentLevel > 0)
+					if(Array.Find(userSkillDatas, skill => skill.playerId == characterId).currentLevel > 0)
 					{
-						// Random.Range with ints excludes the upper bound, so t is 0..9 and the
-						// Idle2 then Idle1 sequence plays on 4 of 10 ticks (t is 6..9).
-						int t = UnityEngine.Random.Range(0,10);
-						if(t > 5)
+						// Random.Range with ints excludes the upper bound, so roll is 0..9 and the
+						// Idle2 then Idle1 sequence plays on 4 of 10 ticks (roll is 6..9).
+						int roll = UnityEngine.Random.Range(0,10);
+						if(roll > 5)
 						{
 							player.anim.CrossFade(string.Format("{0}_Idle{1}", characterId.ToString(), 2));
 							player.anim.CrossFadeQueued(string.Format("{0}_Idle{1}", characterId.ToString(), 1));
@@ -137,9 +137,9 @@ namespace BackpackModule {
 			userItems = null;
 			btnUpLevel[0].SetActive(true);
 			btnUpLevel[1].SetActive(false);
-			foreach(PageCharacterUpgradeSkill s in upgradeMaterials)
+			foreach(PageCharacterUpgradeSkill material in upgradeMaterials)
 			{
-				s.Clear();
+				material.Clear();
 			}
 			
 			if(characterObject != null)
@@ -172,16 +172,16 @@ namespace BackpackModule {
 		/// </summary>
 		void SwitchCharacter()
 		{
-			foreach(Transform t in gridEquip.transform)
+			foreach(Transform child in gridEquip.transform)
 			{
-				UnityEngine.GameObject.Destroy(t.gameObject);
+				UnityEngine.GameObject.Destroy(child.gameObject);
 			}
 			
 			btnUpLevel[0].SetActive(true);
 			btnUpLevel[1].SetActive(false);			
-			foreach(PageCharacterUpgradeSkill s in upgradeMaterials)
+			foreach(PageCharacterUpgradeSkill material in upgradeMaterials)
 			{
-				s.Clear();
+				material.Clear();
 			}
 
 			if(characterObject != null)
@@ -228,28 +228,28 @@ namespace BackpackModule {
 			}
 			else if(characterObject == null)
 			{
-				Player[] cpls = UnityEngine.Object.FindObjectsOfType<Player>();
-				foreach(Player pl in cpls)
+				Player[] players = UnityEngine.Object.FindObjectsOfType<Player>();
+				foreach(Player existing in players)
 				{
 					// Removes leftover preview models so only the main in-game player and the new
 					// preview exist. The main player is spared, and nothing is removed while
 					// PlayerControl.instance is null.
-					if(pl != null && PlayerControl.instance != null && pl != PlayerControl.instance.mainplayer)
-						UnityEngine.Object.Destroy(pl.gameObject);
+					if(existing != null && PlayerControl.instance != null && existing != PlayerControl.instance.mainplayer)
+						UnityEngine.Object.Destroy(existing.gameObject);
 				}			
 
 
-				GameObject go = Resources.Load<GameObject>(string.Format("prefabs/Player/Player{0}", (int)characterId));
+				GameObject playerPrefab = Resources.Load<GameObject>(string.Format("prefabs/Player/Player{0}", (int)characterId));
 				// Viewport (.5, .1, 5) places the model at the bottom centre, 5 units in front of
 				// the preview camera. The 180 degree yaw turns it to face the camera.
-				characterObject =  GameObject.Instantiate(go, 
+				characterObject =  GameObject.Instantiate(playerPrefab, 
 				                                          cameraCharacter.ViewportToWorldPoint(new Vector3(.5f,.1f,5.0f)),
 				                                          Quaternion.Euler(new Vector3(0,180,0))) as GameObject;
 				characterObject.rigidbody.useGravity = false;
-				var renders = characterObject.GetComponentsInChildren<SkinnedMeshRenderer>();
-				foreach(SkinnedMeshRenderer r in renders)
+				var skinnedRenderers = characterObject.GetComponentsInChildren<SkinnedMeshRenderer>();
+				foreach(SkinnedMeshRenderer skinnedRenderer in skinnedRenderers)
 				{
-					r.quality = SkinQuality.Bone4;
+					skinnedRenderer.quality = SkinQuality.Bone4;
 				}
 				try
 				{
@@ -257,8 +257,8 @@ namespace BackpackModule {
 					// listener or already lost it on an earlier load.
 					UnityEngine.Object.Destroy(cameraCharacter.GetComponent<AudioListener>());
 				}catch{}
-				int temp = Array.Find(userSkillDatas, temp_userData => temp_userData.playerId == characterId).currentLevel;
-				if(temp > 0)
+				int currentLevel = Array.Find(userSkillDatas, skill => skill.playerId == characterId).currentLevel;
+				if(currentLevel > 0)
 				{
 					player.anim.CrossFade(string.Format("{0}_Idle{1}", characterId.ToString(), 1));
 					// WrapMode.Once makes Idle2 play a single time, so the CrossFadeQueued Idle1
@@ -270,19 +270,19 @@ namespace BackpackModule {
 				{
 					// A locked hero is drawn as a black silhouette: every material gets a 1x1
 					// black texture and the shadow object is removed.
-					Texture t = Resources.Load<Texture>("UI/1x1Black");
-					var rr = player.GetComponentsInChildren<Renderer>(true);
+					Texture blackTexture = Resources.Load<Texture>("UI/1x1Black");
+					var renderers = player.GetComponentsInChildren<Renderer>(true);
 
-					foreach(Renderer textureRenderer in rr)
+					foreach(Renderer textureRenderer in renderers)
 					{
 						try{
 							if(textureRenderer.name == "shadow")
 								UnityEngine.Object.Destroy(textureRenderer.gameObject);
 							else
 							{
-								foreach(Material m in textureRenderer.materials)
+								foreach(Material material in textureRenderer.materials)
 								{
-									m.mainTexture = t;
+									material.mainTexture = blackTexture;
 								}
 							}
 						}catch{}
@@ -297,24 +297,24 @@ namespace BackpackModule {
 			}
 			else if(headDatas == null) 
 			{
-				GameData.GetUnlockedHeadSlot(obj => { 
-					headDatas = obj;
+				GameData.GetUnlockedHeadSlot(heads => { 
+					headDatas = heads;
 					Load();
 				});
 			}
 			else if(clothDatas == null)
 			{
-				GameData.GetUnlockedClothSlot(obj => { 
-					clothDatas = obj;
+				GameData.GetUnlockedClothSlot(cloths => { 
+					clothDatas = cloths;
 					Load();
 				});
 			}
 			else
 			{
 				Constant.CharacterName
-					.GetName(characterId, obj => {
-						labelName.text = obj;
-						if(Array.Find(userSkillDatas, temp => temp.playerId == characterId).currentLevel <= 0)
+					.GetName(characterId, characterName => {
+						labelName.text = characterName;
+						if(Array.Find(userSkillDatas, skill => skill.playerId == characterId).currentLevel <= 0)
 						{
 							switch(characterId)
 							{
@@ -337,42 +337,42 @@ namespace BackpackModule {
 				
 				// The cooldown and countdown labels are filled only for CHA005, one value per
 				// skill icon, so there must be no more than 4 icons.
-				float[] cds = new float[]{6f,5f,4f,3f};			
-				float[] ccds = new float[]{1.5f,1f,.8f,.6f};
+				float[] cooldowns = new float[]{6f,5f,4f,3f};			
+				float[] countdowns = new float[]{1.5f,1f,.8f,.6f};
 				for(int i=0; i<spriteUpgradeIcons.Length; ++i)
 				{
 					spriteUpgradeIcons[i].atlas = atlas;
 					spriteUpgradeIcons[i].spriteName = string.Format("target_char_{0}_skill_{1}", (int)characterId, i+1);
 					spriteUpgradeIcons[i].MakePixelPerfect();
-					UILabel[] s = spriteUpgradeIcons[i].GetComponentsInChildren<UILabel>(true);
-					foreach(UILabel ss in s)
+					UILabel[] labels = spriteUpgradeIcons[i].GetComponentsInChildren<UILabel>(true);
+					foreach(UILabel label in labels)
 					{
 						if(characterId == PLAYERID.CHA005)
 						{
-							switch(ss.name)
+							switch(label.name)
 							{
 							case "cooldown":
-								ss.text = string.Format("{0}s", cds[i]);
+								label.text = string.Format("{0}s", cooldowns[i]);
 								break;
 							case "countdown":
-								ss.text = string.Format("{0}s", ccds[i]);
+								label.text = string.Format("{0}s", countdowns[i]);
 								break;
 							}
 						}
 						else
-							ss.text = string.Empty;
+							label.text = string.Empty;
 					}
 				}
 
-				var compositeSkillData = Array.Find(compositeSkillDatas, temp => temp.playerId == characterId);
-				var userData = Array.Find(userSkillDatas, temp => temp.playerId == characterId);
-				var player_scale = Vector3.one;
+				var compositeSkillData = Array.Find(compositeSkillDatas, skill => skill.playerId == characterId);
+				var userData = Array.Find(userSkillDatas, skill => skill.playerId == characterId);
+				var expScale = Vector3.one;
 				// The exp bar width is (level-1)/3 for levels 1 to 3: level 1 gives 0, level 2
 				// gives 0.33, level 3 gives 0.67. Level 4 gives a full bar and level 0 an empty
 				// one.
 				if(userData.currentLevel == 4)
 				{
-					player_scale.x = 1;
+					expScale.x = 1;
 					for(int i=0; i<4; ++i)
 					{
 						expMarkers[i].SetOn(true);
@@ -380,7 +380,7 @@ namespace BackpackModule {
 				}
 				else if(userData.currentLevel == 0)
 				{
-					player_scale.x = 0;
+					expScale.x = 0;
 					for(int i=0; i<4; ++i)
 					{
 						expMarkers[i].SetOn(false);
@@ -413,34 +413,34 @@ namespace BackpackModule {
 						btnUpLevel[1].SetActive(true);
 					}
 					
-					player_scale.x = (userData.currentLevel - 1)/ 3.0f;
+					expScale.x = (userData.currentLevel - 1)/ 3.0f;
 				}
-				spriteExp.transform.localScale = player_scale;
+				spriteExp.transform.localScale = expScale;
 
 				// Children are destroyed only at the end of the frame, so old and new buttons
 				// exist side by side until then. This is why RepositionGrid waits a frame.
-				foreach(Transform t in gridEquip.transform)
+				foreach(Transform child in gridEquip.transform)
 				{ 
-					UnityEngine.GameObject.Destroy(t.gameObject);
+					UnityEngine.GameObject.Destroy(child.gameObject);
 				}
 				UIScrollView scrollView = gridEquip.transform.parent.GetComponent<UIScrollView>();
 				UnityEngine.GameObject equipBackground = Resources.Load<GameObject>("prefabs/Item/BackpackEquipmentBg"); 
 
-				foreach(EQ_HEAD t in headDatas) 
+				foreach(EQ_HEAD head in headDatas) 
 				{
-					GameObject g = NGUITools.AddChild(gridEquip.gameObject, equipBackground);
+					GameObject slot = NGUITools.AddChild(gridEquip.gameObject, equipBackground);
 					// New buttons start far off-screen until the grid is repositioned, so they do
 					// not flash at their spawn point.
-					g.transform.localPosition = Vector3.right * 5000.0f;
-					BackpackEquipHeadButton button = g.AddComponent<BackpackEquipHeadButton>();
+					slot.transform.localPosition = Vector3.right * 5000.0f;
+					BackpackEquipHeadButton button = slot.AddComponent<BackpackEquipHeadButton>();
 					button.GetComponent<UISprite>().depth = 10;
-					button.item = t;
-					BackpackEquipHeadButton.HeadSelected call = (BackpackEquipHeadButton temp) => { 
-						print("head id selected: " + temp.item);
-						if(temp.isWearing)
+					button.item = head;
+					BackpackEquipHeadButton.HeadSelected call = (BackpackEquipHeadButton selected) => { 
+						print("head id selected: " + selected.item);
+						if(selected.isWearing)
 						{
 							GameData.SetHeadSlot(characterId,EQ_HEAD.CL_NONE);
-							temp.isWearing = false;
+							selected.isWearing = false;
 							player.eqHead(EQ_HEAD.CL_NONE);
 							if(PlayerControl.instance != null
 							&& PlayerControl.instance.mainplayer != null)
@@ -455,17 +455,17 @@ namespace BackpackModule {
 							// Equipping goes through the detail popup. Its confirm callback clears
 							// the wearing flag on every head button, then marks this one.
 							// Equipping NONE first forces the model to refresh.
-							detailPopup = BackpackEquipmentDetail.Create(gameObject,temp.item,headId => {
-								GameData.SetHeadSlot(characterId,temp.item);
+							detailPopup = BackpackEquipmentDetail.Create(gameObject,selected.item,headId => {
+								GameData.SetHeadSlot(characterId,selected.item);
 								
-								foreach(BackpackEquipmentButton tt in buttonEquipment)
+								foreach(BackpackEquipmentButton equipButton in buttonEquipment)
 								{
-									if(tt.GetType() == typeof(BackpackEquipHeadButton))
+									if(equipButton.GetType() == typeof(BackpackEquipHeadButton))
 									{ 
-										((BackpackEquipHeadButton)tt).isWearing = false;
+										((BackpackEquipHeadButton)equipButton).isWearing = false;
 									}
 								}
-								temp.isWearing = true;
+								selected.isWearing = true;
 								player.eqHead(EQ_HEAD.CL_NONE);
 								player.eqHead(GameData.GetHeadSlot(characterId));
 								if(PlayerControl.instance != null
@@ -480,23 +480,23 @@ namespace BackpackModule {
 					};
 					button.SetCallback(call);
 					button.isWearing = button.item == GameData.GetHeadSlot(characterId);
-					buttonEquipment.Add(button as BackpackEquipmentButton);
+					buttonEquipment.Add(button);
 					button.GetComponent<UIDragScrollView>().scrollView = scrollView;
 				}
 
-				foreach(EQ_CLOTH t in clothDatas) 
+				foreach(EQ_CLOTH cloth in clothDatas) 
 				{
-					GameObject g = NGUITools.AddChild(gridEquip.gameObject, equipBackground);
-					g.transform.localPosition = Vector3.right * 5000.0f;
-					BackpackEquipClothButton button = g.AddComponent<BackpackEquipClothButton>();
+					GameObject slot = NGUITools.AddChild(gridEquip.gameObject, equipBackground);
+					slot.transform.localPosition = Vector3.right * 5000.0f;
+					BackpackEquipClothButton button = slot.AddComponent<BackpackEquipClothButton>();
 					button.GetComponent<UISprite>().depth = 10;
-					button.item = t;
-					BackpackEquipClothButton.ClothSelected call = (BackpackEquipClothButton temp) => { 
-						print("cloth id selected: " + temp.item);
-						if(temp.isWearing)
+					button.item = cloth;
+					BackpackEquipClothButton.ClothSelected call = (BackpackEquipClothButton selected) => { 
+						print("cloth id selected: " + selected.item);
+						if(selected.isWearing)
 						{
 							GameData.SetClotSlot(characterId, EQ_CLOTH.EQ_NONE);
-							temp.isWearing = false;
+							selected.isWearing = false;
 							player.eqCloth(EQ_CLOTH.EQ_NONE);
 							if(PlayerControl.instance != null
 							&& PlayerControl.instance.mainplayer != null)
@@ -506,17 +506,17 @@ namespace BackpackModule {
 						}
 						else
 						{ 
-							detailPopup = BackpackEquipmentDetail.Create(gameObject,temp.item,clothId => { 
-								GameData.SetClotSlot(characterId,temp.item);
+							detailPopup = BackpackEquipmentDetail.Create(gameObject,selected.item,clothId => { 
+								GameData.SetClotSlot(characterId,selected.item);
 								
-								foreach(BackpackEquipmentButton tt in buttonEquipment)
+								foreach(BackpackEquipmentButton equipButton in buttonEquipment)
 								{
-									if(tt.GetType() == typeof(BackpackEquipClothButton))
+									if(equipButton.GetType() == typeof(BackpackEquipClothButton))
 									{ 
-										((BackpackEquipClothButton)tt).isWearing = false;
+										((BackpackEquipClothButton)equipButton).isWearing = false;
 									}
 								}		
-								temp.isWearing = true;
+								selected.isWearing = true;
 								player.eqCloth(EQ_CLOTH.EQ_NONE);
 								player.eqCloth(GameData.GetClotSlot(characterId));
 								if(PlayerControl.instance != null
@@ -531,7 +531,7 @@ namespace BackpackModule {
 					};
 					button.SetCallback(call);
 					button.isWearing = button.item == GameData.GetClotSlot(characterId);
-					buttonEquipment.Add(button as BackpackEquipmentButton);
+					buttonEquipment.Add(button);
 					button.GetComponent<UIDragScrollView>().scrollView = scrollView;
 				}
 
@@ -581,7 +581,7 @@ namespace BackpackModule {
 
 		/// <summary>
 		/// isTutorial is cleared first, so repeated Load calls do not restart the tutorial. Each
-		/// step shows an arrow with text target[counter] and passes functionCall[counter+1] as the
+		/// step shows an arrow with text texts[counter] and passes functionCall[counter+1] as the
 		/// next step. The post-increment inside the argument list moves counter forward before the
 		/// next step is read.
 		/// </summary>
@@ -589,40 +589,40 @@ namespace BackpackModule {
 		{
 			if(isTutorial) {
 				isTutorial = false;
-				string[] target = null;
+				string[] texts = null;
 				BackpackEquipmentButton targetButton = null;
 				int counter = 0;
 				System.Action[] functionCall = null;
 				switch(GameData.currentlv) {
-					case 7:
-					target = new string[5];
-					for(int i = 0; i<target.Length; ++i)
-						target[i] = GameData.GetTranslate(string.Format("Tutorial_Equip_{0}", i+1));
+					case TUTORIAL_EQUIP:
+					texts = new string[5];
+					for(int i = 0; i<texts.Length; ++i)
+						texts[i] = GameData.GetTranslate(string.Format("Tutorial_Equip_{0}", i+1));
 					
 					functionCall = new System.Action[] {
 						new System.Action(() => {
-							TutorialArrow.Create(gameObject,btn_tab_char.transform.position,.8f, target[counter++], functionCall[counter]);
+							TutorialArrow.Create(gameObject,btn_tab_char.transform.position,.8f, texts[counter++], functionCall[counter]);
 						}),
 						new System.Action(() => {							
 							// This relies on the stage-7 setup in OnEnable so the CL_13 button
 							// exists.
-							targetButton = buttonEquipment.Find(temp => temp != null && temp.GetType() == typeof(BackpackEquipHeadButton) && ((BackpackEquipHeadButton)temp).item == EQ_HEAD.CL_13);
-							TutorialArrow.Create(gameObject,targetButton.transform.position,.95f, target[counter++], functionCall[counter]);
+							targetButton = buttonEquipment.Find(button => button != null && button.GetType() == typeof(BackpackEquipHeadButton) && ((BackpackEquipHeadButton)button).item == EQ_HEAD.CL_13);
+							TutorialArrow.Create(gameObject,targetButton.transform.position,.95f, texts[counter++], functionCall[counter]);
 						}),
 						new System.Action(() => {
 							targetButton.Select();
 							// Selecting the button opens the detail popup and sets detailPopup
 							// synchronously, and the steps below read it.
-							UILabel desc = System.Array.Find(detailPopup.GetComponentsInChildren<UILabel>(true),temp=>temp.name.Equals("Desc"));
-							TutorialArrowFull.Create(gameObject, desc.transform.position, .9f, 45, target[counter++], functionCall[counter]);
+							UILabel desc = System.Array.Find(detailPopup.GetComponentsInChildren<UILabel>(true),label=>label.name.Equals("Desc"));
+							TutorialArrowFull.Create(gameObject, desc.transform.position, .9f, 45, texts[counter++], functionCall[counter]);
 						}),
 						new System.Action(() => {
-							UIButtonMessage buttonSuccess = System.Array.Find(detailPopup.GetComponentsInChildren<UIButtonMessage>(true),temp=>temp.functionName == "ButtonSuccss");
-							TutorialArrow.Create(gameObject,buttonSuccess.transform.position,1, target[counter++], functionCall[counter]);
+							UIButtonMessage buttonSuccess = System.Array.Find(detailPopup.GetComponentsInChildren<UIButtonMessage>(true),message=>message.functionName == "ButtonSuccss");
+							TutorialArrow.Create(gameObject,buttonSuccess.transform.position,1, texts[counter++], functionCall[counter]);
 						}),
 						new System.Action(() => {
 							detailPopup.ButtonSuccss(null);
-							TutorialArrow.Create(gameObject,backPackRoot.btnClose.transform.position,1, target[counter++], functionCall[counter]);
+							TutorialArrow.Create(gameObject,backPackRoot.btnClose.transform.position,1, texts[counter++], functionCall[counter]);
 						}),
 						new System.Action(() => {
 							// The flag is set again before closing, so the tutorial can keep going
@@ -635,14 +635,14 @@ namespace BackpackModule {
 					break;
 
 					default:
-					target = new string[1];
-					for(int i = 0; i<target.Length; ++i)
-						target[i] = GameData.GetTranslate(string.Format("Tutorial_UpgradeSkill_{0}", i+1));
+					texts = new string[1];
+					for(int i = 0; i<texts.Length; ++i)
+						texts[i] = GameData.GetTranslate(string.Format("Tutorial_UpgradeSkill_{0}", i+1));
 					
 					
 					functionCall = new System.Action[] {
 						new System.Action(() => {
-							TutorialArrow.Create(gameObject,btnUpLevel[0].transform.position,.8f, target[counter++], functionCall[counter]);
+							TutorialArrow.Create(gameObject,btnUpLevel[0].transform.position,.8f, texts[counter++], functionCall[counter]);
 						}),
 						new System.Action(() => {
 						})
@@ -656,12 +656,12 @@ namespace BackpackModule {
 
 		public void UpgradeLevel()
 		{
-			var userData = Array.Find(userSkillDatas, temp => temp.playerId == characterId);
-			var compositeSkillData = Array.Find(compositeSkillDatas, temp => temp.playerId == characterId);
+			var userData = Array.Find(userSkillDatas, skill => skill.playerId == characterId);
+			var compositeSkillData = Array.Find(compositeSkillDatas, skill => skill.playerId == characterId);
 			// This is the same lookup as userData; the cost is for the next level, currentLevel +
 			// 1.
-			var compositeData = Array.Find(userSkillDatas, temp => temp.playerId == characterId);
-			var cost = compositeSkillData.GetCost(compositeData.currentLevel + 1);
+			var skillData = Array.Find(userSkillDatas, skill => skill.playerId == characterId);
+			var cost = compositeSkillData.GetCost(skillData.currentLevel + 1);
 			if(user.coin >= cost)
 			{
 				Popup.ConfirmPopup.Create(gameObject, GameData.GetTranslate("Confirm upgrade?"), (confirmDialog, confirm) => {
@@ -713,14 +713,12 @@ namespace BackpackModule {
 
 		UserSkillData CurrentUserSkillData()
 		{
-			UserSkillData userSkillData = Array.Find(userSkillDatas, temp => temp.playerId == characterId);
-			return userSkillData;
+			return Array.Find(userSkillDatas, skill => skill.playerId == characterId);
 		}
 
 		CompositeSkillData CurrentCompositeSkillData()
 		{
-			CompositeSkillData compositeData = Array.Find(compositeSkillDatas, temp => temp.playerId == characterId);
-			return compositeData;
+			return Array.Find(compositeSkillDatas, skill => skill.playerId == characterId);
 		}
 	}
 }
