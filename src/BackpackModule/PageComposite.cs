@@ -60,9 +60,9 @@ namespace BackpackModule
         {
             get
             {
-                int quantityTemp = 0;
-                int.TryParse(l_quantity.text, out quantityTemp);
-                return quantityTemp;
+                int parsed = 0;
+                int.TryParse(l_quantity.text, out parsed);
+                return parsed;
             }
             set
             {
@@ -115,56 +115,55 @@ namespace BackpackModule
 
         /// <summary>
         /// Tutorial steps run as a chain: each step advances the shared counter and invokes the
-        /// next entry, so order of the array is the order on screen and ui[lang++] must stay in
+        /// next entry, so order of the array is the order on screen and texts[textIndex++] must stay in
         /// step with it.
         /// </summary>
         private void StartTutorial()
         {
             if(isTutorial)
             {
-                string [] ui = null;
+                string [] texts = null;
                 switch (GameData.GetLanguage())
                 {
                     case Constant.Language.CNS:
-                        ui = new string[] { "选择合成道具", "点选希望合成的道具图案 (材料足够的合成道具图案会亮着)", "输入所需数量并点击按钮确定", "点击确定离开背包" };
+                        texts = new string[] { "选择合成道具", "点选希望合成的道具图案 (材料足够的合成道具图案会亮着)", "输入所需数量并点击按钮确定", "点击确定离开背包" };
                         break;
                     case Constant.Language.CN:
-                        ui = new string[] { "選擇合成道具", "點選希望合成的道具圖案 (材料足夠的合成道具圖案會亮著)", "輸入所需數量並點擊按鈕確定", "點擊確定離開背包" };
+                        texts = new string[] { "選擇合成道具", "點選希望合成的道具圖案 (材料足夠的合成道具圖案會亮著)", "輸入所需數量並點擊按鈕確定", "點擊確定離開背包" };
                         break;
                     default:
-                        ui = new string[] { "Open crafting menu.", "Tap on the item you want to make.  If you have the required materials, it will light up.", "Select quantity, then confirm.", "Tap to close the backpack." };
+                        texts = new string[] { "Open crafting menu.", "Tap on the item you want to make.  If you have the required materials, it will light up.", "Select quantity, then confirm.", "Tap to close the backpack." };
                         break;
                 }
 
-                int lang = 0;
+                int textIndex = 0;
 
-                bool delete = false; 
-                System.Action<int>[] list = new System.Action<int>[0]; 
-                list = new System.Action<int>[]
+                bool alreadyOwned = false; 
+                System.Action<int>[] steps = new System.Action<int>[0]; 
+                steps = new System.Action<int>[]
                 {
-                    (obj) =>
+                    (counter) =>
                     {
                         // Records whether IT100 is already owned before the walkthrough, so the
                         // tutorial can remove it again at the end.
-                        UserItemData.GetItemDatas((itemsTemp) =>
+                        UserItemData.GetItemDatas((items) =>
                         {
-                            var itemArray = itemsTemp;
-                            delete = System.Array.Exists(itemArray, (temp) =>
+                            alreadyOwned = System.Array.Exists(items, (item) =>
                              {
-                                 return temp.itemType == Constant.ITEMID.IT100;
+                                 return item.itemType == Constant.ITEMID.IT100;
                              });
 
-                            ++obj;
-                            list[obj].Invoke(obj);
+                            ++counter;
+                            steps[counter].Invoke(counter);
                         });
                         
                     },
-                    (obj) =>
+                    (counter) =>
                     {
-                        TutorialArrow.Create(this.gameObject, btn_tab_comp.transform.position,1f,ui[lang++],()=>
+                        TutorialArrow.Create(this.gameObject, btn_tab_comp.transform.position,1f,texts[textIndex++],()=>
                         {
-                            ++obj;
-                            list[obj].Invoke(obj);
+                            ++counter;
+                            steps[counter].Invoke(counter);
                         });
                           
 
@@ -173,23 +172,23 @@ namespace BackpackModule
                     {
                         // Relies on the IT100 button existing; the tutorial sort puts IT100 first
                         // in the list.
-                        var itemButtonTemp = b_compositeList.Find(obj => obj.item == Constant.ITEMID.IT100);
+                        var itemButton = b_compositeList.Find(button => button.item == Constant.ITEMID.IT100);
 
-                        TutorialArrow.Create(this.gameObject, itemButtonTemp.transform.position, 1f, ui[lang++],()=>
+                        TutorialArrow.Create(this.gameObject, itemButton.transform.position, 1f, texts[textIndex++],()=>
                         {
-                            itemButtonTemp.Select();
+                            itemButton.Select();
                             ++counter;
-                            list[counter].Invoke(counter);
+                            steps[counter].Invoke(counter);
                         });
 
                     },
                     (counter) =>
                     {
 
-                        TutorialArrow.Create(this.gameObject, b_make.transform.position, 1f, ui[lang++],()=>
+                        TutorialArrow.Create(this.gameObject, b_make.transform.position, 1f, texts[textIndex++],()=>
                         {
 
-                            CompositeItemData compTemp =  System.Array.Find(compositeItemList, obj => obj.type == Constant.ITEMID.IT100);
+                            CompositeItemData compositeData =  System.Array.Find(compositeItemList, data => data.type == Constant.ITEMID.IT100);
 
 
 
@@ -207,7 +206,7 @@ namespace BackpackModule
                                 {
                                     userItems = null;
                                     UserItemData.Clear();
-                                    user.coin += (uint)compTemp.cost;
+                                    user.coin += (uint)compositeData.cost;
                                     user.Save();
 
                                     UserData.Clear();
@@ -217,12 +216,12 @@ namespace BackpackModule
                                     {
                                         userItems = items;
                                         UserData.GetData(
-                                            (userTemp) =>
+                                            (loadedUser) =>
                                             {
-                                                user = userTemp;
+                                                user = loadedUser;
                                                 Make(b_make);
                                                 ++counter;
-                                                list[counter].Invoke(counter);
+                                                steps[counter].Invoke(counter);
                                             });
                                     });
 
@@ -230,7 +229,7 @@ namespace BackpackModule
 
                                 }
                                 else
-                                    UserItemData.AddItemData(compTemp.GetMaterialType(materialIndex), addItem);
+                                    UserItemData.AddItemData(compositeData.GetMaterialType(materialIndex), addItem);
                             };
 
                             // Starts the chain; the first call increments the index to 1 before
@@ -242,18 +241,18 @@ namespace BackpackModule
                     (counter) =>
                     {
 
-                        TutorialArrow.Create(this.gameObject, backPackRoot.btnClose.transform.position, 1f, ui[lang++],()=>
+                        TutorialArrow.Create(this.gameObject, backPackRoot.btnClose.transform.position, 1f, texts[textIndex++],()=>
                         {
                             // IT100 is deleted when the level is already done or the player
                             // already owned one.
-                            if (GameData.isLVDone(GameData.currentlv) || delete)
+                            if (GameData.isLVDone(GameData.currentlv) || alreadyOwned)
                             {
 
                                 UserItemData.DeleteItem(Constant.ITEMID.IT100, (success) =>
                                 {
                                     backPackRoot.ButtonClose();
                                     isTutorial = false;
-                                    ui = null;
+                                    texts = null;
                                     System.GC.Collect();
                                 });
 
@@ -262,7 +261,7 @@ namespace BackpackModule
                             {
                                 backPackRoot.ButtonClose();
                                 isTutorial = false; 
-                                ui = null;
+                                texts = null;
                                 System.GC.Collect();
                             }
                         });
@@ -270,7 +269,7 @@ namespace BackpackModule
                     }
                 };
 
-                list[0].Invoke(0);
+                steps[0].Invoke(0);
             }
         }
 
@@ -373,10 +372,10 @@ namespace BackpackModule
             b_compositeList.Clear();
             p_scroll.Refresh();
 
-            var slotGO = Resources.Load<GameObject>("prefabs/Item/BackpacCompositeItemBg") as GameObject;
+            var slotPrefab = Resources.Load<GameObject>("prefabs/Item/BackpacCompositeItemBg");
             for (int i = 0; i < compositeItemList.Length; i++)
             {
-                var slot = NGUITools.AddChild(g_slot.gameObject, slotGO);
+                var slot = NGUITools.AddChild(g_slot.gameObject, slotPrefab);
                 var slotButton = slot.GetComponent<BackpackCompositeItemButton>();
                 slotButton.item = compositeItemList[i].type;
                 slotButton.SetCallback(CompositeSelected);
@@ -391,9 +390,9 @@ namespace BackpackModule
                         continue;
 
                     var items = System.Array.FindAll(userItems,
-                        (UserItemData temp) =>
+                        (UserItemData userItem) =>
                             {
-                                return temp.itemType == materialType;
+                                return userItem.itemType == materialType;
                             });
 
                     // The owned count is the number of user item records of that type, one record
@@ -445,9 +444,9 @@ namespace BackpackModule
             gO_success.SetActive(false);
             l_name.text = string.Empty;
             l_description.text = string.Empty;
-            foreach (var i in b_materialSlots)
+            foreach (var slot in b_materialSlots)
             {
-                i.Clear();
+                slot.Clear();
             }
 
             // Clearing the selection also resets quantity to 1 and shows the gray make button
@@ -469,9 +468,9 @@ namespace BackpackModule
         private void DisplayDesc()
         {
             ItemListData itemData = System.Array.Find(itemList,
-                (ItemListData i) =>
+                (ItemListData item) =>
                 {
-                    return i.itemId == currSelectedComposite.type;
+                    return item.itemId == currSelectedComposite.type;
                 });
 
             if (itemData == null)
@@ -482,11 +481,11 @@ namespace BackpackModule
             l_name.text = itemData.name;
             l_description.text = itemData.function;
 
-            var sprite = Resources.Load<GameObject>(string.Format("prefabs/Item/{0}", currSelectedComposite.type)) as GameObject;
-            gO_icon = NGUITools.AddChild(gO_iconMarker, sprite);
-            UISprite spriteOut = gO_icon.GetComponent<UISprite>();
-            spriteOut.depth = gO_iconMarker.GetComponent<UIPanel>().depth + 1;
-            spriteOut.MakePixelPerfect();
+            var iconPrefab = Resources.Load<GameObject>(string.Format("prefabs/Item/{0}", currSelectedComposite.type));
+            gO_icon = NGUITools.AddChild(gO_iconMarker, iconPrefab);
+            UISprite iconSprite = gO_icon.GetComponent<UISprite>();
+            iconSprite.depth = gO_iconMarker.GetComponent<UIPanel>().depth + 1;
+            iconSprite.MakePixelPerfect();
 
             RefreshQuantity();
         }
@@ -530,9 +529,9 @@ namespace BackpackModule
                 for (int i = 0; i < b_materialSlots.Length; i++)
                 {
                     UserItemData[] items = System.Array.FindAll(userItems,
-                            (UserItemData userI) =>
+                            (UserItemData userItem) =>
                             {
-                                return userI.itemType == currSelectedComposite.GetMaterialType(i + 1);
+                                return userItem.itemType == currSelectedComposite.GetMaterialType(i + 1);
                             });
                     b_materialSlots[i].Clear();
                     b_materialSlots[i].Set(
@@ -568,7 +567,7 @@ namespace BackpackModule
             );
         }
 
-        private void QuantityAdd(GameObject gameObject)
+        private void QuantityAdd(GameObject button)
         {
             if (currSelectedComposite == null)
                 return;
@@ -576,7 +575,7 @@ namespace BackpackModule
             RefreshQuantity();
         }
 
-        private void QuantityMinus(GameObject gameObject)
+        private void QuantityMinus(GameObject button)
         {
             if (currSelectedComposite == null)
                 return;
@@ -588,7 +587,7 @@ namespace BackpackModule
         /// Repeats the material check against the cached items, since this can be reached without
         /// RefreshQuantity, as the tutorial does.
         /// </summary>
-        private void Make(GameObject gameObject)
+        private void Make(GameObject button)
         {
             bool hasNoNotify = true;
             // Taps while the user and items are still reloading after a craft are ignored.
@@ -599,9 +598,9 @@ namespace BackpackModule
             for (int i = 0; i < b_materialSlots.Length; i++)
             {
                 UserItemData[] items = System.Array.FindAll(userItems,
-                        (UserItemData userI) =>
+                        (UserItemData userItem) =>
                         {
-                            return userI.itemType == currSelectedComposite.GetMaterialType(i + 1);
+                            return userItem.itemType == currSelectedComposite.GetMaterialType(i + 1);
                         });
                 if (currSelectedComposite.GetMaterialType(i + 1) == Constant.ITEMID.ITEM_NONE)
                 {
@@ -618,9 +617,9 @@ namespace BackpackModule
                 UICamera uiCam = null;
                 // Walks up the parents to find the UICamera; its input mask is set to 0 until the
                 // server answers, blocking further taps during the request.
-                for (Transform tTemp = gameObject.transform; tTemp != null && uiCam == null; tTemp = tTemp.transform.parent)
+                for (Transform node = button.transform; node != null && uiCam == null; node = node.transform.parent)
                 {
-                    uiCam = tTemp.GetComponent<UICamera>();
+                    uiCam = node.GetComponent<UICamera>();
                 }
                 LayerMask receiverMask = uiCam.eventReceiverMask;
                 uiCam.eventReceiverMask = 0;
@@ -641,8 +640,8 @@ namespace BackpackModule
             {
                 // This popup is shown for both lack of coin and lack of materials.
                 PractiscMorePopup.Create(this.backPackRoot.gameObject,
-                        GameData.GetTranslate("You don't have enough money."), (aDialog)=>{
-                            Destroy(aDialog.gameObject);
+                        GameData.GetTranslate("You don't have enough money."), (dialog)=>{
+                            Destroy(dialog.gameObject);
                         });
 
             }
@@ -680,31 +679,31 @@ namespace BackpackModule
                     w_bg.gameObject.SetActive(true);
                 }
 
-                var sprite = Resources.Load<GameObject>(string.Format("prefabs/Item/{0}", itemId)) as GameObject;
-                gO_icon = NGUITools.AddChild(w_bg.gameObject, sprite);
+                var iconPrefab = Resources.Load<GameObject>(string.Format("prefabs/Item/{0}", itemId));
+                gO_icon = NGUITools.AddChild(w_bg.gameObject, iconPrefab);
                 l_amount.text = string.Format("{0}/{1}", have, required);
 
-                var spr = gO_icon.GetComponent<UISprite>();
+                var iconSprite = gO_icon.GetComponent<UISprite>();
 
-                var colorT = new Color(108f / 255f, 108f / 255f, 108f / 255f);
+                var color = new Color(108f / 255f, 108f / 255f, 108f / 255f);
                 if (have >= required)
                 {
-                    colorT.r = 170f / 255f;
-                    colorT.g = 255f / 255f;
-                    colorT.b = 250f / 255f;
+                    color.r = 170f / 255f;
+                    color.g = 255f / 255f;
+                    color.b = 250f / 255f;
                 }
                 else
                 {
-                    spr.color = Color.gray;
+                    iconSprite.color = Color.gray;
 
                 }
 
-                l_amount.color = colorT;
-                w_bg.color = colorT;
+                l_amount.color = color;
+                w_bg.color = color;
 
-                spr.depth = w_bg.depth + 1;
-                spr.width = Mathf.FloorToInt(w_bg.width * 0.9f);
-                spr.height = Mathf.FloorToInt(w_bg.height * 0.9f);
+                iconSprite.depth = w_bg.depth + 1;
+                iconSprite.width = Mathf.FloorToInt(w_bg.width * 0.9f);
+                iconSprite.height = Mathf.FloorToInt(w_bg.height * 0.9f);
             }
 
             /// <summary>

@@ -41,7 +41,7 @@ namespace BackpackModule
         int sellPrice
         {
             set { l_sellPrice.text = value.ToString(); }
-            get { int p = 0; int.TryParse(l_sellPrice.text, out p); return p; }
+            get { int parsed = 0; int.TryParse(l_sellPrice.text, out parsed); return parsed; }
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace BackpackModule
         int sellAmount
         {
             set { l_sellAmount.text = string.Format("{0}", value); }
-            get { int p = 0; int.TryParse(l_sellAmount.text, out p); return p; }
+            get { int parsed = 0; int.TryParse(l_sellAmount.text, out parsed); return parsed; }
         }
 
         [HideInInspector]
@@ -154,7 +154,7 @@ namespace BackpackModule
 					() => {
                         // This assumes the item list holds an IT004 button. OnEnable grants one
                         // before a level-2 zone-0 tutorial starts.
-                        targetButton = b_userItems.Find((temp) => temp.item.itemType == Constant.ITEMID.IT004);
+                        targetButton = b_userItems.Find((button) => button.item.itemType == Constant.ITEMID.IT004);
                         targetPosition = targetButton.transform.position;
                         TutorialArrow.Create(gameObject, targetButton.transform.position, 0.9f, textList[index++], functionCall[index]);
                     },
@@ -171,7 +171,7 @@ namespace BackpackModule
 					() => {
                         // The button is looked up again because Save reloads the data, which
                         // destroys and recreates every item button.
-                        targetButton = b_userItems.Find((temp) => temp.item.itemType == Constant.ITEMID.IT004);
+                        targetButton = b_userItems.Find((button) => button.item.itemType == Constant.ITEMID.IT004);
                         targetButton.Select();
                         TutorialArrow.Create(gameObject, b_selections[1].transform.position, 1.1f, textList[index++], functionCall[index]);
                     },
@@ -223,12 +223,12 @@ namespace BackpackModule
 					() => {
                         // The shop tutorial buys items outside this page. The caches are cleared
                         // and the page rebuilt so that the new IT001 shows up as a button.
-                        ShopUiHandler.CreateWithTutorial(gameObject, (obj) => {
-                            Destroy(obj.gameObject);
+                        ShopUiHandler.CreateWithTutorial(gameObject, (shop) => {
+                            Destroy(shop.gameObject);
                             UserItemData.Clear();
                             userItems = null;
                             ReloadData();
-                            targetButton = b_userItems.Find((temp) => temp.item.itemType == ITEMID.IT001);
+                            targetButton = b_userItems.Find((button) => button.item.itemType == ITEMID.IT001);
                             System.Action wait = null;
                             // This polls every three frames and shows the arrow only once the
                             // target button's local position reads zero. That keeps the arrow from
@@ -359,8 +359,8 @@ namespace BackpackModule
             {
                 // This assumes every owned item type has an entry in itemList. Otherwise the
                 // comparer reads a null entry.
-                ItemListData itemX = System.Array.Find(itemList, (temp) => temp.itemId == x.itemType);
-                ItemListData itemY = System.Array.Find(itemList, (temp) => temp.itemId == y.itemType);
+                ItemListData itemX = System.Array.Find(itemList, (data) => data.itemId == x.itemType);
+                ItemListData itemY = System.Array.Find(itemList, (data) => data.itemId == y.itemType);
                 if (itemX.category == itemY.category)
                 {
                     return x.itemType.CompareTo(y.itemType);
@@ -398,15 +398,15 @@ namespace BackpackModule
 
                 // Each owned record adds to a stack of the same type until that stack holds 20.
                 // The 21st creates a new slot, so 45 of one item fill three slots (20, 20, 5).
-                BackpackItemButton availableButton = b_userItems.Find((temp) => temp.item.itemType == currentItem.itemType && temp.numOfItem < 20);
+                BackpackItemButton availableButton = b_userItems.Find((button) => button.item.itemType == currentItem.itemType && button.numOfItem < 20);
                 if (availableButton == null)
                 {
                     GameObject itemButton = NGUITools.AddChild(g_slot.gameObject, slot_prefab);
                     availableButton = itemButton.GetComponent<BackpackItemButton>();
                     availableButton.item = currentItem;
                     availableButton.numOfItem = 1;
-                    ItemListData itemList = System.Array.Find(this.itemList, (temp) => temp.itemId == currentItem.itemType);
-                    availableButton.category = itemList.category;
+                    ItemListData itemData = System.Array.Find(this.itemList, (data) => data.itemId == currentItem.itemType);
+                    availableButton.category = itemData.category;
                     availableButton.SetCallback(ItemSelectCallback);
                     availableButton.canSelect = true;
                     availableButton.isSelling = false;
@@ -436,7 +436,7 @@ namespace BackpackModule
             plusButton.isPlus = true;
             plusButton.SetCallback((button) =>
             {
-                ConfirmPopup.ButtonSelectDelegate _actionCallback = (dialog, result) =>
+                ConfirmPopup.ButtonSelectDelegate actionCallback = (dialog, result) =>
                 {
                     if (result)
                     {
@@ -471,7 +471,7 @@ namespace BackpackModule
                     else
                         dialog.Dismiss();
                 };
-                PopupDialog.DialogDidDismissDelegate _dismissCallback = (dialog) =>
+                PopupDialog.DialogDidDismissDelegate dismissCallback = (dialog) =>
                 {
                     Destroy(dialog.gameObject);
                 };
@@ -479,8 +479,8 @@ namespace BackpackModule
                 ConfirmPopup.Create(
                     gameObject,
                     string.Format(GameData.GetTranslate("Add {0} slots with {1} coins?"), 4, 1200),
-                    _actionCallback,
-                    _dismissCallback
+                    actionCallback,
+                    dismissCallback
                     );
             });
 
@@ -508,7 +508,7 @@ namespace BackpackModule
 
                         // The count shown on an equipped slot is the number of owned records of
                         // that type, not a stack size.
-                        UserItemData[] items = System.Array.FindAll(userItems, (it) => it.itemType == user.items[i]);
+                        UserItemData[] items = System.Array.FindAll(userItems, (userItem) => userItem.itemType == user.items[i]);
                         b_selections[i].number = items.Length;
                         break;
 
@@ -516,7 +516,7 @@ namespace BackpackModule
             }
             // Only slots holding an item count toward the used total. Empty and plus slots have no
             // item. For example, 7 stacks in 12 slots shows "007/012".
-            l_slot.text = string.Format("{0:000}/{1:000}", b_userItems.FindAll((temp) => temp.item != null).Count, user.backPackSize);
+            l_slot.text = string.Format("{0:000}/{1:000}", b_userItems.FindAll((button) => button.item != null).Count, user.backPackSize);
             l_coin.text = string.Format("{0:#,###,##0}", user.coin);
         }
 
@@ -545,7 +545,7 @@ namespace BackpackModule
                 else
                 {
                     //selling
-                    selectedItems.ForEach((temp) => temp.isSelling = false);
+                    selectedItems.ForEach((selected) => selected.isSelling = false);
                     selectedItems.Clear();
 
                     selectedItems.Add(currButton);
@@ -558,7 +558,7 @@ namespace BackpackModule
                     b_sell_off.SetActive(false);
                     sellAmount = 1;
                     // Selling starts at a quantity of 1 at the item's soldValue.
-                    sellPrice = System.Array.Find(itemList, (temp) => temp.itemId == currButton.item.itemType).soldValue;
+                    sellPrice = System.Array.Find(itemList, (data) => data.itemId == currButton.item.itemType).soldValue;
 
                     foreach (BackpackItemSelectButton button in b_selections)
                     {
@@ -582,14 +582,14 @@ namespace BackpackModule
             }
             else
             {
-                ItemListData it = System.Array.Find(itemList, (temp) => temp.itemId == Constant.ITEMID.IT103);
+                ItemListData itemData = System.Array.Find(itemList, (data) => data.itemId == Constant.ITEMID.IT103);
                 // With no PlayerControl instance, the game is not in a maze, so the item cannot be
                 // used.
                 if (PlayerControl.instance == null)
                 {
                     PractiscMorePopup.Create(
                         this.backPackRoot.gameObject,
-                        string.Format(GameData.GetTranslate("{0} can only be used in maze"), it.name),
+                        string.Format(GameData.GetTranslate("{0} can only be used in maze"), itemData.name),
                         (dialog) =>
                         {
                             Destroy(dialog.gameObject);
@@ -600,7 +600,7 @@ namespace BackpackModule
                 {
                     ConfirmPopup.Create(
                         this.backPackRoot.gameObject,
-                        string.Format(GameData.GetTranslate("Confirm to use {0}?"), it.name),
+                        string.Format(GameData.GetTranslate("Confirm to use {0}?"), itemData.name),
                         (dialog, result) =>
                         {
                             if (result)
@@ -783,7 +783,7 @@ namespace BackpackModule
         {
             if (isSelectingSell)
             {
-                UserItemData[] items = System.Array.FindAll(userItems, (temp) => temp.itemType == selectedItems[0].item.itemType);
+                UserItemData[] items = System.Array.FindAll(userItems, (userItem) => userItem.itemType == selectedItems[0].item.itemType);
                 // The quantity is capped at the number of records owned of that type, not at the
                 // size of the selected stack.
                 sellAmount = Mathf.Min(sellAmount + 1, items.Length);
@@ -792,7 +792,7 @@ namespace BackpackModule
                 {
                     // The price is recomputed from scratch as soldValue times quantity. For
                     // example, a soldValue of 30 with a quantity of 3 shows 90.
-                    sellPrice += System.Array.Find(itemList, (temp) => temp.itemId == button.item.itemType).soldValue * sellAmount;
+                    sellPrice += System.Array.Find(itemList, (data) => data.itemId == button.item.itemType).soldValue * sellAmount;
                 }
             }
         }
@@ -806,7 +806,7 @@ namespace BackpackModule
                 sellPrice = 0;
                 foreach (BackpackItemButton button in selectedItems)
                 {
-                    sellPrice += System.Array.Find(itemList, (temp) => temp.itemId == button.item.itemType).soldValue * sellAmount;
+                    sellPrice += System.Array.Find(itemList, (data) => data.itemId == button.item.itemType).soldValue * sellAmount;
                 }
             }
         }
