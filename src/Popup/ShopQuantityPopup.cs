@@ -68,8 +68,8 @@ namespace Popup
                     l_price.text = string.Format("{0}", totalPrice);
 					l_quantity.text = numOfItem.ToString();
 
-					int hearts = 0; int refills = 0;
-					GameData.GetHeart(out hearts, out refills);
+					int hearts = 0; int secondsToNextHeart = 0;
+					GameData.GetHeart(out hearts, out secondsToNextHeart);
 					// Hidden when coins fall short or the hearts would pass HEART_MAX, e.g. max 5
 					// with 4 held allows only 1.
 					if (userData.coin < totalPrice || Constant.Heart.HEART_MAX - hearts - numOfItem < 0)
@@ -114,12 +114,12 @@ namespace Popup
 				UserData.GetData((UserData user) =>
 				{
 					userData = user;
-					var sp = NGUITools.AddChild<UISprite>(sp_itemBg.gameObject);
-					sp.atlas = atlas;
-					sp.spriteName = string.Format("{0}", "heart");
-					sp.width = Mathf.FloorToInt(sp_itemBg.width * 0.8f);
-					sp.height = Mathf.FloorToInt(sp_itemBg.height * 0.8f);
-					sp.depth = sp_itemBg.depth + 1;
+					var icon = NGUITools.AddChild<UISprite>(sp_itemBg.gameObject);
+					icon.atlas = atlas;
+					icon.spriteName = string.Format("{0}", "heart");
+					icon.width = Mathf.FloorToInt(sp_itemBg.width * 0.8f);
+					icon.height = Mathf.FloorToInt(sp_itemBg.height * 0.8f);
+					icon.depth = sp_itemBg.depth + 1;
 
 					numOfItem = 1;
 
@@ -133,16 +133,16 @@ namespace Popup
 				// userItems exists before numOfItem triggers NextBackpackSize.
 				ItemListData.GetItemListDelegate itemCallback = (ItemListData[] items) =>
 				{
-					itemData = System.Array.Find(items, (ItemListData temp) =>
+					itemData = System.Array.Find(items, (ItemListData data) =>
 					{
-						return temp.itemId == itemId;
+						return data.itemId == itemId;
 					});
-					var sp = NGUITools.AddChild<UISprite>(sp_itemBg.gameObject);
-					sp.atlas = atlas;
-					sp.spriteName = string.Format("it_{0}", (int)itemId);
-					sp.width = Mathf.FloorToInt(sp_itemBg.width * 0.8f);
-					sp.height = Mathf.FloorToInt(sp_itemBg.height * 0.8f);
-					sp.depth = sp_itemBg.depth + 1;
+					var icon = NGUITools.AddChild<UISprite>(sp_itemBg.gameObject);
+					icon.atlas = atlas;
+					icon.spriteName = string.Format("it_{0}", (int)itemId);
+					icon.width = Mathf.FloorToInt(sp_itemBg.width * 0.8f);
+					icon.height = Mathf.FloorToInt(sp_itemBg.height * 0.8f);
+					icon.depth = sp_itemBg.depth + 1;
 
 					numOfItem = 1;
 				};
@@ -316,8 +316,8 @@ namespace Popup
 		{
 			if (isHeart == true)
 			{
-				int hearts = 0; int refills = 0;
-				GameData.GetHeart(out hearts, out refills);
+				int hearts = 0; int secondsToNextHeart = 0;
+				GameData.GetHeart(out hearts, out secondsToNextHeart);
 				// Hearts range from 1 up to the free room below HEART_MAX.
 				numOfItem = Mathf.Clamp(numOfItem + 1, 1, Constant.Heart.HEART_MAX - hearts);
 			}
@@ -332,8 +332,8 @@ namespace Popup
 		{
 			if (isHeart == true)
 			{
-				int hearts = 0; int refills = 0;
-				GameData.GetHeart(out hearts, out refills);
+				int hearts = 0; int secondsToNextHeart = 0;
+				GameData.GetHeart(out hearts, out secondsToNextHeart);
 				numOfItem = Mathf.Clamp(numOfItem - 1, 1, Constant.Heart.HEART_MAX - hearts);
 			}
 			else
@@ -349,22 +349,22 @@ namespace Popup
 		private int NextBackpackSize()
 		{
 			// Copied so the preview never alters the owned counts.
-			var dict = new Dictionary<Constant.ITEMID, int>(userItems);
-			if (dict.ContainsKey(itemId))
+			var counts = new Dictionary<Constant.ITEMID, int>(userItems);
+			if (counts.ContainsKey(itemId))
 			{
-				dict[itemId] += numOfItem;
+				counts[itemId] += numOfItem;
 			}
 			else
 			{
-				dict[itemId] = numOfItem;
+				counts[itemId] = numOfItem;
 			}
 
-			int cnt = 0;
-			foreach (var pair in dict)
+			int slotCount = 0;
+			foreach (var pair in counts)
 			{
-				cnt += Mathf.CeilToInt(((float)pair.Value / (float)20));
+				slotCount += Mathf.CeilToInt(((float)pair.Value / 20f));
 			}
-			return cnt;
+			return slotCount;
 		}
 
 		public static ShopQuantityPopup CreateWithItem(
@@ -383,20 +383,20 @@ namespace Popup
 		{
 			var popupPrefab = Resources.Load<GameObject>("UI/Popup/popup_shopQuantity");
 			var go = NGUITools.AddChild(parent, popupPrefab);
-			var ptr = go.transform;
+			var ancestor = go.transform;
 			UIPanel panel = null;
 			// Walks up the parents to the nearest UIPanel so this popup's panel draws 5 depth
 			// levels above it; with none found the depth is left as is.
 			while (panel == null)
 			{
-				ptr = ptr.parent;
-				if (ptr == null) break;
-				panel = ptr.GetComponent<UIPanel>();
+				ancestor = ancestor.parent;
+				if (ancestor == null) break;
+				panel = ancestor.GetComponent<UIPanel>();
 			}
 			if (panel != null)
 			{
-				var p = go.GetComponent<UIPanel>();
-				p.depth = panel.depth + 5;
+				var popupPanel = go.GetComponent<UIPanel>();
+				popupPanel.depth = panel.depth + 5;
 			}
 			var popup = go.GetComponent<ShopQuantityPopup>();
 			popup.itemId = itemId;
@@ -411,18 +411,18 @@ namespace Popup
 		{
 			var popupPrefab = Resources.Load<GameObject>("UI/Popup/popup_shopQuantity");
 			var go = NGUITools.AddChild(parent, popupPrefab);
-			var ptr = go.transform;
+			var ancestor = go.transform;
 			UIPanel panel = null;
 			while (panel == null)
 			{
-				ptr = ptr.parent;
-				if (ptr == null) break;
-				panel = ptr.GetComponent<UIPanel>();
+				ancestor = ancestor.parent;
+				if (ancestor == null) break;
+				panel = ancestor.GetComponent<UIPanel>();
 			}
 			if (panel != null)
 			{
-				var p = go.GetComponent<UIPanel>();
-				p.depth = panel.depth + 5;
+				var popupPanel = go.GetComponent<UIPanel>();
+				popupPanel.depth = panel.depth + 5;
 			}
 			var popup = go.GetComponent<ShopQuantityPopup>();
 			popup.itemId = Constant.ITEMID.ITEM_NONE;

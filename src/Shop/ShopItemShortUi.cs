@@ -41,9 +41,9 @@ namespace Shop
 		/// </summary>
 		public int cost {
 			get {
-				int cost = 0;
-				int.TryParse (labelCost.text, out cost);
-				return cost;			
+				int parsed = 0;
+				int.TryParse (labelCost.text, out parsed);
+				return parsed;			
 			}
 			set {
 				labelCost.text = value.ToString ();	
@@ -103,13 +103,13 @@ namespace Shop
 				UnityEngine.Object.Destroy (goItem);
 
 				// Outfit and hat textures fill 90% of the background and draw one level above it.
-				UITexture sp = NGUITools.AddChild<UITexture> (spriteItemBg.gameObject);
-				sp.width = Mathf.CeilToInt(0.9f * spriteItemBg.width);
-				sp.height = Mathf.CeilToInt(0.9f * spriteItemBg.height);
-				sp.depth = spriteItemBg.depth + 1;
-				sp.mainTexture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", clothId));
+				UITexture texture = NGUITools.AddChild<UITexture> (spriteItemBg.gameObject);
+				texture.width = Mathf.CeilToInt(0.9f * spriteItemBg.width);
+				texture.height = Mathf.CeilToInt(0.9f * spriteItemBg.height);
+				texture.depth = spriteItemBg.depth + 1;
+				texture.mainTexture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", clothId));
 
-				this.goItem = sp.gameObject;
+				this.goItem = texture.gameObject;
 				this.isCloth = true;
 				this.clothId = clothId;
 			}
@@ -127,13 +127,13 @@ namespace Shop
 			
 				UnityEngine.Object.Destroy (goItem);
 
-				UITexture sp = NGUITools.AddChild<UITexture> (spriteItemBg.gameObject);
-				sp.width = Mathf.CeilToInt(0.9f * spriteItemBg.width);
-				sp.height = Mathf.CeilToInt(0.9f * spriteItemBg.height);
-				sp.depth = spriteItemBg.depth + 1;
-				sp.mainTexture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", headId));
+				UITexture texture = NGUITools.AddChild<UITexture> (spriteItemBg.gameObject);
+				texture.width = Mathf.CeilToInt(0.9f * spriteItemBg.width);
+				texture.height = Mathf.CeilToInt(0.9f * spriteItemBg.height);
+				texture.depth = spriteItemBg.depth + 1;
+				texture.mainTexture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", headId));
 
-				this.goItem = sp.gameObject;
+				this.goItem = texture.gameObject;
 				this.isHead = true;
 				this.headId = headId;
 			}
@@ -151,14 +151,14 @@ namespace Shop
 
 				var atlas = Resources.Load<UIAtlas>("UI/icons/it_icons");
 				// The heart sprite fills 80% of the background.
-				var sp = NGUITools.AddChild<UISprite>(spriteItemBg.gameObject);
-				sp.atlas = atlas;
-				sp.spriteName = string.Format("{0}", "heart");
-				sp.width = Mathf.CeilToInt(0.8f * spriteItemBg.width);
-				sp.height = Mathf.CeilToInt(0.8f * spriteItemBg.height);
-				sp.depth = spriteItemBg.depth + 1;
+				var icon = NGUITools.AddChild<UISprite>(spriteItemBg.gameObject);
+				icon.atlas = atlas;
+				icon.spriteName = string.Format("{0}", "heart");
+				icon.width = Mathf.CeilToInt(0.8f * spriteItemBg.width);
+				icon.height = Mathf.CeilToInt(0.8f * spriteItemBg.height);
+				icon.depth = spriteItemBg.depth + 1;
 
-				this.goItem = sp.gameObject;
+				this.goItem = icon.gameObject;
 				this.isHeart = true;            
 			}
 		}

@@ -72,12 +72,12 @@ namespace Shop
 
 			// Child panels are raised by the root depth so they draw above whatever the shop was
 			// added on top of.
-			var components = rootPanel.GetComponentsInChildren<UIPanel>();
-			foreach (var n in components)
+			var panels = rootPanel.GetComponentsInChildren<UIPanel>();
+			foreach (var panel in panels)
 			{
-				if (n != rootPanel)
+				if (panel != rootPanel)
 				{
-					n.depth += rootPanel.depth;
+					panel.depth += rootPanel.depth;
 				}
 			}
 		}
@@ -110,16 +110,16 @@ namespace Shop
 			}
 			else if (dataItems == null) {
 				ItemListData.GetItemList((ItemListData[] items)=>{
-					List<ItemListData>	temp = new List<ItemListData>(items);
+					List<ItemListData>	buyable = new List<ItemListData>(items);
 					// Walks backwards so RemoveAt does not shift the entries still to be checked.
 					// Items with buyValue 0 are not listed.
-					for (int index=temp.Count-1; index>=0; index--) {
-						if (temp[index].buyValue == 0) {
-							temp.RemoveAt(index);
+					for (int index=buyable.Count-1; index>=0; index--) {
+						if (buyable[index].buyValue == 0) {
+							buyable.RemoveAt(index);
 						}
 					}
 
-					dataItems = temp.ToArray();
+					dataItems = buyable.ToArray();
 					// isTutorial has to be set before this callback runs, or the tutorial order is
 					// not used.
 					if (isTutorial) {
@@ -132,49 +132,49 @@ namespace Shop
 				});
 			}
 			else if (dataHeads == null) {
-				GameData.GetUnlockedHeadSlot((EQ_HEAD[] collect)=>{
-					EqHeadData.GetData((EqHeadData[] obj)=>{
-						List<EqHeadData>	tempList = new List<EqHeadData>(obj);
+				GameData.GetUnlockedHeadSlot((EQ_HEAD[] unlocked)=>{
+					EqHeadData.GetData((EqHeadData[] allHeads)=>{
+						List<EqHeadData>	lockedHeads = new List<EqHeadData>(allHeads);
 						// Drops heads the player has already unlocked. After a purchase, ClearData
 						// forces this list to be rebuilt, so the bought head disappears.
-						for (int i=tempList.Count-1; i>=0; i--) {
-							if (Array.Exists(collect, (EQ_HEAD temp)=>{ return tempList[i].id == temp; })) {
-								tempList.RemoveAt(i);
+						for (int i=lockedHeads.Count-1; i>=0; i--) {
+							if (Array.Exists(unlocked, (EQ_HEAD unlockedId)=>{ return lockedHeads[i].id == unlockedId; })) {
+								lockedHeads.RemoveAt(i);
 							}
 						}
-						dataHeads = tempList.ToArray();
+						dataHeads = lockedHeads.ToArray();
 						Array.Sort(dataHeads, new SortHeadData());
 						LoadData(callback);
 					});
 				});
 			}
 			else if (dataCloths == null) {
-				GameData.GetUnlockedClothSlot((EQ_CLOTH[] collect)=>{
-					EqClothData.GetData((EqClothData[] obj)=>{
-						List<EqClothData>	tempList = new List<EqClothData>(obj);
+				GameData.GetUnlockedClothSlot((EQ_CLOTH[] unlocked)=>{
+					EqClothData.GetData((EqClothData[] allCloths)=>{
+						List<EqClothData>	lockedCloths = new List<EqClothData>(allCloths);
 						// Drops cloths the player has already unlocked.
-						for (int i=tempList.Count-1; i>=0; i--) {
-							if (Array.Exists(collect, (EQ_CLOTH temp)=>{ return tempList[i].id == temp; })) {
-								tempList.RemoveAt(i);
+						for (int i=lockedCloths.Count-1; i>=0; i--) {
+							if (Array.Exists(unlocked, (EQ_CLOTH unlockedId)=>{ return lockedCloths[i].id == unlockedId; })) {
+								lockedCloths.RemoveAt(i);
 							}
 						}
-						dataCloths = tempList.ToArray();
+						dataCloths = lockedCloths.ToArray();
 						LoadData(callback);
 					});
 				});
 			}
 			else if (dataStore == null)
 			{
-				LocalData.StoreData.GetData((LocalData.StoreData[] obj) => 
+				LocalData.StoreData.GetData((LocalData.StoreData[] stores) => 
 				{
-					dataStore = obj;
+					dataStore = stores;
 					LoadData(callback);
 				});
 			}
 			else {
-				Vector3 tempPos = scrollPanel.transform.localPosition;
-				tempPos.x = 0;
-				scrollPanel.transform.localPosition = tempPos;
+				Vector3 position = scrollPanel.transform.localPosition;
+				position.x = 0;
+				scrollPanel.transform.localPosition = position;
 
 				var range = scrollPanel.clipRange;
 				range.x = 0;
@@ -222,7 +222,7 @@ namespace Shop
 				item.SetHeart(true);
 				item.itemName = GameData.GetTranslate("Heart");
 				item.desc = GameData.GetTranslate("Heart description");
-				item.cost = 1000;
+				item.cost = Constant.Heart.HEART_COST;
 				item.SetButtonResponse(ButtonHeart);
 			}
 
@@ -301,10 +301,10 @@ namespace Shop
 
 		private void DisplayTutorial()
 		{
-			string[] stringArray = null;
+			string[] texts = null;
 			switch (GameData.GetLanguage()) {
 				case Constant.Language.CNS:
-					stringArray = new string[]
+					texts = new string[]
 					{
 						"选择想购买的物品",
 						"输入购物数量",
@@ -314,7 +314,7 @@ namespace Shop
 					};
 					break;
 				case Constant.Language.CN:
-					stringArray = new string[]
+					texts = new string[]
 					{
 						"選擇想購買的物品",
 						"輸入購物數量",
@@ -324,7 +324,7 @@ namespace Shop
 					};
 					break;
 				default:
-					stringArray = new string[]
+					texts = new string[]
 					{
 						"Tap on what you want to buy.",
 						"Select quantity.",
@@ -335,10 +335,10 @@ namespace Shop
 					break;
 			}
 
-			ShopItemShortUi[] tempUis = grid.GetComponentsInChildren<ShopItemShortUi>(true);
+			ShopItemShortUi[] itemUis = grid.GetComponentsInChildren<ShopItemShortUi>(true);
 			// The tutorial points at the IT001 cell. SortItemDataTutorial places that item first
 			// in the list.
-			ShopItemShortUi itemUi = Array.Find(tempUis, (ShopItemShortUi temp)=>{ return temp.itemId == Constant.ITEMID.IT001; });
+			ShopItemShortUi itemUi = Array.Find(itemUis, (ShopItemShortUi ui)=>{ return ui.itemId == Constant.ITEMID.IT001; });
 			UIButtonMessage itemButton = itemUi.GetComponentInChildren<UIButtonMessage>();
 
 			int index = 0;
@@ -348,36 +348,36 @@ namespace Shop
 			functionCall = new System.Action[] 
 			{
 				() => {
-					// In each tutorial step, stringArray[index++] is evaluated before
+					// In each tutorial step, texts[index++] is evaluated before
 					// functionCall[index], so step n shows text n and hands step n+1 to the arrow.
 					// For example, the first call reads text 0 and chains to functionCall[1]. The
 					// last step has no text and only closes the shop.
-					TutorialArrow.Create(this.gameObject, itemButton.transform.position, 0.7f, stringArray[index++], functionCall[index]);
+					TutorialArrow.Create(this.gameObject, itemButton.transform.position, 0.7f, texts[index++], functionCall[index]);
 				},
 				() => {
 					ButtonItem(itemUi);
 
 					ShopQuantityPopup dialog = FindObjectOfType<ShopQuantityPopup>();
-					Transform tempTransform = Array.Find<Transform>(dialog.GetComponentsInChildren<Transform>(true), (Transform temp)=>{ return temp.name == "btn_no_add"; });
-					TutorialArrow.Create(dialog.gameObject, tempTransform.position, 0.6f, stringArray[index++], TutorialArrow.Direction.RIGHT, functionCall[index]);
+					Transform button = Array.Find<Transform>(dialog.GetComponentsInChildren<Transform>(true), (Transform child)=>{ return child.name == "btn_no_add"; });
+					TutorialArrow.Create(dialog.gameObject, button.position, 0.6f, texts[index++], TutorialArrow.Direction.RIGHT, functionCall[index]);
 				},
 				() => {
 					ShopQuantityPopup dialog = FindObjectOfType<ShopQuantityPopup>();
-					Transform tempTransform = Array.Find<Transform>(dialog.GetComponentsInChildren<Transform>(true), (Transform temp)=>{ return temp.name == "btn_ok"; });
-					TutorialArrow.Create(dialog.gameObject, tempTransform.position, 0.7f, stringArray[index++], TutorialArrow.Direction.LEFT, functionCall[index]);
+					Transform button = Array.Find<Transform>(dialog.GetComponentsInChildren<Transform>(true), (Transform child)=>{ return child.name == "btn_ok"; });
+					TutorialArrow.Create(dialog.gameObject, button.position, 0.7f, texts[index++], TutorialArrow.Direction.LEFT, functionCall[index]);
 				},
 				() => {
 					ShopQuantityPopup dialog = FindObjectOfType<ShopQuantityPopup>();
 					dialog.ButtonSuccss(null);
 
-					ConfirmPopup tempDialog = FindObjectOfType<ConfirmPopup>();
-					Transform tempTransform = Array.Find<Transform>(tempDialog.GetComponentsInChildren<Transform>(true), (Transform temp)=>{ return temp.name == "btn_ok"; });
-					TutorialArrow.Create(tempDialog.gameObject, tempTransform.position, 0.7f, stringArray[index++], TutorialArrow.Direction.LEFT, functionCall[index]);
+					ConfirmPopup confirmDialog = FindObjectOfType<ConfirmPopup>();
+					Transform button = Array.Find<Transform>(confirmDialog.GetComponentsInChildren<Transform>(true), (Transform child)=>{ return child.name == "btn_ok"; });
+					TutorialArrow.Create(confirmDialog.gameObject, button.position, 0.7f, texts[index++], TutorialArrow.Direction.LEFT, functionCall[index]);
 				},
 				() => {
 					ConfirmPopup dialog = FindObjectOfType<ConfirmPopup>();
 					dialog.ButtonSuccss(null);
-					TutorialArrow.Create(this.gameObject, btnClose.transform.position + new Vector3(0.1f, 0.1f, 00), 0.7f, stringArray[index++], functionCall[index]);
+					TutorialArrow.Create(this.gameObject, btnClose.transform.position + new Vector3(0.1f, 0.1f, 0), 0.7f, texts[index++], functionCall[index]);
 				},
 				() => {
 					this.ButtonBack();

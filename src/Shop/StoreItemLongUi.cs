@@ -30,7 +30,7 @@ namespace Shop {
 				// list arrives.
 				ItemListData.GetItemList( items =>
 				                         {
-					var item = System.Array.Find(items, temp => temp.itemId == Constant.ITEMID.IT103);
+					var item = System.Array.Find(items, entry => entry.itemId == Constant.ITEMID.IT103);
 					itemName = item.name;
 					desc = item.function;
 				});

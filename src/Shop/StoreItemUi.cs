@@ -47,28 +47,28 @@ namespace Shop {
 		{
 			this.data = data;
 			if(goItem != null) Destroy(goItem);
-			var tempAtlas = Resources.Load<UIAtlas>("UI/Store/Store");
-			var tempSp = NGUITools.AddChild<UISprite>(spriteItemBg.gameObject);
-			tempSp.atlas = tempAtlas;
+			var atlas = Resources.Load<UIAtlas>("UI/Store/Store");
+			var icon = NGUITools.AddChild<UISprite>(spriteItemBg.gameObject);
+			icon.atlas = atlas;
 			switch(data.idIndex)
 			{
 			case 8:
-				tempSp.spriteName = "it_starter_pack";
+				icon.spriteName = "it_starter_pack";
 				break;
 			case 9:
-				tempSp.spriteName = "it_escape_card";
+				icon.spriteName = "it_escape_card";
 				break;
 			default:
-				tempSp.spriteName = "coin_1";
+				icon.spriteName = "coin_1";
 				break;
 			}
 			// Icon takes 80% of the background, rounded up: a 101-wide background gives an 81-wide
 			// icon.
-			tempSp.width = Mathf.CeilToInt(spriteItemBg.width * 0.8f);
-			tempSp.height = Mathf.CeilToInt(spriteItemBg.height * 0.8f);
+			icon.width = Mathf.CeilToInt(spriteItemBg.width * 0.8f);
+			icon.height = Mathf.CeilToInt(spriteItemBg.height * 0.8f);
 			// One depth above the background so the icon draws on top of it.
-			tempSp.depth = spriteItemBg.depth + 1;
-			goItem = tempSp.gameObject;
+			icon.depth = spriteItemBg.depth + 1;
+			goItem = icon.gameObject;
 			cost = data.price;
 			// Only coin packs replace the name with the amount, for example 12500 becomes
 			// "12,500".

@@ -61,8 +61,8 @@ namespace Shop {
 				LoadData(callback);
 			});
 			else if (dataStore == null)
-				LocalData.StoreData.GetData(obj => {
-				dataStore = obj;
+				LocalData.StoreData.GetData(stores => {
+				dataStore = stores;
 				LoadData(callback);
 			});
 			else 
@@ -96,7 +96,7 @@ namespace Shop {
 			for(; i < dataStore.Length; i++)
 			{
 				var data = dataStore[i];
-				UnityEngine.GameObject goTemp = null;
+				UnityEngine.GameObject prefab = null;
 				switch(data.idIndex)
 				{
 				// Entries 8 and 9 get no row in this list and take no number.
@@ -104,24 +104,24 @@ namespace Shop {
 				case 9:
 					continue;
 				default:
-					goTemp = UnityEngine.Resources.Load<UnityEngine.GameObject>("prefabs/Shop/item_base_coins");
+					prefab = UnityEngine.Resources.Load<UnityEngine.GameObject>("prefabs/Shop/item_base_coins");
 					break;
 				}
-				var ui = NGUITools.AddChild(grid.gameObject, goTemp).GetComponent<StoreItemUi>();
+				var ui = NGUITools.AddChild(grid.gameObject, prefab).GetComponent<StoreItemUi>();
 				ui.name = string.Format("{0:000}", index++);
 				ui.SetStoreData(data);
 				ui.SetButtonResponse(ButtonItem);
 			}
 
-			var colider = grid.GetComponent<UnityEngine.BoxCollider>();
-			UnityEngine.Vector3 colliderSize = colider.size;
-			UnityEngine.Vector3 colliderCenter = colider.center;
+			var gridCollider = grid.GetComponent<UnityEngine.BoxCollider>();
+			UnityEngine.Vector3 colliderSize = gridCollider.size;
+			UnityEngine.Vector3 colliderCenter = gridCollider.center;
 			// Collider width counts every entry, skipped ones included, times the cell width, and
 			// its centre sits at half that width.
 			colliderSize.x = grid.cellWidth*dataStore.Length;
 			colliderCenter.x = colliderSize.x/2;
-			colider.size = colliderSize;
-			colider.center = colliderCenter;
+			gridCollider.size = colliderSize;
+			gridCollider.center = colliderCenter;
 			
 			grid.Reposition();
 			grid.GetComponent<UIAnchor>().enabled = true;
@@ -255,8 +255,8 @@ namespace Shop {
 		private void UserCancelledRequest()
 		{
 
-			PractiscMorePopup.Create(rootPanel.gameObject, GameData.GetTranslate("User cancelled the request."), temp => {
-					Destroy(temp.gameObject);
+			PractiscMorePopup.Create(rootPanel.gameObject, GameData.GetTranslate("User cancelled the request."), dialog => {
+					Destroy(dialog.gameObject);
 			});
 		}
 		private void paiderror()
@@ -269,8 +269,8 @@ namespace Shop {
 		
 		private void UnknownError()
 		{
-			PractiscMorePopup.Create(rootPanel.gameObject, GameData.GetTranslate("Purchase error.  Please Try again Later"), temp => {
-					Destroy(temp.gameObject);
+			PractiscMorePopup.Create(rootPanel.gameObject, GameData.GetTranslate("Purchase error.  Please Try again Later"), dialog => {
+					Destroy(dialog.gameObject);
 			});
 		}
 
@@ -288,11 +288,11 @@ namespace Shop {
 		public static StoreUiHandler Create(UnityEngine.GameObject parent, System.Action<StoreUiHandler> callback)
 		{
 			if(staticStore == null){
-				var returnObj = UnityEngine.Resources.Load<UnityEngine.GameObject>("Shop/StorePanel");
-				var tempObj = NGUITools.AddChild(parent, returnObj);
-				var tempStore = tempObj.GetComponent<StoreUiHandler>();
-				tempStore.destroyCallback += callback;
-				staticStore = tempStore;
+				var prefab = UnityEngine.Resources.Load<UnityEngine.GameObject>("Shop/StorePanel");
+				var storeObject = NGUITools.AddChild(parent, prefab);
+				var store = storeObject.GetComponent<StoreUiHandler>();
+				store.destroyCallback += callback;
+				staticStore = store;
 			}
 			return staticStore;
 		}
