@@ -43,47 +43,47 @@ public class EditorSelection : MonoBehaviour {
 			if(hit.collider.gameObject.tag.Equals("Grid")){
 				MazeGrid mg=hit.transform.parent.gameObject.GetComponent<MazeGrid>();
 				MazeObstacle ob=mobj.GetComponent<MazeObstacle>();
-				BoxCollider[] boxs=ob.gameObject.GetComponentsInChildren<BoxCollider>();
-				for(int i=0;i<boxs.Length;i++){
+				BoxCollider[] boxes=ob.gameObject.GetComponentsInChildren<BoxCollider>();
+				for(int i=0;i<boxes.Length;i++){
 					// Layer 2 is Unity's built-in Ignore Raycast layer, so the dragged obstacle's
 					// own colliders cannot block the ray to the grid below.
-					boxs[i].gameObject.layer=2;
+					boxes[i].gameObject.layer=2;
 				}
 				// Hit position relative to the cell centre. Its sign and the comparison of z with
 				// x choose the side, e.g. (0.1, 0, 0.4) gives UPPER.
-				Vector3 s=hit.point - mg.gameObject.transform.position;
-				WALLDIRECTION WALLDIRECTION=WALLDIRECTION.NONE;
+				Vector3 offset=hit.point - mg.gameObject.transform.position;
+				WALLDIRECTION direction=WALLDIRECTION.NONE;
 				if(ob.size==MazeObstacle.TRAPSIZE.LARGE){
 					if(ob.hasdirection){
 						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONWALL){
 							// ONWALL traps pick a side only where a wall exists. If the matching
 							// side has no wall the direction stays NONE and nothing is set.
-							if (s.z > s.x && s.z >= 0f && mg.hasWall(WALLDIRECTION.UPPER)) {
-								WALLDIRECTION=WALLDIRECTION.UPPER;
-							} else if (s.z > s.x && s.z <= 0f && mg.hasWall(WALLDIRECTION.LEFT)) {
-								WALLDIRECTION=WALLDIRECTION.LEFT;
-							} else if (s.z < s.x && s.x >= 0f && mg.hasWall(WALLDIRECTION.RIGHT)) {
-								WALLDIRECTION=WALLDIRECTION.RIGHT;
-							} else if(s.z < s.x && s.x <= 0f && mg.hasWall(WALLDIRECTION.LOWER)){
-								WALLDIRECTION=WALLDIRECTION.LOWER;
+							if (offset.z > offset.x && offset.z >= 0f && mg.hasWall(WALLDIRECTION.UPPER)) {
+								direction=WALLDIRECTION.UPPER;
+							} else if (offset.z > offset.x && offset.z <= 0f && mg.hasWall(WALLDIRECTION.LEFT)) {
+								direction=WALLDIRECTION.LEFT;
+							} else if (offset.z < offset.x && offset.x >= 0f && mg.hasWall(WALLDIRECTION.RIGHT)) {
+								direction=WALLDIRECTION.RIGHT;
+							} else if(offset.z < offset.x && offset.x <= 0f && mg.hasWall(WALLDIRECTION.LOWER)){
+								direction=WALLDIRECTION.LOWER;
 							}
 						}else if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONPATH){
 
 							// ONPATH traps are the reverse of ONWALL: they only take a side that
 							// has no wall.
-							if (s.z > s.x && s.z >= 0f && !mg.hasWall(WALLDIRECTION.UPPER)) {
-								WALLDIRECTION=WALLDIRECTION.UPPER;
-							} else if (s.z > s.x && s.z <= 0f && !mg.hasWall(WALLDIRECTION.LEFT)) {
-								WALLDIRECTION=WALLDIRECTION.LEFT;
-							} else if (s.z < s.x && s.x >= 0f&& !mg.hasWall(WALLDIRECTION.RIGHT)) {
-								WALLDIRECTION=WALLDIRECTION.RIGHT;
-							} else if(s.z < s.x && s.x <= 0f && !mg.hasWall(WALLDIRECTION.LOWER)){
-								WALLDIRECTION=WALLDIRECTION.LOWER;
+							if (offset.z > offset.x && offset.z >= 0f && !mg.hasWall(WALLDIRECTION.UPPER)) {
+								direction=WALLDIRECTION.UPPER;
+							} else if (offset.z > offset.x && offset.z <= 0f && !mg.hasWall(WALLDIRECTION.LEFT)) {
+								direction=WALLDIRECTION.LEFT;
+							} else if (offset.z < offset.x && offset.x >= 0f&& !mg.hasWall(WALLDIRECTION.RIGHT)) {
+								direction=WALLDIRECTION.RIGHT;
+							} else if(offset.z < offset.x && offset.x <= 0f && !mg.hasWall(WALLDIRECTION.LOWER)){
+								direction=WALLDIRECTION.LOWER;
 							}
 						}
-						if(WALLDIRECTION!=WALLDIRECTION.NONE){
-							ob.setDirection(WALLDIRECTION);
-							mg.SetTrap(ob,WALLDIRECTION,(int)WALLDIRECTION);
+						if(direction!=WALLDIRECTION.NONE){
+							ob.setDirection(direction);
+							mg.SetTrap(ob,direction,(int)direction);
 						}
 					}else{
 						mg.SetTrap(ob,WALLDIRECTION.NONE,0);
@@ -92,27 +92,27 @@ public class EditorSelection : MonoBehaviour {
 					return true;
 				}else if(ob.size==MazeObstacle.TRAPSIZE.SMALL){
 					// Quadrant slot: 0 upper-left, 1 upper-right, 2 lower-left, 3 lower-right. On
-					// an axis the later test wins, so s = (0, 0, 0) gives 3.
-					int ipos=0;
-					if(s.x<=0&& s.z>=0f){
-						ipos=0;
+					// an axis the later test wins, so offset = (0, 0, 0) gives 3.
+					int slot=0;
+					if(offset.x<=0&& offset.z>=0f){
+						slot=0;
 					}
-					if(s.x>=0&& s.z>=0f){
-						ipos=1;
+					if(offset.x>=0&& offset.z>=0f){
+						slot=1;
 					}
-					if(s.x<=0&& s.z<=0f){
-						ipos=2;
+					if(offset.x<=0&& offset.z<=0f){
+						slot=2;
 					}
-					if(s.x>=0&& s.z<=0f){
-						ipos=3;
+					if(offset.x>=0&& offset.z<=0f){
+						slot=3;
 					}
 					// The slot index is cast straight to WALLDIRECTION to query occupancy, so both
 					// enums share the numbering 0..3.
-					if(!mg.hasTrap((WALLDIRECTION)ipos)){
+					if(!mg.hasTrap((WALLDIRECTION)slot)){
 
-						WALLDIRECTION dir = ob.FindAllowDirection(mg,(TRAPPOSTION)ipos);
+						WALLDIRECTION dir = ob.FindAllowDirection(mg,(TRAPPOSTION)slot);
 
-						mg.SetTrap(ob,dir,ipos);
+						mg.SetTrap(ob,dir,slot);
 					}
 					return true;
 				}
@@ -133,37 +133,37 @@ public class EditorSelection : MonoBehaviour {
 			if(hit.collider.gameObject.tag.Equals("Grid")){
 				MazeGrid mg=hit.transform.parent.gameObject.GetComponent<MazeGrid>();
 				MazeObstacle ob=mobj.GetComponent<MazeObstacle>();
-				Vector3 s=hit.point - mg.gameObject.transform.position;
-				WALLDIRECTION WALLDIRECTION=WALLDIRECTION.NONE;
+				Vector3 offset=hit.point - mg.gameObject.transform.position;
+				WALLDIRECTION direction=WALLDIRECTION.NONE;
 				if(ob.size==MazeObstacle.TRAPSIZE.LARGE){
 					if(ob.hasdirection){
-						if (s.z > s.x && s.z >= 0f) {
-							WALLDIRECTION=WALLDIRECTION.UPPER;
-						} else if (s.z > s.x && s.z <= 0f) {
-							WALLDIRECTION=WALLDIRECTION.LEFT;
-						} else if (s.z < s.x && s.x >= 0f) {
-							WALLDIRECTION=WALLDIRECTION.RIGHT;
-						} else if(s.z < s.x && s.x <= 0f){
-							WALLDIRECTION=WALLDIRECTION.LOWER;
+						if (offset.z > offset.x && offset.z >= 0f) {
+							direction=WALLDIRECTION.UPPER;
+						} else if (offset.z > offset.x && offset.z <= 0f) {
+							direction=WALLDIRECTION.LEFT;
+						} else if (offset.z < offset.x && offset.x >= 0f) {
+							direction=WALLDIRECTION.RIGHT;
+						} else if(offset.z < offset.x && offset.x <= 0f){
+							direction=WALLDIRECTION.LOWER;
 						}
-						ob.setDirection(WALLDIRECTION);
+						ob.setDirection(direction);
 						// Preview assignment, with the final argument false. The real SetTrap
 						// happens at the end only when every check passes.
-						mg.SetTrap(ob,WALLDIRECTION,(int)WALLDIRECTION,false);
+						mg.SetTrap(ob,direction,(int)direction,false);
 
 						// Link2Grid obstacles are rejected when the neighbour across that side
 						// already holds a trap facing back.
 						if(ob.Link2Grid){//check grid's limit
-							MazeGrid otherg= mg.GetNeighbourGrid(WALLDIRECTION);
-							if(otherg  && otherg.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION)))
+							MazeGrid neighbour= mg.GetNeighbourGrid(direction);
+							if(neighbour  && neighbour.hasTrap(MazeWall.GetOppositeDirection(direction)))
 							   return 1;
 						}
 
-						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONWALL && !mg.hasWall(WALLDIRECTION)){
+						if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONWALL && !mg.hasWall(direction)){
 							return 1;
-						}else if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONPATH && mg.hasWall(WALLDIRECTION)){
+						}else if(ob.dirtype==MazeObstacle.TRAPDIRTYPE.ONPATH && mg.hasWall(direction)){
 							return 1;
-						}else if(WALLDIRECTION==WALLDIRECTION.NONE){
+						}else if(direction==WALLDIRECTION.NONE){
 							return 1;
 						}
 					}else{
@@ -172,11 +172,11 @@ public class EditorSelection : MonoBehaviour {
 					// A door child must lie in the area reachable from the start grid toward its
 					// twin's cell, or the cell beyond the twin when the twin has a direction.
 					if(ob.type==MazeObstacle.TRAPTYPE.DOORCHILD){
-						MazeGrid exone=ob.twinstrap.trapgrid;
+						MazeGrid blockGrid=ob.twinstrap.trapgrid;
 						if(ob.twinstrap.direction!=WALLDIRECTION.NONE){
-							exone=ob.twinstrap.trapgrid.GetNeighbourGrid(ob.twinstrap.direction);
+							blockGrid=ob.twinstrap.trapgrid.GetNeighbourGrid(ob.twinstrap.direction);
 						}
-						List<Path_node> list = MazeAutoGenLogic.FindArea(MazeGenerator.instance.startgrid,exone);
+						List<Path_node> list = MazeAutoGenLogic.FindArea(MazeGenerator.instance.startgrid,blockGrid);
 						int found=0;
 						for(int i=0;i<list.Count;i++){
 							if((MazeGrid)list[i]==mg){
@@ -196,33 +196,33 @@ public class EditorSelection : MonoBehaviour {
 
 					}
 					if(create){
-						mg.SetTrap(ob,WALLDIRECTION,(int)WALLDIRECTION);
+						mg.SetTrap(ob,direction,(int)direction);
 					}
 					return 0;
 				}else if(ob.size==MazeObstacle.TRAPSIZE.SMALL){
-					int ipos=0;
-					if(s.x<=0&& s.z>=0f){
-						ipos=0;
+					int slot=0;
+					if(offset.x<=0&& offset.z>=0f){
+						slot=0;
 					}
-					if(s.x>=0&& s.z>=0f){
-						ipos=1;
+					if(offset.x>=0&& offset.z>=0f){
+						slot=1;
 					}
-					if(s.x<=0&& s.z<=0f){
-						ipos=2;
+					if(offset.x<=0&& offset.z<=0f){
+						slot=2;
 					}
-					if(s.x>=0&& s.z<=0f){
-						ipos=3;
+					if(offset.x>=0&& offset.z<=0f){
+						slot=3;
 					}
 					// Small traps are previewed through SetVirtualTrap before the rules run.
-					WALLDIRECTION = ob.FindAllowDirection(mg,(TRAPPOSTION)ipos);
-					mg.SetVirtualTrap(ob,WALLDIRECTION,ipos);
+					direction = ob.FindAllowDirection(mg,(TRAPPOSTION)slot);
+					mg.SetVirtualTrap(ob,direction,slot);
 
 
 					//check grid's limit
 					if(ob.Link2Grid){
 
-						MazeGrid otherg= mg.GetNeighbourGrid(WALLDIRECTION);
-						if(otherg  && otherg.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION)))
+						MazeGrid neighbour= mg.GetNeighbourGrid(direction);
+						if(neighbour  && neighbour.hasTrap(MazeWall.GetOppositeDirection(direction)))
 							return 1;
 					}
 
@@ -245,12 +245,12 @@ public class EditorSelection : MonoBehaviour {
 
 
 					//check position
-					if(ob.hasdirection && WALLDIRECTION==WALLDIRECTION.NONE){
+					if(ob.hasdirection && direction==WALLDIRECTION.NONE){
 						return 1;
 					}
 
 					//check the lock
-					if(mg.mazetrap[ipos]!=null && mg.mazetrap[ipos]!=ob){
+					if(mg.mazetrap[slot]!=null && mg.mazetrap[slot]!=ob){
 						return 1;
 					}
 
@@ -279,7 +279,7 @@ public class EditorSelection : MonoBehaviour {
 					}
 
 					if(create){
-						mg.SetTrap(ob,WALLDIRECTION,ipos);
+						mg.SetTrap(ob,direction,slot);
 					}
 					return 0;
 				}
@@ -288,8 +288,8 @@ public class EditorSelection : MonoBehaviour {
 		return 2;
 	}
 	
-	public void ShowPreSelectionWall(bool yesno){
-		shadowwall.gameObject.renderer.enabled=yesno;
+	public void ShowPreSelectionWall(bool visible){
+		shadowwall.gameObject.renderer.enabled=visible;
 	}
 		
 	/// <summary>
@@ -307,25 +307,25 @@ public class EditorSelection : MonoBehaviour {
 				Vector3 v=hit.collider.gameObject.transform.position;
 				v.y+=0.001f;
 				MazeGrid mg=hit.transform.parent.gameObject.GetComponent<MazeGrid>();
-				Vector3 s=hit.point - mg.gameObject.transform.position;
+				Vector3 offset=hit.point - mg.gameObject.transform.position;
 				shadowwall.parent=mg;
-				WALLDIRECTION WALLDIRECTION=WALLDIRECTION.NONE;
-				if (s.z > s.x && s.z >= 0f) {
-					WALLDIRECTION=WALLDIRECTION.UPPER;
-				} else if (s.z > s.x && s.z <= 0f) {
-					WALLDIRECTION=WALLDIRECTION.LEFT;
-				} else if (s.z < s.x && s.x >= 0f) {
-					WALLDIRECTION=WALLDIRECTION.RIGHT;
-				} else if(s.z < s.x && s.x <= 0f){
-					WALLDIRECTION=WALLDIRECTION.LOWER;
+				WALLDIRECTION direction=WALLDIRECTION.NONE;
+				if (offset.z > offset.x && offset.z >= 0f) {
+					direction=WALLDIRECTION.UPPER;
+				} else if (offset.z > offset.x && offset.z <= 0f) {
+					direction=WALLDIRECTION.LEFT;
+				} else if (offset.z < offset.x && offset.x >= 0f) {
+					direction=WALLDIRECTION.RIGHT;
+				} else if(offset.z < offset.x && offset.x <= 0f){
+					direction=WALLDIRECTION.LOWER;
 				}
-				shadowwall.ChangeDirection(WALLDIRECTION);
+				shadowwall.ChangeDirection(direction);
 				
 				// ChangeDirection is expected to set a cell-local position, and this line offsets
 				// it to the cell's world position.
 				shadowwall.gameObject.transform.position+=mg.gameObject.transform.position;
 				if(create){
-					mg.CreateWall(WALLDIRECTION);
+					mg.CreateWall(direction);
 					mg.LinkSameWall();
 				}
 			}
