@@ -31,34 +31,34 @@ public class MazeEditorUIScorller_Maze : MonoBehaviour {
 	/// Rebuilds the maze icons for one zone; MAZEZONE.MAX means every zone. Icons are laid out 150
 	/// units apart on x.
 	/// </summary>
-	public void loadMazeInfo(MAZEZONE mz_){
-		UIScrollView sv= MazeScorllview.GetComponentInChildren<UIScrollView>();
-		Transform[] ch=scrollroot.GetComponentsInChildren<Transform>();
-		for (int i=0;i<ch.Length;i++) {
-			if(ch[i].gameObject != scrollroot){
+	public void loadMazeInfo(MAZEZONE zone){
+		UIScrollView scrollView= MazeScorllview.GetComponentInChildren<UIScrollView>();
+		Transform[] children=scrollroot.GetComponentsInChildren<Transform>();
+		for (int i=0;i<children.Length;i++) {
+			if(children[i].gameObject != scrollroot){
 				// Existing icons are cleared first so that repeated calls do not stack duplicates.
-				DestroyObject(ch[i].gameObject);
+				DestroyObject(children[i].gameObject);
 			}
 		}
 		GameObject icon=(GameObject)Resources.Load("prefabs/Maze/ScrollItem");
 
-		int ch2=0;
+		int placed=0;
 		for (int i=0;i<mazeinfolist.Count;i++) {
-			MazeInfo mi = mazeinfolist[i] as MazeInfo;
-			if(mz_==mi.zone ||mz_==MAZEZONE.MAX){
-				GameObject pvt_obj = NGUITools.AddChild(scrollroot, icon);
-				UIDragScrollView dv = pvt_obj.GetComponent<UIDragScrollView>();
-				dv.scrollView=sv;
-				pvt_obj.transform.localPosition=new Vector3(150*ch2, 0, 0);
-				MazePackIcon ob= pvt_obj.GetComponent<MazePackIcon>();
-				ob.title.text=mi.mazename;
-				if(mi.locked){
-					ob.locked.enabled=true;
+			MazeInfo info = mazeinfolist[i];
+			if(zone==info.zone ||zone==MAZEZONE.MAX){
+				GameObject item = NGUITools.AddChild(scrollroot, icon);
+				UIDragScrollView dragScroll = item.GetComponent<UIDragScrollView>();
+				dragScroll.scrollView=scrollView;
+				item.transform.localPosition=new Vector3(150*placed, 0, 0);
+				MazePackIcon packIcon= item.GetComponent<MazePackIcon>();
+				packIcon.title.text=info.mazename;
+				if(info.locked){
+					packIcon.locked.enabled=true;
 				}else{
-					ob.locked.enabled=false;
+					packIcon.locked.enabled=false;
 				}
-				ob.mp=mi;
-				ch2++;
+				packIcon.mp=info;
+				placed++;
 			}
 		}
 		Resources.UnloadUnusedAssets();
@@ -67,15 +67,15 @@ public class MazeEditorUIScorller_Maze : MonoBehaviour {
 		List<string> list=new List<string>();
 		list.Add("Theme1");
 		list.Add("Theme2");
-		UIScrollView sv= TypeScorllview.GetComponentInChildren<UIScrollView>();
+		UIScrollView scrollView= TypeScorllview.GetComponentInChildren<UIScrollView>();
 		
 		for (int i=0;i<list.Count;i++) {
 			GameObject icon=(GameObject)Resources.Load("prefabs/Maze/"+list[i]);
-			GameObject pvt_obj = NGUITools.AddChild(Typeroot, icon);
-			UIDragScrollView dv = pvt_obj.GetComponent<UIDragScrollView>();
-			dv.scrollView=sv;
+			GameObject item = NGUITools.AddChild(Typeroot, icon);
+			UIDragScrollView dragScroll = item.GetComponent<UIDragScrollView>();
+			dragScroll.scrollView=scrollView;
 			// Theme icons are centred around 0, e.g. two themes sit at -150 and 0.
-			pvt_obj.transform.localPosition=new Vector3((-150+150*i), 0, 0);
+			item.transform.localPosition=new Vector3((-150+150*i), 0, 0);
 			
 		}
 		Resources.UnloadUnusedAssets();
@@ -97,9 +97,9 @@ public class MazeEditorUIScorller_Maze : MonoBehaviour {
 		list.Add("12x6Glass");
 		
 		for (int i=0;i<list.Count;i++) {
-			GameObject icon=(GameObject)Resources.Load("prefabs/Maze/"+list[i]);
-			MazeInfo mi=icon.GetComponent<MazeInfo>() as MazeInfo;
-			mazeinfolist.Add(mi);
+			GameObject prefab=(GameObject)Resources.Load("prefabs/Maze/"+list[i]);
+			MazeInfo info=prefab.GetComponent<MazeInfo>();
+			mazeinfolist.Add(info);
 			
 		}
 		loadMazeInfo (MAZEZONE.MAX);

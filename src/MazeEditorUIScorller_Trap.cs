@@ -40,12 +40,12 @@ public class MazeEditorUIScorller_Trap : MonoBehaviour {
 	
 	public void Close(){
 		open=false;
-		Transform[] ch=scrollroot.GetComponentsInChildren<Transform>();
-		for (int i=0;i<ch.Length;i++) {
-			if(ch[i].gameObject != scrollroot){
-				DragObjBn dobn=ch[i].GetComponent<DragObjBn>();
-				if(dobn)DestroyObject(dobn.dragicon);
-				DestroyObject(ch[i].gameObject);
+		Transform[] children=scrollroot.GetComponentsInChildren<Transform>();
+		for (int i=0;i<children.Length;i++) {
+			if(children[i].gameObject != scrollroot){
+				DragObjBn dragBn=children[i].GetComponent<DragObjBn>();
+				if(dragBn)DestroyObject(dragBn.dragicon);
+				DestroyObject(children[i].gameObject);
 			}
 		}
 		TrapBn.SetActive(true);
@@ -55,43 +55,43 @@ public class MazeEditorUIScorller_Trap : MonoBehaviour {
 	public void loadTrap(int costmin,int costmax){
 		currentcostmin=costmin;
 		currentcostmax=costmax;
-		UIScrollView sv= TrapScorllview.GetComponentInChildren<UIScrollView>();
-		Transform[] ch=scrollroot.GetComponentsInChildren<Transform>();
-		for (int i=0;i<ch.Length;i++) {
-			if(ch[i].gameObject != scrollroot){
-				DragObjBn dobn=ch[i].GetComponent<DragObjBn>();
-				if(dobn)DestroyObject(dobn.dragicon);
-				DestroyObject(ch[i].gameObject);
+		UIScrollView scrollView= TrapScorllview.GetComponentInChildren<UIScrollView>();
+		Transform[] children=scrollroot.GetComponentsInChildren<Transform>();
+		for (int i=0;i<children.Length;i++) {
+			if(children[i].gameObject != scrollroot){
+				DragObjBn dragBn=children[i].GetComponent<DragObjBn>();
+				if(dragBn)DestroyObject(dragBn.dragicon);
+				DestroyObject(children[i].gameObject);
 			}
 		}
 		GameObject icon=(GameObject)Resources.Load("prefabs/EditorIcon/obatacleIItem");
 		
-		int ch2=0;
+		int placed=0;
 		for (int i=0;i<traplist.Count;i++) {
-			MazeObstacle mob=MazeObjResMgr.LoadMazeObstacle(traplist[i]);
-			if(mob==null)continue;
+			MazeObstacle obstacle=MazeObjResMgr.LoadMazeObstacle(traplist[i]);
+			if(obstacle==null)continue;
 			// With costmax at -1 the filter is off; otherwise both cost bounds are inclusive.
-			if(costmax==-1|| (mob.cost>=costmin && mob.cost<=costmax)){
-				GameObject pvt_obj = NGUITools.AddChild(scrollroot, icon);
-				UIDragScrollView dv = pvt_obj.GetComponent<UIDragScrollView>();
-				dv.scrollView=sv;
-				pvt_obj.transform.localPosition=new Vector3(0, 150*ch2, 0);
+			if(costmax==-1|| (obstacle.cost>=costmin && obstacle.cost<=costmax)){
+				GameObject item = NGUITools.AddChild(scrollroot, icon);
+				UIDragScrollView dragScroll = item.GetComponent<UIDragScrollView>();
+				dragScroll.scrollView=scrollView;
+				item.transform.localPosition=new Vector3(0, 150*placed, 0);
 
-				ObstacleScollItem ob=pvt_obj.GetComponent<ObstacleScollItem>();
-				ob.title.text=mob.name;
-				ob.iconsprite.spriteName=mob.spriteName;
+				ObstacleScollItem scrollItem=item.GetComponent<ObstacleScollItem>();
+				scrollItem.title.text=obstacle.name;
+				scrollItem.iconsprite.spriteName=obstacle.spriteName;
 
 				// Each list entry gets a hidden sprite on the drag plane that is shown during a
 				// drag. These sprites are destroyed with their entry when the list clears.
-				UISprite draguiicon=NGUITools.AddSprite(DrapPlane,ob.iconsprite.atlas,mob.spriteName);
+				UISprite draguiicon=NGUITools.AddSprite(DrapPlane,scrollItem.iconsprite.atlas,obstacle.spriteName);
 				draguiicon.gameObject.SetActive(false);    
 				
-				UIDragObject uidobj=pvt_obj.GetComponent<UIDragObject>();
-				uidobj.target=draguiicon.gameObject.transform;
-				DragObjBn dobn=pvt_obj.GetComponent<DragObjBn>();
-				dobn.dragicon=draguiicon.gameObject;
-				dobn.dragobj=mob.gameObject;
-				ch2++;
+				UIDragObject dragObject=item.GetComponent<UIDragObject>();
+				dragObject.target=draguiicon.gameObject.transform;
+				DragObjBn dragBn=item.GetComponent<DragObjBn>();
+				dragBn.dragicon=draguiicon.gameObject;
+				dragBn.dragobj=obstacle.gameObject;
+				placed++;
 			}
 		}
 	}
