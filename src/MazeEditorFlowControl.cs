@@ -59,8 +59,8 @@ public class MazeEditorFlowControl : MonoBehaviour
 	/// <summary>
 	/// Every state sets the full set of panels itself, so states can be entered in any order.
 	/// </summary>
-	public void gotoState(EDITORSTATE st_){	
-		state = st_;
+	public void gotoState(EDITORSTATE newState){	
+		state = newState;
 		if(state == EDITORSTATE.SELECTZONE){
 			mazepackUI.gameObject.SetActive (true);
 			WallUI.SetActive (false);
@@ -136,8 +136,8 @@ public class MazeEditorFlowControl : MonoBehaviour
 		CheckEditZoneRule();
 	}
 
-	public void genEditormaze(MazeInfo info_){
-		MazeGenerator.instance.mazeinfo = info_;
+	public void genEditormaze(MazeInfo info){
+		MazeGenerator.instance.mazeinfo = info;
 		MazeGenerator.instance.genGrid();
 		MazeGenerator.instance.initObjectList();
 		MazeGenerator.instance.buildmaze();
@@ -187,8 +187,8 @@ public class MazeEditorFlowControl : MonoBehaviour
 		Textmsg.text="Everything Fine!!";
 		return true;
 	}
-	public static void showmessage(string sz_){
-		instance.Textmsg.text = sz_;
+	public static void showmessage(string message){
+		instance.Textmsg.text = message;
 	}
 	void Awake(){
 		instance = this;
