@@ -123,7 +123,7 @@ public class Boss02 : NPC
             {
                 for (int i = (int)trapgrid.grid_x; i < pg.grid_x; i++)
                 {
-                    MazeGrid newgrid = MazeGenerator.instance.GetGrid((int)i, (int)pg.grid_y);
+                    MazeGrid newgrid = MazeGenerator.instance.GetGrid(i, (int)pg.grid_y);
 
                     if (newgrid.GetRightWall() != null)
                     {
@@ -136,7 +136,7 @@ public class Boss02 : NPC
             {
                 for (int i = (int)trapgrid.grid_x; i > pg.grid_x; i--)
                 {
-                    MazeGrid newgrid = MazeGenerator.instance.GetGrid((int)i, (int)pg.grid_y);
+                    MazeGrid newgrid = MazeGenerator.instance.GetGrid(i, (int)pg.grid_y);
 
                     if (newgrid.GetLeftWall() != null)
                     {

@@ -116,7 +116,6 @@ public class NPC : MazeObstacle
 	/// </summary>
 	public void RandomPositionNearPlayer(int far, int limt){
 		MazeGrid mg = PlayerControl.instance.mainplayer.GetCurrentGrid();
-		MazeGrid current = GetCurrentGrid();
 		
 		List<MazeGrid> mazegrids = new List<MazeGrid>();
 		for(int i = 0; i < MazeGenerator.instance.mazegrids.Length; ++i){
@@ -145,7 +144,6 @@ public class NPC : MazeObstacle
 	
 	public void RandomPositionNearPlayer(){
 		MazeGrid mg = PlayerControl.instance.mainplayer.GetCurrentGrid();
-		MazeGrid current = GetCurrentGrid();
 		
 		List<MazeGrid> mazegrids = new List<MazeGrid>();
 		for(int i = 0; i < MazeGenerator.instance.mazegrids.Length; ++i){
@@ -360,9 +358,7 @@ public class NPC : MazeObstacle
 		if(mg.grid_x == playergrid.grid_x &&  Mathf.Abs(mg.grid_y - playergrid.grid_y) < (signlength/MazeGenerator.grid_size)|| (mg.grid_y == playergrid.grid_y && Mathf.Abs(mg.grid_x - playergrid.grid_x) < signlength/MazeGenerator.grid_size)){
 			
 			
-			List<Path_node> path = PathFinding.FindPath ((Path_node)mg, (Path_node)playergrid, (int)(signlength/MazeGenerator.grid_size) * 4, 0);
-			
-			return path;
+			return PathFinding.FindPath (mg, playergrid, (int)(signlength/MazeGenerator.grid_size) * 4, 0);
 		}
 		return null;
 	}

@@ -154,7 +154,7 @@ public class NPC002A : NPC
                 // clockwise yaw: a target straight along +x gives 0 + 90 = 90 degrees.
                 float zz = -ndir.z;
                 float angler = Mathf.Atan2(zz, xx);
-                float angle = angler * 180 / 3.1415927f + 90;
+                float angle = angler * 180 / Mathf.PI + 90;
 
 
                 // While more than 10 degrees off, it only turns this frame and does not move, so
@@ -184,7 +184,7 @@ public class NPC002A : NPC
                     float xx = ndir.x;
                     float zz = -ndir.z;
                     float angler = Mathf.Atan2(zz, xx);
-                    angle = angler * 180 / 3.1415927f + 90;
+                    angle = angler * 180 / Mathf.PI + 90;
                     this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
                 }
                 else if (state == AIState.PARTOL)
@@ -212,7 +212,7 @@ public class NPC002A : NPC
                     float xx = ndir.x;
                     float zz = -ndir.z;
                     float angler = Mathf.Atan2(zz, xx);
-                    angle = angler * 180 / 3.1415927f + 90;
+                    angle = angler * 180 / Mathf.PI + 90;
                     this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
                 }
                 else

@@ -335,7 +335,7 @@ public class NPC004A : NPC
                 float xx = ndir.x;
                 float zz = -ndir.z;
                 float angler = Mathf.Atan2(zz, xx);
-                angle = angler * 180 / 3.1415927f + 90;
+                angle = angler * 180 / Mathf.PI + 90;
 
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
             }
@@ -373,7 +373,7 @@ public class NPC004A : NPC
                 float xx = ndir.x;
                 float zz = -ndir.z;
                 float angler = Mathf.Atan2(zz, xx);
-                angle = angler * 180 / 3.1415927f + 90;
+                angle = angler * 180 / Mathf.PI + 90;
 
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
             }

@@ -157,7 +157,7 @@ public class NPC005A : NPC
                 float xx = ndir.x;
                 float zz = -ndir.z;
                 float angler = Mathf.Atan2(zz, xx);
-                float angle = angler * 180 / 3.1415927f + 90;
+                float angle = angler * 180 / Mathf.PI + 90;
 
 
                 if (Mathf.Abs(Mathf.DeltaAngle(this.angle,angle)) > 10.0f)

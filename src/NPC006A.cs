@@ -122,7 +122,7 @@ public class NPC006A : NPC
                 float xx = ndir.x;
                 float zz = -ndir.z;
                 float angler = Mathf.Atan2(zz, xx);
-                float angle = angler * 180 / 3.1415927f + 90;
+                float angle = angler * 180 / Mathf.PI + 90;
 
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, angle, 0));
             }

@@ -40,9 +40,7 @@ public class NPC007A : NPC {
 			return;
 		}
 
-		// Compared as ints so this branch still matches if state and AIState are different enum
-		// types with equal values.
-		if((int)state == (int)AIState.IDLE)
+		if(state == AIState.IDLE)
 		{
 			List<Path_node> pl = isFindEnemy(signlength);
             if (pl != null)

@@ -93,9 +93,7 @@ public class NPC009A : NPC {
             t = liquidtime;
         }
 
-        // Compared as ints so this branch still matches if state and AIState are different enum
-        // types with equal values.
-        if((int)state == (int)AIState.IDLE)
+        if(state == AIState.IDLE)
 		{
 			peitter.Play();
 		

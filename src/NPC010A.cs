@@ -34,7 +34,7 @@ public class NPC010A : NPC {
 						return;
 
 
-		if((int)state == (int)AIState.IDLE)
+		if(state == AIState.IDLE)
 		{
 			List<Path_node> pl = isFindEnemy(signlength);
             // Chases only when the player is one to three path nodes away, within 60 degrees of
