@@ -57,13 +57,13 @@ public class NPC002A : NPC
             }
             else
             {
-                MazeGrid thisgird = GetCurrentGrid();
+                MazeGrid thisgrid = GetCurrentGrid();
                 Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
-                MazeGrid playgrid = player.GetCurrentGrid();
-                if (thisgird == null || playgrid == null) return;
-                int exsit = RandomAExsitPath(thisgird);
-                thisgird = thisgird.GetNeighbourGrid((WALLDIRECTION)exsit);
-                if (thisgird == null)
+                MazeGrid playergrid = player.GetCurrentGrid();
+                if (thisgrid == null || playergrid == null) return;
+                int dir = RandomAExsitPath(thisgrid);
+                thisgrid = thisgrid.GetNeighbourGrid((WALLDIRECTION)dir);
+                if (thisgrid == null)
                 {
                     // A dead end with no neighbour triggers a random reposition, at most five
                     // times in total, since randomjumpcount is only ever incremented here.
@@ -76,18 +76,18 @@ public class NPC002A : NPC
                     }
                     // After five jumps it wanders inside its own cell instead, to a point up to
                     // 30% of grid_size from the centre on each axis.
-                    thisgird = GetCurrentGrid();
-                    tgrpos = thisgird.gameObject.transform.position;
+                    thisgrid = GetCurrentGrid();
+                    tgrpos = thisgrid.gameObject.transform.position;
                     tgrpos.y = this.gameObject.transform.position.y;
-                    float rd = MazeGenerator.grid_size * 0.3f;
-                    tgrpos += new Vector3(Random.Range(-rd, rd), 0, Random.Range(-rd, rd));
+                    float offset = MazeGenerator.grid_size * 0.3f;
+                    tgrpos += new Vector3(Random.Range(-offset, offset), 0, Random.Range(-offset, offset));
                 }
                 else
                 {
-                    tgrpos = thisgird.gameObject.transform.position;
+                    tgrpos = thisgrid.gameObject.transform.position;
                     tgrpos.y = this.gameObject.transform.position.y;
                 }
-                lastdir = exsit;
+                lastdir = dir;
                 gotostage(AIState.PARTOL);
                 anim.Play(namepuffix + "Walk");
             }
@@ -97,10 +97,10 @@ public class NPC002A : NPC
             Vector3 currentposition = this.gameObject.transform.position;
             Vector3 ndir = tgrpos - currentposition;
             float distance = ndir.magnitude;
-            float dis = speed * dt;
+            float step = speed * dt;
             if (state == AIState.TRACEING)
             {
-                dis = Attackspeed * dt;
+                step = Attackspeed * dt;
                 // A hidden player ends the chase at once and goes back to idle without playing a
                 // new animation.
                 if (PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN))
@@ -146,15 +146,15 @@ public class NPC002A : NPC
 
 
             // Moving requires at least one full step left; a shorter remainder counts as arrival,
-            // so dis never exceeds distance and the divisions below stay positive.
-            if (distance >= dis)
+            // so step never exceeds distance and the divisions below stay positive.
+            if (distance >= step)
             {
-                float xx = ndir.x;
+                float dirx = ndir.x;
                 // Z is negated and 90 added so Atan2's counter-clockwise angle maps to Unity's
                 // clockwise yaw: a target straight along +x gives 0 + 90 = 90 degrees.
-                float zz = -ndir.z;
-                float angler = Mathf.Atan2(zz, xx);
-                float angle = angler * 180 / Mathf.PI + 90;
+                float dirz = -ndir.z;
+                float rad = Mathf.Atan2(dirz, dirx);
+                float angle = rad * 180 / Mathf.PI + 90;
 
 
                 // While more than 10 degrees off, it only turns this frame and does not move, so
@@ -167,9 +167,9 @@ public class NPC002A : NPC
                 }
                 this.angle = angle;
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
-                // Linear blend that moves exactly dis toward tgrpos: with distance 2 and dis 0.5
+                // Linear blend that moves exactly step toward tgrpos: with distance 2 and step 0.5
                 // it lands 25% of the way.
-                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - dis) + tgrpos.x * dis) / distance, currentposition.y, (currentposition.z * (distance - dis) + tgrpos.z * dis) / distance);
+                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - step) + tgrpos.x * step) / distance, currentposition.y, (currentposition.z * (distance - step) + tgrpos.z * step) / distance);
             }
             else
             {
@@ -181,10 +181,10 @@ public class NPC002A : NPC
                     gotostage(AIState.IDLEWAIT);
                     Vector3 playerpos = PlayerControl.instance.mainplayer.transform.position;
                     ndir = playerpos - currentposition;
-                    float xx = ndir.x;
-                    float zz = -ndir.z;
-                    float angler = Mathf.Atan2(zz, xx);
-                    angle = angler * 180 / Mathf.PI + 90;
+                    float dirx = ndir.x;
+                    float dirz = -ndir.z;
+                    float rad = Mathf.Atan2(dirz, dirx);
+                    angle = rad * 180 / Mathf.PI + 90;
                     this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
                 }
                 else if (state == AIState.PARTOL)
@@ -209,10 +209,10 @@ public class NPC002A : NPC
                     gotostage(AIState.IDLEWAIT);
                     Vector3 playerpos = PlayerControl.instance.mainplayer.transform.position;
                     Vector3 ndir = playerpos - this.gameObject.transform.position;
-                    float xx = ndir.x;
-                    float zz = -ndir.z;
-                    float angler = Mathf.Atan2(zz, xx);
-                    angle = angler * 180 / Mathf.PI + 90;
+                    float dirx = ndir.x;
+                    float dirz = -ndir.z;
+                    float rad = Mathf.Atan2(dirz, dirx);
+                    angle = rad * 180 / Mathf.PI + 90;
                     this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
                 }
                 else

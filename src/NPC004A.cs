@@ -29,35 +29,35 @@ public class NPC004A : NPC
     bool isOnLine(int distance)
     {
         Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
-        MazeGrid playgrid = player.GetCurrentGrid();
+        MazeGrid playergrid = player.GetCurrentGrid();
         // Stores the current cell in a field shared with the base class, not a local.
         trapgrid = GetCurrentGrid();
-        if (playgrid == null || trapgrid == null) return false;
-        if(playgrid.grid_x == trapgrid.grid_x && playgrid.grid_y == trapgrid.grid_y)
+        if (playergrid == null || trapgrid == null) return false;
+        if(playergrid.grid_x == trapgrid.grid_x && playergrid.grid_y == trapgrid.grid_y)
         {
             return true;
         }
-        else if(playgrid.grid_x == trapgrid.grid_x && Mathf.Abs(playgrid.grid_y - trapgrid.grid_y) <= distance)
+        else if(playergrid.grid_x == trapgrid.grid_x && Mathf.Abs(playergrid.grid_y - trapgrid.grid_y) <= distance)
         {
-            if(playgrid.grid_y > trapgrid.grid_y)
+            if(playergrid.grid_y > trapgrid.grid_y)
             {
                 // Walks from our cell toward the player, checking the wall on the player-facing
                 // side of each cell before the player's own.
-                for(int i = (int)(trapgrid.grid_y); i < (int)(playgrid.grid_y); i++)
+                for(int i = (int)(trapgrid.grid_y); i < (int)(playergrid.grid_y); i++)
                 {
-                    MazeGrid g = MazeGenerator.instance.GetGrid(playgrid.grid_x, i);
-                    if(g.GetUpperWall()!= null)
+                    MazeGrid grid = MazeGenerator.instance.GetGrid(playergrid.grid_x, i);
+                    if(grid.GetUpperWall()!= null)
                     {
                         return false;
                     }
                 }
             }
-            else if (playgrid.grid_y < trapgrid.grid_y)
+            else if (playergrid.grid_y < trapgrid.grid_y)
             {
-                for (int i = (int)(trapgrid.grid_y); i >(int)(playgrid.grid_y); i--)
+                for (int i = (int)(trapgrid.grid_y); i >(int)(playergrid.grid_y); i--)
                 {
-                    MazeGrid g = MazeGenerator.instance.GetGrid(playgrid.grid_x, i);
-                    if (g.GetlowerWall() != null)
+                    MazeGrid grid = MazeGenerator.instance.GetGrid(playergrid.grid_x, i);
+                    if (grid.GetlowerWall() != null)
                     {
                         return false;
                     }
@@ -65,25 +65,25 @@ public class NPC004A : NPC
             }
             return true;
         }
-        else if (playgrid.grid_y == trapgrid.grid_y && Mathf.Abs(playgrid.grid_x - trapgrid.grid_x) <= distance )
+        else if (playergrid.grid_y == trapgrid.grid_y && Mathf.Abs(playergrid.grid_x - trapgrid.grid_x) <= distance )
         {
-            if (playgrid.grid_x > trapgrid.grid_x)
+            if (playergrid.grid_x > trapgrid.grid_x)
             {
-                for (int i = (int)(trapgrid.grid_x); i < (int)(playgrid.grid_x); i++)
+                for (int i = (int)(trapgrid.grid_x); i < (int)(playergrid.grid_x); i++)
                 {
-                    MazeGrid g = MazeGenerator.instance.GetGrid(i, playgrid.grid_y);
-                    if (g.GetRightWall() != null)
+                    MazeGrid grid = MazeGenerator.instance.GetGrid(i, playergrid.grid_y);
+                    if (grid.GetRightWall() != null)
                     {
                         return false;
                     }
                 }
             }
-            else if (playgrid.grid_x < trapgrid.grid_x)
+            else if (playergrid.grid_x < trapgrid.grid_x)
             {
-                for (int i = (int)(trapgrid.grid_x); i > (int)(playgrid.grid_x); i--)
+                for (int i = (int)(trapgrid.grid_x); i > (int)(playergrid.grid_x); i--)
                 {
-                    MazeGrid g = MazeGenerator.instance.GetGrid(i, playgrid.grid_y);
-                    if (g.GetLeftWall() != null)
+                    MazeGrid grid = MazeGenerator.instance.GetGrid(i, playergrid.grid_y);
+                    if (grid.GetLeftWall() != null)
                     {
                         return false;
                     }
@@ -99,11 +99,11 @@ public class NPC004A : NPC
     /// </summary>
     public  List<Path_node> isFindPlayer()
     {
-        List<Path_node> findplayer_pnode = isFindEnemy(signlength);
-        bool findplayer_l = isOnLine(signlength);
-        if(findplayer_pnode!=null && findplayer_l)
+        List<Path_node> path = isFindEnemy(signlength);
+        bool online = isOnLine(signlength);
+        if(path!=null && online)
         {
-            return findplayer_pnode;
+            return path;
         }
         return null;
         
@@ -165,32 +165,32 @@ public class NPC004A : NPC
     /// </summary>
     bool FindRunningGrid()
     {
-        MazeGrid thisgird = GetCurrentGrid();
-        List<Path_node> findplayer_pnode = isFindEnemy(runaway);
+        MazeGrid thisgrid = GetCurrentGrid();
+        List<Path_node> path = isFindEnemy(runaway);
         Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
-        MazeGrid playgrid = player.GetCurrentGrid();
-        if (findplayer_pnode == null || thisgird == null || playgrid == null)   return false;
-        List < MazeGrid > exsitpath = GetAllExsitpath(thisgird);
+        MazeGrid playergrid = player.GetCurrentGrid();
+        if (path == null || thisgrid == null || playergrid == null)   return false;
+        List < MazeGrid > neighbours = GetAllExsitpath(thisgrid);
         // Our own cell is removed so it is never chosen as the escape target.
-        exsitpath.Remove(thisgird);
-        bool foundpath = true;
-        for (int i = 0; i < exsitpath.Count; i++)
+        neighbours.Remove(thisgrid);
+        bool cornered = true;
+        for (int i = 0; i < neighbours.Count; i++)
         {
             // Picks the first open neighbour not on the path to the player, so it runs away rather
             // than toward them.
-            if (findplayer_pnode.Contains(exsitpath[i]) == false)
+            if (path.Contains(neighbours[i]) == false)
             {
 
-                tgrpos = exsitpath[i].gameObject.transform.position;
+                tgrpos = neighbours[i].gameObject.transform.position;
                 tgrpos.y = this.gameObject.transform.position.y;
                 Debug.Log("pathfind");
-                foundpath = false;
+                cornered = false;
                 break;
             }
         }
         // Every neighbour leads toward the player: smoke is left at the old spot, the monster
         // teleports near the player, and a second puff marks the new spot.
-        if (foundpath)//not path to run
+        if (cornered)//not path to run
         {
             //smoke 
             psmoke.transform.parent = null;
@@ -253,15 +253,15 @@ public class NPC004A : NPC
             }
 
 
-            MazeGrid thisgird = GetCurrentGrid();
+            MazeGrid thisgrid = GetCurrentGrid();
             Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
-            MazeGrid playgrid = player.GetCurrentGrid();
+            MazeGrid playergrid = player.GetCurrentGrid();
             // Both cells are required; if either is off the grid it stays idle and retries next
             // frame.
-            if (thisgird == null || playgrid == null) return;
-            int exsit = RandomAExsitPath(thisgird);
-            thisgird = thisgird.GetNeighbourGrid((WALLDIRECTION)exsit);
-            if (thisgird == null)
+            if (thisgrid == null || playergrid == null) return;
+            int dir = RandomAExsitPath(thisgrid);
+            thisgrid = thisgrid.GetNeighbourGrid((WALLDIRECTION)dir);
+            if (thisgrid == null)
             {
                 if (randomjumpcount < 5)
                 {
@@ -269,18 +269,18 @@ public class NPC004A : NPC
                     RandomPosition();
                     return;
                 }
-                thisgird = GetCurrentGrid();
-                tgrpos = thisgird.gameObject.transform.position;
+                thisgrid = GetCurrentGrid();
+                tgrpos = thisgrid.gameObject.transform.position;
                 tgrpos.y = this.gameObject.transform.position.y;
-                float rd = MazeGenerator.grid_size * 0.3f;
-                tgrpos += new Vector3(Random.Range(-rd, rd), 0, Random.Range(-rd, rd));
+                float offset = MazeGenerator.grid_size * 0.3f;
+                tgrpos += new Vector3(Random.Range(-offset, offset), 0, Random.Range(-offset, offset));
             }
             else
             {
-                tgrpos = thisgird.gameObject.transform.position;
+                tgrpos = thisgrid.gameObject.transform.position;
                 tgrpos.y = this.gameObject.transform.position.y;
             }
-            lastdir = exsit;
+            lastdir = dir;
             gotostage(AIState.PARTOL);
             anim.Play(namepuffix + "Walk");
         }
@@ -289,10 +289,10 @@ public class NPC004A : NPC
             Vector3 currentposition = this.gameObject.transform.position;
             Vector3 ndir = tgrpos - currentposition;
             float distance = ndir.magnitude;
-            float dis = speed * dt;
+            float step = speed * dt;
             if (state == AIState.TRACEING)
             {
-                dis = Attackspeed * dt;
+                step = Attackspeed * dt;
                 if (PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN))
                 {
                     this.state = AIState.IDLE;
@@ -325,17 +325,17 @@ public class NPC004A : NPC
             }
 
 
-            if (distance >= dis)
+            if (distance >= step)
             {
                 // Unlike the turning monsters, it moves and faces the target in the same frame
                 // with no turn delay.
-                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - dis) + tgrpos.x * dis) / distance, currentposition.y, (currentposition.z * (distance - dis) + tgrpos.z * dis) / distance);
+                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - step) + tgrpos.x * step) / distance, currentposition.y, (currentposition.z * (distance - step) + tgrpos.z * step) / distance);
 
 
-                float xx = ndir.x;
-                float zz = -ndir.z;
-                float angler = Mathf.Atan2(zz, xx);
-                angle = angler * 180 / Mathf.PI + 90;
+                float dirx = ndir.x;
+                float dirz = -ndir.z;
+                float rad = Mathf.Atan2(dirz, dirx);
+                angle = rad * 180 / Mathf.PI + 90;
 
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
             }
@@ -363,17 +363,17 @@ public class NPC004A : NPC
             Vector3 currentposition = this.gameObject.transform.position;
             Vector3 ndir = tgrpos - currentposition;
             float distance = ndir.magnitude;
-            float dis = RunningSpeed * dt;
+            float step = RunningSpeed * dt;
             
-            if (distance >= dis)
+            if (distance >= step)
             {
-                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - dis) + tgrpos.x * dis) / distance, currentposition.y, (currentposition.z * (distance - dis) + tgrpos.z * dis) / distance);
+                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - step) + tgrpos.x * step) / distance, currentposition.y, (currentposition.z * (distance - step) + tgrpos.z * step) / distance);
 
 
-                float xx = ndir.x;
-                float zz = -ndir.z;
-                float angler = Mathf.Atan2(zz, xx);
-                angle = angler * 180 / Mathf.PI + 90;
+                float dirx = ndir.x;
+                float dirz = -ndir.z;
+                float rad = Mathf.Atan2(dirz, dirx);
+                angle = rad * 180 / Mathf.PI + 90;
 
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
             }

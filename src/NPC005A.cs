@@ -65,13 +65,13 @@ public class NPC005A : NPC
             }
             else
             {
-                MazeGrid thisgird = GetCurrentGrid();
+                MazeGrid thisgrid = GetCurrentGrid();
                 Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
-                MazeGrid playgrid = player.GetCurrentGrid();
-                if (thisgird == null || playgrid == null) return;
-                int exsit = RandomAExsitPath(thisgird);
-                thisgird = thisgird.GetNeighbourGrid((WALLDIRECTION)exsit);
-                if (thisgird == null)
+                MazeGrid playergrid = player.GetCurrentGrid();
+                if (thisgrid == null || playergrid == null) return;
+                int dir = RandomAExsitPath(thisgrid);
+                thisgrid = thisgrid.GetNeighbourGrid((WALLDIRECTION)dir);
+                if (thisgrid == null)
                 {
                     if (randomjumpcount < 5)
                     {
@@ -80,18 +80,18 @@ public class NPC005A : NPC
                         RandomPosition();
                         return;
                     }
-                    thisgird = GetCurrentGrid();
-                    tgrpos = thisgird.gameObject.transform.position;
+                    thisgrid = GetCurrentGrid();
+                    tgrpos = thisgrid.gameObject.transform.position;
                     tgrpos.y = this.gameObject.transform.position.y;
-                    float rd = MazeGenerator.grid_size * 0.3f;
-                    tgrpos += new Vector3(Random.Range(-rd,rd), 0, Random.Range(-rd, rd));
+                    float offset = MazeGenerator.grid_size * 0.3f;
+                    tgrpos += new Vector3(Random.Range(-offset,offset), 0, Random.Range(-offset, offset));
                 }
                 else
                 {
-                    tgrpos = thisgird.gameObject.transform.position;
+                    tgrpos = thisgrid.gameObject.transform.position;
                     tgrpos.y = this.gameObject.transform.position.y;
                 }
-                lastdir = exsit;
+                lastdir = dir;
                 gotostage(AIState.PARTOL);
                 anim.Play(namepuffix + "Walk");
             }
@@ -105,10 +105,10 @@ public class NPC005A : NPC
             Vector3 currentposition = this.gameObject.transform.position;
             Vector3 ndir = tgrpos - currentposition;
             float distance = ndir.magnitude;
-            float dis = speed * dt;
+            float step = speed * dt;
             if (state == AIState.TRACEING)
             {
-                dis = Attackspeed * dt;
+                step = Attackspeed * dt;
                 if (PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN,StateEffect.EFFECTTYPE.ICED))
                 {
                     this.gotostage(AIState.IDLE);
@@ -152,12 +152,12 @@ public class NPC005A : NPC
             }
 
 
-            if (distance >= dis)
+            if (distance >= step)
             {
-                float xx = ndir.x;
-                float zz = -ndir.z;
-                float angler = Mathf.Atan2(zz, xx);
-                float angle = angler * 180 / Mathf.PI + 90;
+                float dirx = ndir.x;
+                float dirz = -ndir.z;
+                float rad = Mathf.Atan2(dirz, dirx);
+                float angle = rad * 180 / Mathf.PI + 90;
 
 
                 if (Mathf.Abs(Mathf.DeltaAngle(this.angle,angle)) > 10.0f)
@@ -168,7 +168,7 @@ public class NPC005A : NPC
                 }
                 this.angle = angle;
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
-                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - dis) + tgrpos.x * dis) / distance, currentposition.y, (currentposition.z * (distance - dis) + tgrpos.z * dis) / distance);
+                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - step) + tgrpos.x * step) / distance, currentposition.y, (currentposition.z * (distance - step) + tgrpos.z * step) / distance);
 
                 
             }

@@ -76,13 +76,13 @@ public class NPC006A : NPC
             // Restarts the emitter each time a new patrol leg begins, since stun, trap and kill
             // stop it.
             peitter.Play();
-            MazeGrid thisgird = GetCurrentGrid();
+            MazeGrid thisgrid = GetCurrentGrid();
             Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
-            MazeGrid playgrid = player.GetCurrentGrid();
-            if (thisgird == null || playgrid == null) return;
-            int exsit = RandomAExsitPath(thisgird);
-            thisgird = thisgird.GetNeighbourGrid((WALLDIRECTION)exsit);
-            if (thisgird == null)
+            MazeGrid playergrid = player.GetCurrentGrid();
+            if (thisgrid == null || playergrid == null) return;
+            int dir = RandomAExsitPath(thisgrid);
+            thisgrid = thisgrid.GetNeighbourGrid((WALLDIRECTION)dir);
+            if (thisgrid == null)
             {
                 if (randomjumpcount < 5)
                 {
@@ -91,18 +91,18 @@ public class NPC006A : NPC
                     RandomPosition();
                     return;
                 }
-                thisgird = GetCurrentGrid();
-                tgrpos = thisgird.gameObject.transform.position;
+                thisgrid = GetCurrentGrid();
+                tgrpos = thisgrid.gameObject.transform.position;
                 tgrpos.y = this.gameObject.transform.position.y;
-                float rd = MazeGenerator.grid_size * 0.3f;
-                tgrpos += new Vector3(Random.Range(-rd, rd), 0, Random.Range(-rd, rd));
+                float offset = MazeGenerator.grid_size * 0.3f;
+                tgrpos += new Vector3(Random.Range(-offset, offset), 0, Random.Range(-offset, offset));
             }
             else
             {
-                tgrpos = thisgird.gameObject.transform.position;
+                tgrpos = thisgrid.gameObject.transform.position;
                 tgrpos.y = this.gameObject.transform.position.y;
             }
-            lastdir = exsit;
+            lastdir = dir;
             state = AIState.PARTOL;
             anim.Play(namepuffix + "Walk");
         }
@@ -112,17 +112,17 @@ public class NPC006A : NPC
             Vector3 currentposition = this.gameObject.transform.position;
             Vector3 ndir = tgrpos - currentposition;
             float distance = ndir.magnitude;
-            float dis = speed * dt;
+            float step = speed * dt;
 
-            if (distance >= dis)
+            if (distance >= step)
             {
-                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - dis) + tgrpos.x * dis) / distance, currentposition.y, (currentposition.z * (distance - dis) + tgrpos.z * dis) / distance);
+                this.gameObject.transform.position = new Vector3((currentposition.x * (distance - step) + tgrpos.x * step) / distance, currentposition.y, (currentposition.z * (distance - step) + tgrpos.z * step) / distance);
 
 
-                float xx = ndir.x;
-                float zz = -ndir.z;
-                float angler = Mathf.Atan2(zz, xx);
-                float angle = angler * 180 / Mathf.PI + 90;
+                float dirx = ndir.x;
+                float dirz = -ndir.z;
+                float rad = Mathf.Atan2(dirz, dirx);
+                float angle = rad * 180 / Mathf.PI + 90;
 
                 this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, angle, 0));
             }
