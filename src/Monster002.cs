@@ -33,19 +33,19 @@ public class Monster002 : NPC
 				state = AIState.IDLE;
 			}
 		} else if (state == AIState.IDLE) {
-            List<Path_node> res = isFindEnemy(signlength);
-            if (res != null)
+            List<Path_node> path = isFindEnemy(signlength);
+            if (path != null)
             {
                 // A path of 1 to 3 nodes means the player is at most two cells away along
                 // corridors; longer paths are ignored.
-                if (res.Count >= 1 && res.Count <= 3)
+                if (path.Count >= 1 && path.Count <= 3)
                 {
                     // With one node both stand in the same cell, so the target is the player;
-                    // otherwise it is the next cell on the path, res[1].
-                    if (res.Count == 1)
+                    // otherwise it is the next cell on the path, path[1].
+                    if (path.Count == 1)
                         tgrpos = PlayerControl.instance.mainplayer.transform.position;
                     else
-                        tgrpos = res[1].gameObject.transform.position;
+                        tgrpos = path[1].gameObject.transform.position;
                     // Targets keep the monster's own height so movement stays in the horizontal
                     // plane.
                     tgrpos.y = gameObject.transform.position.y;
@@ -69,9 +69,9 @@ public class Monster002 : NPC
 
                     // Picks an open direction, avoiding a reversal of lastdir when another way
                     // exists.
-                    int index = RandomAExsitPath(mg);
+                    int dir = RandomAExsitPath(mg);
 
-                    mg = mg.GetNeighbourGrid((WALLDIRECTION)index);
+                    mg = mg.GetNeighbourGrid((WALLDIRECTION)dir);
 
                     // With no neighbour in that direction, wander to a random point within 30% of
                     // a cell from the current cell's centre.
@@ -92,7 +92,7 @@ public class Monster002 : NPC
                         tgrpos.y = gameObject.transform.position.y;
                     }
 
-                    lastdir = index;
+                    lastdir = dir;
                     gotostage(AIState.PARTOL);
 
                     anim.Play(namepuffix + "Walk");
@@ -103,9 +103,9 @@ public class Monster002 : NPC
 		else if (state == AIState.PARTOL||state == AIState.TRACEING) {
 			Vector3 currentpos = gameObject.transform.position;
 			Vector3 dist = tgrpos - currentpos;
-			float d = dist.magnitude;
+			float distance = dist.magnitude;
 			// Step length for this tick; chasing replaces it with Attackspeed * dt.
-			float mags = speed * dt;
+			float step = speed * dt;
 			
 			if( state == AIState.TRACEING){
 				if(PlayerControl.instance.mainplayer.HasEffect(new EFFECTTYPE[]{EFFECTTYPE.HIDDEN})){
@@ -113,27 +113,27 @@ public class Monster002 : NPC
 					return;
 				}
 
-				Vector3 p = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
+				Vector3 toplayer = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
 				
 				// Within 0.75 units the chase becomes an attack, and the dead zone is armed for
 				// half a second.
-				if(p.magnitude < 0.75f){
+				if(toplayer.magnitude < 0.75f){
 					anim.Play(namepuffix + "Attack");
 					gotostage(AIState.ATTACKING);
 					dz.setactive(.5f);
 				}
 				
-				mags = Attackspeed * dt;
+				step = Attackspeed * dt;
 			}
 			else if (state == AIState.PARTOL) {
 
-                List<Path_node> res = isFindEnemy(signlength);
-                if (res != null && res.Count >= 1 && res.Count <= 3)
+                List<Path_node> path = isFindEnemy(signlength);
+                if (path != null && path.Count >= 1 && path.Count <= 3)
                 {
-                    if (res.Count == 1)
+                    if (path.Count == 1)
                         tgrpos = PlayerControl.instance.mainplayer.transform.position;
                     else
-                        tgrpos = res[1].gameObject.transform.position;
+                        tgrpos = path[1].gameObject.transform.position;
                     tgrpos.y = gameObject.transform.position.y;
                     gotostage(AIState.TRACEING);
 
@@ -141,14 +141,14 @@ public class Monster002 : NPC
                 }
             }
 
-			// Moves mags along the line to tgrpos by weighting the two points, e.g. d = 2, mags =
-			// 0.5 gives 3/4 current plus 1/4 target. Keeping d >= mags stops overshoot and a
+			// Moves step along the line to tgrpos by weighting the two points, e.g. distance = 2, step =
+			// 0.5 gives 3/4 current plus 1/4 target. Keeping distance >= step stops overshoot and a
 			// division by zero.
-			if(d >= mags)
+			if(distance >= step)
 			{
-				gameObject.transform.position = new Vector3((gameObject.transform.position.x*(d - mags) + tgrpos.x*mags)/d, 
+				gameObject.transform.position = new Vector3((gameObject.transform.position.x*(distance - step) + tgrpos.x*step)/distance, 
 				                                            gameObject.transform.position.y,
-				                                            (gameObject.transform.position.z*(d - mags) + tgrpos.z*mags)/d);
+				                                            (gameObject.transform.position.z*(distance - step) + tgrpos.z*step)/distance);
 				
 				float dx = dist.x;
 				float dy = -dist.z;
@@ -165,9 +165,9 @@ public class Monster002 : NPC
 				if( state == AIState.TRACEING){
 					anim.Play(namepuffix + "Idle1");
 					gotostage(AIState.IDLEWAIT);
-					Vector3 pt2 = PlayerControl.instance.mainplayer.transform.position;
+					Vector3 playerpos = PlayerControl.instance.mainplayer.transform.position;
 					
-					dist = pt2 - currentpos;
+					dist = playerpos - currentpos;
 					float dx = dist.x;
 					float dy = -dist.z;
 					
@@ -186,15 +186,15 @@ public class Monster002 : NPC
 			}
 		} else if (state == AIState.ATTACKING) {
 			if(!anim.IsPlaying(namepuffix + "Attack")){
-				// Range(0, 100) gives 0..99, so index > 50 is 49 of 100: pause facing the player,
+				// Range(0, 100) gives 0..99, so roll > 50 is 49 of 100: pause facing the player,
 				// else go straight back to IDLE.
-				int index = UnityEngine.Random.Range(0, 100); 
-				if(index > 50){
+				int roll = UnityEngine.Random.Range(0, 100); 
+				if(roll > 50){
 					anim.Play(namepuffix + "Idle1");
 					gotostage(AIState.IDLEWAIT);
-					Vector3 pt2 = PlayerControl.instance.mainplayer.transform.position;
+					Vector3 playerpos = PlayerControl.instance.mainplayer.transform.position;
 					
-					Vector3 dist = pt2 - gameObject.transform.position;
+					Vector3 dist = playerpos - gameObject.transform.position;
 					float dx = dist.x;
 					float dy = -dist.z;
 					

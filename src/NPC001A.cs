@@ -35,15 +35,15 @@ public class NPC001A : NPC
 			}
 		} else if (state == AIState.IDLE) {
 			
-			List<Path_node> res = isFindEnemy(signlength);
+			List<Path_node> path = isFindEnemy(signlength);
 
 			// The 60 degree check uses AngleOfMe; the signtangle field is not read here.
-			if ( res != null && AngleOfMe() < 60 && res.Count >= 1 && res.Count <= 3) {
+			if ( path != null && AngleOfMe() < 60 && path.Count >= 1 && path.Count <= 3) {
 					
-					if(res.Count == 1)
+					if(path.Count == 1)
 						tgrpos = PlayerControl.instance.mainplayer.transform.position;
 					else
-						tgrpos = res[1].gameObject.transform.position;
+						tgrpos = path[1].gameObject.transform.position;
 					
 					tgrpos.y = gameObject.transform.position.y;
 
@@ -61,9 +61,9 @@ public class NPC001A : NPC
 					if(mg == null || playergrid == null)
 						return;
 					
-					int index = RandomAExsitPath(mg);
+					int dir = RandomAExsitPath(mg);
 					
-					mg = mg.GetNeighbourGrid((WALLDIRECTION)index);
+					mg = mg.GetNeighbourGrid((WALLDIRECTION)dir);
 					
 					if(mg == null){
 						// With no neighbour, up to five random teleports are tried before it falls
@@ -88,7 +88,7 @@ public class NPC001A : NPC
 						tgrpos.y = gameObject.transform.position.y;
 					}
 					
-					lastdir = index;
+					lastdir = dir;
 					gotostage(AIState.PARTOL);
 					anim.Play(namepuffix + "Walk");		
 					
@@ -98,8 +98,8 @@ public class NPC001A : NPC
 		else if (state == AIState.PARTOL||state == AIState.TRACEING) {
 			Vector3 currentpos = gameObject.transform.position;
 			Vector3 dist = tgrpos - currentpos;
-			float d = dist.magnitude;
-			float mags = speed * dt;
+			float distance = dist.magnitude;
+			float step = speed * dt;
 			
 			
 			
@@ -109,9 +109,9 @@ public class NPC001A : NPC
 					return;
 				}
 				
-				Vector3 p = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
+				Vector3 toplayer = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
 				
-				if(p.magnitude < 0.75f){
+				if(toplayer.magnitude < 0.75f){
 					MajorAudio.Playsfx(gameObject, "SFX/MainGame/NPC001attack");
 					anim.Play(namepuffix + "Attack");
 					gotostage(AIState.ATTACKING);
@@ -121,17 +121,17 @@ public class NPC001A : NPC
 					
 				}
 				
-				mags = Attackspeed * dt;
+				step = Attackspeed * dt;
 			}
 			else if (state == AIState.PARTOL) {
 				
-				List<Path_node> stage = isFindEnemy(signlength);
-				if (stage != null && AngleOfMe() < 60 && stage.Count >= 1 && stage.Count <= 3) {
+				List<Path_node> path = isFindEnemy(signlength);
+				if (path != null && AngleOfMe() < 60 && path.Count >= 1 && path.Count <= 3) {
 					
-					if(stage.Count == 1)
+					if(path.Count == 1)
 						tgrpos = PlayerControl.instance.mainplayer.transform.position;
 					else
-						tgrpos = stage[1].gameObject.transform.position;
+						tgrpos = path[1].gameObject.transform.position;
 					
 					tgrpos.y = gameObject.transform.position.y;
 					
@@ -140,7 +140,7 @@ public class NPC001A : NPC
 				}
 			}
 			
-			if(d >= mags)
+			if(distance >= step)
 			{
 				float dx = dist.x;
 				float dy = -dist.z;
@@ -159,17 +159,17 @@ public class NPC001A : NPC
 				this.angle = angle;
 				this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, this.angle, 0));
 
-				gameObject.transform.position = new Vector3((gameObject.transform.position.x*(d - mags) + tgrpos.x*mags)/d, 
+				gameObject.transform.position = new Vector3((gameObject.transform.position.x*(distance - step) + tgrpos.x*step)/distance, 
 				                                            gameObject.transform.position.y,
-				                                            (gameObject.transform.position.z*(d - mags) + tgrpos.z*mags)/d);
+				                                            (gameObject.transform.position.z*(distance - step) + tgrpos.z*step)/distance);
 				
 			} else{
 				if( state == AIState.TRACEING){
 					anim.Play(namepuffix + "Idle3");
 					gotostage(AIState.IDLEWAIT);
-					Vector3 pt2 = PlayerControl.instance.mainplayer.transform.position;
+					Vector3 playerpos = PlayerControl.instance.mainplayer.transform.position;
 					
-					dist = pt2 - currentpos;
+					dist = playerpos - currentpos;
 					float dx = dist.x;
 					float dy = -dist.z;
 					
@@ -188,13 +188,13 @@ public class NPC001A : NPC
 			icon.transform.eulerAngles = new Vector3(90f,0f,0f);
 		} else if (state == AIState.ATTACKING) {
 			if(!anim.IsPlaying(namepuffix + "Attack")){
-				int index = UnityEngine.Random.Range(0, 100); 
-				if(index > 50){
+				int roll = UnityEngine.Random.Range(0, 100); 
+				if(roll > 50){
 					anim.Play(namepuffix + "Idle3");
 					gotostage(AIState.IDLEWAIT);
-					Vector3 pt2 = PlayerControl.instance.mainplayer.transform.position;
+					Vector3 playerpos = PlayerControl.instance.mainplayer.transform.position;
 					
-					Vector3 dist = pt2 - gameObject.transform.position;
+					Vector3 dist = playerpos - gameObject.transform.position;
 					float dx = dist.x;
 					float dy = -dist.z;
 					
@@ -214,21 +214,21 @@ public class NPC001A : NPC
 	/// second.
 	/// </summary>
 	IEnumerator PlayHitEffect(){
-		GameObject[] part = new GameObject[2];
-		part[0] = (GameObject)GameObject.Instantiate(goEffectHit, goEffectHit.transform.position, Quaternion.identity);
-		part[1] = (GameObject)GameObject.Instantiate(goEffectHit, goEffectHit.transform.position, Quaternion.identity);
+		GameObject[] effects = new GameObject[2];
+		effects[0] = (GameObject)GameObject.Instantiate(goEffectHit, goEffectHit.transform.position, Quaternion.identity);
+		effects[1] = (GameObject)GameObject.Instantiate(goEffectHit, goEffectHit.transform.position, Quaternion.identity);
 		
 		yield return new WaitForSeconds(.41f);
 		
-		part[0].particleSystem.Play();
+		effects[0].particleSystem.Play();
 		
 		yield return new WaitForSeconds(.9f);
 		
-		part[1].particleSystem.Play();
+		effects[1].particleSystem.Play();
 		
 		yield return new WaitForSeconds(2f);
 		
-		for(int i = 0; i< part.Length; ++i)
-			Destroy(part[i]);
+		for(int i = 0; i< effects.Length; ++i)
+			Destroy(effects[i]);
 	}
 }
