@@ -61,17 +61,17 @@ public class NPC : MazeObstacle
 	/// </summary>
 	public virtual void gotostage(AIState to){
 		state = to;
-		MT_SUBTARGET sb = MissionControl.GetMonsterSub(npcid);
+		MT_SUBTARGET subtarget = MissionControl.GetMonsterSub(npcid);
 		if(to != AIState.TRACEING){
-			MissionControl.instance.SendMissionTargetDone(MISSION_TARGET.TRACEING, sb, MT_SUBTARGET.MTS_NONE, 0);
+			MissionControl.instance.SendMissionTargetDone(MISSION_TARGET.TRACEING, subtarget, MT_SUBTARGET.MTS_NONE, 0);
 		}
 		if(to == AIState.TRACEING){
 			// NPC004A chases without alerting the player.
 			if(npcid != NPCID.NPC004A){
 				PlayerControl.instance.mainplayer.Alram();
 			}
-			MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.TRACE, sb, MT_SUBTARGET.MTS_NONE, 1);
-			MissionControl.instance.SendMissionTargetDone(MISSION_TARGET.TRACEING, sb, MT_SUBTARGET.MTS_NONE, 1);
+			MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.TRACE, subtarget, MT_SUBTARGET.MTS_NONE, 1);
+			MissionControl.instance.SendMissionTargetDone(MISSION_TARGET.TRACEING, subtarget, MT_SUBTARGET.MTS_NONE, 1);
 		}
 		
 	}
@@ -112,17 +112,17 @@ public class NPC : MazeObstacle
 	
 	/// <summary>
 	/// Places the NPC on a random floor cell whose X and Y distances from the player's cell are
-	/// both within far..limt; with none, falls back to any floor cell. Height is kept.
+	/// both within far..limit; with none, falls back to any floor cell. Height is kept.
 	/// </summary>
-	public void RandomPositionNearPlayer(int far, int limt){
-		MazeGrid mg = PlayerControl.instance.mainplayer.GetCurrentGrid();
+	public void RandomPositionNearPlayer(int far, int limit){
+		MazeGrid playergrid = PlayerControl.instance.mainplayer.GetCurrentGrid();
 		
 		List<MazeGrid> mazegrids = new List<MazeGrid>();
 		for(int i = 0; i < MazeGenerator.instance.mazegrids.Length; ++i){
-			if( Mathf.Abs(mg.grid_x - MazeGenerator.instance.mazegrids[i].grid_x) >= far && 
-			   Mathf.Abs(mg.grid_y - MazeGenerator.instance.mazegrids[i].grid_y) >= far &&
-			   Mathf.Abs(mg.grid_x - MazeGenerator.instance.mazegrids[i].grid_x) <= limt && 
-			   Mathf.Abs(mg.grid_y - MazeGenerator.instance.mazegrids[i].grid_y) <= limt &&
+			if( Mathf.Abs(playergrid.grid_x - MazeGenerator.instance.mazegrids[i].grid_x) >= far && 
+			   Mathf.Abs(playergrid.grid_y - MazeGenerator.instance.mazegrids[i].grid_y) >= far &&
+			   Mathf.Abs(playergrid.grid_x - MazeGenerator.instance.mazegrids[i].grid_x) <= limit && 
+			   Mathf.Abs(playergrid.grid_y - MazeGenerator.instance.mazegrids[i].grid_y) <= limit &&
 				MazeGenerator.instance.mazegrids[i].floor != null){
 					mazegrids.Add(MazeGenerator.instance.mazegrids[i]);
 			}
@@ -143,12 +143,12 @@ public class NPC : MazeObstacle
 	}
 	
 	public void RandomPositionNearPlayer(){
-		MazeGrid mg = PlayerControl.instance.mainplayer.GetCurrentGrid();
+		MazeGrid playergrid = PlayerControl.instance.mainplayer.GetCurrentGrid();
 		
 		List<MazeGrid> mazegrids = new List<MazeGrid>();
 		for(int i = 0; i < MazeGenerator.instance.mazegrids.Length; ++i){
 			// Candidates are the player's cell and its eight neighbours with floor.
-			if( Mathf.Abs(mg.grid_x - MazeGenerator.instance.mazegrids[i].grid_x) <= 1 && Mathf.Abs(mg.grid_y - MazeGenerator.instance.mazegrids[i].grid_y) <= 1 && MazeGenerator.instance.mazegrids[i].floor != null){
+			if( Mathf.Abs(playergrid.grid_x - MazeGenerator.instance.mazegrids[i].grid_x) <= 1 && Mathf.Abs(playergrid.grid_y - MazeGenerator.instance.mazegrids[i].grid_y) <= 1 && MazeGenerator.instance.mazegrids[i].floor != null){
 				mazegrids.Add(MazeGenerator.instance.mazegrids[i]);
 			}
 		}
@@ -296,39 +296,39 @@ public class NPC : MazeObstacle
 	/// the reverse is returned as a dead-end turnaround.
 	/// </summary>
 	public int RandomAExsitPath(MazeGrid mg){
-		List<int> mgs = new List<int>();
+		List<int> dirs = new List<int>();
 		if(mg.GetUpperWall() == null && mg.GetNeighbourGrid(WALLDIRECTION.UPPER).floor != null && lastdir!= (int)WALLDIRECTION.LOWER){
-			mgs.Add((int)WALLDIRECTION.UPPER);
+			dirs.Add((int)WALLDIRECTION.UPPER);
 		}
 		if(mg.GetlowerWall() == null && mg.GetNeighbourGrid(WALLDIRECTION.LOWER).floor != null && lastdir!= (int)WALLDIRECTION.UPPER){
-			mgs.Add((int)WALLDIRECTION.LOWER);
+			dirs.Add((int)WALLDIRECTION.LOWER);
 		}
 		if(mg.GetRightWall() == null && mg.GetNeighbourGrid(WALLDIRECTION.RIGHT).floor != null && lastdir!= (int)WALLDIRECTION.LEFT){
-			mgs.Add((int)WALLDIRECTION.RIGHT);
+			dirs.Add((int)WALLDIRECTION.RIGHT);
 		}
 		if(mg.GetLeftWall() == null && mg.GetNeighbourGrid(WALLDIRECTION.LEFT).floor != null && lastdir!= (int)WALLDIRECTION.RIGHT){
-			mgs.Add((int)WALLDIRECTION.LEFT);
+			dirs.Add((int)WALLDIRECTION.LEFT);
 		}
-		if(mgs.Count == 0){
+		if(dirs.Count == 0){
 			// Requires lastdir to be a valid direction here; its start value -1 is not one.
 			return (int)MazeWall.GetOppositeDirection( (WALLDIRECTION)lastdir);
 		}
 		// With several choices, the current heading is dropped too, so the NPC favours turning.
-		if(mgs.Count > 1)
+		if(dirs.Count > 1)
 		{
-			for(int i =0; i < mgs.Count; i++)
+			for(int i =0; i < dirs.Count; i++)
 			{
-				if(mgs[i]== lastdir)
+				if(dirs[i]== lastdir)
 				{
-					mgs.RemoveAt(i);
+					dirs.RemoveAt(i);
 					i--;
 				}
 			}
 		}
 		// Modulo a large random range picks an index; the spread over small counts is close to,
 		// but not exactly, even.
-		int ind = UnityEngine.Random.Range(0, 3213) % mgs.Count;
-		return mgs[ind];
+		int index = UnityEngine.Random.Range(0, 3213) % dirs.Count;
+		return dirs[index];
 	}
 	
 	public MazeGrid GetCurrentGrid(){

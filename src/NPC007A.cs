@@ -42,31 +42,31 @@ public class NPC007A : NPC {
 
 		if(state == AIState.IDLE)
 		{
-			List<Path_node> pl = isFindEnemy(signlength);
-            if (pl != null)
+			List<Path_node> path = isFindEnemy(signlength);
+            if (path != null)
 			{
 				// A path of more than three nodes counts as too far even when the straight-line
 				// distance is short.
-				if(pl.Count >=1 && pl.Count <=3)
+				if(path.Count >=1 && path.Count <=3)
 				{
                 
-                    Vector3 tp = PlayerControl.instance.mainplayer.gameObject.transform.position;
-                    Vector3 myp = gameObject.transform.position;
-                    Vector3 dir = tp - myp;
+                    Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+                    Vector3 mypos = gameObject.transform.position;
+                    Vector3 dir = playerpos - mypos;
                     // Path length alone is not enough; the straight-line distance must also be
                     // within signlength.
                     if(signlength < dir.magnitude)
                     {
                         return;
                     }
-					if(pl.Count == 1)
+					if(path.Count == 1)
 					{
 						tgrpos = PlayerControl.instance.mainplayer.transform.position;
 					}
 					else{
 						// The charge target is the next node on the path, not the player, so the
 						// charge follows corridors one cell at a time.
-						tgrpos = pl[1].gameObject.transform.position;
+						tgrpos = path[1].gameObject.transform.position;
 					}
 					// Movement stays on this object's own height plane.
 					tgrpos.y = gameObject.transform.position.y;
@@ -92,8 +92,8 @@ public class NPC007A : NPC {
 			
 		else if(state == AIState.TRACEING)
 		{
-			Vector3 p = gameObject.transform.position;
-			Vector3 dir = tgrpos -p;
+			Vector3 currentpos = gameObject.transform.position;
+			Vector3 dir = tgrpos -currentpos;
 			float length = dir.magnitude;
 			float movlen = speed*dt; 
 			// Always true inside this branch, so the charge always moves at Attackspeed.
@@ -112,17 +112,17 @@ public class NPC007A : NPC {
 				// Linear interpolation that moves exactly movlen toward the target; e.g. length 4
 				// and movlen 1 moves a quarter of the way. The length >= movlen check keeps length
 				// above zero unless movlen is zero.
-				gameObject.transform.position = new Vector3((p.x*(length-movlen)+tgrpos.x*movlen)/length,
-				                                            p.y,
-				                                            (p.z*(length-movlen)+tgrpos.z*movlen)/length);
+				gameObject.transform.position = new Vector3((currentpos.x*(length-movlen)+tgrpos.x*movlen)/length,
+				                                            currentpos.y,
+				                                            (currentpos.z*(length-movlen)+tgrpos.z*movlen)/length);
 	
 				
 				float dirx = dir.x;
 				float dirz = -dir.z;
-				float angle = Mathf.Atan2(dirz,dirx);
+				float rad = Mathf.Atan2(dirz,dirx);
 				// The +270 offset matches this model's forward axis; NPC009A and NPC010A use +90.
-				float tgr = angle*180f/Mathf.PI+270;
-				gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,tgr,0));
+				float newangle = rad*180f/Mathf.PI+270;
+				gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,newangle,0));
 			}
 			else
 			{

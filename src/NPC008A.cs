@@ -56,9 +56,9 @@ public class NPC008A : NPC {
 					t = reborntime;
 					MajorAudio.Playsfx(gameObject, "SFX/MainGame/explosion");
 					//check catch enemy
-					Vector3 tp = PlayerControl.instance.mainplayer.gameObject.transform.position;
-					Vector3 myp = gameObject.transform.position;
-					Vector3 dir = tp - myp;
+					Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+					Vector3 mypos = gameObject.transform.position;
+					Vector3 dir = playerpos - mypos;
 					// Height is ignored, so the blast radius is a flat circle.
 					dir.y = 0;
 					float length = dir.magnitude;

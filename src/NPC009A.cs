@@ -88,8 +88,8 @@ public class NPC009A : NPC {
         t -= dt;
         if(t<0)
         {
-            GameObject rc = (GameObject)GameObject.Instantiate(AEeffect.gameObject);
-            rc.transform.position = this.transform.position;
+            GameObject puddle = (GameObject)GameObject.Instantiate(AEeffect.gameObject);
+            puddle.transform.position = this.transform.position;
             t = liquidtime;
         }
 
@@ -99,19 +99,19 @@ public class NPC009A : NPC {
 		
 			MazeGrid currentGrid = GetCurrentGrid();
 			Player player = PlayerControl.instance.mainplayer.GetComponent<Player> ();
-			MazeGrid playGrid = player.GetCurrentGrid();
+			MazeGrid playerGrid = player.GetCurrentGrid();
 			// The player's grid is only checked for null here; wandering does not depend on the
 			// player.
-			if(currentGrid == null || playGrid == null)
+			if(currentGrid == null || playerGrid == null)
 			{
 				return;
 			}
 			int dir = RandomAExsitPath(currentGrid);
 			
-			MazeGrid dGrid = currentGrid.GetNeighbourGrid((WALLDIRECTION)dir);
+			MazeGrid nextGrid = currentGrid.GetNeighbourGrid((WALLDIRECTION)dir);
 
 
-			if(dGrid == null)
+			if(nextGrid == null)
 			{
 
 				// With no open neighbour it teleports up to five times; after that it wanders
@@ -122,8 +122,8 @@ public class NPC009A : NPC {
 					RandomPosition();
 					return;
 				}
-				dGrid = GetCurrentGrid();
-				tgrpos =dGrid.gameObject.transform.position;
+				nextGrid = GetCurrentGrid();
+				tgrpos =nextGrid.gameObject.transform.position;
 				tgrpos.y = gameObject.transform.position.y;
 				// The offset is at most 30% of a cell from the centre, e.g. ±0.6 for a cell size
 				// of 2, so the target stays within the cell.
@@ -134,7 +134,7 @@ public class NPC009A : NPC {
 			}
 			else
 			{	
-				tgrpos = dGrid.gameObject.transform.position;
+				tgrpos = nextGrid.gameObject.transform.position;
 				tgrpos.y = gameObject.transform.position.y;
 				
 
@@ -148,22 +148,22 @@ public class NPC009A : NPC {
 		// Not an else-if, so a target chosen in idle starts moving in the same frame.
 		if(state == AIState.PARTOL)
 		{
-			Vector3 p = gameObject.transform.position;
-			Vector3 dir = tgrpos - p;
+			Vector3 currentpos = gameObject.transform.position;
+			Vector3 dir = tgrpos - currentpos;
 			float length = dir.magnitude;
 			float movlen = speed*dt; 
 			if(length >= movlen)
 			{
-				gameObject.transform.position = new Vector3((p.x*(length-movlen)+tgrpos.x*movlen)/length,
-				                                            p.y,
-				                                            (p.z*(length-movlen)+tgrpos.z*movlen)/length);
+				gameObject.transform.position = new Vector3((currentpos.x*(length-movlen)+tgrpos.x*movlen)/length,
+				                                            currentpos.y,
+				                                            (currentpos.z*(length-movlen)+tgrpos.z*movlen)/length);
 
 
 				float dirx = dir.x;
 				float dirz = -dir.z;
-				float angle = Mathf.Atan2(dirz,dirx);
-				float tgr = angle*180f/Mathf.PI+90;
-				gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,tgr,0));
+				float rad = Mathf.Atan2(dirz,dirx);
+				float newangle = rad*180f/Mathf.PI+90;
+				gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,newangle,0));
 				// Keeps the icon facing straight down whatever the body's rotation.
 				icon.transform.eulerAngles = new Vector3(90,0,0);
 			}

@@ -22,8 +22,8 @@ public class NPC010A : NPC {
 	{
 		if(c.tag =="Player")
 		{
-			Player p = c.GetComponent<Player>();
-			p.OnHit(0);
+			Player player = c.GetComponent<Player>();
+			player.OnHit(0);
 		}
 	}
 
@@ -36,19 +36,19 @@ public class NPC010A : NPC {
 
 		if(state == AIState.IDLE)
 		{
-			List<Path_node> pl = isFindEnemy(signlength);
+			List<Path_node> path = isFindEnemy(signlength);
             // Chases only when the player is one to three path nodes away, within 60 degrees of
             // facing, and neither hidden nor iced.
-            if (pl != null && AngleOfMe() <60 && pl.Count >=1 && pl.Count <=3 && 
+            if (path != null && AngleOfMe() <60 && path.Count >=1 && path.Count <=3 && 
 			    !PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN,StateEffect.EFFECTTYPE.ICED))
 			{
-				if(pl.Count == 1)
+				if(path.Count == 1)
 				{
 					// With a single node the target is that node's position.
-					tgrpos = pl[0].gameObject.transform.position;
+					tgrpos = path[0].gameObject.transform.position;
 				}
 				else{
-					tgrpos = pl[1].gameObject.transform.position;
+					tgrpos = path[1].gameObject.transform.position;
 				}
 				tgrpos.y = gameObject.transform.position.y;
 				gotostage(AIState.TRACEING);
@@ -58,15 +58,15 @@ public class NPC010A : NPC {
 			{
 				MazeGrid currentGrid = GetCurrentGrid();
 				Player player = PlayerControl.instance.mainplayer.GetComponent<Player> ();
-				MazeGrid playGrid = player.GetCurrentGrid();
-				if(currentGrid == null || playGrid == null)
+				MazeGrid playerGrid = player.GetCurrentGrid();
+				if(currentGrid == null || playerGrid == null)
 				{
 					return;
 				}
 				int dir = RandomAExsitPath(currentGrid);
 				
-				MazeGrid dGrid = currentGrid.GetNeighbourGrid((WALLDIRECTION)dir);
-				if(dGrid == null)
+				MazeGrid nextGrid = currentGrid.GetNeighbourGrid((WALLDIRECTION)dir);
+				if(nextGrid == null)
 				{
 					if(randomjumpcount < 5)
 					{
@@ -74,8 +74,8 @@ public class NPC010A : NPC {
 						RandomPosition();
 						return;
 					}
-					dGrid = GetCurrentGrid();
-					tgrpos =dGrid.gameObject.transform.position;
+					nextGrid = GetCurrentGrid();
+					tgrpos =nextGrid.gameObject.transform.position;
 					tgrpos.y = gameObject.transform.position.y;
 					float bound = MazeGenerator.grid_size*0.3f;
 					tgrpos += new Vector3(Random.Range(-bound,bound),0,Random.Range(-bound,bound));
@@ -84,7 +84,7 @@ public class NPC010A : NPC {
 				}
 				else
 				{	
-					tgrpos = dGrid.gameObject.transform.position;
+					tgrpos = nextGrid.gameObject.transform.position;
 					tgrpos.y = gameObject.transform.position.y;
 					
 					
@@ -101,8 +101,8 @@ public class NPC010A : NPC {
 		// Not an else-if, so a target chosen in idle starts moving in the same frame.
 		if(state == AIState.PARTOL || state == AIState.TRACEING)
 		{
-			Vector3 p = gameObject.transform.position;
-			Vector3 dir = tgrpos - p;
+			Vector3 currentpos = gameObject.transform.position;
+			Vector3 dir = tgrpos - currentpos;
 			float length = dir.magnitude;
 			float movlen = speed*dt; 
 			if(state == AIState.TRACEING)
@@ -114,12 +114,12 @@ public class NPC010A : NPC {
 					return ;
 				}
 				// The attack range uses the true 3D distance to the player, not the path.
-				Vector3 tdir = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
-				if(tdir.magnitude < attackrange)
+				Vector3 toplayer = PlayerControl.instance.mainplayer.transform.position - gameObject.transform.position;
+				if(toplayer.magnitude < attackrange)
 				{
 					ps.Play();
-					GameObject e = (GameObject)GameObject.Instantiate(pae.gameObject);
-					e.transform.position = dz.transform.position;
+					GameObject liquid = (GameObject)GameObject.Instantiate(pae.gameObject);
+					liquid.transform.position = dz.transform.position;
 					posionlq.Play();
 					anim.Play(namepuffix+"Attack");
 					// Set directly, not through gotostage; the move below still runs for this frame
@@ -130,16 +130,16 @@ public class NPC010A : NPC {
 				}
 			}else {
 				// While patrolling it keeps looking and switches to a chase mid-walk.
-				List<Path_node> pl = isFindEnemy(signlength);
-	            if (pl != null && pl != null && AngleOfMe() <60 && pl.Count >=1 && pl.Count <=3 && 
+				List<Path_node> path = isFindEnemy(signlength);
+	            if (path != null && path != null && AngleOfMe() <60 && path.Count >=1 && path.Count <=3 && 
 				    !PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN,StateEffect.EFFECTTYPE.ICED))
 				{
-					if(pl.Count == 1)
+					if(path.Count == 1)
 					{
-						tgrpos = pl[0].gameObject.transform.position;
+						tgrpos = path[0].gameObject.transform.position;
 					}
 					else{
-						tgrpos = pl[1].gameObject.transform.position;
+						tgrpos = path[1].gameObject.transform.position;
 					}
 					tgrpos.y = gameObject.transform.position.y;
 					gotostage(AIState.TRACEING);
@@ -154,21 +154,21 @@ public class NPC010A : NPC {
 				float dirx = dir.x;
 				float dirz = -dir.z;
 				float rad = Mathf.Atan2(dirz,dirx);
-				float tgr = rad*180f/Mathf.PI+90;
+				float newangle = rad*180f/Mathf.PI+90;
                 // It turns before moving: while more than 10 degrees off, it only rotates that
                 // frame. Rotation eases in over about smoothTime seconds.
-                if(Mathf.Abs(Mathf.DeltaAngle (angle, tgr))>10)
+                if(Mathf.Abs(Mathf.DeltaAngle (angle, newangle))>10)
                 {
-                	angle = Mathf.SmoothDampAngle(angle, tgr, ref velocity , smoothTime);
+                	angle = Mathf.SmoothDampAngle(angle, newangle, ref velocity , smoothTime);
     			    gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,angle,0));
     			    return;
                 }
                 else{
-					angle = tgr;
+					angle = newangle;
 					gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,angle,0));
-					gameObject.transform.position = new Vector3((p.x*(length-movlen)+tgrpos.x*movlen)/length,
-					                                            p.y,
-					                                            (p.z*(length-movlen)+tgrpos.z*movlen)/length);
+					gameObject.transform.position = new Vector3((currentpos.x*(length-movlen)+tgrpos.x*movlen)/length,
+					                                            currentpos.y,
+					                                            (currentpos.z*(length-movlen)+tgrpos.z*movlen)/length);
                 }
 				
 			}
