@@ -4,7 +4,7 @@ public class Boss01 : NPC
 {
     /// <summary>
     /// Dialogue step counter: 0 means the opening bubble has not been shown yet; each shown line
-    /// advances it by one, and swithhead picks speaker and camera from it.
+    /// advances it by one, and switchhead picks speaker and camera from it.
     /// </summary>
     private int lv = 0;
     private EventPopUp epop;
@@ -21,14 +21,14 @@ public class Boss01 : NPC
     public float bossattackdelay = 2f;
     private float t = 1f;
     private float stragtime = 3f;
-    private float muilthitdelay = 0.5f;
+    private float multihitdelay = 0.5f;
     private int currenthit;
     private MazeGrid hitgrid;
 
-    private void popUpTutorial(int lv_)
+    private void popUpTutorial(int boss)
     {
 
-        GameObject prefab = (GameObject)Resources.Load("prefabs/event/popup_boss" + (lv_ + 1));
+        GameObject prefab = (GameObject)Resources.Load("prefabs/event/popup_boss" + (boss + 1));
         GameObject obj = NGUITools.AddChild(EventControl.instance.root, prefab);
         etutorial = obj.GetComponentInChildren<EventPopUp>();
         etutorial.callbackobj = this.gameObject;
@@ -39,22 +39,22 @@ public class Boss01 : NPC
 
     private void popUpbubble(int zone)
     {
-        string s = LangueControl.GetBossContent(zone, lv);
-        if (s != null)
+        string content = LangueControl.GetBossContent(zone, lv);
+        if (content != null)
         {
 
             GameObject prefab = (GameObject)Resources.Load("prefabs/event/bubble_player");
             GameObject obj = NGUITools.AddChild(EventControl.instance.root, prefab);
             obj.transform.localScale = new Vector3(0.75f, 0.75f, 0f);
             epop = obj.GetComponentInChildren<EventPopUp>();
-            epop.tutorialtext.text = s;
+            epop.tutorialtext.text = content;
             epop.callbackobj = this.gameObject;
             epop.autodes = false;
 
             epop.headiconR.spriteName = "btn_boss_1";
             epop.headiconR.gameObject.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 
-            swithhead();
+            switchhead();
             lv++;
             MazeGenerator.instance.Pause(true);
 
@@ -181,14 +181,14 @@ public class Boss01 : NPC
         {
 
             t -= dt;
-            muilthitdelay -= dt;
+            multihitdelay -= dt;
             FaceTo(attarea[0].gameObject.transform.position);
             if (bossid == 2)
             {
                 int i = currenthit;
                 // At most three chained strikes (currenthit 0 to 2), 0.5 s apart, so attarea must
                 // hold at least three entries for boss 2.
-                if (muilthitdelay < 0 && currenthit <= 2)
+                if (multihitdelay < 0 && currenthit <= 2)
                 {
 
                     attarea[i].gameObject.SetActive(true);
@@ -216,7 +216,7 @@ public class Boss01 : NPC
                     // is 3.
                     attarea[i].StartAttack(bosscasting * 0.4f, bossid);
                     currenthit++;
-                    muilthitdelay = 0.5f;
+                    multihitdelay = 0.5f;
                 }
             }
             if (!anim.isPlaying)
@@ -242,7 +242,7 @@ public class Boss01 : NPC
     /// Selects which head icon is shown and where the camera sits for the line about to be shown;
     /// the lv values are per-boss dialogue steps where the player speaks.
     /// </summary>
-    private bool swithhead()
+    private bool switchhead()
     {
         if (bossid == 0)
         {
@@ -322,7 +322,7 @@ public class Boss01 : NPC
         }
         if (str != null)
         {
-            swithhead();
+            switchhead();
 
             lv++;
             epop.tutorialtext.text = str;

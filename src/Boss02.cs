@@ -35,10 +35,10 @@ public class Boss02 : NPC
     {
     }
 
-    private void popUpTutorial(int lv_)
+    private void popUpTutorial(int boss)
     {
 
-        GameObject prefab = (GameObject)Resources.Load("prefabs/event/popup_boss" + (lv_ + 1));
+        GameObject prefab = (GameObject)Resources.Load("prefabs/event/popup_boss" + (boss + 1));
         GameObject obj = NGUITools.AddChild(EventControl.instance.root, prefab);
         etutorial = obj.GetComponentInChildren<EventPopUp>();
         etutorial.callbackobj = this.gameObject;
@@ -48,21 +48,21 @@ public class Boss02 : NPC
 
     private void popUpbubble(int zone)
     {
-        string s = LangueControl.GetBossContent(zone, lv);
-        if (s != null)
+        string content = LangueControl.GetBossContent(zone, lv);
+        if (content != null)
         {
             GameObject prefab = (GameObject)Resources.Load("prefabs/event/bubble_player");
             GameObject obj = NGUITools.AddChild(EventControl.instance.root, prefab);
             obj.transform.localScale = new Vector3(0.75f, 0.75f, 0f);
             epop = obj.GetComponentInChildren<EventPopUp>();
-            epop.tutorialtext.text = s;
+            epop.tutorialtext.text = content;
             epop.callbackobj = this.gameObject;
             epop.autodes = false;
 
             epop.headiconR.spriteName = "btn_boss_1";
             epop.headiconR.gameObject.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 
-            swithhead();
+            switchhead();
             lv++;
             MazeGenerator.instance.Pause(true);
         }
@@ -74,24 +74,24 @@ public class Boss02 : NPC
     /// </summary>
     private bool isOnLine(int distance)
     {
-        Player p = PlayerControl.instance.mainplayer.GetComponent<Player>();
-        MazeGrid pg = p.GetCurrentGrid();
+        Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
+        MazeGrid playergrid = player.GetCurrentGrid();
         trapgrid = this.GetCurrentGrid();
 
-        if (pg.grid_x == trapgrid.grid_x && pg.grid_y == trapgrid.grid_y)
+        if (playergrid.grid_x == trapgrid.grid_x && playergrid.grid_y == trapgrid.grid_y)
         {
             return true;
 
         }
-        if (pg.grid_x == trapgrid.grid_x && Mathf.Abs(pg.grid_y - trapgrid.grid_y) <= distance)
+        if (playergrid.grid_x == trapgrid.grid_x && Mathf.Abs(playergrid.grid_y - trapgrid.grid_y) <= distance)
         {
-            if (pg.grid_y > trapgrid.grid_y)
+            if (playergrid.grid_y > trapgrid.grid_y)
             {
                 // Walks from the boss tile up toward the player; any upper wall on the way blocks
                 // the line.
-                for (int i = (int)trapgrid.grid_y; i < pg.grid_y; i++)
+                for (int i = (int)trapgrid.grid_y; i < playergrid.grid_y; i++)
                 {
-                    MazeGrid newgrid = MazeGenerator.instance.GetGrid((int)pg.grid_x, i);
+                    MazeGrid newgrid = MazeGenerator.instance.GetGrid((int)playergrid.grid_x, i);
 
                     if (newgrid.GetUpperWall() != null)
                     {
@@ -100,13 +100,13 @@ public class Boss02 : NPC
                 }
 
             }
-            else if (pg.grid_y < trapgrid.grid_y)
+            else if (playergrid.grid_y < trapgrid.grid_y)
             {
                 // Walks downward, checking each tile's lower wall, excluding the player's own
                 // tile.
-                for (int i = (int)trapgrid.grid_y; i > pg.grid_y; i--)
+                for (int i = (int)trapgrid.grid_y; i > playergrid.grid_y; i--)
                 {
-                    MazeGrid newgrid = MazeGenerator.instance.GetGrid((int)pg.grid_x, i);
+                    MazeGrid newgrid = MazeGenerator.instance.GetGrid((int)playergrid.grid_x, i);
 
                     if (newgrid.GetlowerWall() != null)
                     {
@@ -117,13 +117,13 @@ public class Boss02 : NPC
             return true;
         }
 
-        if (pg.grid_y == trapgrid.grid_y && Mathf.Abs(pg.grid_x - trapgrid.grid_x) <= distance)
+        if (playergrid.grid_y == trapgrid.grid_y && Mathf.Abs(playergrid.grid_x - trapgrid.grid_x) <= distance)
         {
-            if (pg.grid_x > trapgrid.grid_x)
+            if (playergrid.grid_x > trapgrid.grid_x)
             {
-                for (int i = (int)trapgrid.grid_x; i < pg.grid_x; i++)
+                for (int i = (int)trapgrid.grid_x; i < playergrid.grid_x; i++)
                 {
-                    MazeGrid newgrid = MazeGenerator.instance.GetGrid(i, (int)pg.grid_y);
+                    MazeGrid newgrid = MazeGenerator.instance.GetGrid(i, (int)playergrid.grid_y);
 
                     if (newgrid.GetRightWall() != null)
                     {
@@ -132,11 +132,11 @@ public class Boss02 : NPC
                 }
 
             }
-            else if (pg.grid_x < trapgrid.grid_x)
+            else if (playergrid.grid_x < trapgrid.grid_x)
             {
-                for (int i = (int)trapgrid.grid_x; i > pg.grid_x; i--)
+                for (int i = (int)trapgrid.grid_x; i > playergrid.grid_x; i--)
                 {
-                    MazeGrid newgrid = MazeGenerator.instance.GetGrid(i, (int)pg.grid_y);
+                    MazeGrid newgrid = MazeGenerator.instance.GetGrid(i, (int)playergrid.grid_y);
 
                     if (newgrid.GetLeftWall() != null)
                     {
@@ -185,16 +185,16 @@ public class Boss02 : NPC
             }
             else
             {
-                MazeGrid pt = this.GetCurrentGrid();
-                Player p = PlayerControl.instance.mainplayer.GetComponent<Player>();
-                MazeGrid pg = p.GetCurrentGrid();
-                if (pt == null || pg == null)
+                MazeGrid grid = this.GetCurrentGrid();
+                Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
+                MazeGrid playergrid = player.GetCurrentGrid();
+                if (grid == null || playergrid == null)
                 {
                     return;
                 }
-                int newdir = RandomAExsitPath(pt);
-                pt = pt.GetNeighbourGrid((WALLDIRECTION)newdir);
-                if (pt == null)
+                int newdir = RandomAExsitPath(grid);
+                grid = grid.GetNeighbourGrid((WALLDIRECTION)newdir);
+                if (grid == null)
                 {
                     // Up to five random relocations when no open neighbour is found; after that it
                     // wanders within 30% of a tile around its own cell.
@@ -205,11 +205,11 @@ public class Boss02 : NPC
                         RandomPosition();
                         return;
                     }
-                    pt = this.GetCurrentGrid();
-                    tgrpos = pt.gameObject.transform.position;
+                    grid = this.GetCurrentGrid();
+                    tgrpos = grid.gameObject.transform.position;
                     tgrpos.y = this.gameObject.transform.position.y;
-                    float delay = MazeGenerator.grid_size * 0.3f;
-                    tgrpos = tgrpos + new Vector3(UnityEngine.Random.Range(-delay, delay), 0f, UnityEngine.Random.Range(-delay, delay));
+                    float offset = MazeGenerator.grid_size * 0.3f;
+                    tgrpos = tgrpos + new Vector3(UnityEngine.Random.Range(-offset, offset), 0f, UnityEngine.Random.Range(-offset, offset));
                 }
                 else
                 {
@@ -221,7 +221,7 @@ public class Boss02 : NPC
                         return;
                     }
 
-                    tgrpos = pt.gameObject.transform.position;
+                    tgrpos = grid.gameObject.transform.position;
                     tgrpos.y = this.gameObject.transform.position.y;
                 }
                 lastdir = newdir;
@@ -232,14 +232,14 @@ public class Boss02 : NPC
         else if (state == AIState.PARTOL || state == AIState.TRACEING)
         {
 
-            Vector3 v = this.gameObject.transform.position;
-            Vector3 vv = tgrpos - v;
+            Vector3 currentpos = this.gameObject.transform.position;
+            Vector3 dist = tgrpos - currentpos;
 
-            float dis = vv.magnitude;
-            float speed2 = speed * dt;
+            float distance = dist.magnitude;
+            float step = speed * dt;
             if (state == AIState.TRACEING)
             {
-                speed2 = Attackspeed * dt;
+                step = Attackspeed * dt;
                 if (PlayerControl.instance.mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN))
                 {
                     state = AIState.IDLE;
@@ -272,12 +272,12 @@ public class Boss02 : NPC
                     anim.Play(namepuffix + "Run");
                 }
             }
-            if (dis >= speed2)
+            if (distance >= step)
             {
-                float dx = vv.x;
-                float dz = -vv.z;
-                float a = Mathf.Atan2(dz, dx);
-                float newangle = a * Mathf.Rad2Deg + 90f;
+                float dx = dist.x;
+                float dz = -dist.z;
+                float rad = Mathf.Atan2(dz, dx);
+                float newangle = rad * Mathf.Rad2Deg + 90f;
                 // Turn first: while facing is more than 10 degrees off, only rotate this frame and
                 // do not move.
                 if (Mathf.Abs(Mathf.DeltaAngle(angle, newangle)) > 10)
@@ -299,9 +299,9 @@ public class Boss02 : NPC
                 {
                     angle = newangle;
                     this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, angle, 0));
-                    // Moves speed2 along the segment by linear interpolation; e.g. dis 2, speed2
+                    // Moves step along the segment by linear interpolation; e.g. distance 2, step
                     // 0.5 lands 25% of the way to tgrpos.
-                    this.gameObject.transform.position = new Vector3((v.x * (dis - speed2) + tgrpos.x * speed2) / dis, v.y, (v.z * (dis - speed2) + tgrpos.z * speed2) / dis);
+                    this.gameObject.transform.position = new Vector3((currentpos.x * (distance - step) + tgrpos.x * step) / distance, currentpos.y, (currentpos.z * (distance - step) + tgrpos.z * step) / distance);
                 }
             }
             else
@@ -424,26 +424,26 @@ public class Boss02 : NPC
 
 
         anim.Play(namepuffix + "Impact_In");
-        Player p = PlayerControl.instance.mainplayer.GetComponent<Player>();
-        MazeGrid pg = p.GetCurrentGrid();
+        Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();
+        MazeGrid playergrid = player.GetCurrentGrid();
         trapgrid = this.GetCurrentGrid();
 
         castps.Play();
 
         // The charge is locked to one axis; same column charges along z, otherwise along x.
-        if (pg.grid_x == trapgrid.grid_x)
+        if (playergrid.grid_x == trapgrid.grid_x)
         {
 
-            BossAttackDir = pg.gameObject.transform.position - trapgrid.gameObject.transform.position;
+            BossAttackDir = playergrid.gameObject.transform.position - trapgrid.gameObject.transform.position;
             Debug.Log("BossAttackDirY" + BossAttackDir.z);
             BossAttackDir = BossAttackDir.z > 0f ? new Vector3(0f, 0f, 1f) : new Vector3(0, 0, -1);
 
             this.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0f, BossAttackDir.z > 0f ? 0f : 180f, 0f));
         }
-        else if (pg.grid_y == trapgrid.grid_y)
+        else if (playergrid.grid_y == trapgrid.grid_y)
         {
 
-            BossAttackDir = pg.gameObject.transform.position - trapgrid.gameObject.transform.position;
+            BossAttackDir = playergrid.gameObject.transform.position - trapgrid.gameObject.transform.position;
             Debug.Log("BossAttackDirX:" + BossAttackDir.x);
             BossAttackDir = BossAttackDir.x > 0f ? new Vector3(1f, 0f, 0f) : new Vector3(-1, 0, 0);
 
@@ -456,7 +456,7 @@ public class Boss02 : NPC
         this.gameObject.transform.position = trapgrid.transform.position + new Vector3(0f, 0.1f, 0f);
         gotostage(AIState.ATTACKING);
     }
-    private bool swithhead()
+    private bool switchhead()
     {
         if (lv == 0 || lv == 4)
         {
@@ -513,7 +513,7 @@ public class Boss02 : NPC
         }
         if (str != null)
         {
-            swithhead();
+            switchhead();
 
             lv++;
             epop.tutorialtext.text = str;

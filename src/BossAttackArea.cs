@@ -67,8 +67,8 @@ public class BossAttackArea : MonoBehaviour
             {
                 // Type 1 grows from 0.5 to 1.5 scale as the delay elapses; e.g. half elapsed gives
                 // 1.0.
-                float ft = (1f - (delay / maxdelay)) * 1f;
-                this.gameObject.transform.localScale = new Vector3(0.5f + ft, 1f, 0.5f + ft);
+                float growth = (1f - (delay / maxdelay)) * 1f;
+                this.gameObject.transform.localScale = new Vector3(0.5f + growth, 1f, 0.5f + growth);
             }
             if (attacktype == 2)
             {

@@ -28,10 +28,10 @@ public class BossUI : MonoBehaviour
 			found = true;
 			for (int i = 0; i < MazeGenerator.instance.traplist.Count; i++)
 			{
-				MazeObstacle ob = MazeGenerator.instance.traplist[i];
-				if (ob is Boss01 || ob is Boss02)
+				MazeObstacle obstacle = MazeGenerator.instance.traplist[i];
+				if (obstacle is Boss01 || obstacle is Boss02)
 				{
-					boss = (NPC)ob;
+					boss = (NPC)obstacle;
 					break;
 				}
 			}
