@@ -193,7 +193,7 @@ public class NPC002A : NPC
                     gotostage(AIState.IDLE);
                 }
             }
-            //fix bullent  angle 
+            // Keeps the icon facing straight down whatever the body's rotation.
             icon.transform.eulerAngles = new Vector3(90, 0, 0);
         }
         else if (state == AIState.ATTACKING)

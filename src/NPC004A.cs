@@ -344,7 +344,7 @@ public class NPC004A : NPC
                 this.gameObject.transform.position = tgrpos;
                 gotostage(AIState.IDLE);
             }
-            //fix bullent  angle 
+            // Keeps the icon facing straight down whatever the body's rotation.
             icon.transform.eulerAngles = new Vector3(90, 0, 0);
         }
         else if (state == AIState.ATTACKING)
@@ -382,7 +382,7 @@ public class NPC004A : NPC
                 this.gameObject.transform.position = tgrpos;
                 gotostage(AIState.IDLE);
             }
-            //fix bullent  angle 
+            // Keeps the icon facing straight down whatever the body's rotation.
             icon.transform.eulerAngles = new Vector3(90, 0, 0);
         }
     }

@@ -177,7 +177,7 @@ public class NPC005A : NPC
                 this.gameObject.transform.position = tgrpos;
                 gotostage(AIState.IDLE);
             }
-            //fix bullent  angle 
+            // Keeps the icon facing straight down whatever the body's rotation.
             icon.transform.eulerAngles = new Vector3(90, 0, 0);
         }
         if (state == AIState.ATTACKING)

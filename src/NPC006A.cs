@@ -131,7 +131,7 @@ public class NPC006A : NPC
                 this.gameObject.transform.position = tgrpos;
                 state = AIState.IDLE;
             }
-            //fix bullent  angle 
+            // Keeps the icon facing straight down whatever the body's rotation.
             icon.transform.eulerAngles = new Vector3(90, 0, 0);
         }
     }
