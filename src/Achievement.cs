@@ -22,83 +22,83 @@ public class Achievement : MonoBehaviour {
 	{
 
 		// A missing key reads as 0, so a fresh install unlocks nothing.
-		int t = PlayerPrefs.GetInt ("CompleteMaze" ,0);
+		int count = PlayerPrefs.GetInt ("CompleteMaze" ,0);
 
-		if (t>= 10 && !IsAchievementunlocked(ACHIEVEMENTID.ACH001) )
+		if (count>= 10 && !IsAchievementunlocked(ACHIEVEMENTID.ACH001) )
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH001);
 
 		}
 		else
-			if (t>= 20 && !IsAchievementunlocked(ACHIEVEMENTID.ACH002))
+			if (count>= 20 && !IsAchievementunlocked(ACHIEVEMENTID.ACH002))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH002);
 			
 		}
 		else
-			if (t>= 30 && !IsAchievementunlocked(ACHIEVEMENTID.ACH003))
+			if (count>= 30 && !IsAchievementunlocked(ACHIEVEMENTID.ACH003))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH003);
 			
 		}
 		else
-			if (t>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH004))
+			if (count>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH004))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH004);
 			
 		}
 		else
-			if (t>= 75 && !IsAchievementunlocked(ACHIEVEMENTID.ACH005))
+			if (count>= 75 && !IsAchievementunlocked(ACHIEVEMENTID.ACH005))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH005);
 			
 		}
 		else
-			if (t>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH006))
+			if (count>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH006))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH006);
 			
 		}
 		else
-			if (t>= 500 && !IsAchievementunlocked(ACHIEVEMENTID.ACH007))
+			if (count>= 500 && !IsAchievementunlocked(ACHIEVEMENTID.ACH007))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH007);
 			
 		}
 		else
-			if (t>= 1000 && !IsAchievementunlocked(ACHIEVEMENTID.ACH008))
+			if (count>= 1000 && !IsAchievementunlocked(ACHIEVEMENTID.ACH008))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH008);
 			
 		}
 
 
-		t= PlayerPrefs.GetInt ("DieTime" ,0);
+		count= PlayerPrefs.GetInt ("DieTime" ,0);
 		
-		if (t>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH009))
+		if (count>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH009))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH009);
 			
 		}
 		else
-			if (t>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH010))
+			if (count>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH010))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH010);
 			
 		}
 		else
-			if (t>= 200 && !IsAchievementunlocked(ACHIEVEMENTID.ACH011))
+			if (count>= 200 && !IsAchievementunlocked(ACHIEVEMENTID.ACH011))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH011);
 			
 		}
 		
-		t = PlayerPrefs.GetInt ("MixItem" ,0);
+		count = PlayerPrefs.GetInt ("MixItem" ,0);
 		
 		#region skill and characters
 		// This and each character check are independent ifs, so several can unlock in a single
 		// call.
-		if (t>= 1 && !IsAchievementunlocked(ACHIEVEMENTID.ACH012))
+		if (count>= 1 && !IsAchievementunlocked(ACHIEVEMENTID.ACH012))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH012);
 			
@@ -156,71 +156,71 @@ public class Achievement : MonoBehaviour {
 		}
 
 		#endregion
-		t = PlayerPrefs.GetInt ("CollectAllCoin" ,0);
+		count = PlayerPrefs.GetInt ("CollectAllCoin" ,0);
 		
-		if (t>= 5 && !IsAchievementunlocked(ACHIEVEMENTID.ACH022))
+		if (count>= 5 && !IsAchievementunlocked(ACHIEVEMENTID.ACH022))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH022);			
 		}
-		else if (t>= 25 && !IsAchievementunlocked(ACHIEVEMENTID.ACH023))
+		else if (count>= 25 && !IsAchievementunlocked(ACHIEVEMENTID.ACH023))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH023);
 			
 		}
-		else if (t>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH024))
+		else if (count>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH024))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH024);
 			
 		}
 		
-		t = PlayerPrefs.GetInt ("Collect3Star" ,0);
+		count = PlayerPrefs.GetInt ("Collect3Star" ,0);
 		
-		if (t>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH025))
+		if (count>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH025))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH025);
 			
 		}
 
 
-		t = PlayerPrefs.GetInt ("TrapMonster" ,0);
+		count = PlayerPrefs.GetInt ("TrapMonster" ,0);
 		
-		if (t>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH026))
+		if (count>= 100 && !IsAchievementunlocked(ACHIEVEMENTID.ACH026))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH026);
 			
 		}
 		
-		t = PlayerPrefs.GetInt ("FinialBoss" ,0);
+		count = PlayerPrefs.GetInt ("FinialBoss" ,0);
 		
-		if (t>= 1 && !IsAchievementunlocked(ACHIEVEMENTID.ACH027))
+		if (count>= 1 && !IsAchievementunlocked(ACHIEVEMENTID.ACH027))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH027);
 			
 		}
 		
-		t = PlayerPrefs.GetInt ("FinishEndless" ,0);
+		count = PlayerPrefs.GetInt ("FinishEndless" ,0);
 		
-		if (t>= 5 && !IsAchievementunlocked(ACHIEVEMENTID.ACH028))
+		if (count>= 5 && !IsAchievementunlocked(ACHIEVEMENTID.ACH028))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH028);
 			
 		}
-		else if (t>= 10 && !IsAchievementunlocked(ACHIEVEMENTID.ACH029))
+		else if (count>= 10 && !IsAchievementunlocked(ACHIEVEMENTID.ACH029))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH029);
 			
 		}
-		else if (t>= 20 && !IsAchievementunlocked(ACHIEVEMENTID.ACH030))
+		else if (count>= 20 && !IsAchievementunlocked(ACHIEVEMENTID.ACH030))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH030);
 			
 		}
-		else if (t>= 30 && !IsAchievementunlocked(ACHIEVEMENTID.ACH031))
+		else if (count>= 30 && !IsAchievementunlocked(ACHIEVEMENTID.ACH031))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH031);
 			
 		}
-		else if (t>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH032))
+		else if (count>= 50 && !IsAchievementunlocked(ACHIEVEMENTID.ACH032))
 		{
 			UnLockAchievement(ACHIEVEMENTID.ACH032);
 			
@@ -234,24 +234,24 @@ public class Achievement : MonoBehaviour {
 	/// </summary>
 	public static void CompleteMaze()
 	{
-		int t = PlayerPrefs.GetInt ("CompleteMaze" ,0);
-		PlayerPrefs.SetInt ("CompleteMaze" ,t+1);
+		int count = PlayerPrefs.GetInt ("CompleteMaze" ,0);
+		PlayerPrefs.SetInt ("CompleteMaze" ,count+1);
 		CheckAchievenemt ();
 
 	}
 
 	public static void Die()
 	{
-		int t = PlayerPrefs.GetInt ("DieTime" ,0);
-		PlayerPrefs.SetInt ("DieTime" ,t+1);
+		int count = PlayerPrefs.GetInt ("DieTime" ,0);
+		PlayerPrefs.SetInt ("DieTime" ,count+1);
 		CheckAchievenemt ();
 
 	}
 
 	public static void MixItem()
 	{
-		int t = PlayerPrefs.GetInt ("MixItem" ,0);
-		PlayerPrefs.SetInt ("MixItem" ,t+1);
+		int count = PlayerPrefs.GetInt ("MixItem" ,0);
+		PlayerPrefs.SetInt ("MixItem" ,count+1);
 		CheckAchievenemt ();
 
 	}
@@ -261,56 +261,56 @@ public class Achievement : MonoBehaviour {
 	/// </summary>
 	public static void ResuceFriend(PLAYERID pid_)
 	{
-		int t = (int)pid_;
-		PlayerPrefs.SetInt ("ResuceFriend"+t ,1);
+		int id = (int)pid_;
+		PlayerPrefs.SetInt ("ResuceFriend"+id ,1);
 		CheckAchievenemt ();
 
 	}
 
 	public static void SkillReachMax(PLAYERID pid_)
 	{
-		int t = (int)pid_;
-		PlayerPrefs.SetInt ("SkillReachMax"+t ,1);
+		int id = (int)pid_;
+		PlayerPrefs.SetInt ("SkillReachMax"+id ,1);
 		CheckAchievenemt ();
 		
 	}
 
 	public static void CollectAllCoin()
 	{
-		int t = PlayerPrefs.GetInt ("CollectAllCoin" ,0);
-		PlayerPrefs.SetInt ("CollectAllCoin" ,t+1);
+		int count = PlayerPrefs.GetInt ("CollectAllCoin" ,0);
+		PlayerPrefs.SetInt ("CollectAllCoin" ,count+1);
 		CheckAchievenemt ();
 		
 	}
 
 	public static void Collect3Star()
 	{
-		int t = PlayerPrefs.GetInt ("Collect3Star" ,0);
-		PlayerPrefs.SetInt ("Collect3Star" ,t+1);
+		int count = PlayerPrefs.GetInt ("Collect3Star" ,0);
+		PlayerPrefs.SetInt ("Collect3Star" ,count+1);
 		CheckAchievenemt ();
 		
 	}
 
 	public static void TrapMonster()
 	{
-		int t = PlayerPrefs.GetInt ("TrapMonster" ,0);
-		PlayerPrefs.SetInt ("TrapMonster" ,t+1);
+		int count = PlayerPrefs.GetInt ("TrapMonster" ,0);
+		PlayerPrefs.SetInt ("TrapMonster" ,count+1);
 		CheckAchievenemt ();
 		
 	}
 
 	public static void FinishEndless()
 	{
-		int t = PlayerPrefs.GetInt ("FinishEndless" ,0);
-		PlayerPrefs.SetInt ("FinishEndless" ,t+1);
+		int count = PlayerPrefs.GetInt ("FinishEndless" ,0);
+		PlayerPrefs.SetInt ("FinishEndless" ,count+1);
 		CheckAchievenemt ();
 		
 	}
 
 	public static void FinialBoss()
 	{
-		int t = PlayerPrefs.GetInt ("FinialBoss" ,0);
-		PlayerPrefs.SetInt ("FinialBoss" ,t+1);
+		int count = PlayerPrefs.GetInt ("FinialBoss" ,0);
+		PlayerPrefs.SetInt ("FinialBoss" ,count+1);
 		CheckAchievenemt ();
 		
 	}
@@ -344,17 +344,17 @@ public class Achievement : MonoBehaviour {
 	/// </summary>
 	public static void UnLockAchievement(ACHIEVEMENTID aid_)
 	{
-		int t = (int)aid_;
+		int id = (int)aid_;
 
-		PlayerPrefs.SetInt ("Achievement"+t ,1);
+		PlayerPrefs.SetInt ("Achievement"+id ,1);
 
 		if (Social.localUser.authenticated)
 		{
 			// IDs are zero-padded to three digits. Example: 7 becomes "ACH007".
-			Debug.Log("ACH" + ((int)t).ToString("000"));
+			Debug.Log("ACH" + id.ToString("000"));
 			try
 			{
-				Social.ReportProgress("ACH" + ((int)t).ToString("000"), 100.0, (result) => {
+				Social.ReportProgress("ACH" + id.ToString("000"), 100.0, (result) => {
 					if (result)
 					{
 						DebugText.Log("Successfully reported achievement progress");
@@ -384,9 +384,9 @@ public class Achievement : MonoBehaviour {
 	/// </summary>
 	public static bool IsAchievementunlocked(ACHIEVEMENTID aid_)
 	{
-		int t = (int)aid_;
-		int ac = PlayerPrefs.GetInt ("Achievement" + t ,0);
-		return ac == 1;
+		int id = (int)aid_;
+		int stored = PlayerPrefs.GetInt ("Achievement" + id ,0);
+		return stored == 1;
 	}
 	
 	// Use this for initialization
@@ -396,10 +396,10 @@ public class Achievement : MonoBehaviour {
 		opened = this.gameObject.transform.FindChild ("badge/locked").gameObject;
 		// Title and description come from indexes 1 and 2 of the returned array. A null result
 		// leaves the labels unchanged.
-		string[] temp = LangueControl.GetAchievement (ach_id);
-		if (temp != null) {
-			titel.text = temp[1];
-			des.text = temp[2];
+		string[] texts = LangueControl.GetAchievement (ach_id);
+		if (texts != null) {
+			titel.text = texts[1];
+			des.text = texts[2];
 		}
 		if (Achievement.IsAchievementunlocked(ach_id))
 		{

@@ -16,13 +16,13 @@ public class AchievementControl : MonoBehaviour {
 		for (int i = 0; i < 33; ++i)
 		{
 
-			string id = "ACH" + ((int)i).ToString("000");
-			int find = 0;
+			string id = "ACH" + i.ToString("000");
+			int found = 0;
 			for (int j=0;j<achievements.Length;j++)
 			{
 				if ( achievements[j].id.Equals(id) )
 				{
-					find++;
+					found++;
 
 					// An achievement the server knows but the device lacks is unlocked locally,
 					// which also reports it back.
@@ -37,7 +37,7 @@ public class AchievementControl : MonoBehaviour {
 
 			// An achievement unlocked locally but missing from the server list is reported again,
 			// so offline unlocks get uploaded.
-			if (find == 0 && Achievement.IsAchievementunlocked((ACHIEVEMENTID)i))
+			if (found == 0 && Achievement.IsAchievementunlocked((ACHIEVEMENTID)i))
 			{
 				Achievement.UnLockAchievement((ACHIEVEMENTID)i);
 			}

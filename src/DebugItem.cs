@@ -14,12 +14,12 @@ public class DebugItem : MonoBehaviour {
 			// The sprite is only reloaded when the ID changes, so editing itemid_ in the inspector
 			// updates the icon.
 			if (itemid_ != olditemid_) {
-				// The -1 and +1 cancel out, so the sprite name uses the raw enum value. Example: 5
-				// gives "it_5". With no match, the sprite becomes null.
-				int t = (int)itemid_-1 + 1;
+				// The sprite name uses the raw enum value. Example: 5 gives "it_5". With no match,
+				// the sprite becomes null.
+				int itemNumber = (int)itemid_;
 
 				Sprite[] targetSprite = Resources.LoadAll<Sprite>("UI/icons/it_icons");	
-				itemsp.sprite = System.Array.Find< Sprite >( targetSprite, (temp)=> temp.name == string.Format("it_{0}" , t  ) );
+				itemsp.sprite = System.Array.Find< Sprite >( targetSprite, (sprite)=> sprite.name == string.Format("it_{0}" , itemNumber  ) );
 
 				olditemid_ = itemid_;
 
