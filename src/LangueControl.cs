@@ -12,15 +12,15 @@ public class LangueControl : MonoBehaviour {
 	}
 
 	public static string GetBossContent(int zone,int lv){
-		string str = "EN";
+		string languageCode = "EN";
 		Constant.Language language = GameData.GetLanguage();
-		if(language == Constant.Language.CN) str = "CN";
-		else if(language == Constant.Language.CNS) str = "CNS";
+		if(language == Constant.Language.CN) languageCode = "CN";
+		else if(language == Constant.Language.CNS) languageCode = "CNS";
 		
 		StringReader reader = null;
 		// Boss files are numbered from 1, so zone 0 loads BossTalk_1.
 		int bossID = zone + 1;
-		string text_asset_path = "StoryText/BossTalk/BossTalk_" + bossID + "_" + str;
+		string text_asset_path = "StoryText/BossTalk/BossTalk_" + bossID + "_" + languageCode;
 		TextAsset data = (TextAsset)Resources.Load(text_asset_path, typeof(TextAsset));
 		if(data == null){
 			Debug.Log("missiontext.txt not found or not readable");
@@ -50,16 +50,16 @@ public class LangueControl : MonoBehaviour {
 	}	
 
 	public static string GetCaveContent(PLAYERID npcid_,int lv){
-		string str = "EN";
+		string languageCode = "EN";
 		Constant.Language language = GameData.GetLanguage();
-		if(language == Constant.Language.CN) str = "CN";
-		else if(language == Constant.Language.CNS) str = "CNS";
+		if(language == Constant.Language.CN) languageCode = "CN";
+		else if(language == Constant.Language.CNS) languageCode = "CNS";
 		
 		StringReader reader = null;
 		string npcid = npcid_.ToString();
 		// The file name is the enum name of the character followed directly by RECUSE_ and the
 		// language code.
-		string text_asset_path = "StoryText/Recuse_Text/" + npcid + "RECUSE_" + str;
+		string text_asset_path = "StoryText/Recuse_Text/" + npcid + "RECUSE_" + languageCode;
 		TextAsset data = (TextAsset)Resources.Load(text_asset_path, typeof(TextAsset));
 		if(data == null){
 			Debug.Log("missiontext.txt not found or not readable");
@@ -87,15 +87,15 @@ public class LangueControl : MonoBehaviour {
 	// for mission text
 	public static string GetTargetContent(int zone,int lv){
 		
-		string str = "EN";
+		string languageCode = "EN";
 		Constant.Language language = GameData.GetLanguage();
-		if(language == Constant.Language.CN) str = "CN";
-		else if(language == Constant.Language.CNS) str = "CNS";
+		if(language == Constant.Language.CN) languageCode = "CN";
+		else if(language == Constant.Language.CNS) languageCode = "CNS";
 		
 		StringReader reader = null;
 		// Mission files are numbered per zone from 1, e.g. zone 0 in English loads
 		// MissionData_EN_1.
-		TextAsset data = (TextAsset)Resources.Load("prefabs/TargetSystem/GameData/MissionData_" + str + "_" + (zone + 1), typeof(TextAsset));
+		TextAsset data = (TextAsset)Resources.Load("prefabs/TargetSystem/GameData/MissionData_" + languageCode + "_" + (zone + 1), typeof(TextAsset));
 		if(data == null){
 			Debug.Log("missiontext.txt not found or not readable");
 			return string.Empty;
@@ -122,12 +122,12 @@ public class LangueControl : MonoBehaviour {
 	public static string GetTutorial(int lv){
 		
 		Constant.Language language = GameData.GetLanguage();
-		string str = "EN";
-		if(language == Constant.Language.CN) str = "CN";
-		else if(language == Constant.Language.CNS) str = "CNS";
+		string languageCode = "EN";
+		if(language == Constant.Language.CN) languageCode = "CN";
+		else if(language == Constant.Language.CNS) languageCode = "CNS";
 		
 		StringReader reader = null;
-		TextAsset data = (TextAsset)Resources.Load("StoryText/Tutorial_Data_" + str, typeof(TextAsset));
+		TextAsset data = (TextAsset)Resources.Load("StoryText/Tutorial_Data_" + languageCode, typeof(TextAsset));
 		if(data == null){
 			Debug.Log("Tutorial_Data_EN.txt not found or not readable");
 			return string.Empty;
@@ -152,15 +152,15 @@ public class LangueControl : MonoBehaviour {
 	}
 	public static string[] GetAchievement(ACHIEVEMENTID aid){
 		// Achievement ids start at 1 while lines start at 0, so id 1 reads the first line.
-		int _lv = (int)aid - 1;
+		int lineIndex = (int)aid - 1;
 		
 		StringReader reader = null;
 		Constant.Language language = GameData.GetLanguage();
-		string str = "EN";
-		if(language == Constant.Language.CN) str = "CN";
-		else if(language == Constant.Language.CNS) str = "CNS";
+		string languageCode = "EN";
+		if(language == Constant.Language.CN) languageCode = "CN";
+		else if(language == Constant.Language.CNS) languageCode = "CNS";
 		
-		TextAsset data = (TextAsset)Resources.Load("StoryText/Achievement/Achievement_" + str, typeof(TextAsset));
+		TextAsset data = (TextAsset)Resources.Load("StoryText/Achievement/Achievement_" + languageCode, typeof(TextAsset));
 		if(data == null){
 			Debug.Log("missiontext.txt not found or not readable");
 			return null;
@@ -174,7 +174,7 @@ public class LangueControl : MonoBehaviour {
 		else{
 			string line;
 			while (  (  line = reader.ReadLine() ) != null ){
-				if(index == _lv){
+				if(index == lineIndex){
 					// Each achievement line is split on commas into its fields; the caller gets
 					// all of them.
 					return line.Split(new char[]{','});
@@ -189,11 +189,11 @@ public class LangueControl : MonoBehaviour {
 		
 		StringReader reader = null;
 		Constant.Language language = GameData.GetLanguage();
-		string str = "EN";
-		if(language == Constant.Language.CN) str = "CN";
-		else if(language == Constant.Language.CNS) str = "CNS";
+		string languageCode = "EN";
+		if(language == Constant.Language.CN) languageCode = "CN";
+		else if(language == Constant.Language.CNS) languageCode = "CNS";
 		
-		TextAsset data = (TextAsset)Resources.Load("StoryText/StoryData_" + str, typeof(TextAsset));
+		TextAsset data = (TextAsset)Resources.Load("StoryText/StoryData_" + languageCode, typeof(TextAsset));
 		if(data == null){
 			Debug.Log("missiontext.txt not found or not readable");
 			return string.Empty;

@@ -45,7 +45,7 @@ namespace LuckyWheel
 					Texture mainTexture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", this.eqCloth.ToString()));
 					this.textureEq.mainTexture = mainTexture;
 					// Equipment draws at depth 33, above the item sprite at 31.
-					this.textureEq.depth = 0x21;
+					this.textureEq.depth = 33;
 					this.textureEq.color = Color.white;
 				}
 			}
@@ -78,7 +78,7 @@ namespace LuckyWheel
 					this.isHeart = false;
 					Texture mainTexture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", this.eqHead.ToString()));
 					this.textureEq.mainTexture = mainTexture;
-					this.textureEq.depth = 0x21;
+					this.textureEq.depth = 33;
 					this.textureEq.color = Color.white;
 				}
 			}
@@ -109,14 +109,14 @@ namespace LuckyWheel
 					// The item sprite is swapped for a fresh copy of the item's prefab, placed
 					// where the old one was; the old object is destroyed and the field points at
 					// the new one.
-					UISprite component = Resources.Load<UISprite>(string.Format("prefabs/Item/{0}", this.item.ToString()));
-					UISprite component2 = NGUITools.AddChild(this.spriteItem.transform.parent.gameObject, component.gameObject).GetComponent<UISprite>();
-					component2.transform.position = this.spriteItem.transform.position;
-					component2.transform.rotation = this.spriteItem.transform.rotation;
-					component2.transform.localScale = this.spriteItem.transform.localScale;
+					UISprite itemPrefab = Resources.Load<UISprite>(string.Format("prefabs/Item/{0}", this.item.ToString()));
+					UISprite itemSprite = NGUITools.AddChild(this.spriteItem.transform.parent.gameObject, itemPrefab.gameObject).GetComponent<UISprite>();
+					itemSprite.transform.position = this.spriteItem.transform.position;
+					itemSprite.transform.rotation = this.spriteItem.transform.rotation;
+					itemSprite.transform.localScale = this.spriteItem.transform.localScale;
 					UnityEngine.Object.Destroy(this.spriteItem.gameObject);
-					this.spriteItem = component2;
-					this.spriteItem.depth = 0x1F;
+					this.spriteItem = itemSprite;
+					this.spriteItem.depth = 31;
 					this.spriteItem.gameObject.SetActive(true);
 					this.spriteItem.color = Color.white;
 				}

@@ -115,7 +115,7 @@ namespace LuckyWheel
 
         void Finish()
         {
-            Array.ForEach(elements, (temp) => temp.RemoveCollider());
+            Array.ForEach(elements, (element) => element.RemoveCollider());
 
             WheelElement won = result;
             Grant(won);
@@ -177,14 +177,14 @@ namespace LuckyWheel
             else if (won.eqHead != EQ_HEAD.CL_NONE)
             {
                 EqHeadData.GetData((EqHeadData[] list) => {
-                    EqHeadData data = Array.Find(list, (temp) => temp.id == won.eqHead);
+                    EqHeadData data = Array.Find(list, (head) => head.id == won.eqHead);
                     callback(data == null ? string.Empty : data.name);
                 });
             }
             else if (won.eqCloth != EQ_CLOTH.EQ_NONE)
             {
                 EqClothData.GetData((EqClothData[] list) => {
-                    EqClothData data = Array.Find(list, (temp) => temp.id == won.eqCloth);
+                    EqClothData data = Array.Find(list, (cloth) => cloth.id == won.eqCloth);
                     callback(data == null ? string.Empty : data.name);
                 });
             }
@@ -195,7 +195,7 @@ namespace LuckyWheel
             else
             {
                 ItemListData.GetItemList((ItemListData[] items) => {
-                    ItemListData data = Array.Find(items, (temp) => temp.itemId == won.item);
+                    ItemListData data = Array.Find(items, (entry) => entry.itemId == won.item);
                     callback(data == null ? string.Empty : data.name);
                 });
             }
