@@ -14,8 +14,8 @@ public class Map_CharacterHead : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		GameData.IsCharUnlock (playerId, delegate(bool obj) {
-			gameObject.SetActive(!obj);
+		GameData.IsCharUnlock (playerId, delegate(bool unlocked) {
+			gameObject.SetActive(!unlocked);
 		});
 
 		switch(playerId)

@@ -15,12 +15,12 @@ public class Map_Door : MonoBehaviour {
 
     public GameObject[] friend = new GameObject[3];
     public GameObject[] star = new GameObject[3];
-    private UIButtonMessage uim;
+    private UIButtonMessage buttonMessage;
     public bool opened = false;
 
 	void Awake () {
         uilabel = System.Array.Find(gameObject.GetComponentsInChildren<UILabel>(),
-                    delegate(UILabel temp) { return temp.name == "door_no"; });
+                    delegate(UILabel label) { return label.name == "door_no"; });
 
         // A name like "door_12" gives 12; when the rest of the name isn't a number, doornum stays
         // 0.
@@ -52,12 +52,12 @@ public class Map_Door : MonoBehaviour {
 
         this.anim = this.gameObject.GetComponentInChildren<Animator>();
 
-        BoxCollider bc =  doorObj.AddComponent<BoxCollider>();
-        bc.isTrigger = true;
+        BoxCollider boxCollider =  doorObj.AddComponent<BoxCollider>();
+        boxCollider.isTrigger = true;
         // The collider is a trigger, so it catches taps without physical collision; its zero depth
         // keeps it flat in the UI plane.
-        bc.size = new Vector3(100,100,0);
-        uim=doorObj.AddComponent<UIButtonMessage>();
+        boxCollider.size = new Vector3(100,100,0);
+        buttonMessage=doorObj.AddComponent<UIButtonMessage>();
 	}
     public void knockkonck(){
         Debug.Log("knockkonck");
@@ -94,8 +94,8 @@ public class Map_Door : MonoBehaviour {
 	void Start () {
         // UIButtonMessage sends "knockkonck" to this object on tap; the name must match the method
         // exactly.
-        uim.target = gameObject;
-        uim.functionName = "knockkonck";
+        buttonMessage.target = gameObject;
+        buttonMessage.functionName = "knockkonck";
 	}
 	void Update () {
 		

@@ -58,16 +58,16 @@ public class FBHeartHandle{
     {
         List<FBHeartHandle> outAvailable = new List<FBHeartHandle>();
         List<FBHeartHandle> outRedundance = new List<FBHeartHandle>();
-        FBHeartHandle[] requsetType = Array.FindAll<FBHeartHandle>(inArray, temp => temp.type == Type.REQUEST);
+        FBHeartHandle[] requests = Array.FindAll<FBHeartHandle>(inArray, handle => handle.type == Type.REQUEST);
         // Newest first, so the first request seen per sender is the latest.
-        Array.Sort(requsetType, delegate(FBHeartHandle x, FBHeartHandle y)
+        Array.Sort(requests, delegate(FBHeartHandle x, FBHeartHandle y)
         	{
                         return -x.createDate.CompareTo(y.createDate);
                     });
-        for (int i = 0; i < requsetType.Length; i++)
+        for (int i = 0; i < requests.Length; i++)
         {
-            FBHeartHandle cur = requsetType[i];
-            if(outAvailable.Exists(temp=>temp.fbId == cur.fbId))
+            FBHeartHandle cur = requests[i];
+            if(outAvailable.Exists(kept=>kept.fbId == cur.fbId))
             {
 				outRedundance.Add(cur);
             }else
@@ -75,7 +75,7 @@ public class FBHeartHandle{
                 outAvailable.Add(cur);
             }
         }
-		outAvailable.AddRange(Array.FindAll<FBHeartHandle>(inArray, temp => temp.type == Type.GIFT));
+		outAvailable.AddRange(Array.FindAll<FBHeartHandle>(inArray, handle => handle.type == Type.GIFT));
         available = outAvailable.ToArray();
         redundance = outRedundance.ToArray();
     }

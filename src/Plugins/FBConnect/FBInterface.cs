@@ -17,7 +17,7 @@ public class FBInterface : MonoBehaviour
 
     public delegate void GetAppRequestDelegate(FBAppRequest[] requests);
 
-    public delegate void GetUserProfileDelegate(FBFriend requests);
+    public delegate void GetUserProfileDelegate(FBFriend profile);
 
     public delegate void InvitableFriendListDelegate(FBInvitableFriend[] friends);
 
@@ -115,9 +115,9 @@ public class FBInterface : MonoBehaviour
         }
         // Joins with commas and trims the trailing one, e.g. {"a","b"} gives "a,b".
         string permissionStr = string.Empty;
-        foreach (string tempStr in PERMISSION_STR)
+        foreach (string permission in PERMISSION_STR)
         {
-            permissionStr += tempStr + ",";
+            permissionStr += permission + ",";
         }
         if (permissionStr.Length > 0)
         {
@@ -156,12 +156,12 @@ public class FBInterface : MonoBehaviour
 				if(success)
 				{
 					try{
-                    FBPermission pms = JsonInterface.JsonToObject<FBPermission>(result.Text);
+                    FBPermission permissions = JsonInterface.JsonToObject<FBPermission>(result.Text);
                     foreach (string permission in PERMISSION_STR)
                     {
                         // Keeps looping so every missing permission is logged.
-                        success &= pms.Granted(permission);
-                        if (!pms.Granted(permission))
+                        success &= permissions.Granted(permission);
+                        if (!permissions.Granted(permission))
                         {
                             Debug.Log("missing permission --- " + permission);
                         }
@@ -264,7 +264,7 @@ public class FBInterface : MonoBehaviour
     /// Passes null to the callback on any failure or when logged out.
     /// </summary>
     public static void GetUserProfile(string fbId, GetUserProfileDelegate callback){
-        GetUserProfileDelegate def = delegate(FBFriend requests) { };
+        GetUserProfileDelegate def = delegate(FBFriend profile) { };
         def += callback;
         if (FB.IsLoggedIn)
         {

@@ -38,7 +38,7 @@ public class FBPermission
 	/// list throws, and GetPermission's catch turns that into false.
 	/// </summary>
 	public bool Granted(string permission){
-		Datum item = data.Find(temp=>temp.permission == permission);
+		Datum item = data.Find(datum=>datum.permission == permission);
 		if(item!= null && item.status == "granted"){
 			return true;
 		}
