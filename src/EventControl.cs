@@ -31,8 +31,8 @@ public class EventControl : MonoBehaviour
 			return;
 
 		GameObject prefab = (GameObject)Resources.Load("prefabs/event/bubble_player");
-		GameObject obj = NGUITools.AddChild(root, prefab);
-		EventPopUp epop = obj.GetComponentInChildren<EventPopUp>();
+		GameObject bubble = NGUITools.AddChild(root, prefab);
+		EventPopUp epop = bubble.GetComponentInChildren<EventPopUp>();
 		epop.tutorialtext.text = text;
 		epop.callbackobj = gameObject;
 		epop.headiconL.gameObject.SetActive(true);

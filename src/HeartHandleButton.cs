@@ -91,7 +91,7 @@ public class HeartHandleButton : MonoBehaviour {
     /// Starts as a no-op lambda so invoking it needs no null check; AddSelectedCallback appends to
     /// it.
     /// </summary>
-    private System.Action<bool> onClickCallback = temp => { };
+    private System.Action<bool> onClickCallback = isSelected => { };
 
     private void ButtonClick(GameObject goButton) {
         // The toggled value is passed on, so listeners receive the new state.

@@ -17,10 +17,9 @@ public class MainMenuHandler : UIHandler
 		{
 			return;
 		}
-		string name = button.name;
-		switch (name)
+		switch (button.name)
 		{
-		case "btnFacebook":
+		case ButtonName.FACEBOOK:
 			if (base.buttonStatus != UIHandler.ButtonStatus.LOADING)
 			{
 				bool continueAccess = true;
@@ -79,7 +78,7 @@ public class MainMenuHandler : UIHandler
 						});
 					}
 				};
-				LocalData.UserData.GetUserInfo(delegate(LocalData.UserData obj)
+				LocalData.UserData.GetUserInfo(delegate(LocalData.UserData info)
 				{
 					if (continueAccess)
 					{
@@ -87,7 +86,7 @@ public class MainMenuHandler : UIHandler
 						loadingPopup = null;
 						// A null reply means the server could not be reached; the button is set
 						// back to idle only when the retry message is closed.
-						if (obj == null)
+						if (info == null)
 						{
 							PractiscMorePopup.Create(this.goPopup, GameData.GetTranslate("please retry in a better connection"), delegate(PopupDialog dialog)
 							{
@@ -98,21 +97,21 @@ public class MainMenuHandler : UIHandler
 						else
 						{
 							// The player's invite code is shown before login starts.
-							this.useridlabel.text = obj.inviteCode;
+							this.useridlabel.text = info.inviteCode;
 							FBInterface.Login(loginDelegate);
 						}
 					}
 				});
 			}
 			return;
-		case "btnNew":
+		case ButtonName.NEWS:
 		{
-			GameObject original = Resources.Load<GameObject>("UI/Popup/popup_News");
-			NGUITools.AddChild(this.goPopup, original);
+			GameObject newsPrefab = Resources.Load<GameObject>("UI/Popup/popup_News");
+			NGUITools.AddChild(this.goPopup, newsPrefab);
 			Debug.Log(button.name);
 			return;
 		}
-		case "btnStoryMode":
+		case ButtonName.STORY:
 			base.buttonStatus = UIHandler.ButtonStatus.LOADING;
 			// The story scene plays only the first time; after that this button goes straight to
 			// the map.
@@ -124,19 +123,19 @@ public class MainMenuHandler : UIHandler
 			}
 			Application.LoadLevelAsync("Map");
 			return;
-		case "btnCustomizeMaze":
+		case ButtonName.CUSTOMIZE_MAZE:
 			base.buttonStatus = UIHandler.ButtonStatus.LOADING;
 			Application.LoadLevelAsync("GameEditor");
 			return;
-		case "btnShop":
+		case ButtonName.SHOP:
 			base.buttonStatus = UIHandler.ButtonStatus.LOADING;
 			Application.LoadLevel("Shop");
 			return;
-		case "btnAchievements":
+		case ButtonName.ACHIEVEMENTS:
 			base.buttonStatus = UIHandler.ButtonStatus.LOADING;
 			Application.LoadLevel("Achievement");
 			return;
-		case "btnOptions":
+		case ButtonName.OPTIONS:
 			OptionPopup.Create(this.goPopup, delegate(PopupDialog dialog)
 			{
 				UnityEngine.Object.Destroy(dialog.gameObject);
@@ -150,20 +149,20 @@ public class MainMenuHandler : UIHandler
 	{
 		// The walker starts on a random edge node and heads to a random neighbour; at least one
 		// node must be marked as an edge.
-		MainMenu.PathNode[] array = Array.FindAll<MainMenu.PathNode>(this.pathNodes, (MainMenu.PathNode obj) => obj.isEdge);
-		this.currNode = array[UnityEngine.Random.Range(0, array.Length)];
+		MainMenu.PathNode[] edgeNodes = Array.FindAll<MainMenu.PathNode>(this.pathNodes, (MainMenu.PathNode node) => node.isEdge);
+		this.currNode = edgeNodes[UnityEngine.Random.Range(0, edgeNodes.Length)];
 		this.nextNode = this.currNode.neighbours[UnityEngine.Random.Range(0, this.currNode.neighbours.Length)];
 		this.SetCharacterPosition(this.currNode.position);
-		array = null;
+		edgeNodes = null;
 		GC.Collect();
 		MajorAudio.SetFollowing(base.transform);
 		MajorAudio.PlayBGM(Constant.SoundTrack.MainMenuBG);
 		Achievement.Login();
-		string @string = PlayerPrefs.GetString("ADDBG", string.Empty);
-		GameObject gameObject = (GameObject)Resources.Load("AddonBG/" + @string);
-		if (gameObject != null)
+		string addonBgName = PlayerPrefs.GetString("ADDBG", string.Empty);
+		GameObject addonBg = (GameObject)Resources.Load("AddonBG/" + addonBgName);
+		if (addonBg != null)
 		{
-			NGUITools.AddChild(this.goPopup, gameObject);
+			NGUITools.AddChild(this.goPopup, addonBg);
 		}
 		// With no fade-in the tween is set to zero length and no account check runs.
 		if (!GameData.isFadeIn)
@@ -204,20 +203,20 @@ public class MainMenuHandler : UIHandler
 					});
 				}
 			};
-			LocalData.UserData.GetUserInfo(delegate(LocalData.UserData obj)
+			LocalData.UserData.GetUserInfo(delegate(LocalData.UserData info)
 			{
 				string levelName = Application.loadedLevelName;
 				// The news popup opens only once per run, and only in the MainMenu scene.
 				if (MainMenuHandler.friststart && levelName.Equals("MainMenu"))
 				{
-					GameObject original = Resources.Load<GameObject>("UI/Popup/popup_News");
-					NGUITools.AddChild(this.goPopup, original);
+					GameObject newsPrefab = Resources.Load<GameObject>("UI/Popup/popup_News");
+					NGUITools.AddChild(this.goPopup, newsPrefab);
 					MainMenuHandler.friststart = false;
 				}
 				if (continueAccess)
 				{
 					continueAccess = false;
-					if (obj == null)
+					if (info == null)
 					{
 						loadingPopup.Dismiss();
 					}
@@ -225,7 +224,7 @@ public class MainMenuHandler : UIHandler
 					{
 						UserData.GetData(delegate(UserData user)
 						{
-							user.userId = obj.userId;
+							user.userId = info.userId;
 							user.Save(saveDelegate);
 							// showNaming is set after Save is called, so it only affects the
 							// prompt if Save completes later.
@@ -258,13 +257,13 @@ public class MainMenuHandler : UIHandler
 				});
 			});
 		};
-		LocalData.UserData.GetUserInfo(delegate(LocalData.UserData obj)
+		LocalData.UserData.GetUserInfo(delegate(LocalData.UserData info)
 		{
 			string levelName = Application.loadedLevelName;
 			if (MainMenuHandler.friststart && levelName.Equals("MainMenu"))
 			{
-				GameObject original = Resources.Load<GameObject>("UI/Popup/popup_News");
-				NGUITools.AddChild(this.goPopup, original);
+				GameObject newsPrefab = Resources.Load<GameObject>("UI/Popup/popup_News");
+				NGUITools.AddChild(this.goPopup, newsPrefab);
 				MainMenuHandler.friststart = false;
 			}
 			if (FBInterface.IsLogin())
@@ -290,26 +289,26 @@ public class MainMenuHandler : UIHandler
 			// back onto the path.
 			if (this.currNode.isEdge)
 			{
-				MainMenu.PathNode[] array = Array.FindAll<MainMenu.PathNode>(this.pathNodes, (MainMenu.PathNode obj) => obj.isEdge && obj != this.currNode);
-				this.currNode = array[UnityEngine.Random.Range(0, array.Length)];
+				MainMenu.PathNode[] edgeNodes = Array.FindAll<MainMenu.PathNode>(this.pathNodes, (MainMenu.PathNode node) => node.isEdge && node != this.currNode);
+				this.currNode = edgeNodes[UnityEngine.Random.Range(0, edgeNodes.Length)];
 				this.nextNode = this.currNode.neighbours[UnityEngine.Random.Range(0, this.currNode.neighbours.Length)];
 				this.SetCharacterPosition(this.currNode.position);
 			}
 			else
 			{
-				List<MainMenu.PathNode> list = new List<MainMenu.PathNode>(this.currNode.neighbours);
+				List<MainMenu.PathNode> nextChoices = new List<MainMenu.PathNode>(this.currNode.neighbours);
 				// The previous node is removed so the walker does not turn back; an inner node
 				// needs at least two neighbours.
-				list.Remove(this.prevNode);
-				this.nextNode = list[UnityEngine.Random.Range(0, list.Count)];
+				nextChoices.Remove(this.prevNode);
+				this.nextNode = nextChoices[UnityEngine.Random.Range(0, nextChoices.Count)];
 			}
 			GC.Collect();
 		}
 		else
 		{
 			// The walker moves at 0.5 world units per second.
-			Vector3 ltempNextNode = Vector3.MoveTowards(this.tranCharacter.position, this.nextNode.position, Time.deltaTime * 0.5f);
-			this.SetCharacterPosition(ltempNextNode);
+			Vector3 nextPosition = Vector3.MoveTowards(this.tranCharacter.position, this.nextNode.position, Time.deltaTime * 0.5f);
+			this.SetCharacterPosition(nextPosition);
 		}
 	}
 
@@ -318,24 +317,22 @@ public class MainMenuHandler : UIHandler
 		// The enemy replays the walker's positions about 50 frames late, so it seems to chase it.
 		if (this.queuePosition.Count > 50)
 		{
-			Vector3 vector = this.queuePosition.Dequeue();
+			Vector3 enemyPosition = this.queuePosition.Dequeue();
 			// The facing only changes when x moves by at least about 0.01, so small jitter does
 			// not flip the sprite.
-			if (Mathf.RoundToInt(100f * (vector.x - this.tranEnemy.position.x)) / 100f != 0f)
+			if (Mathf.RoundToInt(100f * (enemyPosition.x - this.tranEnemy.position.x)) / 100f != 0f)
 			{
-				if (vector.x < this.tranEnemy.position.x)
+				if (enemyPosition.x < this.tranEnemy.position.x)
 				{
 					// An angle of 0 faces left and 180 faces right.
-					Vector3 eulerAngles = new Vector3(0f, 0f, 0f);
-					this.tranEnemy.eulerAngles = eulerAngles;
+					this.tranEnemy.eulerAngles = new Vector3(0f, 0f, 0f);
 				}
-				else if (vector.x > this.tranEnemy.position.x)
+				else if (enemyPosition.x > this.tranEnemy.position.x)
 				{
-					Vector3 eulerAngles2 = new Vector3(0f, 180f, 0f);
-					this.tranEnemy.eulerAngles = eulerAngles2;
+					this.tranEnemy.eulerAngles = new Vector3(0f, 180f, 0f);
 				}
 			}
-			this.tranEnemy.position = vector;
+			this.tranEnemy.position = enemyPosition;
 			GC.Collect();
 		}
 	}
@@ -346,13 +343,11 @@ public class MainMenuHandler : UIHandler
 		{
 			if (pos.x < this.tranCharacter.position.x)
 			{
-				Vector3 eulerAngles = new Vector3(0f, 0f, 0f);
-				this.tranCharacter.eulerAngles = eulerAngles;
+				this.tranCharacter.eulerAngles = new Vector3(0f, 0f, 0f);
 			}
 			else if (pos.x > this.tranCharacter.position.x)
 			{
-				Vector3 eulerAngles2 = new Vector3(0f, 180f, 0f);
-				this.tranCharacter.eulerAngles = eulerAngles2;
+				this.tranCharacter.eulerAngles = new Vector3(0f, 180f, 0f);
 			}
 		}
 		this.tranCharacter.position = pos;

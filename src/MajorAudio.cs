@@ -19,7 +19,7 @@ public class MajorAudio : MonoBehaviour {
 		set{
 			PlayerPrefs.SetInt("mute",value?1:0);
 			PlayerPrefs.Save();
-			AudioListener.volume = (float)(isMute?0:1);
+			AudioListener.volume = isMute?0f:1f;
 		}
 	}
 	
@@ -29,9 +29,9 @@ public class MajorAudio : MonoBehaviour {
 	/// </summary>
 	static MajorAudio Instance(){
 		if(instance==null){
-			GameObject temp = new GameObject("Major Audio");
-			instance = temp.AddComponent<MajorAudio>();
-			AudioListener.volume = (float)(isMute?0:1);
+			GameObject go = new GameObject("Major Audio");
+			instance = go.AddComponent<MajorAudio>();
+			AudioListener.volume = isMute?0f:1f;
 		}
 		return instance;
 	}
@@ -92,8 +92,8 @@ public class MajorAudio : MonoBehaviour {
 		DontDestroyOnLoad(gameObject);
 		audio.playOnAwake = false;
 		audio.loop = true;
-		AudioListener[] auds = Object.FindObjectsOfType<AudioListener>();
-		if(auds.Length==0){
+		AudioListener[] listeners = Object.FindObjectsOfType<AudioListener>();
+		if(listeners.Length==0){
 			//attach a listener
 			gameObject.AddComponent<AudioListener>();
 		}
@@ -105,17 +105,17 @@ public class MajorAudio : MonoBehaviour {
 	/// </summary>
 	void OnLevelWasLoaded(int level){
 		// ensure there is only one audiolistener: this one!
-		AudioListener listen = GetComponent<AudioListener>();
-		AudioListener[] auds = Object.FindObjectsOfType<AudioListener>();
-		if(listen==null){
-			if(auds.Length==0){
+		AudioListener ownListener = GetComponent<AudioListener>();
+		AudioListener[] listeners = Object.FindObjectsOfType<AudioListener>();
+		if(ownListener==null){
+			if(listeners.Length==0){
 				//attach a listener
 				gameObject.AddComponent<AudioListener>();
 			}
 		}
 		else{
-			if(auds.Length>1){
-				Destroy(listen);
+			if(listeners.Length>1){
+				Destroy(ownListener);
 			}
 		}
 	}
