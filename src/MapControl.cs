@@ -60,7 +60,7 @@ public class MapControl : MonoBehaviour
 	public Vector3 orgcharposR = Vector3.zero;
 	public Vector3 orgcharposL = Vector3.zero;
 
-	private Vector3 omouse;
+	private Vector3 lastMousePosition;
 
 	bool showPractise = false;
 
@@ -82,7 +82,7 @@ public class MapControl : MonoBehaviour
 
 	BackpackModule.TutorialArrowFull tutorialPopup = null;
 
-	float totodelay;
+	float totalDelay;
 	
 	public void ClosePopUP()
 	{
@@ -139,10 +139,10 @@ public class MapControl : MonoBehaviour
 		instance = this;
 		GameData.init();
 		StartCoroutine(HeartTimer());
-		int str = 0;
-		if (GameData.GetTotalStar(out str) == 0)
+		int totalStar = 0;
+		if (GameData.GetTotalStar(out totalStar) == 0)
 		{
-			starttext.text = str.ToString();
+			starttext.text = totalStar.ToString();
 		}
 
 		ChangeMapZone(GameData.GetCurrentZone());
@@ -202,12 +202,12 @@ public class MapControl : MonoBehaviour
 		}
 
 		bool havecurr = false;
-		int num = 0;
+		int doneCount = 0;
 
 		// Starts true only when no level in this zone is done. Zone 0 and the later check both
 		// override it.
-		showPractise = Array.TrueForAll<bool>(GameData.lvdone, delegate(bool temp) {
-			return !temp;
+		showPractise = Array.TrueForAll<bool>(GameData.lvdone, delegate(bool done) {
+			return !done;
 		});
 		if( GameData.GetCurrentZone() == 0 )
 		{
@@ -224,15 +224,14 @@ public class MapControl : MonoBehaviour
 			
 			// The previous zone needs ceil(25 * 2.25) = 57 stars in addition to all its levels
 			// done.
-			int PerStar = Mathf.CeilToInt(25 * 2.25f);
+			int needStar = Mathf.CeilToInt(25 * 2.25f);
 			
-			int Star =0;
-			GameData.GetZoneStar(currZone-1,out Star);
+			int prevZoneStar =0;
+			GameData.GetZoneStar(currZone-1,out prevZoneStar);
 			
-			if( Array.TrueForAll<bool>(GameData.lvdone, delegate(bool temp) {
-				bool compare = true;
-				return temp == compare;
-			}) && Star >= PerStar)
+			if( Array.TrueForAll<bool>(GameData.lvdone, delegate(bool done) {
+				return done;
+			}) && prevZoneStar >= needStar)
 			{
 				showPractise = false;
 			}
@@ -265,7 +264,7 @@ public class MapControl : MonoBehaviour
 					Debug.Log ("Opened" + GameData.lvstar [i]);
 					mz.door [i].Opened ();
 					mz.door [i].SetStar (GameData.lvstar [i]);
-					num++;
+					doneCount++;
 				}
 				else if ((!GameData.lvdone [i]) && (!havecurr))
 				{
@@ -279,7 +278,7 @@ public class MapControl : MonoBehaviour
 		
 
 		// Every level done unlocks the next-zone button, except in the last zone.
-		if (GameData.lvdone.Length == num && sel_zone != MAX_ZONE)
+		if (GameData.lvdone.Length == doneCount && sel_zone != MAX_ZONE)
 		{			
 			nextzonebn.SetActive (true);
 		}
@@ -302,9 +301,9 @@ public class MapControl : MonoBehaviour
 				}
 				else
 				{
-					LocalData.UserData.NumOfNewInvite(delegate(int obj) {
+					LocalData.UserData.NumOfNewInvite(delegate(int count) {
 							// trigger notification
-							if (obj > 0)
+							if (count > 0)
 								newMailNotification.SetActive(true);
 					});
 				}
@@ -314,7 +313,7 @@ public class MapControl : MonoBehaviour
 		ClosePopUP ();
 
 		// Without zoom the camera and map jump straight to their final view. UpdateState0 then
-		// skips to state 2 once totodelay has elapsed.
+		// skips to state 2 once totalDelay has elapsed.
 		if (!zoom)
 		{
 			uicam.orthographicSize = targetcmsize;
@@ -330,10 +329,10 @@ public class MapControl : MonoBehaviour
 		{
 			for(int i=0;i<25;i++)
 			{
-				// Doors open in random order within 25 * doordelay. totodelay holds state 0 until
+				// Doors open in random order within 25 * doordelay. totalDelay holds state 0 until
 				// the last door can have started opening.
 				float delaytime = UnityEngine.Random.Range(0,25) * doordelay;
-				totodelay = 25 * doordelay;
+				totalDelay = 25 * doordelay;
 				StartCoroutine(WaitToOpen(delaytime,i));
 			}
 		}		
@@ -365,15 +364,15 @@ public class MapControl : MonoBehaviour
 			return;
 		}
 		
-		Map_Zone temp = Resources.Load<Map_Zone>("prefabs/Map/zone_" +(sel_zone +1));
-		GameObject go = NGUITools.AddChild (map.gameObject,temp.gameObject);
+		Map_Zone zonePrefab = Resources.Load<Map_Zone>("prefabs/Map/zone_" +(sel_zone +1));
+		GameObject go = NGUITools.AddChild (map.gameObject,zonePrefab.gameObject);
 		mz=go.GetComponent<Map_Zone>();
-		Transform[] Tran = mz.GetComponentsInChildren<Transform>(true);
-		Transform ctran = System.Array.Find<Transform>(Tran,delegate(Transform temperter) {
-			return (temperter.name == "character");				
+		Transform[] transforms = mz.GetComponentsInChildren<Transform>(true);
+		Transform characterTran = System.Array.Find<Transform>(transforms,delegate(Transform child) {
+			return (child.name == "character");				
 		});
-		character =ctran.gameObject;
-		charmotion = ctran.GetComponent<MotionObject>();
+		character =characterTran.gameObject;
+		charmotion = characterTran.GetComponent<MotionObject>();
 
 		
 		// Resets the selection to the first level of the zone.
@@ -430,8 +429,8 @@ public class MapControl : MonoBehaviour
 							FBHeartHandle[] fbHandle = FBHeartHandle.Convert(requests);
 							
 							// check if heart received
-							if (Array.Exists<FBHeartHandle>(fbHandle, delegate(FBHeartHandle temp) {
-								return (temp.type == FBHeartHandle.Type.GIFT);
+							if (Array.Exists<FBHeartHandle>(fbHandle, delegate(FBHeartHandle handle) {
+								return (handle.type == FBHeartHandle.Type.GIFT);
 							}))
 							{
 								FbRequestPopup.Create(gameObject, FbRequestPopup.PopupType.Message, delegate(PopupDialog fBrequestDialog) {
@@ -496,8 +495,8 @@ public class MapControl : MonoBehaviour
 
 	void UpdateState0()
 	{
-		totodelay -= Time.deltaTime;
-		if (totodelay > 0)
+		totalDelay -= Time.deltaTime;
+		if (totalDelay > 0)
 		{
 			return;
 		}
@@ -548,20 +547,20 @@ public class MapControl : MonoBehaviour
 			// it does not move.
 			if(sel_lv>0)
 			{		
-				Vector3 po_ = Vector3.zero;
+				Vector3 offset = Vector3.zero;
 				if(sel_lv <12)
 				{
-					po_ = orgcharposR;
+					offset = orgcharposR;
 				}
 				else
 				{
-					po_ = orgcharposL;
+					offset = orgcharposL;
 				}
 				
-				Vector3 op = mz.door[sel_lv-1].transform.localPosition + po_;
-				Vector3 np = mz.door[sel_lv].transform.localPosition + po_;
+				Vector3 fromPosition = mz.door[sel_lv-1].transform.localPosition + offset;
+				Vector3 toPosition = mz.door[sel_lv].transform.localPosition + offset;
 				
-				charmotion.SetPositionMotion(op,np);
+				charmotion.SetPositionMotion(fromPosition,toPosition);
 				charmotion.StartMotion();
 			}
 			walkanim=false;			
@@ -639,7 +638,7 @@ public class MapControl : MonoBehaviour
 
 			if (FB.IsLoggedIn)
 			{
-				Action<LocalData.FriendTopStageData[]> topFdStageDataDelegate = delegate(LocalData.FriendTopStageData[] obj) {
+				Action<LocalData.FriendTopStageData[]> topFdStageDataDelegate = delegate(LocalData.FriendTopStageData[] stages) {
 					
 					Comparison<LocalData.FriendTopStageData> comparison = delegate (LocalData.FriendTopStageData x, LocalData.FriendTopStageData y){
 						// sort by stage first
@@ -651,12 +650,12 @@ public class MapControl : MonoBehaviour
 					
 					// Sorted by zone and then stage so equal stages are adjacent. At most 3
 					// friends appear per door, and stageId is 1-based.
-					Array.Sort(obj, comparison);
+					Array.Sort(stages, comparison);
 					
 					int stageId = 0;
 					int friendIndex = 0;
 					
-					foreach(LocalData.FriendTopStageData data in obj)
+					foreach(LocalData.FriendTopStageData data in stages)
 					{
 						if (data.stageId > stageId)
 						{
@@ -684,7 +683,7 @@ public class MapControl : MonoBehaviour
 				
 				FBInterface.GetFriendList (friendListCallback);
 				
-				PopupDialog.DialogDidDismissDelegate recerievedHeartPopCallback = delegate(PopupDialog dialog) {
+				PopupDialog.DialogDidDismissDelegate receivedHeartPopCallback = delegate(PopupDialog dialog) {
 					GameObject.Destroy(dialog.gameObject);
 				};
 				
@@ -705,11 +704,11 @@ public class MapControl : MonoBehaviour
 					}
 					
 					// check if heart received
-					if (Array.Exists<FBHeartHandle>(invite, delegate(FBHeartHandle temp) {
-						return (temp.type == FBHeartHandle.Type.GIFT);
+					if (Array.Exists<FBHeartHandle>(invite, delegate(FBHeartHandle handle) {
+						return (handle.type == FBHeartHandle.Type.GIFT);
 					}))
 					{
-						PractiscMorePopup.Create(popupPanel, GameData.GetTranslate("Your friend has sent you a heart."), recerievedHeartPopCallback);
+						PractiscMorePopup.Create(popupPanel, GameData.GetTranslate("Your friend has sent you a heart."), receivedHeartPopCallback);
 					}
 				};
 				
@@ -725,7 +724,7 @@ public class MapControl : MonoBehaviour
 	{
 		if(Input.GetMouseButtonDown(0))
 		{
-			omouse = Input.mousePosition;
+			lastMousePosition = Input.mousePosition;
 			move = true;
 		}
 		else if(Input.GetMouseButtonUp(0))
@@ -736,7 +735,7 @@ public class MapControl : MonoBehaviour
 		{
 			// Each drag axis is applied only when the new position stays inside the fixed bounds,
 			// so a drag can move one axis while the other is blocked.
-			Vector3 difpos = Input.mousePosition - omouse;
+			Vector3 difpos = Input.mousePosition - lastMousePosition;
 			float xpos = map.gameObject.transform.localPosition.x+difpos.x;
 
 			if(xpos < 390 && xpos > -420)
@@ -747,7 +746,7 @@ public class MapControl : MonoBehaviour
 			if(ypos >-160 && ypos < 200)
 				map.gameObject.transform.localPosition +=new Vector3(0,difpos.y,0);
 			
-			omouse = Input.mousePosition;
+			lastMousePosition = Input.mousePosition;
 		}
 	}
 
