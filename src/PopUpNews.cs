@@ -60,40 +60,40 @@ public class PopUpNews : MonoBehaviour {
 		string result = www.text;
 		if (www.text.Length >= 10)
 		{
-			string	sz = result.Substring( 0, 5 );
+			string	code = result.Substring( 0, 5 );
 			
-			if (sz[0] == 'H' || sz[0] == 'C' )
+			if (code[0] == 'H' || code[0] == 'C' )
 			{
-				int	ret = 0;
+				int	equipmentId = 0;
 				
-				if( int.TryParse( sz.Substring( 1,4 ), out ret ))
+				if( int.TryParse( code.Substring( 1,4 ), out equipmentId ))
 				{
-					if( ret <= 27 )
+					if( equipmentId <= 27 )
 					{
-						if( sz[0] == 'H' && !GameData.isUnlockHeadSlot( (EQ_HEAD) ret ) )
+						if( code[0] == 'H' && !GameData.isUnlockHeadSlot( (EQ_HEAD) equipmentId ) )
 						{
-							GameData.UnlockHeadSlot( (EQ_HEAD) ret );
-							freeitem = sz;
+							GameData.UnlockHeadSlot( (EQ_HEAD) equipmentId );
+							freeitem = code;
 						}
 						
-						if( sz[0] == 'C' && !GameData.isUnlockClothSlot( (EQ_CLOTH) ret ) )
+						if( code[0] == 'C' && !GameData.isUnlockClothSlot( (EQ_CLOTH) equipmentId ) )
 						{
-							GameData.UnlockClothSlot( (EQ_CLOTH) ret );
-							freeitem = sz;
+							GameData.UnlockClothSlot( (EQ_CLOTH) equipmentId );
+							freeitem = code;
 						}
 					}
 				}
 			}
 			
 			
-			sz = result.Substring( 5, 5 );		
-			GameObject tObj = (GameObject)Resources.Load("AddonBG/" + sz );
-			if( tObj != null )
+			code = result.Substring( 5, 5 );		
+			GameObject addonBg = (GameObject)Resources.Load("AddonBG/" + code );
+			if( addonBg != null )
 			{
-				if( PlayerPrefs.GetString( "ADDBG", string.Empty ).Equals( sz ) == false )
+				if( PlayerPrefs.GetString( "ADDBG", string.Empty ).Equals( code ) == false )
 				{
-					GameObject bg = NGUITools.AddChild( transform.parent.gameObject, tObj );
-					PlayerPrefs.SetString( "ADDBG", sz );
+					NGUITools.AddChild( transform.parent.gameObject, addonBg );
+					PlayerPrefs.SetString( "ADDBG", code );
 				}
 			}
 			
@@ -114,16 +114,16 @@ public class PopUpNews : MonoBehaviour {
 			return;
 		
 		GameObject 	eventObj = (GameObject)Resources.Load("prefabs/event/popup_reward" );
-		GameObject 	t1 = NGUITools.AddChild(this.gameObject, eventObj );
-		EventPopUp	epop = t1.GetComponentInChildren<EventPopUp>();
+		GameObject 	popupObj = NGUITools.AddChild(this.gameObject, eventObj );
+		EventPopUp	epop = popupObj.GetComponentInChildren<EventPopUp>();
 		
 		epop.callbackobj = gameObject;
 		epop.function = "freeitemdone";
 		
 		EqClothData.GetData((EqClothData[] items) => {
-			foreach (EqClothData mItem in items){
-				if(mItem.id == ecloth ){
-					epop.tutorialtext.text = mItem.name;
+			foreach (EqClothData data in items){
+				if(data.id == ecloth ){
+					epop.tutorialtext.text = data.name;
 					break;
 				}
 			}
@@ -138,16 +138,16 @@ public class PopUpNews : MonoBehaviour {
 			return;
 		
 		GameObject 	eventObj = (GameObject)Resources.Load("prefabs/event/popup_reward" );
-		GameObject 	t1 = NGUITools.AddChild(this.gameObject, eventObj );
-		EventPopUp	epop = t1.GetComponentInChildren<EventPopUp>();
+		GameObject 	popupObj = NGUITools.AddChild(this.gameObject, eventObj );
+		EventPopUp	epop = popupObj.GetComponentInChildren<EventPopUp>();
 		
 		epop.callbackobj = gameObject;
 		epop.function = "freeitemdone";
 		
 		EqHeadData.GetData((EqHeadData[] items) => {
-			foreach (EqHeadData mItem in items){
-				if(mItem.id == eqhead ){
-					epop.tutorialtext.text = mItem.name;
+			foreach (EqHeadData data in items){
+				if(data.id == eqhead ){
+					epop.tutorialtext.text = data.name;
 					break;
 				}
 			}
@@ -162,17 +162,17 @@ public class PopUpNews : MonoBehaviour {
 	{
 		if( freeitem != null )
 		{
-			int 	ent = 0;
+			int 	equipmentId = 0;
 			
-			if( int.TryParse(freeitem.Substring( 1, 4 ), out ent ))
+			if( int.TryParse(freeitem.Substring( 1, 4 ), out equipmentId ))
 			{
 				uiscr.gameObject.SetActive( false );
 				
 				if( freeitem[0] == 'H' )
-					ShowEQPopUp( (EQ_HEAD) ent );
+					ShowEQPopUp( (EQ_HEAD) equipmentId );
 					
 				if( freeitem[0] == 'C' )
-					ShowEQCLOTHPopUp( (EQ_CLOTH) ent );
+					ShowEQCLOTHPopUp( (EQ_CLOTH) equipmentId );
 					
 				freeitem = null;
 			}

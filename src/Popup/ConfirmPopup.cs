@@ -27,8 +27,8 @@ namespace Popup
             // The prefab must exist at this Resources path and carry a ConfirmPopup with l_text
             // assigned.
             GameObject prefab = Resources.Load<GameObject>("UI/Popup/popup_confirm");
-            var obj = NGUITools.AddChild(parent, prefab);
-            ConfirmPopup popup = obj.GetComponent<ConfirmPopup>();
+            var go = NGUITools.AddChild(parent, prefab);
+            ConfirmPopup popup = go.GetComponent<ConfirmPopup>();
             popup.l_text.text = text;
             popup.buttonCallback += buttonCallback;
             popup.dismissCallback += dismissCallback;

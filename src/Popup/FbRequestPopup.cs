@@ -56,7 +56,7 @@ namespace Popup
 		{
 			Debug.Log("button accept");
 			HeartHandleButton[] buttons = this.grid.GetComponentsInChildren<HeartHandleButton>();
-			HeartHandleButton[] selectedButtons = Array.FindAll<HeartHandleButton>(buttons, delegate(HeartHandleButton temp) {return temp.selected;});
+			HeartHandleButton[] selectedButtons = Array.FindAll<HeartHandleButton>(buttons, delegate(HeartHandleButton button) {return button.selected;});
 			
 			switch (this.type)
 			{
@@ -66,8 +66,8 @@ namespace Popup
 				
 			case PopupType.Message:
 				// Selected rows are split by handle type; any other type is ignored on accept.
-				HeartHandleButton[] gifts = Array.FindAll<HeartHandleButton>(selectedButtons, delegate(HeartHandleButton temp) {return temp.heartHandle.type == FBHeartHandle.Type.GIFT;});
-				HeartHandleButton[] requests = Array.FindAll<HeartHandleButton>(selectedButtons, delegate(HeartHandleButton temp) {return temp.heartHandle.type == FBHeartHandle.Type.REQUEST;});
+				HeartHandleButton[] gifts = Array.FindAll<HeartHandleButton>(selectedButtons, delegate(HeartHandleButton button) {return button.heartHandle.type == FBHeartHandle.Type.GIFT;});
+				HeartHandleButton[] requests = Array.FindAll<HeartHandleButton>(selectedButtons, delegate(HeartHandleButton button) {return button.heartHandle.type == FBHeartHandle.Type.REQUEST;});
 				
 				this.ReceiveHeart(gifts, requests);
 				break;
@@ -82,12 +82,12 @@ namespace Popup
 			
 			if (this.selectedAll)
 			{
-				Array.ForEach<HeartHandleButton>(buttons, delegate(HeartHandleButton temp) {temp.selected = true;});
+				Array.ForEach<HeartHandleButton>(buttons, delegate(HeartHandleButton button) {button.selected = true;});
 				this.goAccept.SetActive(true);
 			}
 			else
 			{
-				Array.ForEach<HeartHandleButton>(buttons, delegate(HeartHandleButton temp) {temp.selected = false;});
+				Array.ForEach<HeartHandleButton>(buttons, delegate(HeartHandleButton button) {button.selected = false;});
 				this.goAccept.SetActive(false);
 			}
 		}
@@ -271,14 +271,14 @@ namespace Popup
 		{
 			if (select)
 			{
-				HeartHandleButton[] childrens = this.grid.GetComponentsInChildren<HeartHandleButton>();
+				HeartHandleButton[] buttons = this.grid.GetComponentsInChildren<HeartHandleButton>();
 				
-				if (Array.TrueForAll<HeartHandleButton>(childrens, delegate(HeartHandleButton temp) {return temp.selected;}))
+				if (Array.TrueForAll<HeartHandleButton>(buttons, delegate(HeartHandleButton button) {return button.selected;}))
 				{
 					this.selectedAll = true;
 				}
 
-				childrens = null;
+				buttons = null;
 				this.goAccept.SetActive(true);
 				GC.Collect();
 			}
@@ -286,12 +286,12 @@ namespace Popup
 			{
 				this.selectedAll = false;
 				
-				HeartHandleButton[] childrens = this.grid.GetComponentsInChildren<HeartHandleButton>();
-				if (Array.TrueForAll<HeartHandleButton>(childrens, delegate(HeartHandleButton temp) {return !temp.selected;}))
+				HeartHandleButton[] buttons = this.grid.GetComponentsInChildren<HeartHandleButton>();
+				if (Array.TrueForAll<HeartHandleButton>(buttons, delegate(HeartHandleButton button) {return !button.selected;}))
 				{
 					this.goAccept.SetActive(false);
 				}
-				childrens = null;
+				buttons = null;
 			}
 		}
 		
@@ -340,8 +340,8 @@ namespace Popup
 						for (int i = 0; i < requestButtons.Length; i++)
 						{
 							var requestId = requestButtons[i].heartHandle.requestId;
-							FBInterface.DeleteAppRequest(requestId, delegate(bool temp) {
-								Debug.Log("delete " + requestId + ": " + temp);
+							FBInterface.DeleteAppRequest(requestId, delegate(bool deleted) {
+								Debug.Log("delete " + requestId + ": " + deleted);
 							});
 						}
 					}
@@ -356,8 +356,8 @@ namespace Popup
 			GameData.GetHeart(out heartValue, out unlimitedHeartSeconds);
 			// Gifts beyond the free slots are not claimed: with HEART_MAX 5, 3 hearts and 4 gifts,
 			// only 2 are deleted and added.
-			int heartInvalidAmount = Constant.Heart.HEART_MAX - heartValue;
-			int heartToBeAdd = Mathf.Min(heartInvalidAmount, giftButtons.Length);
+			int freeHeartSlots = Constant.Heart.HEART_MAX - heartValue;
+			int heartToBeAdd = Mathf.Min(freeHeartSlots, giftButtons.Length);
 			for (int i = 0; i < heartToBeAdd; i++)
 			{
 				FBInterface.DeleteAppRequest(giftButtons[i].heartHandle.requestId, delegate(bool success) {

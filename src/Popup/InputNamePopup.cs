@@ -61,7 +61,7 @@ namespace Popup
 		{
 			this.input.enabled = enabled;
 			UIButtonMessage[] btns = this.GetComponentsInChildren<UIButtonMessage>(true);
-			Array.ForEach<UIButtonMessage>(btns, delegate(UIButtonMessage temp) {temp.collider.enabled = enabled;});
+			Array.ForEach<UIButtonMessage>(btns, delegate(UIButtonMessage button) {button.collider.enabled = enabled;});
 		}
 		
 		private bool CanUpload(string name)

@@ -35,7 +35,7 @@ namespace Popup
 		{
 			for (int i = 0; i < this.l_records.Length; i++)
 			{
-				this.l_records[i].text = string.Format("---");
+				this.l_records[i].text = "---";
 				this.l_names[i].text = "---";
 			}
 		}
@@ -84,9 +84,9 @@ namespace Popup
 			// Assumes no more entries than label rows; a longer array would run past l_records.
 			for (int i = 0; i < datas.Length; i++)
 			{
-				LocalData.LearderboardData obj = datas[i];
-				l_records[i].text = string.Format("{0:0.00}s", obj.bestTime);
-				l_names[i].text = obj.displayName;
+				LocalData.LearderboardData entry = datas[i];
+				l_records[i].text = string.Format("{0:0.00}s", entry.bestTime);
+				l_names[i].text = entry.displayName;
 			}
 			// Shows a running stage number with 25 stages per zone: zone 2, stage 3 gives 28.
 			this.l_stage.text = string.Format("{0} {1}", GameData.GetTranslate("STAGE"), (zoneId -1) * 25 + stageId);
@@ -97,10 +97,10 @@ namespace Popup
 		{
 			this.l_best.text = "---";
 			// The "---" stays when no personal score exists for the stage.
-			LocalData.ScoreData.GetScore(this.zoneId, this.stageId, delegate(LocalData.ScoreData obj) {
-				if (obj != null)
+			LocalData.ScoreData.GetScore(this.zoneId, this.stageId, delegate(LocalData.ScoreData score) {
+				if (score != null)
 				{
-					this.l_best.text = string.Format("{0:0.00}s", obj.bestTime);
+					this.l_best.text = string.Format("{0:0.00}s", score.bestTime);
 				}
 			});
 		}

@@ -21,7 +21,7 @@ namespace Popup
 
         EQ_HEAD _eqHead = EQ_HEAD.CL_NONE;
 
-        bool _isHead = false;
+        bool _isHeart = false;
 
         int _amount = 0;
 
@@ -42,8 +42,8 @@ namespace Popup
 
                 // The prefab name is the enum member's name, so renaming an ITEMID member needs
                 // the matching asset under prefabs/Item renamed too.
-                UISprite prefabs = Resources.Load<UISprite>(string.Format("prefabs/Item/{0}", value.ToString()));
-                UISprite clone = NGUITools.AddChild(spriteIconBg.gameObject, prefabs.gameObject).GetComponent<UISprite>();
+                UISprite prefab = Resources.Load<UISprite>(string.Format("prefabs/Item/{0}", value.ToString()));
+                UISprite clone = NGUITools.AddChild(spriteIconBg.gameObject, prefab.gameObject).GetComponent<UISprite>();
                 clone.depth = spriteIconBg.depth + 1;
                 // Icons fill 70% of the background, rounded down; a 100x90 background gives a
                 // 70x63 icon.
@@ -68,11 +68,11 @@ namespace Popup
                 // Cloth and head pieces load a Texture by enum name from the same UI/Equipment
                 // folder, so their member names must not collide.
                 Texture texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", value.ToString()));
-                UITexture createObj = NGUITools.AddChild<UITexture>(spriteIconBg.gameObject);
-                createObj.mainTexture = texture;
-                createObj.depth = spriteIconBg.depth + 1;
-                createObj.width = Mathf.FloorToInt(spriteIconBg.width * 0.7f);
-                createObj.height = Mathf.FloorToInt(spriteIconBg.height * 0.7f);
+                UITexture icon = NGUITools.AddChild<UITexture>(spriteIconBg.gameObject);
+                icon.mainTexture = texture;
+                icon.depth = spriteIconBg.depth + 1;
+                icon.width = Mathf.FloorToInt(spriteIconBg.width * 0.7f);
+                icon.height = Mathf.FloorToInt(spriteIconBg.height * 0.7f);
             }
         }
 
@@ -90,29 +90,29 @@ namespace Popup
                     return;
 
                 Texture texture = Resources.Load<Texture>(string.Format("UI/Equipment/{0}", value.ToString()));
-                UITexture createObj = NGUITools.AddChild<UITexture>(spriteIconBg.gameObject);
-                createObj.mainTexture = texture;
-                createObj.depth = spriteIconBg.depth + 1;
-                createObj.width = Mathf.FloorToInt(spriteIconBg.width * 0.7f);
-                createObj.height = Mathf.FloorToInt(spriteIconBg.height * 0.7f);
+                UITexture icon = NGUITools.AddChild<UITexture>(spriteIconBg.gameObject);
+                icon.mainTexture = texture;
+                icon.depth = spriteIconBg.depth + 1;
+                icon.width = Mathf.FloorToInt(spriteIconBg.width * 0.7f);
+                icon.height = Mathf.FloorToInt(spriteIconBg.height * 0.7f);
             }
         }
 
-        public bool isHead
+        public bool isHeart
         {
             get
             {
-                return _isHead;
+                return _isHeart;
             }
             private set
             {
                 // Setting false adds nothing and leaves any heart icon already added in place.
-                _isHead = value;
+                _isHeart = value;
 
-                if (isHead)
+                if (isHeart)
                 {
-                    UISprite prefabs = Resources.Load<UISprite>(string.Format("prefabs/Item/{0}", "HEART"));
-                    UISprite clone = NGUITools.AddChild(spriteIconBg.gameObject, prefabs.gameObject).GetComponent<UISprite>();
+                    UISprite prefab = Resources.Load<UISprite>(string.Format("prefabs/Item/{0}", "HEART"));
+                    UISprite clone = NGUITools.AddChild(spriteIconBg.gameObject, prefab.gameObject).GetComponent<UISprite>();
                     clone.depth = spriteIconBg.depth + 1;
                     clone.width = Mathf.FloorToInt(spriteIconBg.width * 0.7f);
                     clone.height = Mathf.FloorToInt(spriteIconBg.height * 0.7f);
@@ -155,15 +155,15 @@ namespace Popup
         /// </summary>
         public static Popup.LuckyWheelPopup Create(GameObject parent, string text, string desc, Constant.ITEMID itemId, EQ_CLOTH eqCloth, EQ_HEAD eqHead, bool isHeart, DialogDidDismissDelegate dismissCallback)
         {
-            GameObject load = Resources.Load<GameObject>("UI/Popup/popup_reward");
-            GameObject clone = NGUITools.AddChild(parent, load);
+            GameObject prefab = Resources.Load<GameObject>("UI/Popup/popup_reward");
+            GameObject clone = NGUITools.AddChild(parent, prefab);
             Popup.LuckyWheelPopup dialog = clone.GetComponent<Popup.LuckyWheelPopup>();
             dialog.lTitle.text = text;
             dialog.lDesc.text = desc;
             dialog.eqHead = eqHead;
             dialog.eqCloth = eqCloth;
             dialog.itemId = itemId;
-            dialog.isHead = isHeart;
+            dialog.isHeart = isHeart;
             dialog.dismissCallback += dismissCallback;
             return dialog;
         }

@@ -83,29 +83,29 @@ namespace Popup
             // and the list is only built once both are present.
             if (breakData == null)
             {
-                LocalData.BreakRecordData.GetData(delegate(LocalData.BreakRecordData[] obj)
+                LocalData.BreakRecordData.GetData(delegate(LocalData.BreakRecordData[] records)
                     {
-                        breakData = obj;
+                        breakData = records;
                         LoadData();
                     });
             }
             else if (inviteData == null)
             {
-                LocalData.InviteData.GetInvited(delegate(LocalData.InviteData obj)
+                LocalData.InviteData.GetInvited(delegate(LocalData.InviteData invited)
                     {
-                        inviteData = obj;
+                        inviteData = invited;
                         LoadData();
                     });
             }
             else if (grid != null)
             {
-                string save = PlayerPrefs.GetString(SAVE, "[]");
-                List<Element> lists = JsonInterface.JsonToObject<List<Element>>(save);
+                string saved = PlayerPrefs.GetString(SAVE, "[]");
+                List<Element> entries = JsonInterface.JsonToObject<List<Element>>(saved);
                 // New entries go in at index 0, so the newest sit on top of the saved history.
-                foreach (var breakData in breakData)
+                foreach (var record in breakData)
                 {
-                    Element element = new Element(breakData);
-                    lists.Insert(0, element);
+                    Element element = new Element(record);
+                    entries.Insert(0, element);
                 }
 
                 // BEFORE_INVITE holds the highest invite count already rewarded, so each invite
@@ -117,7 +117,7 @@ namespace Popup
                     for (int i = PlayerPrefs.GetInt(BEFORE_INVITE, 0) + 1; i <= inviteData.totalInvited; ++i)
                     {
                         Element element = new Element(inviteData);
-                        lists.Insert(0, element);
+                        entries.Insert(0, element);
                         switch (i)
                         {
                         // Extra Max Heart x1
@@ -182,15 +182,15 @@ namespace Popup
 
                 // Keeps at most the 50 newest entries; the rest are dropped before being shown and
                 // saved.
-                for (int i = lists.Count - 1; i >= 50; --i)
+                for (int i = entries.Count - 1; i >= 50; --i)
                 {
-                    lists.RemoveAt(i);
+                    entries.RemoveAt(i);
                 }
 
-                for (int i = 0; i < lists.Count; ++i)
+                for (int i = 0; i < entries.Count; ++i)
                 {
                     string message = string.Empty;
-                    switch (lists[i].type)
+                    switch (entries[i].type)
                     {
                         case Element.Type.SELF_RECORD:
                             message = GameData.GetTranslate("you break a new record");
@@ -205,21 +205,21 @@ namespace Popup
                             message = string.Format(GameData.GetTranslate("you break a world record"), GameData.GetTranslate("7 DAYS"));
                             break;
                         case Element.Type.INVITE:
-                            message = lists[i].message;
+                            message = entries[i].message;
                             break;
                     }
-                    MapMailPopupElement element = MapMailPopupElement.Create(grid.gameObject, message, lists[i].read);
+                    MapMailPopupElement element = MapMailPopupElement.Create(grid.gameObject, message, entries[i].read);
                     element.GetComponent<UIDragScrollView>().scrollView = scrollView;
                 }
 
                 // Rows are created with the old read flag first, so unread entries show as new
                 // this time and as read from then on.
-                lists.ForEach(delegate(Element temp)
+                entries.ForEach(delegate(Element entry)
                     {
-                        temp.read = true;
+                        entry.read = true;
                     });
 
-                PlayerPrefs.SetString(SAVE, JsonInterface.ObjectToJson(lists, false));
+                PlayerPrefs.SetString(SAVE, JsonInterface.ObjectToJson(entries, false));
                 // Max keeps the stored count from going down if the server total is lower.
                 PlayerPrefs.SetInt(BEFORE_INVITE, Mathf.Max(inviteData.totalInvited, PlayerPrefs.GetInt(BEFORE_INVITE)));
                 PlayerPrefs.Save();

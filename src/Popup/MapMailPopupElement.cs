@@ -60,13 +60,13 @@ namespace Popup
         static void NormalizeWidgetDepths(MapMailPopupElement element)
         {
             System.Collections.Generic.List<UIWidget> widgets = new System.Collections.Generic.List<UIWidget>(Object.FindObjectsOfType<UIWidget>());
-            UIWidget[] childs = element.GetComponentsInChildren<UIWidget>(true);
+            UIWidget[] children = element.GetComponentsInChildren<UIWidget>(true);
 
-            System.Array.ForEach(childs, delegate(UIWidget temp)
+            System.Array.ForEach(children, delegate(UIWidget child)
                 {
                     // The row's own widgets are left out, or their depth would count toward the
                     // offset.
-                    widgets.Remove(temp);
+                    widgets.Remove(child);
                 });
 
             if (widgets.Count > 0)
@@ -76,9 +76,9 @@ namespace Popup
                 // added to each child.
                 int maxDepth = widgets[widgets.Count - 1].depth + 1;
 
-                System.Array.ForEach(childs, delegate(UIWidget temp)
+                System.Array.ForEach(children, delegate(UIWidget child)
                     {
-                        temp.depth += maxDepth;
+                        child.depth += maxDepth;
                     });
             }
         }

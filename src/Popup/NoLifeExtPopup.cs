@@ -41,8 +41,8 @@ namespace Popup
                         
                         // If any request already carries a heart gift, the popup opens to show
                         // messages; otherwise it opens to ask friends.
-                        FBHeartHandle[] heartHandle = FBHeartHandle.Convert(requests);
-                        if (Array.Exists(heartHandle, delegate(FBHeartHandle temp) { return temp.type == FBHeartHandle.Type.GIFT; }))
+                        FBHeartHandle[] heartHandles = FBHeartHandle.Convert(requests);
+                        if (Array.Exists(heartHandles, delegate(FBHeartHandle handle) { return handle.type == FBHeartHandle.Type.GIFT; }))
                         {
                             FbRequestPopup.Create(gameObject, FbRequestPopup.PopupType.Message, delegate(PopupDialog fBrequestDialog)
                                 {

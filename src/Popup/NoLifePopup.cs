@@ -18,9 +18,7 @@ namespace Popup
             GameData.GetHeart(out heart, out second);
 
             // Shows seconds as minutes and seconds; 125 seconds reads 02:05.
-            string date = string.Format("{0:00}:{1:00}", Mathf.FloorToInt(second / 60), second % 60);
-            
-            lTime.text = date;
+            lTime.text = string.Format("{0:00}:{1:00}", Mathf.FloorToInt(second / 60), second % 60);
         }
 
         public static Popup.NoLifePopup Create(GameObject parent, DialogDidDismissDelegate dismissCallback)

@@ -46,7 +46,7 @@ namespace Popup
             {
                 // Correct touch bug.
                 var transforms = this.GetComponentsInChildren<Transform>();
-                Array.ForEach(transforms, (temp) => temp.gameObject.layer = this.gameObject.layer);
+                Array.ForEach(transforms, (child) => child.gameObject.layer = this.gameObject.layer);
                 transforms = null;
                 
                 GC.Collect();
@@ -66,7 +66,7 @@ namespace Popup
                 widgets.Sort(UIWidget.PanelCompareFunc);
                 var maxDepth = widgets[widgets.Count - 1].depth + 1;
                 var popupWidgets = popup.GetComponentsInChildren<UIWidget>(true);
-                Array.ForEach(popupWidgets, (temp) => temp.depth += maxDepth);
+                Array.ForEach(popupWidgets, (widget) => widget.depth += maxDepth);
             }
         }
 		
@@ -78,7 +78,7 @@ namespace Popup
                 panels.Sort(UIPanel.CompareFunc);
                 var maxDepth = panels[panels.Count - 1].depth + 1;
                 var popupPanels = popup.GetComponentsInChildren<UIPanel>(true);
-                Array.ForEach(popupPanels, (temp) => temp.depth += maxDepth);
+                Array.ForEach(popupPanels, (panel) => panel.depth += maxDepth);
             }
         }
 		
@@ -96,7 +96,7 @@ namespace Popup
                 widgets.Sort(UIWidget.PanelCompareFunc);
                 var maxDepth = widgets[widgets.Count - 1].depth + 1;
                 var popupWidgets = popup.GetComponentsInChildren<UIWidget>(true);
-                Array.ForEach(popupWidgets, (temp) => temp.depth += maxDepth);
+                Array.ForEach(popupWidgets, (widget) => widget.depth += maxDepth);
             }
         }
         static void NormalizePanelDepths(GameObject popup)
@@ -107,7 +107,7 @@ namespace Popup
                 panels.Sort(UIPanel.CompareFunc);
                 var maxDepth = panels[panels.Count - 1].depth + 1;
                 var popupPanels = popup.GetComponentsInChildren<UIPanel>(true);
-                Array.ForEach(popupPanels, (temp) => temp.depth += maxDepth);
+                Array.ForEach(popupPanels, (panel) => panel.depth += maxDepth);
             }
         }
     }

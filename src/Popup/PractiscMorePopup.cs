@@ -15,9 +15,9 @@ namespace Popup
 		
 		public static PractiscMorePopup Create (GameObject parent, string text, DialogDidDismissDelegate dismissCallback)
 		{
-			GameObject obj = Resources.Load<GameObject>( "UI/Popup/popup_practiseMore" );
-			GameObject tGO = NGUITools.AddChild( parent, obj );
-			PractiscMorePopup instance = tGO.GetComponent<PractiscMorePopup>();
+			GameObject prefab = Resources.Load<GameObject>( "UI/Popup/popup_practiseMore" );
+			GameObject go = NGUITools.AddChild( parent, prefab );
+			PractiscMorePopup instance = go.GetComponent<PractiscMorePopup>();
 			
 			instance.l_text.text = text;
 			instance.dismissCallback += dismissCallback;

@@ -236,7 +236,7 @@ namespace Game.Tests
             Assert.Equal("Bonus", Text(popup, "Title"));
             Assert.Equal(won.amount, popup.amount);
             Assert.Equal(won.item, popup.itemId);
-            Assert.Equal(won.isHeart, popup.isHead);
+            Assert.Equal(won.isHeart, popup.isHeart);
             Assert.True(Granted(won));
 
             Click(popup, "ButtonTouch");
