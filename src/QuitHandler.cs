@@ -73,8 +73,8 @@ public class QuitHandler : MonoBehaviour {
 			// Shifts the popup's widgets by the host's top depth, e.g. top 20 and popup widget 1
 			// gives 21, so it draws above.
 			UIWidget[] activeWidgets = popup.GetComponentsInChildren<UIWidget>(true);
-			System.Array.ForEach(activeWidgets,delegate(UIWidget temp) {
-				temp.depth += panelWidgets[0].depth;
+			System.Array.ForEach(activeWidgets,delegate(UIWidget widget) {
+				widget.depth += panelWidgets[0].depth;
 			});
 			//check is rendtertexture
 			Camera parentCamera = null;
@@ -88,11 +88,11 @@ public class QuitHandler : MonoBehaviour {
 				parentTran = parentTran.parent;
 			}
 			if(parentCamera!=null){
-				UIAnchor ancher = popup.gameObject.AddComponent<UIAnchor>();
-				ancher.uiCamera = parentCamera;
-				ancher.side = UIAnchor.Side.Center;
+				UIAnchor anchor = popup.gameObject.AddComponent<UIAnchor>();
+				anchor.uiCamera = parentCamera;
+				anchor.side = UIAnchor.Side.Center;
 				// Not run-once, so the popup stays centred if the screen changes.
-				ancher.runOnlyOnce = false;
+				anchor.runOnlyOnce = false;
 			}
 		}
 	}

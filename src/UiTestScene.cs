@@ -33,14 +33,14 @@ public class UiTestScene : MonoBehaviour
 	/// </summary>
 	private static PopupDialog.DialogDidDismissDelegate askCallback = delegate(PopupDialog dialog)
 	{
-		int num;
-		int num2;
-		GameData.GetHeart(out num, out num2);
+		int heart;
+		int second;
+		GameData.GetHeart(out heart, out second);
 		// messageCallback is a static field set after this one, but it is read only when the popup
 		// is closed, so it is set by then.
 		FbRequestPopup.Create(dialog.transform.parent.gameObject, FbRequestPopup.PopupType.Message, UiTestScene.messageCallback);
 		UnityEngine.Object.Destroy(dialog.gameObject);
-		Debug.LogWarning("have heart: " + num);
+		Debug.LogWarning("have heart: " + heart);
 	};
 
 	private static PopupDialog.DialogDidDismissDelegate messageCallback = delegate(PopupDialog dialog)

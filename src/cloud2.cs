@@ -21,11 +21,11 @@ public class cloud2 : MonoBehaviour {
 	{
 		if (c.tag == "Player" && !stop) 
 		{		
-			Player pc = c.GetComponent<Player>();
+			Player player = c.GetComponent<Player>();
 			
-			if (!pc.HasEffect (StateEffect.EFFECTTYPE.SPEEDDOWN))
+			if (!player.HasEffect (StateEffect.EFFECTTYPE.SPEEDDOWN))
 			{
-				pc.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.SPEEDDOWN));
+				player.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.SPEEDDOWN));
 			}
 		}
 		

@@ -17,7 +17,7 @@ public class cloud3 : MonoBehaviour {
 	{
 		if (c.tag == "Player" && !stop) 
 		{		
-			Player pc = c.GetComponent<Player>();
+			Player player = c.GetComponent<Player>();
 			
 			// Equipment effect 27 grants immunity to the invert, checked on the main player rather
 			// than the one touching the cloud.
@@ -28,9 +28,9 @@ public class cloud3 : MonoBehaviour {
 			}
 			
 			// The invert is only added when none is active, so time inside does not stack it.
-			if (!pc.HasEffect (StateEffect.EFFECTTYPE.INVERT))
+			if (!player.HasEffect (StateEffect.EFFECTTYPE.INVERT))
 			{
-				pc.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.INVERT));
+				player.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.INVERT));
 			}
 		}
 	}

@@ -18,7 +18,7 @@ public class cloud4 : MonoBehaviour {
 	{
 		if (c.tag == "Player" && !stop) 
 		{		
-			Player pc = c.GetComponent<Player>();
+			Player player = c.GetComponent<Player>();
 			
 			// Equipment effect 27 blocks the invert here too, using the main player's equipment.
 			if (PlayerControl.instance.mainplayer.hasEqEffect(EQ_EFFECT.EQ_EFFECT_27,false))
@@ -28,9 +28,9 @@ public class cloud4 : MonoBehaviour {
 			}
 			
 			// The invert is reapplied each physics step once the previous one ends.
-			if (!pc.HasEffect (StateEffect.EFFECTTYPE.INVERT))
+			if (!player.HasEffect (StateEffect.EFFECTTYPE.INVERT))
 			{
-				pc.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.INVERT));
+				player.AddStateEffect (PlayerControl.instance.GetStateEffect (StateEffect.EFFECTTYPE.INVERT));
 			}
 		}
 	}

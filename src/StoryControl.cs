@@ -4,7 +4,7 @@ public class StoryControl : MonoBehaviour {
 	public UILabel content;
 	public StoryBroadControl[] storybroad1;
 	int step;
-	float t ;
+	float boardTimer ;
 	// Use this for initialization
 	void Start () {
 		print("Start");
@@ -20,7 +20,7 @@ print("hhh");
 
 	// Update is called once per frame
 	void Update () {
-        t -= Time.deltaTime;
+        boardTimer -= Time.deltaTime;
         // A click finishes the current board at once and starts the next. After the last board, it
         // loads the map.
         if (Input.GetMouseButtonUp(0) && step > 0)
@@ -28,7 +28,7 @@ print("hhh");
             if (step < storybroad1.Length)
             {
                 storybroad1[step - 1].Finish();
-                t = 0;
+                boardTimer = 0;
             }
             else
             {
@@ -37,13 +37,13 @@ print("hhh");
             }
 
         }
-        // t starts at 0, so board 0 plays on the first frame. Each later board follows after 6
+        // boardTimer starts at 0, so board 0 plays on the first frame. Each later board follows after 6
         // seconds.
-        if (t <= 0  && step < storybroad1.Length)
+        if (boardTimer <= 0  && step < storybroad1.Length)
         {
             storybroad1[step].Play();
 			content.text = LangueControl.GetStoryLine(step);
-            t = 6;
+            boardTimer = 6;
 			step++;
 			// Once the fifth board starts, the first three are hidden, so at least three boards
 			// are needed.
