@@ -171,26 +171,26 @@ namespace Popup
 
 			foreach (FBHeartHandle heartHandle in legalHandles)
 			{
-				GameObject inst = null;
+				GameObject row = null;
 				switch (heartHandle.type)
 				{
 				case FBHeartHandle.Type.REQUEST:
-					inst = NGUITools.AddChild(this.grid.gameObject, this.prefRequest.gameObject);
+					row = NGUITools.AddChild(this.grid.gameObject, this.prefRequest.gameObject);
 					break;
 					
 				case FBHeartHandle.Type.GIFT:
-					inst = NGUITools.AddChild(this.grid.gameObject, this.prefReceive.gameObject);
+					row = NGUITools.AddChild(this.grid.gameObject, this.prefReceive.gameObject);
 					break;
 				}
 				
-				// inst stays null for a handle type other than REQUEST or GIFT, so GetComponent
+				// row stays null for a handle type other than REQUEST or GIFT, so GetComponent
 				// would throw here.
-				HeartHandleButton btn = inst.GetComponent<HeartHandleButton>();
+				HeartHandleButton btn = row.GetComponent<HeartHandleButton>();
 				btn.AddSelectedCallback(SelectedButton);
 				btn.heartHandle = heartHandle;
 				
 				// Each row needs a drag forwarder or dragging on a row would not scroll the list.
-				UIDragScrollView dragScroll = inst.AddComponent<UIDragScrollView>();
+				UIDragScrollView dragScroll = row.AddComponent<UIDragScrollView>();
 				dragScroll.scrollView = this.scrollView;
 			}
 
@@ -226,17 +226,17 @@ namespace Popup
 			}
 		}
 
-		private void GetInvitableFriendList(FBInvitableFriend[] inData)
+		private void GetInvitableFriendList(FBInvitableFriend[] friends)
 		{
 			if (this.grid != null)
 			{
-				for (int i = 0; i < inData.Length; i++)
+				for (int i = 0; i < friends.Length; i++)
 				{
 					GameObject go = NGUITools.AddChild(this.grid.gameObject, this.prefAsk.gameObject);
 					HeartHandleButton btn = go.GetComponent<HeartHandleButton>();
 					
-					btn.inviteURL = inData[i].picture.data.url;
-					btn.fbId = inData[i].id;
+					btn.inviteURL = friends[i].picture.data.url;
+					btn.fbId = friends[i].id;
 					btn.AddSelectedCallback(SelectedButton);
 					
 					UIDragScrollView dragScroll = go.AddComponent<UIDragScrollView>();

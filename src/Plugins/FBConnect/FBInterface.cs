@@ -342,7 +342,7 @@ public class FBInterface : MonoBehaviour
         SendAppRequestDelegate def = delegate(bool success) { };
         def += callback;
         if(FB.IsLoggedIn){
-			FacebookDelegate backCall = delegate(FBResult result) {
+			FacebookDelegate resultCallback = delegate(FBResult result) {
 				// Any non-null Error, even an empty one, reports false.
 				if (result.Error!=null){
 					Debug.Log(result.Error);
@@ -352,7 +352,7 @@ public class FBInterface : MonoBehaviour
 				}
 			};
 			//https://developers.facebook.com/docs/graph-api/reference/app/apprequests
-			FB.AppRequest(message, ids, string.Empty, null, null, dataTag, string.Empty,backCall);
+			FB.AppRequest(message, ids, string.Empty, null, null, dataTag, string.Empty,resultCallback);
         }else
         {
             def(false);
@@ -368,7 +368,7 @@ public class FBInterface : MonoBehaviour
         def += callback;
         if (FB.IsLoggedIn)
         {
-			FacebookDelegate backCall = delegate(FBResult result) {
+			FacebookDelegate resultCallback = delegate(FBResult result) {
 				if (result.Error!=null){
 					Debug.Log(result.Error);
 					def(false);
@@ -377,7 +377,7 @@ public class FBInterface : MonoBehaviour
 				}
 			};
 			//https://developers.facebook.com/docs/graph-api/reference/v2.0/object/delete
-			FB.API(id, Facebook.HttpMethod.DELETE ,backCall);
+			FB.API(id, Facebook.HttpMethod.DELETE ,resultCallback);
 		}else
         {
             def(false);
