@@ -21,11 +21,11 @@ public class Trap018d : MazeObstacle {
 	/// player stands on it.
 	/// </summary>
 	public override void UpdateObj (float dt) {
-		Vector3 dis = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 objdis = gameObject.transform.position;
-		Vector3 decdis = objdis - dis;
-		decdis.y = 0;
-		if (decdis.magnitude < 0.25 && !anim.IsPlaying ("Idle")) {
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = trappos - playerpos;
+		offset.y = 0;
+		if (offset.magnitude < 0.25 && !anim.IsPlaying ("Idle")) {
 			anim.Play ("Idle");
 			MajorAudio.Playsfx(gameObject, "SFX/MainGame/Breakfloor");
 		}

@@ -27,11 +27,11 @@ public class Trap019 : MazeObstacle {
 
 	// Update is called once per frame
 	public override void UpdateObj (float dt) {
-		Vector3 dis = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 objdis = gameObject.transform.position;
-		Vector3 decdis = objdis - dis;
-		decdis.y = 0;
-		if (decdis.magnitude < 0.25 && !anim.IsPlaying ("OB019_Action")&& !trapactive) {
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = trappos - playerpos;
+		offset.y = 0;
+		if (offset.magnitude < 0.25 && !anim.IsPlaying ("OB019_Action")&& !trapactive) {
 			anim.Play ("OB019_Action");
 			MajorAudio.Playsfx(gameObject, "SFX/MainGame/OB019");
 			trapactive = true;
@@ -40,7 +40,7 @@ public class Trap019 : MazeObstacle {
 			canhit = false;
 		}
 		// Re-arms only after the player is more than 3 away and the action has finished.
-		if (decdis.magnitude > 3f && !anim.IsPlaying ("OB019_Action")) {
+		if (offset.magnitude > 3f && !anim.IsPlaying ("OB019_Action")) {
 			anim.Play ("OB019_Idle");
 			trapactive = false;
 		}

@@ -6,7 +6,7 @@ public class Trap020 : MazeObstacle {
 	public GameObject trapexplore = null;
 	public GameObject stone =null;
 	float range = 3;
-	float sp = 1.5f;
+	float speed = 1.5f;
 	bool alive = true;
 	Vector3 dir = new Vector3 (0,0,0);
 
@@ -54,15 +54,15 @@ public class Trap020 : MazeObstacle {
 						// Walks from the trap cell toward the player, checking each cell's wall on
 						// the side that faces the player.
 						for (int i = (int)trapgrid.grid_y; i < (int)nowgrid.grid_y; i++) {
-								MazeGrid gt = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
-								if (gt.GetUpperWall () != null)
+								MazeGrid grid = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
+								if (grid.GetUpperWall () != null)
 										return false;
 						}
 				}
 				if (nowgrid.grid_y < trapgrid.grid_y) {
 						for (int i = (int)trapgrid.grid_y; i > (int)nowgrid.grid_y; i--) {
-								MazeGrid gt = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
-								if (gt.GetlowerWall () != null)
+								MazeGrid grid = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
+								if (grid.GetlowerWall () != null)
 										return false;
 						}
 				}
@@ -70,15 +70,15 @@ public class Trap020 : MazeObstacle {
 		} else if (nowgrid.grid_y == trapgrid.grid_y) {
 				if (nowgrid.grid_x > trapgrid.grid_x) {
 						for (int i = (int)trapgrid.grid_x; i < (int)nowgrid.grid_x; i++) {
-								MazeGrid gt = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
-								if (gt.GetRightWall () != null)
+								MazeGrid grid = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
+								if (grid.GetRightWall () != null)
 										return false;
 						}
 				}
 				if (nowgrid.grid_x < trapgrid.grid_x) {
 						for (int i = (int)trapgrid.grid_x; i > (int)nowgrid.grid_x; i--) {
-								MazeGrid gt = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
-								if (gt.GetLeftWall () != null)
+								MazeGrid grid = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
+								if (grid.GetLeftWall () != null)
 										return false;
 						}
 				}
@@ -94,40 +94,40 @@ public class Trap020 : MazeObstacle {
 				Delete ();
 			}
 		} else {
-			Vector3 dis = PlayerControl.instance.mainplayer.gameObject.transform.position;
-			Vector3 objdis = gameObject.transform.position;
-			Vector3 decdis = dis - objdis;
-			decdis.y = 0;
+			Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+			Vector3 trappos = gameObject.transform.position;
+			Vector3 offset = playerpos - trappos;
+			offset.y = 0;
 			if (actived) {
 				gameObject.transform.localPosition += dir * dt;
 			} else {
 				// Triggers when the player is within a quarter cell on one axis and more than half
 				// a cell away on the other.
-				if (Mathf.Abs (decdis.x) < MazeGenerator.grid_size * 0.25 && Mathf.Abs (decdis.z) > MazeGenerator.grid_size * 0.5 || Mathf.Abs (decdis.x) > MazeGenerator.grid_size * 0.5 && Mathf.Abs (decdis.z) < MazeGenerator.grid_size * 0.25) {
-						float magdis = decdis.magnitude;
+				if (Mathf.Abs (offset.x) < MazeGenerator.grid_size * 0.25 && Mathf.Abs (offset.z) > MazeGenerator.grid_size * 0.5 || Mathf.Abs (offset.x) > MazeGenerator.grid_size * 0.5 && Mathf.Abs (offset.z) < MazeGenerator.grid_size * 0.25) {
+						float distance = offset.magnitude;
 						// Distance must fall between half a cell and range cells; with range 3 and
 						// grid size 2, that is 1 to 6.
-						if ((magdis > MazeGenerator.grid_size * 0.5) && (magdis < (range * MazeGenerator.grid_size))) {
+						if ((distance > MazeGenerator.grid_size * 0.5) && (distance < (range * MazeGenerator.grid_size))) {
 								if (!isNoWall ()) {
 										return;
 								}
 								// Rolls along whichever axis has the larger offset. Once actived,
 								// it keeps that dir every frame until it meets a wall.
-								if (Mathf.Abs (decdis.x) > Mathf.Abs (decdis.z)) {
+								if (Mathf.Abs (offset.x) > Mathf.Abs (offset.z)) {
 										
-										if (decdis.x > 0) {
-												dir = new Vector3 (sp, 0, 0);
+										if (offset.x > 0) {
+												dir = new Vector3 (speed, 0, 0);
 												gameObject.transform.rotation = Quaternion.Euler (0, 90, 0);
 										} else {
-												dir = new Vector3 (-sp, 0, 0);
+												dir = new Vector3 (-speed, 0, 0);
 												gameObject.transform.rotation = Quaternion.Euler (0, 270, 0);
 										}
 								} else {
 										
-										if (decdis.z > 0) {
-												dir = new Vector3 (0, 0, sp);
+										if (offset.z > 0) {
+												dir = new Vector3 (0, 0, speed);
 										} else {
-												dir = new Vector3 (0, 0, -sp);
+												dir = new Vector3 (0, 0, -speed);
 												gameObject.transform.rotation = Quaternion.Euler (0, 180, 0);
 										}
 								}

@@ -21,34 +21,34 @@ public class Trap021 :  MazeObstacle {
 	bool hasWall(){
 		Player p = PlayerControl.instance.mainplayer.GetComponent<Player> ();
 		MazeGrid nowgrid = p.GetCurrentGrid ();
-		if ( nowgrid.grid_x == trapgrid.grid_x && (int)direction <= (int)WALLDIRECTION.LOWER ) {
+		if ( nowgrid.grid_x == trapgrid.grid_x && direction <= WALLDIRECTION.LOWER ) {
 			if (nowgrid.grid_y > trapgrid.grid_y) {
 				for (int i = (int)trapgrid.grid_y; i < (int)nowgrid.grid_y; i++) {
-					MazeGrid gt = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
-					if (gt.GetUpperWall () != null)
+					MazeGrid grid = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
+					if (grid.GetUpperWall () != null)
 						return true;
 				}
 			}
 			if (nowgrid.grid_y < trapgrid.grid_y) {
 				for (int i = (int)trapgrid.grid_y; i > (int)nowgrid.grid_y; i--) {
-					MazeGrid gt = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
-					if (gt.GetlowerWall () != null)
+					MazeGrid grid = MazeGenerator.instance.GetGrid ((int)nowgrid.grid_x, i);
+					if (grid.GetlowerWall () != null)
 						return true;
 				}
 			}
 			return false;
-		} else if (nowgrid.grid_y == trapgrid.grid_y && (int)direction >= (int)WALLDIRECTION.LEFT ) {
+		} else if (nowgrid.grid_y == trapgrid.grid_y && direction >= WALLDIRECTION.LEFT ) {
 			if (nowgrid.grid_x > trapgrid.grid_x) {
 				for (int i = (int)trapgrid.grid_x; i < (int)nowgrid.grid_x; i++) {
-					MazeGrid gt = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
-					if (gt.GetRightWall () != null)
+					MazeGrid grid = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
+					if (grid.GetRightWall () != null)
 						return true;
 				}
 			}
 			if (nowgrid.grid_x < trapgrid.grid_x) {
 				for (int i = (int)trapgrid.grid_x; i > (int)nowgrid.grid_x; i--) {
-					MazeGrid gt = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
-					if (gt.GetLeftWall () != null)
+					MazeGrid grid = MazeGenerator.instance.GetGrid (i, (int)nowgrid.grid_y);
+					if (grid.GetLeftWall () != null)
 						return true;
 				}
 			}
@@ -64,23 +64,23 @@ public class Trap021 :  MazeObstacle {
 		if( PlayerControl.instance.mainplayer.hasEqEffect(EQ_EFFECT.EQ_EFFECT_30,false)){
 			return;
 		}
-		Vector3 dis = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 objdis = gameObject.transform.position;
-		Vector3 decdis = dis - objdis;
-		decdis.y = 0;
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = playerpos - trappos;
+		offset.y = 0;
 		Player p = PlayerControl.instance.mainplayer.GetComponent<Player> ();
 		MazeGrid nowgrid = p.GetCurrentGrid ();
 		if (nowgrid.grid_x == trapgrid.grid_x || nowgrid.grid_y == trapgrid.grid_y) {
 			
-			float magdis = decdis.magnitude;
+			float distance = offset.magnitude;
 			// Range is counted in cells; range 5 reaches 5 × grid_size.
-			if (magdis < (range * MazeGenerator.grid_size)) {
+			if (distance < (range * MazeGenerator.grid_size)) {
 				if (hasWall()) {
 					return;
 				}
 				// Moves the player power units per second along the fan axis by changing
 				// localPosition directly.
-				if ((int)direction == 0 && nowgrid.grid_x == trapgrid.grid_x) {
+				if (direction == WALLDIRECTION.UPPER && nowgrid.grid_x == trapgrid.grid_x) {
 					PlayerControl.instance.mainplayer.gameObject.transform.localPosition += new Vector3 (0, 0, -power * dt);
 				}
 				if (direction == WALLDIRECTION.LOWER && nowgrid.grid_x == trapgrid.grid_x) {

@@ -32,12 +32,12 @@ public class Trap035:MazeObstacle {
 		bomb.particleSystem.Play ();	
 		self.SetActive (false);
 		t = 3;
-		Vector3 pvt = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 vt = gameObject.transform.position;
-		Vector3 dif = pvt - vt;
-		dif.y = 0; 
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = playerpos - trappos;
+		offset.y = 0; 
 			
-		float dis = dif.magnitude;
+		float dis = offset.magnitude;
 		if (dis < deadrange) {
 			PlayerControl.instance.mainplayer.gameObject.SendMessage ("OnHit");
 				
@@ -78,8 +78,8 @@ public class Trap035:MazeObstacle {
 					// Walking upward checks each cell's upper wall from the trap's cell up to the
 					// cell before the player's, so the player's own cell is never checked.
 					for(int i = (int)trapgrid.grid_y;i<curGrid.grid_y;i++){
-						MazeGrid mg = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
-						if(mg.GetUpperWall() != null) {
+						MazeGrid grid = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
+						if(grid.GetUpperWall() != null) {
 
 							return false;
 						}
@@ -87,8 +87,8 @@ public class Trap035:MazeObstacle {
 
 				}else if(curGrid.grid_y < trapgrid.grid_y){
 					for(int i = (int)trapgrid.grid_y;i>curGrid.grid_y;i--){
-						MazeGrid mg = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
-						if(mg.GetlowerWall() != null) {
+						MazeGrid grid = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
+						if(grid.GetlowerWall() != null) {
 
 							return false;
 						}
@@ -97,8 +97,8 @@ public class Trap035:MazeObstacle {
 			}else if(curGrid.grid_y == trapgrid.grid_y){
 				if(curGrid.grid_x > trapgrid.grid_x){
 					for(int i = (int)trapgrid.grid_x;i<curGrid.grid_x;i++){
-						MazeGrid mg = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
-						if(mg.GetRightWall() != null) {
+						MazeGrid grid = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
+						if(grid.GetRightWall() != null) {
 
 							return false;
 						}
@@ -106,8 +106,8 @@ public class Trap035:MazeObstacle {
 					
 				}else if(curGrid.grid_x < trapgrid.grid_x){
 					for(int i = (int)trapgrid.grid_x;i>curGrid.grid_x;i--){
-						MazeGrid mg = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
-						if(mg.GetLeftWall() != null) {
+						MazeGrid grid = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
+						if(grid.GetLeftWall() != null) {
 							return false;
 						}
 					}
@@ -137,10 +137,10 @@ public class Trap035:MazeObstacle {
 		
 		
 			
-		Vector3 pvt = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 vt = gameObject.transform.position;
-		Vector3 dif = pvt - vt;
-		dif.y = 0; 
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = playerpos - trappos;
+		offset.y = 0; 
 		
 		// Waits for the intro clip to end before switching to the looping attack, so the bomb does
 		// not move during the intro.
@@ -151,7 +151,7 @@ public class Trap035:MazeObstacle {
 				return;
 			
 			} else if (actived) {
-			float dis = dif.magnitude;
+			float dis = offset.magnitude;
 			float d = speed * dt;
 			// Here t is the fuse, loaded with dietime on trigger; it explodes when the fuse
 			// expires even if the player was never reached.
@@ -165,15 +165,15 @@ public class Trap035:MazeObstacle {
 			// step it stops moving instead of overshooting. Example: dis 4, d 0.5 moves one eighth
 			// of the way.
 			if (dis >= d) {
-				gameObject.transform.position = new Vector3((vt.x*(dis-d) + pvt.x*d)/dis, vt.y, (vt.z*(dis-d) + pvt.z*d)/dis);
+				gameObject.transform.position = new Vector3((trappos.x*(dis-d) + playerpos.x*d)/dis, trappos.y, (trappos.z*(dis-d) + playerpos.z*d)/dis);
 				
 				
-				float x = (dif.x);
-				float y = -(dif.z);
-				float scalar = (float)(Mathf.Atan2 (y, x));
+				float x = (offset.x);
+				float y = -(offset.z);
+				float radians = Mathf.Atan2 (y, x);
 				// Converts the atan2 of (x, -z) into a Unity yaw in degrees, with a 90 degree
 				// offset so the model faces the player.
-				float reAngle = scalar * 180 /3.141592f + 90;
+				float reAngle = radians * 180 /3.141592f + 90;
 				gameObject.transform.rotation = Quaternion.Euler (new Vector3 (0, reAngle, 0));
 			}
 			
@@ -183,11 +183,11 @@ public class Trap035:MazeObstacle {
 				// Player must be nearly aligned on one axis (off by under a quarter cell) and more
 				// than half a cell away on the other.
 				if(
-					(Mathf.Abs(dif.x) < MazeGenerator.grid_size*0.25f && Mathf.Abs(dif.z) > MazeGenerator.grid_size*0.5f)
-					|| (Mathf.Abs(dif.x) > MazeGenerator.grid_size*0.5f && Mathf.Abs(dif.z) < MazeGenerator.grid_size*0.25f)
+					(Mathf.Abs(offset.x) < MazeGenerator.grid_size*0.25f && Mathf.Abs(offset.z) > MazeGenerator.grid_size*0.5f)
+					|| (Mathf.Abs(offset.x) > MazeGenerator.grid_size*0.5f && Mathf.Abs(offset.z) < MazeGenerator.grid_size*0.25f)
 				){
 					
-					float dis = dif.magnitude;
+					float dis = offset.magnitude;
 					
 					// Range is between half a cell and range cells, so 3 cells with the default.
 					if (dis > MazeGenerator.grid_size * 0.5f && dis < range * MazeGenerator.grid_size) {
@@ -197,13 +197,13 @@ public class Trap035:MazeObstacle {
 							return;
 						}
 						
-						float d = dif.magnitude;
+						float d = offset.magnitude;
 				
 						float dd = speed * dt;
-						float x = (dif.x);
-						float y = -(dif.z);
-						float scalar = (float)(Mathf.Atan2 (y, x));
-						float reAngle = scalar * 180 /3.141592f + 90;
+						float x = (offset.x);
+						float y = -(offset.z);
+						float radians = Mathf.Atan2 (y, x);
+						float reAngle = radians * 180 /3.141592f + 90;
 						gameObject.transform.rotation = Quaternion.Euler (new Vector3 (0, reAngle, 0));
 						
 						t = dietime;

@@ -37,10 +37,10 @@ public class Trap042 : MazeObstacle {
 		}
 	}
 	public override void UpdateObj(float dt){
-		Vector3 pvt = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 vt = gameObject.transform.position;
-		Vector3 dif = vt - pvt;
-		dif.y = 0; 
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = trappos - playerpos;
+		offset.y = 0; 
 		// The reset countdown starts only after the action clip finishes, so the trap rearms
 		// resettime seconds after the animation ends.
 		if(trapactive&&!anim.IsPlaying ("OB042_Action")){

@@ -9,7 +9,7 @@ public class Trap044:MazeObstacle {
 
 		bool actived;
 		float range = 3f;
-		float sp = 1.5f;
+		float speed = 1.5f;
 		public GameObject trapexplore;
 		public GameObject stone;
 		bool alive = true;
@@ -55,8 +55,8 @@ public class Trap044:MazeObstacle {
 				if(curGrid.grid_x == trapgrid.grid_x){
 					if(curGrid.grid_y > trapgrid.grid_y){
 						for(int i = (int)trapgrid.grid_y;i<curGrid.grid_y;i++){
-							MazeGrid mg = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
-							if(mg.GetUpperWall() != null) {
+							MazeGrid grid = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
+							if(grid.GetUpperWall() != null) {
 								
 								return false;
 							}
@@ -64,8 +64,8 @@ public class Trap044:MazeObstacle {
 						
 					}else if(curGrid.grid_y < trapgrid.grid_y){
 						for(int i = (int)trapgrid.grid_y;i>curGrid.grid_y;i--){
-							MazeGrid mg = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
-							if(mg.GetlowerWall() != null) {
+							MazeGrid grid = MazeGenerator.instance.GetGrid(curGrid.grid_x,i);
+							if(grid.GetlowerWall() != null) {
 								
 								return false;
 							}
@@ -74,8 +74,8 @@ public class Trap044:MazeObstacle {
 				}else if(curGrid.grid_y == trapgrid.grid_y){
 					if(curGrid.grid_x > trapgrid.grid_x){
 						for(int i = (int)trapgrid.grid_x;i<curGrid.grid_x;i++){
-							MazeGrid mg = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
-							if(mg.GetRightWall() != null) {
+							MazeGrid grid = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
+							if(grid.GetRightWall() != null) {
 								
 								return false;
 							}
@@ -83,8 +83,8 @@ public class Trap044:MazeObstacle {
 						
 					}else if(curGrid.grid_x < trapgrid.grid_x){
 						for(int i = (int)trapgrid.grid_x;i>curGrid.grid_x;i--){
-							MazeGrid mg = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
-							if(mg.GetLeftWall() != null) {
+							MazeGrid grid = MazeGenerator.instance.GetGrid(i,curGrid.grid_y);
+							if(grid.GetLeftWall() != null) {
 								
 								return false;
 							}
@@ -114,10 +114,10 @@ public class Trap044:MazeObstacle {
 		
 		
 			
-		Vector3 pvt = PlayerControl.instance.mainplayer.gameObject.transform.position;
-		Vector3 vt = gameObject.transform.position;
-		Vector3 dif = pvt - vt;
-		dif.y = 0; 
+		Vector3 playerpos = PlayerControl.instance.mainplayer.gameObject.transform.position;
+		Vector3 trappos = gameObject.transform.position;
+		Vector3 offset = playerpos - trappos;
+		offset.y = 0; 
 		
 	
 		if (actived) {
@@ -128,11 +128,11 @@ public class Trap044:MazeObstacle {
 		} else {
 				
 				if(
-					(Mathf.Abs(dif.x) < MazeGenerator.grid_size*0.25f && Mathf.Abs(dif.z) > MazeGenerator.grid_size*0.5f)
-					|| (Mathf.Abs(dif.x) > MazeGenerator.grid_size*0.5f && Mathf.Abs(dif.z) < MazeGenerator.grid_size*0.25f)
+					(Mathf.Abs(offset.x) < MazeGenerator.grid_size*0.25f && Mathf.Abs(offset.z) > MazeGenerator.grid_size*0.5f)
+					|| (Mathf.Abs(offset.x) > MazeGenerator.grid_size*0.5f && Mathf.Abs(offset.z) < MazeGenerator.grid_size*0.25f)
 				){
 					
-					float dis = dif.magnitude;
+					float dis = offset.magnitude;
 					
 					if (dis > MazeGenerator.grid_size * 0.5f && dis < range * MazeGenerator.grid_size) {
 						// no wall cehck
@@ -143,21 +143,21 @@ public class Trap044:MazeObstacle {
 						
 						// Rolls along the dominant axis toward the player; the facing is set from
 						// the sign.
-						if(Mathf.Abs(dif.x) > Mathf.Abs(dif.z)){
-							if(dif.x>0){
-								dir = new Vector3(sp,0,0);
+						if(Mathf.Abs(offset.x) > Mathf.Abs(offset.z)){
+							if(offset.x>0){
+								dir = new Vector3(speed,0,0);
 								gameObject.transform.rotation = Quaternion.Euler(0,90,0);
 							}else{
-								dir = new Vector3(-sp,0,0);
+								dir = new Vector3(-speed,0,0);
 								gameObject.transform.rotation = Quaternion.Euler(0,270,0);
 							}
 						} else {
-							if(dif.z>0){
+							if(offset.z>0){
 								// Moving toward positive z keeps the current rotation.
-								dir = new Vector3(0,0,sp);
+								dir = new Vector3(0,0,speed);
 					
 							}else{
-								dir = new Vector3(0,0,-sp);	
+								dir = new Vector3(0,0,-speed);	
 								gameObject.transform.rotation = Quaternion.Euler(0,180,0);
 							}
 						}
