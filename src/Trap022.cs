@@ -2,21 +2,21 @@ using UnityEngine;
 
 public class Trap022 : MazeObstacle {
 	bool open = false;
-	MazeWall mfrist;
+	MazeWall openwall;
 	// Use this for initialization
 	void Start () {
 		anim.wrapMode = WrapMode.Once;
 		anim.Stop ();
 		// Picks one of the cell's existing walls at random to open.
-		int randir = trapgrid.RandomAExsitWall ();
-		mfrist = trapgrid.GetWall ((WALLDIRECTION)randir);
+		int walldir = trapgrid.RandomAExsitWall ();
+		openwall = trapgrid.GetWall ((WALLDIRECTION)walldir);
 	}
 	public override void OnHit(Collider c){
 		// Opens only once; later hits do nothing.
 		if (!open) {
 				anim.Play ("OB022_Action");
 				open = true;
-				mfrist.open();
+				openwall.open();
 			}
 	}
 	// Update is called once per frame

@@ -19,9 +19,9 @@ public class Trap023 : MazeObstacle {
 			alive = false;
 			MajorAudio.Playsfx(gameObject, "SFX/MainGame/HitWall");
 			MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.ACTIVETRAP, MT_SUBTARGET.MTS_TRAP023, MT_SUBTARGET.MTS_NONE);
-			CharSkillPopUpControl cspkill123 = gameObject.GetComponent<CharSkillPopUpControl> ();
-			if (cspkill123 != null) {
-				Destroy(cspkill123);		
+			CharSkillPopUpControl skillpopup = gameObject.GetComponent<CharSkillPopUpControl> ();
+			if (skillpopup != null) {
+				Destroy(skillpopup);		
 			}
 			PlayerControl.instance.playerSkillbn.gameObject.SetActive (false);
 		}

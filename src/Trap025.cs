@@ -19,9 +19,9 @@ public class Trap025 : MazeObstacle {
 			alive = false;
 			MajorAudio.Playsfx(gameObject, "SFX/MainGame/HitWall");
 			PlayerControl.instance.playerSkillbn.gameObject.SetActive (false);
-			CharSkillPopUpControl cspkill123 = gameObject.GetComponent<CharSkillPopUpControl> ();
-			if (cspkill123 != null) {
-				Destroy(cspkill123);		
+			CharSkillPopUpControl skillpopup = gameObject.GetComponent<CharSkillPopUpControl> ();
+			if (skillpopup != null) {
+				Destroy(skillpopup);		
 			}
 		}
 	}

@@ -21,23 +21,23 @@ public class Trap029 : MazeObstacle {
 			GameData.SetEventState (POPUPEVENT.EVENT_USESKILL, 1);
 			MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.ACTIVETRAP, MT_SUBTARGET.MTS_TRAP029, MT_SUBTARGET.MTS_PLAYER001);
 			Off ();
-			MazeGrid temp = null;
-			GameObject maingame = PlayerControl.instance.mainplayer.gameObject;
-			temp = PlayerControl.instance.mainplayer. GetCurrentGrid ();
+			MazeGrid grid = null;
+			GameObject player = PlayerControl.instance.mainplayer.gameObject;
+			grid = PlayerControl.instance.mainplayer. GetCurrentGrid ();
 			MajorAudio.Playsfx(gameObject, "SFX/MainGame/Teleport_trap");
-			if (temp == trapgrid) {
-				temp = trapgrid.GetNeighbourGrid (direction);
+			if (grid == trapgrid) {
+				grid = trapgrid.GetNeighbourGrid (direction);
 	
 			} else {
-				temp = trapgrid;
+				grid = trapgrid;
 			}
-			Vector3 teleport = ((temp.gameObject.transform.position - maingame.transform.position) * 0.8f) + maingame.transform.position;
-			teleport.y = maingame.transform.position.y;
+			Vector3 teleport = ((grid.gameObject.transform.position - player.transform.position) * 0.8f) + player.transform.position;
+			teleport.y = player.transform.position.y;
 
 			// Re-arms through UpdateObj after 2 s. The effect runs for t / 5 = 0.4 s.
 			t = 2;
 			actived = false;
-			StartCoroutine(PlayEffect(maingame.transform, teleport, t / 5));
+			StartCoroutine(PlayEffect(player.transform, teleport, t / 5));
 		}
 	}
 

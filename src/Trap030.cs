@@ -12,9 +12,8 @@ public class Trap030 : MazeObstacle {
 	/// Twin is a fresh instance of the same prefab.
 	/// </summary>
 	public override MazeObstacle GetTwinsObj() {
-		GameObject obj = (GameObject)Instantiate(Resources.Load("prefabs/trap/OB030"));
-		MazeObstacle tmp = obj.GetComponent<MazeObstacle> ();
-		return tmp;
+		GameObject twin = (GameObject)Instantiate(Resources.Load("prefabs/trap/OB030"));
+		return twin.GetComponent<MazeObstacle> ();
 	}
 
 	void UseSkillCallback() {
@@ -29,13 +28,13 @@ public class Trap030 : MazeObstacle {
 			MissionControl.instance.SendMissionTargetAdd(MISSION_TARGET.ACTIVETRAP, MT_SUBTARGET.MTS_TRAP030, MT_SUBTARGET.MTS_PLAYER001);
 			MajorAudio.Playsfx(gameObject, "SFX/MainGame/Teleport_trap");
 			Off ();
-			GameObject maingame =PlayerControl.instance.mainplayer.gameObject;
+			GameObject player =PlayerControl.instance.mainplayer.gameObject;
 			Vector3 teleport = twinstrap.transform.position;
-			teleport.y = maingame.transform.position.y;
+			teleport.y = player.transform.position.y;
 			// Re-arms through UpdateObj after 2 s; the effect lasts 0.4 s.
 			t = 2;
 			actived = false;
-			StartCoroutine(PlayEffect(maingame.transform, teleport, t / 5));
+			StartCoroutine(PlayEffect(player.transform, teleport, t / 5));
 				
 		}
 	}

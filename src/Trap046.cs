@@ -14,18 +14,18 @@ public GameObject keyobj;
 	Player trapplayer;
 	public int lv = 0;
 	EventPopUp epop;
-	string buffname;
+	string iconname;
 
 
 	/// <summary>
 	/// Spawns the matching key object and links both twins to each other.
 	/// </summary>
 	public override MazeObstacle GetTwinsObj(){
-		GameObject obj= (GameObject)GameObject.Instantiate (keyobj);
-		MazeObstacle t = obj.GetComponent<MazeObstacle>();
-		twinstrap = t;
-		t.twinstrap = this;
-		return t;
+		GameObject key= (GameObject)GameObject.Instantiate (keyobj);
+		MazeObstacle twin = key.GetComponent<MazeObstacle>();
+		twinstrap = twin;
+		twin.twinstrap = this;
+		return twin;
 	}
 	public override void OnTwinsActive ()
 	{
@@ -41,25 +41,25 @@ public GameObject keyobj;
 				
 
 		if (pid == PLAYERID.CHA003) {
-			GameObject go = (GameObject)GameObject.Instantiate (Resources.Load("prefabs/Player/Player3"));
-			go.transform.position = gameObject.transform.position;
-			trapplayer =  go.GetComponent<Player>();
+			GameObject caged = (GameObject)GameObject.Instantiate (Resources.Load("prefabs/Player/Player3"));
+			caged.transform.position = gameObject.transform.position;
+			trapplayer =  caged.GetComponent<Player>();
 			Destroy (trapplayer.gameObject.rigidbody);
 			trapplayer.gameObject.collider.enabled = false;
 				}
 
 		if (pid == PLAYERID.CHA004) {
-			GameObject go = (GameObject)GameObject.Instantiate (Resources.Load("prefabs/Player/Player4"));
-			go.transform.position = gameObject.transform.position;
-			trapplayer =  go.GetComponent<Player>();
+			GameObject caged = (GameObject)GameObject.Instantiate (Resources.Load("prefabs/Player/Player4"));
+			caged.transform.position = gameObject.transform.position;
+			trapplayer =  caged.GetComponent<Player>();
 			Destroy (trapplayer.gameObject.rigidbody);
 			trapplayer.gameObject.collider.enabled = false;
 		}
 
 		if (pid == PLAYERID.CHA005) {
-			GameObject go = (GameObject)GameObject.Instantiate (Resources.Load("prefabs/Player/Player5"));
-			go.transform.position = gameObject.transform.position;
-			trapplayer =  go.GetComponent<Player>();
+			GameObject caged = (GameObject)GameObject.Instantiate (Resources.Load("prefabs/Player/Player5"));
+			caged.transform.position = gameObject.transform.position;
+			trapplayer =  caged.GetComponent<Player>();
 			Destroy (trapplayer.gameObject.rigidbody);
 			trapplayer.gameObject.collider.enabled = false;
 				}
@@ -69,27 +69,27 @@ public GameObject keyobj;
 	void OnTriggerEnter (Collider c){
 	
 
-		bool b = false;
+		bool haskey = false;
 
 		if (keyid == 1) {
-			b = PlayerControl.instance.key001 > 0;
+			haskey = PlayerControl.instance.key001 > 0;
 				}
 		if (keyid == 2) {
-			b = PlayerControl.instance.key002 > 0;
+			haskey = PlayerControl.instance.key002 > 0;
 				}
 		if (keyid == 3) {
-			b = PlayerControl.instance.key003 > 0;
+			haskey = PlayerControl.instance.key003 > 0;
 				}
 		if (keyid == 4) {
-			b = PlayerControl.instance.key004 > 0;
+			haskey = PlayerControl.instance.key004 > 0;
 				}
 		// At lv 1 without a key, the player's entry shows the next dialogue line instead of opening.
-		if (!b && lv==1 && c.tag=="Player") {
+		if (!haskey && lv==1 && c.tag=="Player") {
 			popUpbubble();
 			return;
 		}
 		// Consumes one key of the matching id, then removes the grid wall so the passage opens.
-		if (b && !opened ) {
+		if (haskey && !opened ) {
 			if(c.tag=="Player"){
 			Player p = c.gameObject.GetComponent<Player>();
 	
@@ -132,10 +132,10 @@ public GameObject keyobj;
 		string linktxt = LangueControl.GetCaveContent (pid, lv);
 				if (linktxt != null) {
 					lv++;
-					GameObject ebp = (GameObject)Resources.Load ("prefabs/event/bubble_player");
-					GameObject ggo = NGUITools.AddChild (EventControl.instance.root, ebp);
-					ggo.transform.localScale = new Vector3(0.75f,0.75f,0f);
-					epop = ggo.GetComponentInChildren<EventPopUp>();
+					GameObject bubbleprefab = (GameObject)Resources.Load ("prefabs/event/bubble_player");
+					GameObject bubble = NGUITools.AddChild (EventControl.instance.root, bubbleprefab);
+					bubble.transform.localScale = new Vector3(0.75f,0.75f,0f);
+					epop = bubble.GetComponentInChildren<EventPopUp>();
 					epop.tutorialtext.text = linktxt; 
 					epop.callbackobj = gameObject;
 					epop.autodes = false;
@@ -145,14 +145,14 @@ public GameObject keyobj;
 					
 
 				if(pid== PLAYERID.CHA003){
-					epop.headiconR.spriteName = buffname ="btn_char003";
+					epop.headiconR.spriteName = iconname ="btn_char003";
 				}
 				if(pid== PLAYERID.CHA004){
-					epop.headiconR.spriteName = buffname ="btn_char004";
+					epop.headiconR.spriteName = iconname ="btn_char004";
 				}
 
 				if(pid== PLAYERID.CHA005){
-					epop.headiconR.spriteName = buffname ="btn_char005";
+					epop.headiconR.spriteName = iconname ="btn_char005";
 				}
 				MazeGenerator.instance.Pause (true);
 				} 

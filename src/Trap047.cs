@@ -41,14 +41,14 @@ public class Trap047 : MazeObstacle {
 		StartCoroutine(DelayRocket(3));
 	}
 
-	public IEnumerator DelayRocket ( float daley ){
-		yield return new WaitForSeconds( daley );
+	public IEnumerator DelayRocket ( float delay ){
+		yield return new WaitForSeconds( delay );
 
 		// A rocket is spawned only if a boss exists; it falls from 5 units above the boss onto it.
 		// The trap is deleted either way.
 		if(BossUI.instance.boss != null){
-			GameObject ggo = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/AE/Rocket"));
-			BossRocket br = ggo.GetComponent<BossRocket>();
+			GameObject rocket = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/AE/Rocket"));
+			BossRocket br = rocket.GetComponent<BossRocket>();
 			br.mobj.SetPositionMotion(BossUI.instance.boss.transform.position +new Vector3(0,5,0),BossUI.instance.boss.transform.position);
 			MotionManager.Add(br.mobj);
 			br.mobj.StartMotion();

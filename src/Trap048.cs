@@ -46,12 +46,12 @@ public class Trap048 : MazeObstacle {
 		}
 	}
 	
-	public IEnumerator DelayRocket ( float daley ){
-		yield return new WaitForSeconds( daley );
+	public IEnumerator DelayRocket ( float delay ){
+		yield return new WaitForSeconds( delay );
 
 		if(BossUI.instance.boss != null){
-			GameObject ggo = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/AE/Rocket"));
-			BossRocket br = ggo.GetComponent<BossRocket>();
+			GameObject rocket = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/AE/Rocket"));
+			BossRocket br = rocket.GetComponent<BossRocket>();
 			br.damage = 20f;
 			br.mobj.SetPositionMotion(BossUI.instance.boss.transform.position +new Vector3(0,5,0),BossUI.instance.boss.transform.position);
 			MotionManager.Add(br.mobj);

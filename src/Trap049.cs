@@ -60,15 +60,15 @@ public class Trap049 : MazeObstacle
 
     }
    // 使用火箭筒攻擊
-    public IEnumerator DelayRocket(float daley)
+    public IEnumerator DelayRocket(float delay)
     {
-        yield return new WaitForSeconds(daley);
+        yield return new WaitForSeconds(delay);
         // With no boss on screen nothing is fired, but the trap is still deleted below.
         if (BossUI.instance.boss != null)
         {
-            GameObject gb = Instantiate(Resources.Load("prefabs/AE/Rocket")) as GameObject;
+            GameObject rocket = Instantiate(Resources.Load("prefabs/AE/Rocket")) as GameObject;
 
-            BossRocket br = gb.GetComponent<BossRocket>();
+            BossRocket br = rocket.GetComponent<BossRocket>();
             br.damage = 15f;
             // The rocket starts 5 units above the boss and moves straight down onto it.
             br.mobj.SetPositionMotion(BossUI.instance.boss.transform.position + new Vector3(0, 5f, 0), BossUI.instance.boss.transform.position);
