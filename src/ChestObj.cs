@@ -117,11 +117,11 @@ public class ChestObj : MazeObstacle
 			return;
 		}
 		
-		int id = ((int)itemid_-1) + 1;
-		Sprite[] spr = Resources.LoadAll<Sprite>("UI/icons/it_icons");
+		int id = (int)itemid_;
+		Sprite[] sprites = Resources.LoadAll<Sprite>("UI/icons/it_icons");
 		
-		itemsp.sprite = System.Array.Find<Sprite>(spr,delegate( Sprite temp ){
-			return temp.name == string.Format("it_{0}", id);
+		itemsp.sprite = System.Array.Find<Sprite>(sprites,delegate( Sprite sprite ){
+			return sprite.name == string.Format("it_{0}", id);
 		});
 	}
 	

@@ -12,15 +12,15 @@ public class Coin : MonoBehaviour
     /// The delegate is static, so one set of listeners serves every coin. The empty delegate lets
     /// OnDestroy invoke it without a null check.
     /// </summary>
-    private static OnCoinDestroyDelegate callback2 = delegate { };
+    private static OnCoinDestroyDelegate onCoinDestroy = delegate { };
     public static void AddOnCoinDestroyDelegate(OnCoinDestroyDelegate callback)
     {
-        callback2 += callback;
+        onCoinDestroy += callback;
     }
 
     public static void RemoveOnCoinDestroyDelegate(OnCoinDestroyDelegate callback)
     {
-        callback2 -= callback;
+        onCoinDestroy -= callback;
     }
 
     // Use this for initialization
@@ -71,7 +71,7 @@ public class Coin : MonoBehaviour
     void OnDestroy()
     {
         // This runs for every destroyed coin.
-        callback2(this);
+        onCoinDestroy(this);
     }
 
 

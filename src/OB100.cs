@@ -10,8 +10,8 @@ public class OB100 : MazeObstacle
     {
         if (alive && c.tag == "Enemy")
         {
-            GameObject obj = c.gameObject;
-            this.trapednpc = obj.GetComponent<NPC>();
+            GameObject enemy = c.gameObject;
+            this.trapednpc = enemy.GetComponent<NPC>();
             // A monster that is already trapped or dead is skipped, and the trap stays armed.
             if (this.trapednpc.acon == NPC.AICondition.TRAP
                 || this.trapednpc.acon == NPC.AICondition.DIE)

@@ -16,8 +16,8 @@ public class OB102 : MazeObstacle
     {
         if (alive && c.tag == "Enemy")
         {
-            GameObject obj = c.gameObject;
-            this.trapednpc = obj.GetComponent<NPC>();
+            GameObject enemy = c.gameObject;
+            this.trapednpc = enemy.GetComponent<NPC>();
             if (this.trapednpc.acon == NPC.AICondition.TRAP
                 || this.trapednpc.acon == NPC.AICondition.DIE)
                 return;
