@@ -20,9 +20,9 @@ public class MazeGrid : Path_node
     {
         float fHalfSize = fSize / 2.0f;
 
-        Mesh m = new Mesh();
+        Mesh mesh = new Mesh();
 
-        m.vertices = new Vector3[] {
+        mesh.vertices = new Vector3[] {
                                     new Vector3(-fHalfSize, fHalfSize , -fHalfSize),
                                     new Vector3(fHalfSize , fHalfSize , -fHalfSize),
                                     new Vector3(fHalfSize , -fHalfSize , -fHalfSize),
@@ -53,35 +53,35 @@ public class MazeGrid : Path_node
                                     new Vector3(fHalfSize , -fHalfSize , fHalfSize),
                                     new Vector3(fHalfSize , -fHalfSize , -fHalfSize)
                                 };
-        int[] IB = new int[m.vertices.Length / 4 * 2 * 3];
+        int[] indices = new int[mesh.vertices.Length / 4 * 2 * 3];
 
         int nIndex = 0;
-        for (int i = 0; i < m.vertices.Length; i += 4)
+        for (int i = 0; i < mesh.vertices.Length; i += 4)
         {
-            IB[nIndex++] = i;
-            IB[nIndex++] = i + 1;
-            IB[nIndex++] = i + 2;
-            IB[nIndex++] = i;
-            IB[nIndex++] = i + 2;
-            IB[nIndex++] = i + 3;
+            indices[nIndex++] = i;
+            indices[nIndex++] = i + 1;
+            indices[nIndex++] = i + 2;
+            indices[nIndex++] = i;
+            indices[nIndex++] = i + 2;
+            indices[nIndex++] = i + 3;
         }
-        m.triangles = IB;
+        mesh.triangles = indices;
 
-        Color c = Color.red;
-        Color[] cls = new Color[m.vertices.Length];
-        for (int i = 0; i < cls.Length; i++)
+        Color color = Color.red;
+        Color[] colors = new Color[mesh.vertices.Length];
+        for (int i = 0; i < colors.Length; i++)
         {
             if (i % 4 == 0)
             {
-                c = new Color(Random.Range(0, 1.0f), Random.Range(0, 1.0f), Random.Range(0, 1.0f), 1);
+                color = new Color(Random.Range(0, 1.0f), Random.Range(0, 1.0f), Random.Range(0, 1.0f), 1);
             }
-            cls[i] = c;
+            colors[i] = color;
 
 
         }
-        m.colors = cls;
-        m.RecalculateNormals();
-        return m;
+        mesh.colors = colors;
+        mesh.RecalculateNormals();
+        return mesh;
     }
 
     /// <summary>
@@ -100,16 +100,16 @@ public class MazeGrid : Path_node
     /// A wall with no MazeObstacle child, or whose obstacle has type DOOR, gives false here. Only
     /// other obstacle types give true.
     /// </summary>
-    bool isDoor(MazeWall mw_)
+    bool isDoor(MazeWall mazeWall)
     {
-        if (mw_ == null)
+        if (mazeWall == null)
             return false;
 
-        MazeObstacle mo = mw_.GetComponentInChildren<MazeObstacle>();
-        if (!mo) return false;
+        MazeObstacle obstacle = mazeWall.GetComponentInChildren<MazeObstacle>();
+        if (!obstacle) return false;
 
 
-        if (mo.type == MazeObstacle.TRAPTYPE.DOOR)
+        if (obstacle.type == MazeObstacle.TRAPTYPE.DOOR)
             return false;
 
 
@@ -123,102 +123,102 @@ public class MazeGrid : Path_node
     /// through trap walls for which isDoor returns true. Edge squares can give a null neighbour for
     /// types 1 to 3.
     /// </summary>
-    public override List<Path_node> GetNeighbourNodes(int screachtype)
+    public override List<Path_node> GetNeighbourNodes(int searchType)
     {
-        List<Path_node> lstedgenode = new List<Path_node>();
-        if (screachtype == 0)
+        List<Path_node> neighbours = new List<Path_node>();
+        if (searchType == 0)
         {
             // GetNeighbourGrid is called again for the add, so both calls must return the same
             // square.
             if (!GetUpperWall() && GetNeighbourGrid(WALLDIRECTION.UPPER).floor)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
 
 
             if (!GetlowerWall() && GetNeighbourGrid(WALLDIRECTION.LOWER).floor)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
 
             if (!GetRightWall() && GetNeighbourGrid(WALLDIRECTION.RIGHT).floor)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
 
             if (!GetLeftWall() && GetNeighbourGrid(WALLDIRECTION.LEFT).floor)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
         }
-        else if (screachtype == 1)
+        else if (searchType == 1)
         {
 
             if (!GetUpperWall())
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
 
             if (!GetlowerWall())
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
 
             if (!GetRightWall())
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
 
             if (!GetLeftWall())
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
         }
-        else if (screachtype == 2)
+        else if (searchType == 2)
         {
 
 
 
             if (!GetUpperWall() || GetUpperWall().istrap)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
 
             if (!GetlowerWall() || GetlowerWall().istrap)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
 
             if (!GetRightWall() || GetRightWall().istrap)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
 
             if (!GetLeftWall() || GetLeftWall().istrap)
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
         }
-        else if (screachtype == 3)
+        else if (searchType == 3)
         {
 
 
 
             if (!GetUpperWall() || (GetUpperWall().istrap && isDoor(GetUpperWall())))
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.UPPER));
 
             if (!GetlowerWall() || (GetlowerWall().istrap && isDoor(GetlowerWall())))
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LOWER));
 
             if (!GetRightWall() || (GetRightWall().istrap && isDoor(GetRightWall())))
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.RIGHT));
 
             if (!GetLeftWall() || (GetLeftWall().istrap && isDoor(GetLeftWall())))
-                lstedgenode.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
+                neighbours.Add(GetNeighbourGrid(WALLDIRECTION.LEFT));
         }
 
-        return lstedgenode;
+        return neighbours;
     }
 
 
-    public void SetVirtualTrap(MazeObstacle mt_, WALLDIRECTION dir_, int sub)
+    public void SetVirtualTrap(MazeObstacle trap, WALLDIRECTION direction, int sub)
     {
 
-        SetTrap(mt_, dir_, sub, false);
+        SetTrap(trap, direction, sub, false);
     }
-    public void SetTrap(MazeObstacle mt_, WALLDIRECTION dir_, int sub)
+    public void SetTrap(MazeObstacle trap, WALLDIRECTION direction, int sub)
     {
 
-        SetTrap(mt_, dir_, sub, true);
+        SetTrap(trap, direction, sub, true);
     }
     /// <summary>
     /// A placement is set up without filling any slot. The previous placement is deleted, so a
     /// square holds at most one.
     /// </summary>
-    public void SetPlacement(MazeObstacle mt_, WALLDIRECTION dir_, int sub)
+    public void SetPlacement(MazeObstacle trap, WALLDIRECTION direction, int sub)
     {
         // The new placement goes through SetTrap before the old one is deleted, so any cleanup in
         // Delete runs after the new trap has moved.
-        SetTrap(mt_, dir_, sub, false);
+        SetTrap(trap, direction, sub, false);
         if (mazeplacement != null)
             mazeplacement.Delete();
-        mazeplacement = mt_;
+        mazeplacement = trap;
 
 
     }
@@ -228,50 +228,50 @@ public class MazeGrid : Path_node
     /// zone and colliders are updated; the slot arrays, start and exit squares and the trap list
     /// are left as they were.
     /// </summary>
-    public void SetTrap(MazeObstacle mt_, WALLDIRECTION dir_, int sub, bool realset)
+    public void SetTrap(MazeObstacle trap, WALLDIRECTION direction, int sub, bool realset)
     {
 
 
-        if (mt_.trapgrid != null)
+        if (trap.trapgrid != null)
         {
-            for (int i = 0; i < mt_.trapgrid.mazetrap.Length; i++)
+            for (int i = 0; i < trap.trapgrid.mazetrap.Length; i++)
             {
-                if (mt_.trapgrid.mazetrap[i] == mt_)
+                if (trap.trapgrid.mazetrap[i] == trap)
                 {
-                    mt_.trapgrid.mazetrap[i] = null;
+                    trap.trapgrid.mazetrap[i] = null;
                 }
             }
         }
-        mt_.direction = dir_;
-        mt_.sub = sub;
+        trap.direction = direction;
+        trap.sub = sub;
         if (realset)
         {
             // Large traps are keyed by direction and small ones by sub slot, so both share the
             // five-entry mazetrap array. A direction of NONE indexes past the four walls, which is
             // why mazetrap has five slots and wall has four.
-            if (mt_.size == MazeObstacle.TRAPSIZE.LARGE)
+            if (trap.size == MazeObstacle.TRAPSIZE.LARGE)
             {
-                mazetrap[(int)dir_] = mt_;
+                mazetrap[(int)direction] = trap;
             }
             else
             {
-                mazetrap[sub] = mt_;
+                mazetrap[sub] = trap;
             }
 
 
                 // A wall-type trap gets a MazeWall added to its own object. It is then marked
                 // istrap so that pathfinding, wall shortening and zone changes can treat it apart
                 // from plain walls.
-                if (mt_.isWall)
+                if (trap.isWall)
                 {
-                    MazeWall tmpwall = mt_.gameObject.AddComponent<MazeWall>();
-                    tmpwall.parent = this;
-                    tmpwall.direction = dir_;
-                    tmpwall.istrap = true;
-                    if (dir_ != WALLDIRECTION.NONE)
+                    MazeWall trapWall = trap.gameObject.AddComponent<MazeWall>();
+                    trapWall.parent = this;
+                    trapWall.direction = direction;
+                    trapWall.istrap = true;
+                    if (direction != WALLDIRECTION.NONE)
                     {
 
-                        wall[(int)dir_] = tmpwall;
+                        wall[(int)direction] = trapWall;
                     }
                     // Shares the new trap wall with the neighbour facing it, so both squares see
                     // the same wall object.
@@ -279,11 +279,11 @@ public class MazeGrid : Path_node
                 }
            
             
-            if (mt_.startgrid)
+            if (trap.startgrid)
             {
                 MazeGenerator.instance.startgrid = this;
             }
-            if (mt_.exitgrid)
+            if (trap.exitgrid)
             {
                 MazeGenerator.instance.exitgrid = this;
 
@@ -296,13 +296,13 @@ public class MazeGrid : Path_node
                 MazeEditorFlowControl.instance.updatepoint();
 
             }
-            if (!MazeGenerator.instance.traplist.Contains(mt_))
-                MazeGenerator.instance.traplist.Add(mt_);
+            if (!MazeGenerator.instance.traplist.Contains(trap))
+                MazeGenerator.instance.traplist.Add(trap);
         }
         // A floor trap replaces the floor. The editor only hides the floor so it can be undone,
         // but play mode destroys it and sets floor to null. Code that reads floor afterwards must
         // allow for null.
-        if (mt_.floortrap)
+        if (trap.floortrap)
         {
 
             if (MazeGenerator.instance.mode == MAZEMODE.EDITOR)
@@ -321,26 +321,26 @@ public class MazeGrid : Path_node
 
         // This is set after the old slot was cleared above. Setting it earlier would make the
         // cleanup loop search this square instead of the previous one.
-        mt_.trapgrid = this;
-        mt_.gameObject.transform.parent = MazeGenerator.instance.GetTrapParent().transform;
+        trap.trapgrid = this;
+        trap.gameObject.transform.parent = MazeGenerator.instance.GetTrapParent().transform;
 
-        mt_.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
-        mt_.setGridpos((int)grid_x, (int)grid_y, sub);
-        mt_.setDirection(dir_);
-        mt_.ChangeZone(MazeGenerator.instance.mazeinfo.zone);
+        trap.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
+        trap.setGridpos((int)grid_x, (int)grid_y, sub);
+        trap.setDirection(direction);
+        trap.ChangeZone(MazeGenerator.instance.mazeinfo.zone);
 
         if (MazeGenerator.instance.mode != MAZEMODE.EDITOR)
-            mt_.enabled = true;
+            trap.enabled = true;
 
         // In the editor the trap's colliders are turned off and the trap stays disabled, so placed
         // traps do not fire while they are being edited.
         if (MazeGenerator.instance.mode == MAZEMODE.EDITOR)
         {
-            Collider[] clds = mt_.gameObject.GetComponentsInChildren<Collider>();
+            Collider[] trapColliders = trap.gameObject.GetComponentsInChildren<Collider>();
 
-            foreach (Collider cld in clds)
+            foreach (Collider trapCollider in trapColliders)
             {
-                cld.enabled = false;
+                trapCollider.enabled = false;
             }
 
         }
@@ -356,121 +356,121 @@ public class MazeGrid : Path_node
         if (wall[(int)dir] != null)
             return wall[(int)dir];
 
-        GameObject wallb = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_thinner"));
-        MazeWall tmpwall = wallb.GetComponent<MazeWall>();
-        tmpwall.parent = this;
+        GameObject wallObject = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_thinner"));
+        MazeWall newWall = wallObject.GetComponent<MazeWall>();
+        newWall.parent = this;
 
         // totalwall only gives each wall a distinct name. It grows for each wall created and is
         // never decreased here.
-        wallb.name = "wall" + MazeWall.totalwall;
-        wallb.transform.parent = this.gameObject.transform;
+        wallObject.name = "wall" + MazeWall.totalwall;
+        wallObject.transform.parent = this.gameObject.transform;
 
         if (dir == WALLDIRECTION.LEFT || dir == WALLDIRECTION.RIGHT)
         {
-            wallb.transform.localRotation = Quaternion.Euler(new Vector3(90, 180, 0));
+            wallObject.transform.localRotation = Quaternion.Euler(new Vector3(90, 180, 0));
         }
         else
         {
-            wallb.transform.localRotation = Quaternion.Euler(new Vector3(0, 270, 90));
+            wallObject.transform.localRotation = Quaternion.Euler(new Vector3(0, 270, 90));
         }
 
 
-        if ((int)dir == 0)
+        if (dir == WALLDIRECTION.UPPER)
         {
-            wallb.transform.localPosition = new Vector3(0, 0.75f, 0);
+            wallObject.transform.localPosition = new Vector3(0, 0.75f, 0);
         }
         if (dir == WALLDIRECTION.LOWER)
         {
-            wallb.transform.localPosition = new Vector3(0, -0.75f, 0);
+            wallObject.transform.localPosition = new Vector3(0, -0.75f, 0);
         }
         if (dir == WALLDIRECTION.LEFT)
         {
-            wallb.transform.localPosition = new Vector3(-0.75f, 0, 0);
+            wallObject.transform.localPosition = new Vector3(-0.75f, 0, 0);
         }
         if (dir == WALLDIRECTION.RIGHT)
         {
-            wallb.transform.localPosition = new Vector3(0.75f, 0, 0);
+            wallObject.transform.localPosition = new Vector3(0.75f, 0, 0);
         }
 
 
-        tmpwall.direction = dir;
+        newWall.direction = dir;
 
-        wall[(int)dir] = tmpwall;
+        wall[(int)dir] = newWall;
         MazeWall.totalwall++;
 
-        return tmpwall;
+        return newWall;
     }
 
     /// <summary>
-    /// Replaces wall[wd] with a short prefab at the same place. The dir value selects the shift: 0
+    /// Replaces wall[index] with a short prefab at the same place. The shift value picks the move: 0
     /// is +0.14 on x, 1 is -0.14 on x, 2 is -0.14 on y, 3 is +0.14 on y, and -1 gives the
     /// supershort piece with no shift.
     /// </summary>
-    void ReplaceWall(WALLDIRECTION w, int dir)
+    void ReplaceWall(WALLDIRECTION side, int shift)
     {
-        int wd = (int)w;
-        if (dir == -1)
+        int index = (int)side;
+        if (shift == -1)
         {
-            GameObject wallb = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_supershort"));
-            wallb.name = "ss" + dir + ":" + wall[wd].name;
-            wallb.transform.parent = wall[wd].gameObject.transform.parent;
-            wallb.transform.localPosition = wall[wd].gameObject.transform.localPosition;
-            wallb.transform.localRotation = wall[wd].gameObject.transform.localRotation;
+            GameObject supershortWall = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_supershort"));
+            supershortWall.name = "ss" + shift + ":" + wall[index].name;
+            supershortWall.transform.parent = wall[index].gameObject.transform.parent;
+            supershortWall.transform.localPosition = wall[index].gameObject.transform.localPosition;
+            supershortWall.transform.localRotation = wall[index].gameObject.transform.localRotation;
 
-            GameObject.DestroyObject(wall[wd].gameObject);
-            wall[wd] = wallb.GetComponent<MazeWall>();
-            wall[wd].direction = w;
-            wall[wd].parent = this;
+            GameObject.DestroyObject(wall[index].gameObject);
+            wall[index] = supershortWall.GetComponent<MazeWall>();
+            wall[index].direction = side;
+            wall[index].parent = this;
 
             return;
         }
 
-        GameObject wallc = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_short"));
-        wallc.name = "s" + dir + ":" + wall[wd].name;
-        wallc.transform.parent = wall[wd].gameObject.transform.parent;
-        wallc.transform.localPosition = wall[wd].gameObject.transform.localPosition;
-        Quaternion qu = wall[wd].gameObject.transform.localRotation;
+        GameObject shortWall = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_short"));
+        shortWall.name = "s" + shift + ":" + wall[index].name;
+        shortWall.transform.parent = wall[index].gameObject.transform.parent;
+        shortWall.transform.localPosition = wall[index].gameObject.transform.localPosition;
+        Quaternion rotation = wall[index].gameObject.transform.localRotation;
         // Rotation is reset before Translate, which works in local space, so the 0.14 shift is
         // along the grid axes. The wall's own rotation is restored afterwards.
-        wallc.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+        shortWall.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
 
-        GameObject.DestroyObject(wall[wd].gameObject);
-        wall[wd] = wallc.GetComponent<MazeWall>();
-        wall[wd].direction = w;
-        wall[wd].parent = this;
-        if (dir == 0)
+        GameObject.DestroyObject(wall[index].gameObject);
+        wall[index] = shortWall.GetComponent<MazeWall>();
+        wall[index].direction = side;
+        wall[index].parent = this;
+        if (shift == 0)
         {
-            wall[wd].gameObject.transform.Translate(new Vector3(0.14f, 0, 0));
+            wall[index].gameObject.transform.Translate(new Vector3(0.14f, 0, 0));
         }
-        if (dir == 1)
+        if (shift == 1)
         {
-            wall[wd].gameObject.transform.Translate(new Vector3(-0.14f, 0, 0));
+            wall[index].gameObject.transform.Translate(new Vector3(-0.14f, 0, 0));
         }
-        if (dir == 2)
+        if (shift == 2)
         {
-            wall[wd].gameObject.transform.Translate(new Vector3(0, -0.14f, 0));
+            wall[index].gameObject.transform.Translate(new Vector3(0, -0.14f, 0));
         }
-        if (dir == 3)
+        if (shift == 3)
         {
-            wall[wd].gameObject.transform.Translate(new Vector3(0, 0.14f, 0));
+            wall[index].gameObject.transform.Translate(new Vector3(0, 0.14f, 0));
         }
-        wallc.transform.localRotation = qu;
+        shortWall.transform.localRotation = rotation;
     }
 
     GameObject Makeconcer()
     {
         GameObject wallconcer = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/wall/wall_concer"));
         wallconcer.transform.parent = this.gameObject.transform;
-        MazeWall cell = wallconcer.GetComponent<MazeWall>();
+        MazeWall corner = wallconcer.GetComponent<MazeWall>();
 
 
         // Zone folders are numbered from 1 while the enum starts at 0. Zone value 0 loads
         // zone1/wallcorner_zone1.
-        int t = (int)MazeGenerator.instance.mazeinfo.zone;
-        t++;
+        int zoneNumber = (int)MazeGenerator.instance.mazeinfo.zone;
+        zoneNumber++;
         // This writes to sharedMaterial, so the texture change reaches every object using that
         // material, not just this corner.
-        cell.renderer.sharedMaterial.SetTexture("_MainTex", (Texture)Resources.Load("prefabs/wall/zone" + t + "/wallcorner_zone" + t));
+        corner.renderer.sharedMaterial.SetTexture("_MainTex", (Texture)Resources.Load("prefabs/wall/zone" + zoneNumber + "/wallcorner_zone" + zoneNumber));
 
         return wallconcer;
     }
@@ -746,26 +746,26 @@ public class MazeGrid : Path_node
     /// Trap walls keep their own look and are skipped. The floor must be present here, so calling
     /// this after a floor trap has removed it in play mode would fail.
     /// </summary>
-    public void changeZone(MAZEZONE z_)
+    public void changeZone(MAZEZONE zone)
     {
 
         for (int i = 0; i < wall.Length; i++)
         {
             if (wall[i] != null && !wall[i].istrap)
-                wall[i].ChangeZone(z_);
+                wall[i].ChangeZone(zone);
 
 
         }
-        int t = (int)z_;
-        floor.ChangeZone(z_);
-        t++;
+        int zoneNumber = (int)zone;
+        floor.ChangeZone(zone);
+        zoneNumber++;
 
 
 
 
         // chillmat is a shared asset reference, so every square using it gets the new cliff
         // texture.
-        chillmat.SetTexture("_MainTex", (Texture)Resources.Load("prefabs/wall/zone" + t + "/cliff_zone" + t));
+        chillmat.SetTexture("_MainTex", (Texture)Resources.Load("prefabs/wall/zone" + zoneNumber + "/cliff_zone" + zoneNumber));
 
 
     }
@@ -782,36 +782,36 @@ public class MazeGrid : Path_node
     /// </summary>
     public int RandomAExsitTrapSpace()
     {
-        List<int> traplst_ = new List<int>();
+        List<int> freeSlots = new List<int>();
         if (mazetrap[0] == null)
         {
-            traplst_.Add(0);
+            freeSlots.Add(0);
         }
 
         if (mazetrap[1] == null)
         {
-            traplst_.Add(1);
+            freeSlots.Add(1);
         }
 
 
         if (mazetrap[2] == null)
         {
-            traplst_.Add(2);
+            freeSlots.Add(2);
         }
 
         if (mazetrap[3] == null)
         {
-            traplst_.Add(3);
+            freeSlots.Add(3);
         }
-        if (traplst_.Count == 0)
+        if (freeSlots.Count == 0)
         {
             Debug.Log("traplst_.Count-1");
             return -1;
         }
         // Taking a value in 0 to 3212 modulo the count gives a near-even pick. With 3 free slots
         // it returns index 0, 1 or 2.
-        int tmp = Random.Range(0, 3213) % traplst_.Count;
-        return traplst_[tmp];
+        int pick = Random.Range(0, 3213) % freeSlots.Count;
+        return freeSlots[pick];
     }
 
 
@@ -823,34 +823,34 @@ public class MazeGrid : Path_node
     /// </summary>
     public int RandomAExsitPath()
     {
-        List<int> dirlst_ = new List<int>();
+        List<int> openSides = new List<int>();
 
         if (GetUpperWall() == null)
         {
-            dirlst_.Add(0);
+            openSides.Add(0);
         }
 
         if (GetlowerWall() == null)
         {
-            dirlst_.Add(1);
+            openSides.Add(1);
         }
 
         if (GetRightWall() == null)
         {
-            dirlst_.Add(3);
+            openSides.Add(3);
         }
 
 
         if (GetLeftWall() == null)
         {
-            dirlst_.Add(2);
+            openSides.Add(2);
         }
-        if (dirlst_.Count == 0)
+        if (openSides.Count == 0)
         {
             return -1;
         }
-        int tmp = Random.Range(0, 3213) % dirlst_.Count;
-        return dirlst_[tmp];
+        int pick = Random.Range(0, 3213) % openSides.Count;
+        return openSides[pick];
     }
     /// <summary>
     /// Returns the index of a random walled side, or -1 when there is none. The values use the same
@@ -858,77 +858,77 @@ public class MazeGrid : Path_node
     /// </summary>
     public int RandomAExsitWall()
     {
-        List<int> walllst_ = new List<int>();
+        List<int> walledSides = new List<int>();
 
         if (GetUpperWall() != null)
         {
-            walllst_.Add(0);
+            walledSides.Add(0);
         }
 
         if (GetlowerWall()!=null)
         {
-            walllst_.Add(1);
+            walledSides.Add(1);
         }
 
         if (GetRightWall() != null)
         {
-            walllst_.Add(3);
+            walledSides.Add(3);
         }
 
 
         if (GetLeftWall() != null)
         {
-            walllst_.Add(2);
+            walledSides.Add(2);
         }
-        if (walllst_.Count == 0)
+        if (walledSides.Count == 0)
         {
             return -1;
         }
-        int tmp = Random.Range(0, 3213) % walllst_.Count;
-        return walllst_[tmp];
+        int pick = Random.Range(0, 3213) % walledSides.Count;
+        return walledSides[pick];
     }
 
     public int CountWall()
     {
-        int wallcount_ = 0;
+        int count = 0;
         for (int i = 0; i < wall.Length; i++)
         {
             if (wall[i] != null)
-                wallcount_++;
+                count++;
 
 
         }
-        return wallcount_;
+        return count;
     }
 
     public int CountTrap()
     {
-        int trapcount_ = 0;
+        int count = 0;
         if (mazetrap[0] != null)
         {
-            trapcount_++;
+            count++;
         }
 
         if (mazetrap[1] != null)
         {
-            trapcount_++;
+            count++;
         }
 
 
         if (mazetrap[2] != null)
         {
-            trapcount_++;
+            count++;
         }
 
         if (mazetrap[3] != null)
         {
-            trapcount_++;
+            count++;
         }
         if (mazetrap[4] != null)
         {
-            trapcount_++;
+            count++;
         }
-        return trapcount_;
+        return count;
     }
 
     public MazeObstacle GetTrap(WALLDIRECTION dir)
@@ -985,7 +985,7 @@ public class MazeGrid : Path_node
     /// </summary>
     public MazeGrid GetNeighbourGrid(WALLDIRECTION wd)
     {
-        if ((int)wd == 0)
+        if (wd == WALLDIRECTION.UPPER)
             return MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
         if (wd == WALLDIRECTION.LOWER)
             return MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);

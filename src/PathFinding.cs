@@ -35,7 +35,7 @@ public class PathFinding : MonoBehaviour {
 	/// Expands the cheapest open cell first. Returns null when the open list empties or after
 	/// trylimit cells have been expanded; a trylimit of zero or less means 9999.
 	/// </summary>
-	public static List<Path_node> FindPath(Path_node startgrid, Path_node endgrid, int trylimit, int screachtype){
+	public static List<Path_node> FindPath(Path_node startgrid, Path_node endgrid, int trylimit, int searchType){
 		List<Path_node> openList = new List<Path_node>();				//候选集合
 		List<Path_node> closedList = new List<Path_node>();				//已选集合
 		openList.Add(startgrid);										//候选集合中加入起点
@@ -70,40 +70,40 @@ public class PathFinding : MonoBehaviour {
 			if(current==endgrid){
 				return Buildpath(current);	//先让一个对象做判定，如果为终点的话，直接就停止并返回路径
 			}
-			List<Path_node> adjaus = new List<Path_node>();//current寻找可以到达的相邻对象
-			adjaus = current.GetNeighbourNodes(screachtype);
-			for(int i = 0; i < adjaus.Count; i++){	//遍历该点的每一个可到达的相邻节点
-				Path_node lastg = adjaus[i];//拿出相邻的一个节点
-				int toast = current.pf_totalvalue + lastg.pf_roadvalue;
-				if(lastg != null){
-					if (closedList.Contains(lastg) && lastg.pf_totalvalue <= toast) continue; 
+			List<Path_node> neighbours = new List<Path_node>();//current寻找可以到达的相邻对象
+			neighbours = current.GetNeighbourNodes(searchType);
+			for(int i = 0; i < neighbours.Count; i++){	//遍历该点的每一个可到达的相邻节点
+				Path_node neighbour = neighbours[i];//拿出相邻的一个节点
+				int newTotal = current.pf_totalvalue + neighbour.pf_roadvalue;
+				if(neighbour != null){
+					if (closedList.Contains(neighbour) && neighbour.pf_totalvalue <= newTotal) continue; 
 					//假如该相邻节点在closdelist里，而且相邻估值更小的话，就直接跳过
-					if ( closedList.Contains(lastg) && lastg.pf_totalvalue > toast) { 
+					if ( closedList.Contains(neighbour) && neighbour.pf_totalvalue > newTotal) { 
 						//假如该相邻节点在closdelist里，但是估值更大的话，就把该对象的估值改小
-						lastg.pf_totalvalue = toast;
-						lastg.pf_parentPath = current;	//当前节点设为该节点的父节点
+						neighbour.pf_totalvalue = newTotal;
+						neighbour.pf_parentPath = current;	//当前节点设为该节点的父节点
 						if(debug_){
-							lastg.changeNodeColor(new Color(0f,0f,0f,1f));
+							neighbour.changeNodeColor(new Color(0f,0f,0f,1f));
 						}
 					}
-					else if ( !openList.Contains(lastg) || lastg.pf_totalvalue > toast){ 
+					else if ( !openList.Contains(neighbour) || neighbour.pf_totalvalue > newTotal){ 
 						//假如该相邻节点不在openlist里，或者经由当前节点的估值更小，就进行相应的赋值
-						lastg.pf_totalvalue = lastg.pf_roadvalue + current.pf_totalvalue;	//相邻对象，估值为父亲节点的估值加上父子之间的距离
-						lastg.pf_parentPath = current;	//当前节点设为该节点的父节点
+						neighbour.pf_totalvalue = neighbour.pf_roadvalue + current.pf_totalvalue;	//相邻对象，估值为父亲节点的估值加上父子之间的距离
+						neighbour.pf_parentPath = current;	//当前节点设为该节点的父节点
 						
-						if( !openList.Contains(lastg)){	//假如没在openlist里
+						if( !openList.Contains(neighbour)){	//假如没在openlist里
 							if(debug_){
-								lastg.changeNodeColor(new Color(0f,1f,0f,1f));
+								neighbour.changeNodeColor(new Color(0f,1f,0f,1f));
 							}
 							// Keeps the open list sorted by total. A new cell goes before any cell
 							// with an equal total, so openList[0] is taken as the cheapest.
 							int index=0;
 							for(; index < openList.Count; index++){
-								if(lastg.pf_totalvalue <= openList[index].pf_totalvalue){
+								if(neighbour.pf_totalvalue <= openList[index].pf_totalvalue){
 									break;//估值最小的放在候选集合的最靠前
 								}
 							}
-							openList.Insert(index,lastg);
+							openList.Insert(index,neighbour);
 						}
 					}
 				}
@@ -138,5 +138,5 @@ public class Path_node : MonoBehaviour {
 	
 	public virtual void changeNodeColor(Color color){}
 
-	public virtual List<Path_node> GetNeighbourNodes(int screachtype){return new List<Path_node>();}
+	public virtual List<Path_node> GetNeighbourNodes(int searchType){return new List<Path_node>();}
 }
