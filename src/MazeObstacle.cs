@@ -63,11 +63,11 @@ public class MazeObstacle : MonoBehaviour {
 	/// </summary>
 	public virtual void Pasue(bool yesno){
 		if( anim != null ){
-			foreach( AnimationState ani in anim){
+			foreach( AnimationState state in anim){
 				if( yesno ){
-					ani.speed = 0.0f;
+					state.speed = 0.0f;
 				}else{
-					ani.speed = 1f;
+					state.speed = 1f;
 				}
 				
 			}
@@ -75,7 +75,7 @@ public class MazeObstacle : MonoBehaviour {
 	}
 		
 	//zone change !
-	public virtual void ChangeZone(MAZEZONE mz_) {
+	public virtual void ChangeZone(MAZEZONE zone) {
 		
 	}
 	//when twin is active
@@ -110,8 +110,8 @@ public class MazeObstacle : MonoBehaviour {
 	//***************************************
 	//    functions
 	//***************************************
-	public IEnumerator DelayDelete(float daley){
-		yield return new WaitForSeconds(daley);
+	public IEnumerator DelayDelete(float delay){
+		yield return new WaitForSeconds(delay);
 		Delete();
 	}
 
@@ -165,13 +165,13 @@ public class MazeObstacle : MonoBehaviour {
 	/// close, but one 3 columns away does not. Returns false if either cell is unknown.
 	/// </summary>
 	public bool IsCloseToMainPlayer(int d) {
-		MazeGrid sourceg = trapgrid;
-		Player pc = PlayerControl.instance.mainplayer.GetComponent<Player>();		
-		MazeGrid tgrid = pc.GetCurrentGrid();
-		if(( sourceg == null ) || (tgrid==null )) return false;
+		MazeGrid trapGrid = trapgrid;
+		Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();		
+		MazeGrid playerGrid = player.GetCurrentGrid();
+		if(( trapGrid == null ) || (playerGrid==null )) return false;
 		
-		if( Mathf.Abs(sourceg.grid_x - tgrid.grid_x ) < d &&
-		   Mathf.Abs(sourceg.grid_y - tgrid.grid_y ) < d ) {
+		if( Mathf.Abs(trapGrid.grid_x - playerGrid.grid_x ) < d &&
+		   Mathf.Abs(trapGrid.grid_y - playerGrid.grid_y ) < d ) {
 			return true;
 		}
 		
@@ -182,121 +182,121 @@ public class MazeObstacle : MonoBehaviour {
 	/// Link2Grid traps reuse the slot value as the direction, so TRAPPOSTION and WALLDIRECTION must
 	/// keep matching values. Returns NONE if no candidate fits or the trap has no direction.
 	/// </summary>
-	public WALLDIRECTION FindAllowDirection(MazeGrid tgrgrid_,TRAPPOSTION pos_) {
+	public WALLDIRECTION FindAllowDirection(MazeGrid grid,TRAPPOSTION position) {
 		if( Link2Grid ) {
-			return (WALLDIRECTION)pos_;
+			return (WALLDIRECTION)position;
 		}
 		if( hasdirection ) {
 			// A large trap gets exactly one candidate per slot: UL faces UPPER, UR LOWER, LL LEFT,
 			// LR RIGHT. This matches the slot-to-side mapping in FindAllowPosition.
 			if( size == TRAPSIZE.LARGE) {
-				List<WALLDIRECTION>tmplist= new List<WALLDIRECTION>();
+				List<WALLDIRECTION>candidates= new List<WALLDIRECTION>();
 				if( dirtype ==TRAPDIRTYPE.ONWALL) {
-					if(pos_==TRAPPOSTION.UL) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.UPPER) ) {
-							tmplist.Add(WALLDIRECTION.UPPER);
+					if(position==TRAPPOSTION.UL) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.UPPER) ) {
+							candidates.Add(WALLDIRECTION.UPPER);
 						}
-					}else if( pos_==TRAPPOSTION.UR) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)) {
-							tmplist.Add(WALLDIRECTION.LOWER);
+					}else if( position==TRAPPOSTION.UR) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.LOWER)) {
+							candidates.Add(WALLDIRECTION.LOWER);
 						}
-					}else if( pos_==TRAPPOSTION.LL) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT)) {
-							tmplist.Add(WALLDIRECTION.LEFT);
+					}else if( position==TRAPPOSTION.LL) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.LEFT)) {
+							candidates.Add(WALLDIRECTION.LEFT);
 						}
-					}else if( pos_==TRAPPOSTION.LR) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT) ) {
-							tmplist.Add(WALLDIRECTION.RIGHT);
+					}else if( position==TRAPPOSTION.LR) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.RIGHT) ) {
+							candidates.Add(WALLDIRECTION.RIGHT);
 						}
 					}
 				}else if( dirtype == TRAPDIRTYPE.ONPATH) {
-					if( pos_ == TRAPPOSTION.UL ) {
-						tmplist.Add(WALLDIRECTION.UPPER);
-					}else if(pos_==TRAPPOSTION.UR) {
-						tmplist.Add(WALLDIRECTION.LOWER);
-					}else if( pos_==TRAPPOSTION.LL) {
-						tmplist.Add(WALLDIRECTION.LEFT);
-					}else if( pos_==TRAPPOSTION.LR) {
-						tmplist.Add(WALLDIRECTION.RIGHT);
+					if( position == TRAPPOSTION.UL ) {
+						candidates.Add(WALLDIRECTION.UPPER);
+					}else if(position==TRAPPOSTION.UR) {
+						candidates.Add(WALLDIRECTION.LOWER);
+					}else if( position==TRAPPOSTION.LL) {
+						candidates.Add(WALLDIRECTION.LEFT);
+					}else if( position==TRAPPOSTION.LR) {
+						candidates.Add(WALLDIRECTION.RIGHT);
 					}
 				}
 				
 				
-				if( tmplist.Count==0) return WALLDIRECTION.NONE;
+				if( candidates.Count==0) return WALLDIRECTION.NONE;
 				// The modulo spreads a random int over the candidates; 2113 is not a multiple of
 				// the count, so the pick is only close to uniform.
-				int tip = (Random.Range(0,2113)%(tmplist.Count));
-				return tmplist[tip];
+				int pick = (Random.Range(0,2113)%(candidates.Count));
+				return candidates[pick];
 			}else{
 				// A small trap in a corner slot may face either of that corner's two sides, such
 				// as UR with UPPER or RIGHT. ONWALL needs a wall with no trap on it; ONPATH needs
 				// an open side.
-				List<WALLDIRECTION>tmplist= new List<WALLDIRECTION>();
+				List<WALLDIRECTION>candidates= new List<WALLDIRECTION>();
 				if( dirtype ==TRAPDIRTYPE.ONWALL) {
-					if( pos_ == TRAPPOSTION.UR) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.UPPER)) {
-							tmplist.Add(WALLDIRECTION.UPPER);
+					if( position == TRAPPOSTION.UR) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.UPPER)) {
+							candidates.Add(WALLDIRECTION.UPPER);
 						}
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT)) {
-							tmplist.Add(WALLDIRECTION.RIGHT);
+						if( grid.GetNonTrapWall(WALLDIRECTION.RIGHT)) {
+							candidates.Add(WALLDIRECTION.RIGHT);
 						}						
-					}else if( pos_==TRAPPOSTION.UL) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.UPPER)) {
-							tmplist.Add(WALLDIRECTION.UPPER);
+					}else if( position==TRAPPOSTION.UL) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.UPPER)) {
+							candidates.Add(WALLDIRECTION.UPPER);
 						}
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT)) {
-							tmplist.Add(WALLDIRECTION.LEFT);
+						if( grid.GetNonTrapWall(WALLDIRECTION.LEFT)) {
+							candidates.Add(WALLDIRECTION.LEFT);
 						}						
-					}else if( pos_==TRAPPOSTION.LL) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)) {
-							tmplist.Add(WALLDIRECTION.LOWER);
+					}else if( position==TRAPPOSTION.LL) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.LOWER)) {
+							candidates.Add(WALLDIRECTION.LOWER);
 						}
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT)) {
-							tmplist.Add(WALLDIRECTION.LEFT);
+						if( grid.GetNonTrapWall(WALLDIRECTION.LEFT)) {
+							candidates.Add(WALLDIRECTION.LEFT);
 						}						
-					}else if( pos_==TRAPPOSTION.LR) {
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)) {
-							tmplist.Add(WALLDIRECTION.LOWER);
+					}else if( position==TRAPPOSTION.LR) {
+						if( grid.GetNonTrapWall(WALLDIRECTION.LOWER)) {
+							candidates.Add(WALLDIRECTION.LOWER);
 						}
-						if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT)) {
-							tmplist.Add(WALLDIRECTION.RIGHT);
+						if( grid.GetNonTrapWall(WALLDIRECTION.RIGHT)) {
+							candidates.Add(WALLDIRECTION.RIGHT);
 						}						
 					}
 				}else if( dirtype == TRAPDIRTYPE.ONPATH) {
-					if( pos_==TRAPPOSTION.UR) {
-						if(!tgrgrid_.hasWall(WALLDIRECTION.UPPER)) {
-							tmplist.Add(WALLDIRECTION.UPPER);
+					if( position==TRAPPOSTION.UR) {
+						if(!grid.hasWall(WALLDIRECTION.UPPER)) {
+							candidates.Add(WALLDIRECTION.UPPER);
 						}
-						if(!tgrgrid_.hasWall(WALLDIRECTION.RIGHT)) {
-							tmplist.Add(WALLDIRECTION.RIGHT);
+						if(!grid.hasWall(WALLDIRECTION.RIGHT)) {
+							candidates.Add(WALLDIRECTION.RIGHT);
 						}
-					}else if( pos_ == TRAPPOSTION.UL) {
-						if(!tgrgrid_.hasWall(WALLDIRECTION.UPPER)) {
-							tmplist.Add(WALLDIRECTION.UPPER);
+					}else if( position == TRAPPOSTION.UL) {
+						if(!grid.hasWall(WALLDIRECTION.UPPER)) {
+							candidates.Add(WALLDIRECTION.UPPER);
 						}
-						if(!tgrgrid_.hasWall(WALLDIRECTION.LEFT)) {
-							tmplist.Add(WALLDIRECTION.LEFT);
+						if(!grid.hasWall(WALLDIRECTION.LEFT)) {
+							candidates.Add(WALLDIRECTION.LEFT);
 						}						
-					}else if( pos_==TRAPPOSTION.LL) {
-						if(!tgrgrid_.hasWall(WALLDIRECTION.LOWER)) {
-							tmplist.Add(WALLDIRECTION.LOWER);
+					}else if( position==TRAPPOSTION.LL) {
+						if(!grid.hasWall(WALLDIRECTION.LOWER)) {
+							candidates.Add(WALLDIRECTION.LOWER);
 						}
-						if(!tgrgrid_.hasWall(WALLDIRECTION.LEFT)) {
-							tmplist.Add(WALLDIRECTION.LEFT);
+						if(!grid.hasWall(WALLDIRECTION.LEFT)) {
+							candidates.Add(WALLDIRECTION.LEFT);
 						}
-					}else if( pos_==TRAPPOSTION.LR) {
-						if(!tgrgrid_.hasWall(WALLDIRECTION.LOWER)) {
-							tmplist.Add(WALLDIRECTION.LOWER);
+					}else if( position==TRAPPOSTION.LR) {
+						if(!grid.hasWall(WALLDIRECTION.LOWER)) {
+							candidates.Add(WALLDIRECTION.LOWER);
 						}
-						if(!tgrgrid_.hasWall(WALLDIRECTION.RIGHT)) {
-							tmplist.Add(WALLDIRECTION.RIGHT);
+						if(!grid.hasWall(WALLDIRECTION.RIGHT)) {
+							candidates.Add(WALLDIRECTION.RIGHT);
 						}
 					}
 				}
 				
-				if( tmplist.Count==0) return WALLDIRECTION.NONE;
-				int tip = (Random.Range(0,2113)%(tmplist.Count));
-				return tmplist[tip];
+				if( candidates.Count==0) return WALLDIRECTION.NONE;
+				int pick = (Random.Range(0,2113)%(candidates.Count));
+				return candidates[pick];
 				
 				
 			}
@@ -310,153 +310,153 @@ public class MazeObstacle : MonoBehaviour {
 	/// With start (0,0), cell (2,3) and genfarformplayer 6, the sum 5 is too close. Needs startgrid
 	/// to be set.
 	/// </summary>
-	public TRAPPOSTION FindAllowPosition(MazeGrid tgrgrid_) {
-		if( genfarformplayer > Mathf.Abs(MazeGenerator.instance.startgrid.grid_x - tgrgrid_.grid_x )+
-		   Mathf.Abs( MazeGenerator.instance.startgrid.grid_y - tgrgrid_.grid_y ) ) {
+	public TRAPPOSTION FindAllowPosition(MazeGrid grid) {
+		if( genfarformplayer > Mathf.Abs(MazeGenerator.instance.startgrid.grid_x - grid.grid_x )+
+		   Mathf.Abs( MazeGenerator.instance.startgrid.grid_y - grid.grid_y ) ) {
 			return TRAPPOSTION.FAIL;
 		}
 		// Large directional traps need the whole cell free of traps. For Link2Grid they also need
 		// the neighbour on that side to exist with no trap on its opposite side.
 		if( size == TRAPSIZE.LARGE && hasdirection) {
-			List<TRAPPOSTION> tmplist = new List<TRAPPOSTION>();
+			List<TRAPPOSTION> candidates = new List<TRAPPOSTION>();
 			if( dirtype==TRAPDIRTYPE.ONWALL) {
-				MazeGrid tgr;
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.UPPER) && !tgrgrid_.hasTrap()) {
-					tgr = tgrgrid_.GetNeighbourGrid(WALLDIRECTION.UPPER);
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.UPPER)))) ) {
-						tmplist.Add(TRAPPOSTION.UL);
+				MazeGrid neighbour;
+				if( grid.GetNonTrapWall(WALLDIRECTION.UPPER) && !grid.hasTrap()) {
+					neighbour = grid.GetNeighbourGrid(WALLDIRECTION.UPPER);
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.UPPER)))) ) {
+						candidates.Add(TRAPPOSTION.UL);
 					}
 				}
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER) && !tgrgrid_.hasTrap() ) {
+				if( grid.GetNonTrapWall(WALLDIRECTION.LOWER) && !grid.hasTrap() ) {
 					// The lower neighbour is found at y-1 here, while the ONPATH branch uses
 					// GetNeighbourGrid.
-					tgr = MazeGenerator.instance.GetGrid(tgrgrid_.grid_x, tgrgrid_.grid_y - 1f );
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LOWER)))) ) {
-						tmplist.Add(TRAPPOSTION.UR);
+					neighbour = MazeGenerator.instance.GetGrid(grid.grid_x, grid.grid_y - 1f );
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LOWER)))) ) {
+						candidates.Add(TRAPPOSTION.UR);
 					}
 				}
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT) && !tgrgrid_.hasTrap()) {
-					tgr = MazeGenerator.instance.GetGrid(tgrgrid_.grid_x - 1f, tgrgrid_.grid_y );
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LEFT)))) ) {
-						tmplist.Add(TRAPPOSTION.LL);
+				if( grid.GetNonTrapWall(WALLDIRECTION.LEFT) && !grid.hasTrap()) {
+					neighbour = MazeGenerator.instance.GetGrid(grid.grid_x - 1f, grid.grid_y );
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LEFT)))) ) {
+						candidates.Add(TRAPPOSTION.LL);
 					}
 				}
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT) && !tgrgrid_.hasTrap()) {
-					tgr = MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + 1f, tgrgrid_.grid_y );
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.RIGHT)))) ) {
-						tmplist.Add(TRAPPOSTION.LR);
+				if( grid.GetNonTrapWall(WALLDIRECTION.RIGHT) && !grid.hasTrap()) {
+					neighbour = MazeGenerator.instance.GetGrid(grid.grid_x + 1f, grid.grid_y );
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.RIGHT)))) ) {
+						candidates.Add(TRAPPOSTION.LR);
 					}
 				}			
 			}else if( dirtype == TRAPDIRTYPE.ONPATH) {
-				MazeGrid tgr;
-				if( tgrgrid_.GetUpperWall()==null && !tgrgrid_.hasTrap()) {
-					tgr = tgrgrid_.GetNeighbourGrid(WALLDIRECTION.UPPER);
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.UPPER)))) ) {
-						tmplist.Add(TRAPPOSTION.UL);
+				MazeGrid neighbour;
+				if( grid.GetUpperWall()==null && !grid.hasTrap()) {
+					neighbour = grid.GetNeighbourGrid(WALLDIRECTION.UPPER);
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.UPPER)))) ) {
+						candidates.Add(TRAPPOSTION.UL);
 					}
 				}
-				if( tgrgrid_.GetlowerWall()==null && !tgrgrid_.hasTrap()) {
-					tgr = tgrgrid_.GetNeighbourGrid(WALLDIRECTION.LOWER);
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LOWER)))) ) {
-						tmplist.Add(TRAPPOSTION.UR);
+				if( grid.GetlowerWall()==null && !grid.hasTrap()) {
+					neighbour = grid.GetNeighbourGrid(WALLDIRECTION.LOWER);
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LOWER)))) ) {
+						candidates.Add(TRAPPOSTION.UR);
 					}
 				}
-				if( tgrgrid_.GetLeftWall()==null && !tgrgrid_.hasTrap()) {
-					tgr = tgrgrid_.GetNeighbourGrid(WALLDIRECTION.LEFT);
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LEFT)))) ) {
-						tmplist.Add(TRAPPOSTION.LL);
+				if( grid.GetLeftWall()==null && !grid.hasTrap()) {
+					neighbour = grid.GetNeighbourGrid(WALLDIRECTION.LEFT);
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.LEFT)))) ) {
+						candidates.Add(TRAPPOSTION.LL);
 					}
 				}
-				if( tgrgrid_.GetRightWall()==null && !tgrgrid_.hasTrap()) {
-					tgr = tgrgrid_.GetNeighbourGrid(WALLDIRECTION.RIGHT);
-					if(( !Link2Grid)||((tgr)&&( !tgr.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.RIGHT)))) ) {
-						tmplist.Add(TRAPPOSTION.LR);
+				if( grid.GetRightWall()==null && !grid.hasTrap()) {
+					neighbour = grid.GetNeighbourGrid(WALLDIRECTION.RIGHT);
+					if(( !Link2Grid)||((neighbour)&&( !neighbour.hasTrap(MazeWall.GetOppositeDirection(WALLDIRECTION.RIGHT)))) ) {
+						candidates.Add(TRAPPOSTION.LR);
 					}
 				}			
 			}
 			
-			if( tmplist.Count ==0 ) return TRAPPOSTION.FAIL;
-			int tip = (Random.Range(0,2113)%(tmplist.Count));
-			return tmplist[tip];
+			if( candidates.Count ==0 ) return TRAPPOSTION.FAIL;
+			int pick = (Random.Range(0,2113)%(candidates.Count));
+			return candidates[pick];
 		}else if( size == TRAPSIZE.SMALL && hasdirection ) {
-			List<TRAPPOSTION> tmplist = new List<TRAPPOSTION>();
+			List<TRAPPOSTION> candidates = new List<TRAPPOSTION>();
 			if( dirtype == TRAPDIRTYPE.ONWALL ) {
 				// A small slot qualifies if either adjacent side offers a wall (ONWALL) or an
 				// opening (ONPATH), and the slot itself is empty.
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.UPPER)!=null  ||
-					tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT)!=null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.UL] ==null ) {
-						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x,tgrgrid_.grid_y+1)) ) {
-							tmplist.Add(TRAPPOSTION.UL);
+				if( grid.GetNonTrapWall(WALLDIRECTION.UPPER)!=null  ||
+					grid.GetNonTrapWall(WALLDIRECTION.LEFT)!=null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.UL] ==null ) {
+						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(grid.grid_x,grid.grid_y+1)) ) {
+							candidates.Add(TRAPPOSTION.UL);
 						}
 					}
 				}
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.UPPER)!=null  ||
-				    tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT)!=null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.UR] ==null ) {
-						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x,tgrgrid_.grid_y-1)) ) {
-							tmplist.Add(TRAPPOSTION.UR);
+				if( grid.GetNonTrapWall(WALLDIRECTION.UPPER)!=null  ||
+				    grid.GetNonTrapWall(WALLDIRECTION.RIGHT)!=null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.UR] ==null ) {
+						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(grid.grid_x,grid.grid_y-1)) ) {
+							candidates.Add(TRAPPOSTION.UR);
 						}
 					}
 				}
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)!=null  ||
-				    tgrgrid_.GetNonTrapWall(WALLDIRECTION.RIGHT)!=null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LR] ==null ) {
-						if( !Link2Grid || MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (1f),tgrgrid_.grid_y)!=null   ) {
-							tmplist.Add(TRAPPOSTION.LR);
+				if( grid.GetNonTrapWall(WALLDIRECTION.LOWER)!=null  ||
+				    grid.GetNonTrapWall(WALLDIRECTION.RIGHT)!=null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.LR] ==null ) {
+						if( !Link2Grid || MazeGenerator.instance.GetGrid(grid.grid_x + (1f),grid.grid_y)!=null   ) {
+							candidates.Add(TRAPPOSTION.LR);
 						}
 					}
 				}
-				if( tgrgrid_.GetNonTrapWall(WALLDIRECTION.LOWER)!=null  ||
-				    tgrgrid_.GetNonTrapWall(WALLDIRECTION.LEFT)!=null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LL] ==null ) {
-						if( !Link2Grid ||MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (-1f),tgrgrid_.grid_y )!=null    ) {
-							tmplist.Add(TRAPPOSTION.LL);
+				if( grid.GetNonTrapWall(WALLDIRECTION.LOWER)!=null  ||
+				    grid.GetNonTrapWall(WALLDIRECTION.LEFT)!=null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.LL] ==null ) {
+						if( !Link2Grid ||MazeGenerator.instance.GetGrid(grid.grid_x + (-1f),grid.grid_y )!=null    ) {
+							candidates.Add(TRAPPOSTION.LL);
 						}
 					}
 				}
 			}else if( dirtype == TRAPDIRTYPE.ONPATH ) {
-				if( tgrgrid_.GetUpperWall()==null  ||
-					tgrgrid_.GetLeftWall()==null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.UL] ==null ) {
-						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x,tgrgrid_.grid_y+1))!=null   ) {
-							tmplist.Add(TRAPPOSTION.UL);
+				if( grid.GetUpperWall()==null  ||
+					grid.GetLeftWall()==null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.UL] ==null ) {
+						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(grid.grid_x,grid.grid_y+1))!=null   ) {
+							candidates.Add(TRAPPOSTION.UL);
 						}
 					}
 				}
-				if( tgrgrid_.GetUpperWall()==null  ||
-				    tgrgrid_.GetRightWall()==null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.UR] ==null ) {
-						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x,tgrgrid_.grid_y-1)) !=null  ) {
-							tmplist.Add(TRAPPOSTION.UR);
+				if( grid.GetUpperWall()==null  ||
+				    grid.GetRightWall()==null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.UR] ==null ) {
+						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(grid.grid_x,grid.grid_y-1)) !=null  ) {
+							candidates.Add(TRAPPOSTION.UR);
 						}
 					}
 				}
-				if( tgrgrid_.GetlowerWall()==null ||
-				    tgrgrid_.GetRightWall()==null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LR] ==null ) {
-						if( !Link2Grid || MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (1f),tgrgrid_.grid_y)!=null    ) {
-							tmplist.Add(TRAPPOSTION.LR);
+				if( grid.GetlowerWall()==null ||
+				    grid.GetRightWall()==null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.LR] ==null ) {
+						if( !Link2Grid || MazeGenerator.instance.GetGrid(grid.grid_x + (1f),grid.grid_y)!=null    ) {
+							candidates.Add(TRAPPOSTION.LR);
 						}
 					}
 				}
-				if( tgrgrid_.GetlowerWall()==null ||
-				    tgrgrid_.GetLeftWall()==null ) {
-					if( tgrgrid_.mazetrap[(int)TRAPPOSTION.LL] ==null ) {
-						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(tgrgrid_.grid_x + (-1f),tgrgrid_.grid_y)) != null   ) {
-							tmplist.Add(TRAPPOSTION.LL);
+				if( grid.GetlowerWall()==null ||
+				    grid.GetLeftWall()==null ) {
+					if( grid.mazetrap[(int)TRAPPOSTION.LL] ==null ) {
+						if( !Link2Grid ||(MazeGenerator.instance.GetGrid(grid.grid_x + (-1f),grid.grid_y)) != null   ) {
+							candidates.Add(TRAPPOSTION.LL);
 						}
 					}
 				}
 			}
 			
-			if( tmplist.Count ==0  ) return TRAPPOSTION.FAIL;
-			int tip = (Random.Range(0,3213)%(tmplist.Count));
-			return tmplist[tip];			
+			if( candidates.Count ==0  ) return TRAPPOSTION.FAIL;
+			int pick = (Random.Range(0,3213)%(candidates.Count));
+			return candidates[pick];			
 		}else{
 			// Undirected traps use any free slot; the grid's result is cast straight to
 			// TRAPPOSTION, so FAIL must match its failure value.
-			return (TRAPPOSTION)tgrgrid_.RandomAExsitTrapSpace();
+			return (TRAPPOSTION)grid.RandomAExsitTrapSpace();
 		}
 	}
 	
@@ -465,8 +465,8 @@ public class MazeObstacle : MonoBehaviour {
 	/// 2 is (-x,-z), 3 is (+x,-z). Large traps stay centred. The 0.01 lift keeps them just above
 	/// the floor.
 	/// </summary>
-	public void setGridpos(int x,int y,int sub_) {
-		sub = sub_;
+	public void setGridpos(int x,int y,int slot) {
+		sub = slot;
 		if( size == TRAPSIZE.SMALL) {
 			Vector3 pos = MazeGenerator.instance.GetGridpos(x,y);
 			gameObject.transform.localPosition = pos; 
@@ -518,12 +518,12 @@ public class MazeObstacle : MonoBehaviour {
 	/// </summary>
 	public bool CheckActiveObj() {
 		if( IngorneOpz) return true;
-		Vector3 dis = gameObject.transform.position - PlayerControl.instance.mainplayer.transform.position;
-		float len = dis.magnitude;
-		if( gameObject.active && len>7.5f ) {
+		Vector3 offset = gameObject.transform.position - PlayerControl.instance.mainplayer.transform.position;
+		float distance = offset.magnitude;
+		if( gameObject.active && distance>7.5f ) {
 			gameObject.SetActive(false);
 			return false;
-		}else if( gameObject.active==false && len<7.5f ) {
+		}else if( gameObject.active==false && distance<7.5f ) {
 			gameObject.SetActive(true);
 			return true;
 		}
@@ -538,8 +538,8 @@ public class MazeObstacle : MonoBehaviour {
 		}
 		if( hasdirection == false ) {
 			// Undirected objects get a random facing from the first four WALLDIRECTION values.
-			int dir = ((Random.Range(0,34249)))%(4);
-			setDirection((WALLDIRECTION)dir);
+			int facing = ((Random.Range(0,34249)))%(4);
+			setDirection((WALLDIRECTION)facing);
 		}
 		// Disables this component so Unity stops calling its frame methods; UpdateObj is called
 		// from outside instead.
