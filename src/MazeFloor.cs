@@ -13,10 +13,10 @@ public class MazeFloor : MonoBehaviour
     /// Zone folders are numbered from 1, so PLAIN loads "zone1/floor_zone1". Like the walls, it
     /// sets the texture on the shared material.
     /// </summary>
-    public void ChangeZone(MAZEZONE z_)
+    public void ChangeZone(MAZEZONE zone)
     {
-        int t = (int)z_;
-        t++;
-        renderer.sharedMaterial.SetTexture("_MainTex", (Texture)Resources.Load("prefabs/wall/zone" + t + "/floor_zone" + t));
+        int zoneNumber = (int)zone;
+        zoneNumber++;
+        renderer.sharedMaterial.SetTexture("_MainTex", (Texture)Resources.Load("prefabs/wall/zone" + zoneNumber + "/floor_zone" + zoneNumber));
     }
 }

@@ -37,26 +37,26 @@ public class MazeInfo : MonoBehaviour
 	/// Copies only the listed fields. The new trap array holds the same MazeTrapSetting references
 	/// as the source.
 	/// </summary>
-	public void Clone(MazeInfo m)
+	public void Clone(MazeInfo source)
 	{
-		icon=m.icon;
-		locked=m.locked;
-		mazename=m.mazename;
-		zone = m.zone;
+		icon=source.icon;
+		locked=source.locked;
+		mazename=source.mazename;
+		zone = source.zone;
 		
-		LoadformString=m.LoadformString;
+		LoadformString=source.LoadformString;
 		
-		maze_w=m.maze_w;
-		maze_h = m.maze_h;
-		maze_point=m.maze_point;
-		mode = m.mode;
-		mazedata = m.mazedata;
+		maze_w=source.maze_w;
+		maze_h = source.maze_h;
+		maze_point=source.maze_point;
+		mode = source.mode;
+		mazedata = source.mazedata;
 		
-		if(m.trapsetting != null)
+		if(source.trapsetting != null)
 		{
-			trapsetting = new MazeTrapSetting[m.trapsetting.Length];
-			for(int i=0;i<m.trapsetting.Length;++i)
-				trapsetting[i] = m.trapsetting[i];
+			trapsetting = new MazeTrapSetting[source.trapsetting.Length];
+			for(int i=0;i<source.trapsetting.Length;++i)
+				trapsetting[i] = source.trapsetting[i];
 		}
 	}
 	
@@ -69,9 +69,9 @@ public class MazeInfo : MonoBehaviour
 		GameObject level;
 		if(!debug)
 		{
-			Object go =Resources.Load("prefabs/Level/"+("Level"+(zone*25+lv+1).ToString()));
-			if(go!=null)
-				level = (GameObject)Object.Instantiate(go);
+			Object prefab =Resources.Load("prefabs/Level/"+("Level"+(zone*25+lv+1).ToString()));
+			if(prefab!=null)
+				level = (GameObject)Object.Instantiate(prefab);
 			else
 				level = (GameObject)Object.Instantiate(Resources.Load("prefabs/Level/Level1"));
 		}
@@ -89,27 +89,27 @@ public class MazeInfo : MonoBehaviour
 	{
 		// Trap settings come only from child components and replace any array set before Awake.
 		trapsetting = GetComponentsInChildren<MazeTrapSetting>();
-		MazeRewardSetting[] m = GetComponentsInChildren<MazeRewardSetting>();
-		MazeRewardGroup g = GetComponentInChildren<MazeRewardGroup>();
+		MazeRewardSetting[] rewards = GetComponentsInChildren<MazeRewardSetting>();
+		MazeRewardGroup group = GetComponentInChildren<MazeRewardGroup>();
 		
-		for(int i=0;i<m.Length;i++)
+		for(int i=0;i<rewards.Length;i++)
 		{
-			rewardlist.Add(m[i]);
+			rewardlist.Add(rewards[i]);
 		}
 		
 		// Group entries are appended after the per-child reward settings, so child settings come
 		// first in rewardlist.
-		if(g)
+		if(group)
 		{
-			for (int i=0;i<g.MRS.Length;i++)
+			for (int i=0;i<group.MRS.Length;i++)
 			{
-				MazeRewardSetting m1 = g.gameObject.AddComponent<MazeRewardSetting>();
-				m1.chestobject = g.MRS[i].chestobject;
-				m1.dropweight = g.MRS[i].dropweight;
-				m1.itemid = g.MRS[i].itemid;
-				m1.max = g.MRS[i].max;
-				m1.min = g.MRS[i].min;
-				rewardlist.Add(m1);
+				MazeRewardSetting reward = group.gameObject.AddComponent<MazeRewardSetting>();
+				reward.chestobject = group.MRS[i].chestobject;
+				reward.dropweight = group.MRS[i].dropweight;
+				reward.itemid = group.MRS[i].itemid;
+				reward.max = group.MRS[i].max;
+				reward.min = group.MRS[i].min;
+				rewardlist.Add(reward);
 			}
 		}
 

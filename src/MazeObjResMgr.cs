@@ -24,29 +24,29 @@ public class MazeObjResMgr : MonoBehaviour {
 		instance= this;
 		
 		MazeObstaclelist = new Dictionary<string, string>();
-		GameObject[] g = Resources.LoadAll<GameObject>("prefabs/trap/");
-		for(int i=0;i<g.Length;++i)
+		GameObject[] prefabs = Resources.LoadAll<GameObject>("prefabs/trap/");
+		for(int i=0;i<prefabs.Length;++i)
 		{
 			// Dictionary.Add throws on a duplicate name, including the same name in two different
 			// folders.
-			MazeObstaclelist.Add(g[i].name,"prefabs/trap/"+g[i].name);
+			MazeObstaclelist.Add(prefabs[i].name,"prefabs/trap/"+prefabs[i].name);
 		}
-		g = Resources.LoadAll<GameObject>("prefabs/Enemy/");
-		for(int i=0;i<g.Length;++i)
+		prefabs = Resources.LoadAll<GameObject>("prefabs/Enemy/");
+		for(int i=0;i<prefabs.Length;++i)
 		{
-			MazeObstaclelist.Add(g[i].name,"prefabs/Enemy/"+g[i].name);
-		}
-		
-		g = Resources.LoadAll<GameObject>("prefabs/misObj/");
-		for(int i=0;i<g.Length;++i)
-		{
-			MazeObstaclelist.Add(g[i].name,"prefabs/misObj/"+g[i].name);
+			MazeObstaclelist.Add(prefabs[i].name,"prefabs/Enemy/"+prefabs[i].name);
 		}
 		
-		g = Resources.LoadAll<GameObject>("prefabs/Exit/");
-		for(int i=0;i<g.Length;++i)
+		prefabs = Resources.LoadAll<GameObject>("prefabs/misObj/");
+		for(int i=0;i<prefabs.Length;++i)
 		{
-			MazeObstaclelist.Add(g[i].name,"prefabs/Exit/"+g[i].name);
+			MazeObstaclelist.Add(prefabs[i].name,"prefabs/misObj/"+prefabs[i].name);
+		}
+		
+		prefabs = Resources.LoadAll<GameObject>("prefabs/Exit/");
+		for(int i=0;i<prefabs.Length;++i)
+		{
+			MazeObstaclelist.Add(prefabs[i].name,"prefabs/Exit/"+prefabs[i].name);
 		}
 		
 		
@@ -69,10 +69,10 @@ public class MazeObjResMgr : MonoBehaviour {
 		#region load trap
 		if(instance.MazeObstaclelist.ContainsKey(name))
 		{
-			GameObject go = (GameObject)Resources.Load(instance.MazeObstaclelist[name]);
-			MazeObstacle m = go.GetComponent<MazeObstacle>();
-			m.objid=name;
-			return m;
+			GameObject prefab = (GameObject)Resources.Load(instance.MazeObstaclelist[name]);
+			MazeObstacle obstacle = prefab.GetComponent<MazeObstacle>();
+			obstacle.objid=name;
+			return obstacle;
 		}
 		#endregion
 		

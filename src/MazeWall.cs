@@ -15,11 +15,11 @@ public class MazeWall : MonoBehaviour {
 	/// "zone1/wall_zone1". It sets the texture on the shared material, so every wall using that
 	/// material changes.
 	/// </summary>
-	public void ChangeZone(MAZEZONE mz_)
+	public void ChangeZone(MAZEZONE zone)
 	{
-		int l = (int)mz_;
-		++l;
-		renderer.sharedMaterial.SetTexture("_MainTex",(Texture)Resources.Load("prefabs/wall/zone"+l+"/wall_zone"+l) );
+		int zoneNumber = (int)zone;
+		++zoneNumber;
+		renderer.sharedMaterial.SetTexture("_MainTex",(Texture)Resources.Load("prefabs/wall/zone"+zoneNumber+"/wall_zone"+zoneNumber) );
 	}
 	
 	/// <summary>
@@ -116,15 +116,15 @@ public class MazeWall : MonoBehaviour {
 		parent=null;
 	}
 	
-	public static WALLDIRECTION GetOppositeDirection(WALLDIRECTION dir_){
+	public static WALLDIRECTION GetOppositeDirection(WALLDIRECTION direction){
 		
-		if(dir_ == WALLDIRECTION.RIGHT)
+		if(direction == WALLDIRECTION.RIGHT)
 			return WALLDIRECTION.LEFT;
-		if(dir_ == WALLDIRECTION.LEFT)
+		if(direction == WALLDIRECTION.LEFT)
 			return WALLDIRECTION.RIGHT;
-		if(dir_ == WALLDIRECTION.UPPER)
+		if(direction == WALLDIRECTION.UPPER)
 			return WALLDIRECTION.LOWER;
-		if(dir_ == WALLDIRECTION.LOWER)
+		if(direction == WALLDIRECTION.LOWER)
 			return WALLDIRECTION.UPPER;
 		
 		return WALLDIRECTION.NONE;

@@ -9,7 +9,7 @@ public class MazeZoneEnvironmentHandler : MonoBehaviour {
 	public static MazeZoneEnvironmentHandler instance;
 	public GameObject lava;
 	public GameObject darkmask;
-	float t=0;
+	float lavaTimer=0;
 	public float icecavescratch = 0.4f;
 	public float firelavecooldown = 8.0f;
 	// Use this for initialization
@@ -23,10 +23,10 @@ public class MazeZoneEnvironmentHandler : MonoBehaviour {
 	}
 	
 	
-	public void ApplyEnviromentEffect(MazeInfo minfo_){
+	public void ApplyEnviromentEffect(MazeInfo info){
 		#region 地城 1 (銅之洞窟)
 
-		if(minfo_.zone == MAZEZONE.PLAIN)
+		if(info.zone == MAZEZONE.PLAIN)
 		{
 			
 		}
@@ -35,7 +35,7 @@ public class MazeZoneEnvironmentHandler : MonoBehaviour {
 		#region 地城 2 (冰風洞窟)
 		// Equipment effect 25 or characters CHA004/CHA007 get half the ice slide rate, for example
 		// 0.4 becomes 0.2. Both current and base rates are set.
-		if(minfo_.zone == MAZEZONE.ICECAVE && PlayerControl.instance.mainplayer!=null)
+		if(info.zone == MAZEZONE.ICECAVE && PlayerControl.instance.mainplayer!=null)
 		{
 			if(PlayerControl.instance.mainplayer.hasEqEffect(EQ_EFFECT.EQ_EFFECT_25) ||
 				PlayerControl.instance.mainplayer.playerid == PLAYERID.CHA004 || PlayerControl.instance.mainplayer.playerid == PLAYERID.CHA007)
@@ -53,7 +53,7 @@ public class MazeZoneEnvironmentHandler : MonoBehaviour {
 		#endregion
 		
 		#region 地城 4 (暗黑森林)
-		if(minfo_.zone == MAZEZONE.DARKFOREST)
+		if(info.zone == MAZEZONE.DARKFOREST)
 		{
 			darkmask.SetActive(true);
 
@@ -78,99 +78,99 @@ public class MazeZoneEnvironmentHandler : MonoBehaviour {
 		
 		#region other zone
 		// Clouds never spawn on the start or exit grid.
-		List<MazeGrid> MazeGrids = new List<MazeGrid>();
+		List<MazeGrid> cloudGrids = new List<MazeGrid>();
 		for(int i=0;i<MazeGenerator.instance.mazegrids.Length;++i)
 		{
 			
 			if(MazeGenerator.instance.mazegrids[i] != MazeGenerator.instance.startgrid && 
 			   MazeGenerator.instance.mazegrids[i] != MazeGenerator.instance.exitgrid )
 			{
-				MazeGrids.Add(MazeGenerator.instance.mazegrids[i]);
+				cloudGrids.Add(MazeGenerator.instance.mazegrids[i]);
 			}
 		}
 		
 		// The int Random.Range excludes its max, so min 2 and max 5 gives 2 to 4 clouds. Equal
 		// values give exactly min.
-		int total = Random.Range((int)minfo_.cloudnumbermin,(int)minfo_.cloudnumbermax);
+		int total = Random.Range((int)info.cloudnumbermin,(int)info.cloudnumbermax);
 		for(int i=0;i<total;++i)
 		{
-			GameObject g;
+			GameObject cloud;
 			
-			if(minfo_.zone == MAZEZONE.DARKFOREST)
-				g = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z4"));
-			else if(minfo_.zone == MAZEZONE.ICECAVE)
-				g = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z2"));
-			else if(minfo_.zone == MAZEZONE.LAVACAVE)
-				g = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z3"));
+			if(info.zone == MAZEZONE.DARKFOREST)
+				cloud = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z4"));
+			else if(info.zone == MAZEZONE.ICECAVE)
+				cloud = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z2"));
+			else if(info.zone == MAZEZONE.LAVACAVE)
+				cloud = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z3"));
 			else
-				g = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z1"));
-			int j = Random.Range(0,123112)%MazeGrids.Count;
-			g.transform.position = MazeGrids[j].transform.position;
+				cloud = (GameObject)Object.Instantiate(Resources.Load("prefabs/AE/Cloud_Z1"));
+			int index = Random.Range(0,123112)%cloudGrids.Count;
+			cloud.transform.position = cloudGrids[index].transform.position;
 			// Removing the used grid keeps two clouds off the same cell.
-			MazeGrids.Remove(MazeGrids[j]);
+			cloudGrids.Remove(cloudGrids[index]);
 		}
 		#endregion
 	}
 	
-	public void UpdateHandler(MazeInfo minfo_,float dt){
-		if(minfo_ == null) return;
-		// t counts down every frame. A lava trap spawns each time it drops below 0, then t resets
+	public void UpdateHandler(MazeInfo info,float dt){
+		if(info == null) return;
+		// lavaTimer counts down every frame. A lava trap spawns each time it drops below 0, then it resets
 		// to firelavecooldown (8 s by default).
-		if(minfo_.zone == MAZEZONE.LAVACAVE)
+		if(info.zone == MAZEZONE.LAVACAVE)
 		{
-			t-=dt;
+			lavaTimer-=dt;
 				
-			if(t<0 && PlayerControl.instance.mainplayer!=null)
+			if(lavaTimer<0 && PlayerControl.instance.mainplayer!=null)
 			{
-				t = firelavecooldown;
+				lavaTimer = firelavecooldown;
 				
-				List<MazeGrid> g = new List<MazeGrid>();
-				MazeGrid _g = PlayerControl.instance.mainplayer.GetCurrentGrid();
+				List<MazeGrid> lavaGrids = new List<MazeGrid>();
+				MazeGrid playerGrid = PlayerControl.instance.mainplayer.GetCurrentGrid();
 
-				MazeGrid __g = _g.GetNeighbourGrid(WALLDIRECTION.UPPER);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				MazeGrid neighbour = playerGrid.GetNeighbourGrid(WALLDIRECTION.UPPER);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				__g = _g.GetNeighbourGrid(WALLDIRECTION.LOWER);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = playerGrid.GetNeighbourGrid(WALLDIRECTION.LOWER);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				__g = _g.GetNeighbourGrid(WALLDIRECTION.RIGHT);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = playerGrid.GetNeighbourGrid(WALLDIRECTION.RIGHT);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				__g = _g.GetNeighbourGrid(WALLDIRECTION.LEFT);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = playerGrid.GetNeighbourGrid(WALLDIRECTION.LEFT);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
 				//corner
-				__g = MazeGenerator.instance.GetGrid(_g.grid_x+1,_g.grid_y+1);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = MazeGenerator.instance.GetGrid(playerGrid.grid_x+1,playerGrid.grid_y+1);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				__g = MazeGenerator.instance.GetGrid(_g.grid_x-1,_g.grid_y+1);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = MazeGenerator.instance.GetGrid(playerGrid.grid_x-1,playerGrid.grid_y+1);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				__g = MazeGenerator.instance.GetGrid(_g.grid_x+1,_g.grid_y-1);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = MazeGenerator.instance.GetGrid(playerGrid.grid_x+1,playerGrid.grid_y-1);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				__g = MazeGenerator.instance.GetGrid(_g.grid_x-1,_g.grid_y-1);
-				if(__g!= null && __g.floor != null)
-					g.Add(__g);
+				neighbour = MazeGenerator.instance.GetGrid(playerGrid.grid_x-1,playerGrid.grid_y-1);
+				if(neighbour!= null && neighbour.floor != null)
+					lavaGrids.Add(neighbour);
 				
-				if(g.Count>0)
+				if(lavaGrids.Count>0)
 				{
-					int intex = Random.Range(0,g.Count);
+					int index = Random.Range(0,lavaGrids.Count);
 					
 					GameObject lavaobj = (GameObject)GameObject.Instantiate(lava);
 					
-					MazeObstacle ttt = lavaobj.GetComponent<MazeObstacle>();
+					MazeObstacle lavaTrap = lavaobj.GetComponent<MazeObstacle>();
 					// Integer range 0 to 2, passed to SetVirtualTrap with no wall direction.
-					int rrr = Random.Range(0,3);
+					int slot = Random.Range(0,3);
 					
-					g[intex].SetVirtualTrap(ttt,WALLDIRECTION.NONE,rrr);
+					lavaGrids[index].SetVirtualTrap(lavaTrap,WALLDIRECTION.NONE,slot);
 				}
 					
 			}

@@ -11,7 +11,7 @@ public class MinMapControl : MonoBehaviour {
 	public ParticleSystem[] starps;
 	
 	/// <summary>
-	/// Keeps a fixed on-screen size across aspect ratios. At 1920x1080, a = 1.5/1.778 = 0.844, so
+	/// Keeps a fixed on-screen size across aspect ratios. At 1920x1080, scale = 1.5/1.778 = 0.844, so
 	/// the viewport starts at x = 0.034 and is 0.105 wide.
 	/// </summary>
 	public void Setup()
@@ -21,10 +21,10 @@ public class MinMapControl : MonoBehaviour {
 			maincam.gameObject.transform.position = PlayerControl.instance.mainplayer.transform.position+new Vector3(0,5,0);
 			maincam.orthographicSize = osize;
 			
-			 float a = 1.5f/((float)Screen.width/(float)Screen.height);
-			float x = 0.04f*a;
-			float y = 0.125f*a;
-			maincam.rect = new Rect(x,0.75f,y,0.2f);
+			 float scale = 1.5f/((float)Screen.width/(float)Screen.height);
+			float left = 0.04f*scale;
+			float width = 0.125f*scale;
+			maincam.rect = new Rect(left,0.75f,width,0.2f);
 		}
 	}
 	
@@ -48,28 +48,28 @@ public class MinMapControl : MonoBehaviour {
 	/// Lights only the star for the given count: 1 to 3 map to star[0] to star[2]. Any other value
 	/// does nothing.
 	/// </summary>
-	public void SetStar(int star_)
+	public void SetStar(int count)
 	{
-		if(star_ == 1)
+		if(count == 1)
 		{
 			star[0].SetActive(true);
-			UISprite sp = star[0].GetComponent<UISprite>();
-			sp.color = new Color(1,1,1,1);
+			UISprite sprite = star[0].GetComponent<UISprite>();
+			sprite.color = new Color(1,1,1,1);
 			starps[0].particleSystem.Play();
 		}
-		if(star_ == 2)
+		if(count == 2)
 		{
 			star[1].SetActive(true);
-			UISprite sp = star[1].GetComponent<UISprite>();
-			sp.color = new Color(1,1,1,1);
+			UISprite sprite = star[1].GetComponent<UISprite>();
+			sprite.color = new Color(1,1,1,1);
 			starps[1].particleSystem.Play();
 		}
 		
-		if(star_ == 3)
+		if(count == 3)
 		{
 			star[2].SetActive(true);
-			UISprite sp = star[2].GetComponent<UISprite>();
-			sp.color = new Color(1,1,1,1);
+			UISprite sprite = star[2].GetComponent<UISprite>();
+			sprite.color = new Color(1,1,1,1);
 			starps[2].particleSystem.Play();
 		}
 	}
