@@ -17,9 +17,9 @@ public class Player005A : Player {
 			return;
 		if(!alive)
 			return;
-		if(state != global::Player.PLAYERSTATE.NORMAL && state != global::Player.PLAYERSTATE.HITCOOLDOWN)
+		if(state != PLAYERSTATE.NORMAL && state != PLAYERSTATE.HITCOOLDOWN)
 			return;
-		state = global::Player.PLAYERSTATE.RUSHING;
+		state = PLAYERSTATE.RUSHING;
 		PlayerControl.instance.mainplayer.PlayAnimation("Rush_Decrease_In");
 
 		// Turns the facing angle into a ground direction. For example, angle 90 gives ang 0, so
@@ -32,7 +32,7 @@ public class Player005A : Player {
 		
 		// This sets the rush length, but it only starts counting down once Rush_Decrease_In has
 		// finished.
-		t = rushtime; 
+		timer = rushtime; 
 	}
 	
 	
@@ -63,14 +63,14 @@ public class Player005A : Player {
 		
 		// The wall test runs first. It switches the state to IMPACT, so an enemy touched in the
 		// same call is not stunned.
-		if(state == global::Player.PLAYERSTATE.RUSHING && c.tag == "Wall")
+		if(state == PLAYERSTATE.RUSHING && c.tag == "Wall")
 		{
 			PlayerControl.instance.mainplayer.PlayAnimation("Impact_In");
-			state = global::Player.PLAYERSTATE.IMPACT;
+			state = PLAYERSTATE.IMPACT;
 			substate = 0;
 		}
 
-		if(state == global::Player.PLAYERSTATE.RUSHING  && c.tag == "Enemy")
+		if(state == PLAYERSTATE.RUSHING  && c.tag == "Enemy")
 		{
 			NPC npc = c.gameObject.GetComponent<NPC>();
 			// Only targets that are not already stunned are hit. Because this runs every frame of
@@ -97,23 +97,23 @@ public class Player005A : Player {
 		}
 		if(!alive)
 		{
-			t-=dt;
+			timer-=dt;
 			// The GAMEOVER guard makes the lose transition fire only once after the death timer
 			// runs out.
-			if(t<=0 && state != PLAYERSTATE.GAMEOVER)
+			if(timer<=0 && state != PLAYERSTATE.GAMEOVER)
 			{	
 				if(Ingame.MainGameManager.instance.statusCurr == Ingame.GameManager.Status.Playing)
 				{
 					Ingame.MainGameManager.instance.statusNext = Ingame.GameManager.Status.Lose;
 					Ingame.MainGameManager.instance.statusCurr = Ingame.GameManager.Status.End;
 				}
-				state = global::Player.PLAYERSTATE.GAMEOVER;
+				state = PLAYERSTATE.GAMEOVER;
 			}
 			return;
 		}
 
 		
-		if(state == global::Player.PLAYERSTATE.IMPACT)
+		if(state == PLAYERSTATE.IMPACT)
 		{
 			// The crash plays in two steps. Impact_Out waits for Impact_In to finish, and the
 			// cooldown starts only after Impact_Out ends.
@@ -124,31 +124,31 @@ public class Player005A : Player {
 			}
 			if(substate == 1 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
 			{
-				state = global::Player.PLAYERSTATE.NORMAL;
+				state = PLAYERSTATE.NORMAL;
 				cooldowncount = getcooldown();
 			}
 			return;
 		}
-		if(state == global::Player.PLAYERSTATE.RUSHING )
+		if(state == PLAYERSTATE.RUSHING )
 		{
 			if(! PlayerControl.instance.mainplayer.anim.IsPlaying("Rush_Decrease_In"))
 			{
-				t-=dt;
-				if(t<0)
+				timer-=dt;
+				if(timer<0)
 				{
 					PlayerControl.instance.mainplayer.PlayAnimation("Idle1");					
-					state = global::Player.PLAYERSTATE.NORMAL;
+					state = PLAYERSTATE.NORMAL;
 					cooldowncount = getcooldown();
 				}
 				else
 				{
 					PlayerControl.instance.mainplayer.PlayAnimation("Rush");
-					float sp = rushspeed*dt;
+					float step = rushspeed*dt;
 					// Translate moves in local space by default. Zeroing the rotation first makes
 					// the step follow world axes along rushx and rushy; the facing is restored
 					// afterwards.
 					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, 0, 0));
-					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*sp,0,rushy*sp);
+					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*step,0,rushy*step);
 					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, angle, 0));
 					PlayerControl.instance.iconpack.transform.position = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(0,0.7f,0);
 				}

@@ -17,9 +17,9 @@ public class Player007A : Player {
 			return;
 		if(!alive)
 			return;
-		if(state != global::Player.PLAYERSTATE.NORMAL && state != global::Player.PLAYERSTATE.HITCOOLDOWN)
+		if(state != PLAYERSTATE.NORMAL && state != PLAYERSTATE.HITCOOLDOWN)
 			return;
-		state = global::Player.PLAYERSTATE.RUSHING;
+		state = PLAYERSTATE.RUSHING;
 		PlayerControl.instance.mainplayer.PlayAnimation("Rush_Decrease_In");
 		
 		// Facing angle to ground direction. For example, angle 90 gives ang 0, so rushx 1 and
@@ -30,7 +30,7 @@ public class Player007A : Player {
 		rushy = -Mathf.Sin(ang);
 	
 		
-		t = rushtime; 
+		timer = rushtime; 
 	}
 	
 	
@@ -60,14 +60,14 @@ public class Player007A : Player {
 		
 		// Checked before the enemy test. Once the state becomes IMPACT, the enemy test in the same
 		// call no longer matches.
-		if(state == global::Player.PLAYERSTATE.RUSHING && c.tag == "Wall")
+		if(state == PLAYERSTATE.RUSHING && c.tag == "Wall")
 		{
 			PlayerControl.instance.mainplayer.PlayAnimation("Impact_In");
-			state = global::Player.PLAYERSTATE.IMPACT;
+			state = PLAYERSTATE.IMPACT;
 			substate = 0;
 		}
 		
-		if(state == global::Player.PLAYERSTATE.RUSHING  && c.tag == "Enemy")
+		if(state == PLAYERSTATE.RUSHING  && c.tag == "Enemy")
 		{
 			NPC npc = c.gameObject.GetComponent<NPC>();
 			// Skipping targets that are already stunned keeps repeated trigger-stay calls from
@@ -94,22 +94,22 @@ public class Player007A : Player {
 		}
 		if(!alive)
 		{
-			t-=dt;
-			if(t<=0 && state != PLAYERSTATE.GAMEOVER)
+			timer-=dt;
+			if(timer<=0 && state != PLAYERSTATE.GAMEOVER)
 			{	
 				if(Ingame.MainGameManager.instance.statusCurr == Ingame.GameManager.Status.Playing)
 				{
 					Ingame.MainGameManager.instance.statusNext = Ingame.GameManager.Status.Lose;
 					Ingame.MainGameManager.instance.statusCurr = Ingame.GameManager.Status.End;
 				}
-				state = global::Player.PLAYERSTATE.GAMEOVER;
+				state = PLAYERSTATE.GAMEOVER;
 			}
 			return;
 		}
 		
 		
 		// The cooldown begins only after both impact animations have played.
-		if(state == global::Player.PLAYERSTATE.IMPACT)
+		if(state == PLAYERSTATE.IMPACT)
 		{
 			if(substate == 0 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
 			{
@@ -118,32 +118,32 @@ public class Player007A : Player {
 			}
 			if(substate == 1 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
 			{
-				state = global::Player.PLAYERSTATE.NORMAL;
+				state = PLAYERSTATE.NORMAL;
 				cooldowncount = getcooldown();
 			}
 			return;
 		}
-		if(state == global::Player.PLAYERSTATE.RUSHING )
+		if(state == PLAYERSTATE.RUSHING )
 		{
 			if(! PlayerControl.instance.mainplayer.anim.IsPlaying("Rush_Decrease_In"))
 			{
 				// The rush timer runs only after the Rush_Decrease_In wind-up ends. It stops on
-				// the first frame t drops below zero.
-				t-=dt;
-				if(t<0)
+				// the first frame timer drops below zero.
+				timer-=dt;
+				if(timer<0)
 				{
 					PlayerControl.instance.mainplayer.PlayAnimation("Idle1");					
-					state = global::Player.PLAYERSTATE.NORMAL;
+					state = PLAYERSTATE.NORMAL;
 					cooldowncount = getcooldown();
 				}
 				else
 				{
 					PlayerControl.instance.mainplayer.PlayAnimation("Rush");
-					float sp = rushspeed*dt;
+					float step = rushspeed*dt;
 					// Rotation is zeroed so that the local-space Translate follows world axes; the
 					// facing angle is then put back.
 					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, 0, 0));
-					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*sp,0,rushy*sp);
+					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*step,0,rushy*step);
 					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, angle, 0));
 					PlayerControl.instance.iconpack.transform.position = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(0,0.7f,0);
 				}

@@ -17,9 +17,9 @@ public class Player008A : Player {
 			return;
 		if(!alive)
 			return;
-		if(state != global::Player.PLAYERSTATE.NORMAL && state != global::Player.PLAYERSTATE.HITCOOLDOWN)
+		if(state != PLAYERSTATE.NORMAL && state != PLAYERSTATE.HITCOOLDOWN)
 			return;
-		state = global::Player.PLAYERSTATE.RUSHING;
+		state = PLAYERSTATE.RUSHING;
 		PlayerControl.instance.mainplayer.PlayAnimation("Rush_Decrease_In");
 
 		float ang = (angle-90)*Mathf.PI/180;
@@ -27,7 +27,7 @@ public class Player008A : Player {
 		rushy = -Mathf.Sin(ang);
 
 		// The rush lasts rushtime once Rush_Decrease_In has finished.
-		t = rushtime;
+		timer = rushtime;
 	}
 	
 	float rushx,rushy;
@@ -55,14 +55,14 @@ public class Player008A : Player {
 		
 		// This test runs before the enemy test, so a wall contact takes priority over stunning in
 		// the same call.
-		if(state == global::Player.PLAYERSTATE.RUSHING && c.tag == "Wall")
+		if(state == PLAYERSTATE.RUSHING && c.tag == "Wall")
 		{
 			PlayerControl.instance.mainplayer.PlayAnimation("Impact_In");
-			state = global::Player.PLAYERSTATE.IMPACT;
+			state = PLAYERSTATE.IMPACT;
 			substate = 0;
 		}
 		
-		if(state == global::Player.PLAYERSTATE.RUSHING  && c.tag == "Enemy")
+		if(state == PLAYERSTATE.RUSHING  && c.tag == "Enemy")
 		{
 			NPC npc = c.gameObject.GetComponent<NPC>();
 			// The already-stunned check keeps the mission counter from rising on every frame of
@@ -89,23 +89,23 @@ public class Player008A : Player {
 		}
 		if(!alive)
 		{
-			t-=dt;
+			timer-=dt;
 			// Lose is sent only if the game is still Playing, and only once thanks to the GAMEOVER
 			// state.
-			if(t<=0 && state != PLAYERSTATE.GAMEOVER)
+			if(timer<=0 && state != PLAYERSTATE.GAMEOVER)
 			{	
 				if(Ingame.MainGameManager.instance.statusCurr == Ingame.GameManager.Status.Playing)
 				{
 					Ingame.MainGameManager.instance.statusNext = Ingame.GameManager.Status.Lose;
 					Ingame.MainGameManager.instance.statusCurr = Ingame.GameManager.Status.End;
 				}
-				state = global::Player.PLAYERSTATE.GAMEOVER;
+				state = PLAYERSTATE.GAMEOVER;
 			}
 			return;
 		}
 		
 		
-		if(state == global::Player.PLAYERSTATE.IMPACT)
+		if(state == PLAYERSTATE.IMPACT)
 		{
 			if(substate == 0 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
 			{
@@ -114,31 +114,31 @@ public class Player008A : Player {
 			}
 			if(substate == 1 && ! PlayerControl.instance.mainplayer.anim.isPlaying)
 			{
-				state = global::Player.PLAYERSTATE.NORMAL;
+				state = PLAYERSTATE.NORMAL;
 				cooldowncount = getcooldown();
 			}
 			return;
 		}
-		if(state == global::Player.PLAYERSTATE.RUSHING )
+		if(state == PLAYERSTATE.RUSHING )
 		{
 			// Movement and the countdown wait for the Rush_Decrease_In wind-up to finish.
 			if(! PlayerControl.instance.mainplayer.anim.IsPlaying("Rush_Decrease_In"))
 			{
-				t-=dt;
-				if(t<0)
+				timer-=dt;
+				if(timer<0)
 				{
 					PlayerControl.instance.mainplayer.PlayAnimation("Idle1");					
-					state = global::Player.PLAYERSTATE.NORMAL;
+					state = PLAYERSTATE.NORMAL;
 					cooldowncount = getcooldown();
 				}
 				else
 				{
 					PlayerControl.instance.mainplayer.PlayAnimation("Rush");
-					float sp = rushspeed*dt;
+					float step = rushspeed*dt;
 					// Zeroing the rotation makes the local Translate use world axes; the facing is
 					// restored after the move.
 					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, 0, 0));
-					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*sp,0,rushy*sp);
+					PlayerControl.instance.mainplayer.gameObject.transform.Translate(rushx*step,0,rushy*step);
 					PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler( new Vector3 (0, angle, 0));
 					PlayerControl.instance.iconpack.transform.position = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(0,0.7f,0);
 				}

@@ -16,7 +16,7 @@ public class Player : Equipment {
 		RUSHING,
         IMPACT,
 	}
-	protected float t;
+	protected float timer;
     private float cooldown;
 	public int level;
     public SkinnedMeshRenderer[] skinrend;
@@ -47,8 +47,8 @@ public class Player : Equipment {
 	GameObject goIceBreathing;
 	public float smoothTime = 0.1f;
     private Vector3 velocity = Vector3.zero;
-    private List<Path_node> homeline;
-    private bool gohoe;
+    private List<Path_node> homePath;
+    private bool goingHome;
 	
     /// <summary>
     /// Finds a path to the start grid and sets a flag; Update then walks it and destroys this
@@ -57,9 +57,9 @@ public class Player : Equipment {
     public void GoHome()
     {
         MazeGrid grid = GetCurrentGrid();
-        homeline = PathFinding.FindPath(grid, MazeGenerator.instance.startgrid, 1000, 1);
+        homePath = PathFinding.FindPath(grid, MazeGenerator.instance.startgrid, 1000, 1);
         PlayAnimation("Run");
-        gohoe = true;
+        goingHome = true;
     }
 
     public void OnParticleCollision(GameObject other) {
@@ -73,10 +73,10 @@ public class Player : Equipment {
     
     	// Half the maze extent plus half a cell moves world coordinates so the origin is at the
     	// maze corner. Dividing by the cell size and truncating gives the grid indices.
-    	float oldx = (MazeGenerator.grid_size * MazeGenerator.instance.mazeinfo.maze_w)/2.0f+MazeGenerator.grid_size/2.0f;
-    	float oldy = (MazeGenerator.grid_size * MazeGenerator.instance.mazeinfo.maze_h)/2.0f+MazeGenerator.grid_size/2.0f;
-    	int x = (int)((gameObject.transform.position.x+oldx)/ MazeGenerator.grid_size);
-    	int y = (int)((gameObject.transform.position.z+oldy)/ MazeGenerator.grid_size);
+    	float offsetX = (MazeGenerator.grid_size * MazeGenerator.instance.mazeinfo.maze_w)/2.0f+MazeGenerator.grid_size/2.0f;
+    	float offsetY = (MazeGenerator.grid_size * MazeGenerator.instance.mazeinfo.maze_h)/2.0f+MazeGenerator.grid_size/2.0f;
+    	int x = (int)((gameObject.transform.position.x+offsetX)/ MazeGenerator.grid_size);
+    	int y = (int)((gameObject.transform.position.z+offsetY)/ MazeGenerator.grid_size);
     	return MazeGenerator.instance.GetGrid(x,y);
 	}
 	
@@ -103,18 +103,18 @@ public class Player : Equipment {
         alive = false;
 
         // Seconds before UpdateObj2 turns the death into a game over.
-        t = 2f;
+        timer = 2f;
 		Achievement.Die ();
     }
 
-    public int CountEffect(params StateEffect.EFFECTTYPE[] st_)
+    public int CountEffect(params StateEffect.EFFECTTYPE[] types)
     {
         int count = 0;
         for (int i = 0; i < PlayerControl.instance.effectlist.Count; ++i)
         {
-            for (int j = 0; j < st_.Length; ++j)
+            for (int j = 0; j < types.Length; ++j)
             {
-                if (PlayerControl.instance.effectlist[i].type == st_[j])
+                if (PlayerControl.instance.effectlist[i].type == types[j])
                 {
                     count++;
                 }
@@ -122,13 +122,13 @@ public class Player : Equipment {
         }
         return count;
     }
-    public bool HasEffect(params StateEffect.EFFECTTYPE[] st_)
+    public bool HasEffect(params StateEffect.EFFECTTYPE[] types)
     {
         for (int i = 0; i < PlayerControl.instance.effectlist.Count; ++i)
         {
-            for (int j = 0; j < st_.Length; ++j)
+            for (int j = 0; j < types.Length; ++j)
             {
-                if (PlayerControl.instance.effectlist[i].type == st_[j])
+                if (PlayerControl.instance.effectlist[i].type == types[j])
                 {
                     return true;
                 }
@@ -174,7 +174,7 @@ public class Player : Equipment {
         {
             Iced();
         }
-        t = 2f;
+        timer = 2f;
     }
 
     public void die()
@@ -204,10 +204,10 @@ public class Player : Equipment {
 		
 		StartCoroutine (EffectActivate ());
 		
-		EQ_HEAD hd = GameData.GetHeadSlot(playerid);
-		eqHead(hd);
-		EQ_CLOTH cl = GameData.GetClotSlot(playerid);
-		eqCloth(cl);
+		EQ_HEAD head = GameData.GetHeadSlot(playerid);
+		eqHead(head);
+		EQ_CLOTH cloth = GameData.GetClotSlot(playerid);
+		eqCloth(cloth);
 	}
 	
 	/// <summary>
@@ -256,25 +256,25 @@ public class Player : Equipment {
 		scratchx = scratchy = 0;
     }
 	/// <summary>
-	/// Runs two motions together, a move to pos_ and a vertical hop, and freezes the rigidbody
+	/// Runs two motions together, a move to target and a vertical hop, and freezes the rigidbody
 	/// until MotionManager no longer holds this object.
 	/// </summary>
-	public void jumpstatic(Vector3 pos_,float jump) {
+	public void jumpstatic(Vector3 target,float duration) {
         
 		
-		MotionObject mo = gameObject.AddComponent<MotionObject>();
-		mo.RemoveWhenFinish = true;
-		mo.duration = jump;
-		MotionManager.Add(mo);
-		mo.SetPositionMotion(gameObject.transform.localPosition,pos_);
-		mo.StartMotion();
+		MotionObject motionObject = gameObject.AddComponent<MotionObject>();
+		motionObject.RemoveWhenFinish = true;
+		motionObject.duration = duration;
+		MotionManager.Add(motionObject);
+		motionObject.SetPositionMotion(gameObject.transform.localPosition,target);
+		motionObject.StartMotion();
 
-        mo = gameObject.AddComponent<MotionObject>();
-        mo.RemoveWhenFinish = true;
-        mo.duration = jump;
-        MotionManager.Add(mo);
-        mo.SetJumpMotion(new Vector3(0, 1.0f, 0));
-        mo.StartMotion();
+        motionObject = gameObject.AddComponent<MotionObject>();
+        motionObject.RemoveWhenFinish = true;
+        motionObject.duration = duration;
+        MotionManager.Add(motionObject);
+        motionObject.SetJumpMotion(new Vector3(0, 1.0f, 0));
+        motionObject.StartMotion();
         
         motion = true;
 		gameObject.rigidbody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezeRotationZ |
@@ -296,12 +296,12 @@ public class Player : Equipment {
             return;
         }
 		
-		float f = currentspeed * dt;
+		float step = currentspeed * dt;
 		PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,0,0));
 		float posx,posy;
 		// Each frame's step is capped at 0.15 on each axis.
-		posx = Mathf.Clamp(scratchx * f,-0.15f,0.15f);
-		posy = Mathf.Clamp(scratchy * f,-0.15f,0.15f);
+		posx = Mathf.Clamp(scratchx * step,-0.15f,0.15f);
+		posy = Mathf.Clamp(scratchy * step,-0.15f,0.15f);
 
 
         // Check Wall
@@ -309,18 +309,18 @@ public class Player : Equipment {
         RaycastHit hit;
         Physics.Raycast(wallChecker, out hit, 250);
 
-        Vector3 vnext = PlayerControl.instance.mainplayer.gameObject.transform.position;
+        Vector3 nextPosition = PlayerControl.instance.mainplayer.gameObject.transform.position;
         if (!hit.transform.CompareTag("Wall"))
         {
-            vnext = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(posx, 0, posy);
+            nextPosition = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(posx, 0, posy);
         }
 
-        if (vnext.y > 0.1f)
+        if (nextPosition.y > 0.1f)
         {
-            vnext.y = 0.1f;
+            nextPosition.y = 0.1f;
         }
 
-        PlayerControl.instance.mainplayer.gameObject.transform.position = vnext;
+        PlayerControl.instance.mainplayer.gameObject.transform.position = nextPosition;
 
 		PlayerControl.instance.mainplayer.gameObject.transform.rotation = Quaternion.Euler(new Vector3(0,angle,0));
 		PlayerControl.instance.iconpack.transform.position = PlayerControl.instance.mainplayer.gameObject.transform.position + new Vector3(0,0.7f,0);
@@ -349,11 +349,11 @@ public class Player : Equipment {
 
     }
 
-    public void AddStateEffect(StateEffect st_)
+    public void AddStateEffect(StateEffect effect)
     {
-        st_.state = StateEffect.EFFECTSTATE.EFFECT_BEGIN;
-        PlayerControl.instance.effectlist.Add(st_);
-        PlayerEffecthander.DoEffect(this, st_, 0);
+        effect.state = StateEffect.EFFECTSTATE.EFFECT_BEGIN;
+        PlayerControl.instance.effectlist.Add(effect);
+        PlayerEffecthander.DoEffect(this, effect, 0);
         PlayerControl.instance.iconpack.UpdateIcon();
     }
 
@@ -396,7 +396,7 @@ public class Player : Equipment {
     }
 
 	float alramclk = -1f;
-    private List<EQ_EFFECT> testbuf;
+    private List<EQ_EFFECT> eqEffects;
 
     public virtual void UpdateObj(float dt)
     {
@@ -405,24 +405,24 @@ public class Player : Equipment {
 
     protected void UpdateObj2(float dt)
     {
-        testbuf = GetEqEffect(playerid);
-        for (int j = 0; j < testbuf.Count; j++)
+        eqEffects = GetEqEffect(playerid);
+        for (int j = 0; j < eqEffects.Count; j++)
         {
-            int idx = (int)testbuf[j];
+            int idx = (int)eqEffects[j];
             if (effetcolddown[idx] > 0)
             {
-                // Only the first two effects have bars. gm scales 0 to 30 with the remaining
+                // Only the first two effects have bars. barLength scales 0 to 30 with the remaining
                 // fraction; for example, 45 of 90 gives 15, with the bar shifted so it shrinks
                 // from one end.
                 if (j < 2)
                 {
-                    float totalcooldown = GetEqEffectColldown(testbuf[j]);
-                    float gm = effetcolddown[idx] / totalcooldown * 30;
+                    float totalcooldown = GetEqEffectColldown(eqEffects[j]);
+                    float barLength = effetcolddown[idx] / totalcooldown * 30;
                     PlayerControl.instance.cooldownbar[j].transform.localPosition = new Vector3(
-                        -0.0049f * (30 - gm),
+                        -0.0049f * (30 - barLength),
                         PlayerControl.instance.cooldownbar[j].transform.localPosition.y,
                         PlayerControl.instance.cooldownbar[j].transform.localPosition.z);
-                    PlayerControl.instance.cooldownbar[j].transform.localScale = new Vector3(gm, 2, 1);
+                    PlayerControl.instance.cooldownbar[j].transform.localScale = new Vector3(barLength, 2, 1);
                 }
                 effetcolddown[idx] = effetcolddown[idx] - dt;
                 if (effetcolddown[idx] <= 0 && j < 2)
@@ -439,9 +439,9 @@ public class Player : Equipment {
         // only if the game was still playing.
         if (!alive)
         {
-            t -= dt;
+            timer -= dt;
 
-            if (t <= 0)
+            if (timer <= 0)
             {
                 if (state != PLAYERSTATE.GAMEOVER)
 				{
@@ -458,7 +458,7 @@ public class Player : Equipment {
         else if (gameObject.transform.position.y <= -3f)
         {
             die();
-            t = 2f;
+            timer = 2f;
         }
         handleeffect(dt);
         if (alramclk > 0)
@@ -477,16 +477,16 @@ public class Player : Equipment {
 
     void Update()
     {
-        if (gohoe)
+        if (goingHome)
         {
-            if (homeline.Count==0)
+            if (homePath.Count==0)
             {
                 GameObject.DestroyObject(this.gameObject);
                 return;
             }
             float dt = Time.deltaTime;
             Vector3 pos = gameObject.transform.position;
-            Vector3 dest = homeline[0].gameObject.transform.position;
+            Vector3 dest = homePath[0].gameObject.transform.position;
             Vector3 diff = dest - pos;
 
 
@@ -505,13 +505,13 @@ public class Player : Equipment {
                 
                 // Radians are turned to degrees, with 90 added to line up with the model's forward
                 // direction.
-                float deg = ang * 180.0f / 3.1415927f + 90.0f;
+                float deg = ang * 180.0f / Mathf.PI + 90.0f;
                 gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, deg, 0));				
             }
             else
             {
                 gameObject.transform.position = dest;
-                homeline.RemoveAt(0);
+                homePath.RemoveAt(0);
             }
         }
     }
@@ -538,15 +538,15 @@ public class Player : Equipment {
 		painneye(999f);
     }
     /// <summary>
-    /// Holds the pain look for dt seconds; the no-argument form uses 999, so it effectively lasts
+    /// Holds the pain look for duration seconds; the no-argument form uses 999, so it effectively lasts
     /// until death. State 3, the fire look, is never ended by updateeye.
     /// </summary>
-    public void painneye(float dt)
+    public void painneye(float duration)
     {
         eyestate = 2;
 		if (eyemat != null)
 		eyemat.SetTextureOffset("_MainTex",new Vector2(0.0f,0.5f));
-        eyet = dt;
+        eyet = duration;
     }
     public void fireneye()
     {
