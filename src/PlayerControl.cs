@@ -50,33 +50,33 @@ public partial class PlayerControl : MonoBehaviour
 		keys.Clear();
 // Running slot index shared by all four loops, so each key type continues where the previous type
 // stopped.
-int c=0;
+int slot=0;
 			for(int i=0;i<key001_;i++)
 			{
 			GameObject go=NGUITools.AddChild(minmappanel, Resources.Load("prefabs/minmap/key001") as GameObject);
-			go.transform.localPosition+=new Vector3(c*50,0,0);
-			c++;
+			go.transform.localPosition+=new Vector3(slot*50,0,0);
+			slot++;
 				keys.Add(go);
 			}
 		for(int i=0;i<key002_;i++)
 		{
 			GameObject go=NGUITools.AddChild(minmappanel, Resources.Load("prefabs/minmap/key002") as GameObject);
-			go.transform.localPosition+=new Vector3(c*50,0,0);
-			c++;
+			go.transform.localPosition+=new Vector3(slot*50,0,0);
+			slot++;
 			keys.Add(go);
 		}
 		for(int i=0;i<key003_;i++)
 		{
 			GameObject go=NGUITools.AddChild(minmappanel, Resources.Load("prefabs/minmap/key003") as GameObject);
-			go.transform.localPosition+=new Vector3(c*50,0,0);
-			c++;
+			go.transform.localPosition+=new Vector3(slot*50,0,0);
+			slot++;
 			keys.Add(go);
 		}
 		for(int i=0;i<key004_;i++)
 		{
 			GameObject go=NGUITools.AddChild(minmappanel, Resources.Load("prefabs/minmap/key004") as GameObject);
-			go.transform.localPosition+=new Vector3(c*50,0,0);
-			c++;
+			go.transform.localPosition+=new Vector3(slot*50,0,0);
+			slot++;
 			keys.Add(go);
 		}
 	}
@@ -131,12 +131,12 @@ int c=0;
 	/// Returns a new instance of the first loaded prefab whose StateEffect has the given type, or
 	/// null when none matches. The caller owns the new object.
 	/// </summary>
-	public StateEffect GetStateEffect(StateEffect.EFFECTTYPE et_)
+	public StateEffect GetStateEffect(StateEffect.EFFECTTYPE effectType)
 	{
 		for(int i=0;i<stateeffectlist.Length;i++)
 		{
-			StateEffect se=stateeffectlist[i].GetComponent<StateEffect>() ;
-			if(se!=null &&se.type==et_)
+			StateEffect effect=stateeffectlist[i].GetComponent<StateEffect>() ;
+			if(effect!=null &&effect.type==effectType)
 			{
 				GameObject go=Instantiate(stateeffectlist[i]) as GameObject;
 		       return go.GetComponent<StateEffect>() ;
@@ -151,25 +151,25 @@ int c=0;
 	/// Returns false when the item's timed effect is already on the player, so the same boost
 	/// cannot be stacked. Items not listed here are always allowed.
 	/// </summary>
-	public bool checkItem(Constant.ITEMID itemid_)
+	public bool checkItem(Constant.ITEMID itemId)
 	{
 
-		if (itemid_ == Constant.ITEMID.IT001) {
+		if (itemId == Constant.ITEMID.IT001) {
 			if(mainplayer.HasEffect(StateEffect.EFFECTTYPE.SPEEDUP))
 				return false;
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT002) {
+		if (itemId == Constant.ITEMID.IT002) {
 			if(mainplayer.HasEffect(StateEffect.EFFECTTYPE.SPEEDUP2))
 				return false;
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT003) {
+		if (itemId == Constant.ITEMID.IT003) {
 			if(mainplayer.HasEffect(StateEffect.EFFECTTYPE.DEFENCE))
 				return false;
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT004) {
+		if (itemId == Constant.ITEMID.IT004) {
 			if(mainplayer.HasEffect(StateEffect.EFFECTTYPE.HIDDEN))
 				return false;
 		} 
@@ -181,19 +181,19 @@ int c=0;
 	/// different id, so at most one branch runs. The mission report, animation and particle below
 	/// run for every id, including ids that match no branch.
 	/// </summary>
-	public void useItem(Constant.ITEMID itemid_)
+	public void useItem(Constant.ITEMID itemId)
 	{
-		Debug.Log(itemid_);
-		if (itemid_ == Constant.ITEMID.IT001) {
+		Debug.Log(itemId);
+		if (itemId == Constant.ITEMID.IT001) {
 		
 			mainplayer.AddStateEffect( GetStateEffect(StateEffect.EFFECTTYPE.SPEEDUP));
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT002) {
+		if (itemId == Constant.ITEMID.IT002) {
 			mainplayer.AddStateEffect( GetStateEffect(StateEffect.EFFECTTYPE.SPEEDUP2));
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT003) {
+		if (itemId == Constant.ITEMID.IT003) {
 			// Shield stacking is capped at three active DEFENCE effects; a fourth use still counts
 			// toward missions and plays the animation.
 			if(instance.mainplayer.CountEffect(StateEffect.EFFECTTYPE.DEFENCE)<3)
@@ -202,78 +202,78 @@ int c=0;
 			}
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT004) {
+		if (itemId == Constant.ITEMID.IT004) {
 			mainplayer.AddStateEffect( GetStateEffect(StateEffect.EFFECTTYPE.HIDDEN));
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT005) {
+		if (itemId == Constant.ITEMID.IT005) {
 		
 
 		
 			// Marks the path to the exit by turning each floor tile to point at the next grid.
 			// When no path is found, the method returns before the mission report and effects
 			// below.
-			List<Path_node> temp=PathFinding.FindPath(mainplayer.GetCurrentGrid(),MazeGenerator.instance.exitgrid,999,2);
-			if(temp==null)
+			List<Path_node> exitPath=PathFinding.FindPath(mainplayer.GetCurrentGrid(),MazeGenerator.instance.exitgrid,999,2);
+			if(exitPath==null)
 				return;
-			for(int i=0;i<temp.Count;i++)
+			for(int i=0;i<exitPath.Count;i++)
 			{
 				// The last grid has no successor, so it is given the same 270 degree rotation used
 				// for an upward step.
-				if(i==temp.Count-1)
+				if(i==exitPath.Count-1)
 				{
-					MazeGrid mg=temp[i] as MazeGrid;
-					if(mg.floor!=null)
+					MazeGrid lastStep=exitPath[i] as MazeGrid;
+					if(lastStep.floor!=null)
 					{
-						mg. changeNodeColor(new Color(0,0,0)); 	
+						lastStep. changeNodeColor(new Color(0,0,0)); 	
 
-						mg.floor.transform.localEulerAngles=new Vector3(0,0,270);
+						lastStep.floor.transform.localEulerAngles=new Vector3(0,0,270);
 						
 					}
 				}
-				if(i<temp.Count-1)
+				if(i<exitPath.Count-1)
 				{
 					int index=i+1;
-					MazeGrid mg1=temp[i] as MazeGrid;
-					MazeGrid mg2=temp[index] as MazeGrid;
+					MazeGrid step=exitPath[i] as MazeGrid;
+					MazeGrid nextStep=exitPath[index] as MazeGrid;
 					// Floors flagged freak keep their look and are skipped.
-					if(mg1.floor!=null && mg1.floor.freak)
+					if(step.floor!=null && step.floor.freak)
 						continue;
 						
 
 
 					// Rotation per step direction: upper 270, lower 90, left 0, right 180 degrees
 					// around z.
-					if(mg1.GetNeighbourGrid(WALLDIRECTION.UPPER)==mg2) 
+					if(step.GetNeighbourGrid(WALLDIRECTION.UPPER)==nextStep) 
 
 					{
-						if(mg1.floor!=null)
+						if(step.floor!=null)
 						{
-							mg1. changeNodeColor(new Color(0,0,0)); 
-							mg1.floor.transform.localEulerAngles=new Vector3(0,0,270);
+							step. changeNodeColor(new Color(0,0,0)); 
+							step.floor.transform.localEulerAngles=new Vector3(0,0,270);
 						}
-					} else if(mg1.GetNeighbourGrid(WALLDIRECTION.LOWER)==mg2) 
+					} else if(step.GetNeighbourGrid(WALLDIRECTION.LOWER)==nextStep) 
 					{
-						if(mg1.floor!=null)
+						if(step.floor!=null)
 						{
-							mg1. changeNodeColor(new Color(0,0,0)); 
-							mg1.floor.transform.localEulerAngles=new Vector3(0,0,90);
+							step. changeNodeColor(new Color(0,0,0)); 
+							step.floor.transform.localEulerAngles=new Vector3(0,0,90);
 						}
-					} else if(mg1.GetNeighbourGrid(WALLDIRECTION.LEFT)==mg2) 
+					} else if(step.GetNeighbourGrid(WALLDIRECTION.LEFT)==nextStep) 
 					{
-						if(mg1.floor!=null)
+						if(step.floor!=null)
 						{
-							mg1. changeNodeColor(new Color(0,0,0)); 
+							step. changeNodeColor(new Color(0,0,0)); 
 
-							mg1.floor.transform.localEulerAngles=new Vector3(0,0,0);
+							step.floor.transform.localEulerAngles=new Vector3(0,0,0);
 						}
-					} else if(mg1.GetNeighbourGrid(WALLDIRECTION.RIGHT)==mg2) 
+					} else if(step.GetNeighbourGrid(WALLDIRECTION.RIGHT)==nextStep) 
 					{
-						if(mg1.floor!=null)
+						if(step.floor!=null)
 						{
-							mg1. changeNodeColor(new Color(0,0,0)); 
+							step. changeNodeColor(new Color(0,0,0)); 
 
-							mg1.floor.transform.localEulerAngles=new Vector3(0,0,180);
+							step.floor.transform.localEulerAngles=new Vector3(0,0,180);
 						}
 					}
 
@@ -283,27 +283,27 @@ int c=0;
 		
 		} 
 
-		if (itemid_ == Constant.ITEMID.IT007) {
+		if (itemId == Constant.ITEMID.IT007) {
 			cloud1.stop=true;
 		}
 		
-		if (itemid_ == Constant.ITEMID.IT008) {
+		if (itemId == Constant.ITEMID.IT008) {
 			cloud2.stop=true;
 		}
 		
-		if (itemid_ == Constant.ITEMID.IT006) {
+		if (itemId == Constant.ITEMID.IT006) {
 			cloud3.stop=true;
 			cloud4.stop=true;
 		}
-		if (itemid_ == Constant.ITEMID.IT100) {
+		if (itemId == Constant.ITEMID.IT100) {
 		
 			GameObject go=Instantiate(Resources .Load ("prefabs/misObj/OB100"))as GameObject;
 				
 			float length=0.5f;
 			// Places the object half a unit ahead along the facing angle; sin goes into x and cos
 			// into z of the offset. For angle 0 the offset is (0,0,0.5).
-			float zz=Mathf.Sin(mainplayer.angle/180f*3.14f)*length;
-			float xx=Mathf.Cos(mainplayer.angle/180f*3.14f)*length;
+			float offsetX=Mathf.Sin(mainplayer.angle/180f*3.14f)*length;
+			float offsetZ=Mathf.Cos(mainplayer.angle/180f*3.14f)*length;
 			
 			
 			
@@ -311,7 +311,7 @@ int c=0;
 			
 			// A ray cast down from 10 units above the target spot checks what is there; if it is a
 			// wall, the object is dropped at the player's own position instead.
-			Ray ray = new Ray(mainplayer .transform.position+new Vector3(0,10,0)+ new Vector3(zz,0,xx), new Vector3(0,-1,0));
+			Ray ray = new Ray(mainplayer .transform.position+new Vector3(0,10,0)+ new Vector3(offsetX,0,offsetZ), new Vector3(0,-1,0));
 			Physics.Raycast(ray , out hit, 250.0f);
 			
 			Vector3 start=instance.mainplayer.gameObject.transform.position;
@@ -321,7 +321,7 @@ int c=0;
 			// hit.transform is null when the ray hits nothing within 250 units; no wall is there.
 			if(hit.transform==null || !hit.transform.CompareTag("Wall"))
 			{
-				go.transform.position=  mainplayer.transform.position+new Vector3(zz,0,xx);
+				go.transform.position=  mainplayer.transform.position+new Vector3(offsetX,0,offsetZ);
 			}else
 			{
 				go.transform.position=  mainplayer.transform.position;
@@ -330,19 +330,19 @@ int c=0;
 		}
 
 		
-		if (itemid_ == Constant.ITEMID.IT101) {
+		if (itemId == Constant.ITEMID.IT101) {
 			
 			GameObject go=Instantiate(Resources .Load ("prefabs/misObj/OB101"))as GameObject;
 			
 			float length=0.5f;
-			float zz=Mathf.Sin(mainplayer.angle/180f*3.14f)*length;
-			float xx=Mathf.Cos(mainplayer.angle/180f*3.14f)*length;
+			float offsetX=Mathf.Sin(mainplayer.angle/180f*3.14f)*length;
+			float offsetZ=Mathf.Cos(mainplayer.angle/180f*3.14f)*length;
 			
 			
 			
 			RaycastHit hit;
 			
-			Ray ray = new Ray(mainplayer .transform.position+new Vector3(0,10,0)+ new Vector3(zz,0,xx), new Vector3(0,-1,0));
+			Ray ray = new Ray(mainplayer .transform.position+new Vector3(0,10,0)+ new Vector3(offsetX,0,offsetZ), new Vector3(0,-1,0));
 			Physics.Raycast(ray , out hit, 250.0f);
 			
 			Vector3 start=instance.mainplayer.gameObject.transform.position;
@@ -351,7 +351,7 @@ int c=0;
 
 			if(hit.transform==null || !hit.transform.CompareTag("Wall"))
 			{
-				go.transform.position=  mainplayer.transform.position+new Vector3(zz,0,xx);
+				go.transform.position=  mainplayer.transform.position+new Vector3(offsetX,0,offsetZ);
 			}else
 			{
 				go.transform.position=  mainplayer.transform.position;
@@ -359,7 +359,7 @@ int c=0;
 
 		}
 
-		if (itemid_ == Constant.ITEMID.IT103) {
+		if (itemId == Constant.ITEMID.IT103) {
 			// Ends the round as a win only while play is running, so a second use after the end
 			// does nothing.
 			if(Ingame.MainGameManager.instance.statusCurr==Ingame.GameManager.Status.Playing)
@@ -369,19 +369,19 @@ int c=0;
 			}
 		}
 		
-		if (itemid_ == Constant.ITEMID.IT102) {
+		if (itemId == Constant.ITEMID.IT102) {
 			
 			GameObject go=Instantiate(Resources .Load ("prefabs/misObj/OB102"))as GameObject;
 			
 			float length=0.5f;
-			float zz=Mathf.Sin(mainplayer.angle/180f*3.14f)*length;
-			float xx=Mathf.Cos(mainplayer.angle/180f*3.14f)*length;
+			float offsetX=Mathf.Sin(mainplayer.angle/180f*3.14f)*length;
+			float offsetZ=Mathf.Cos(mainplayer.angle/180f*3.14f)*length;
 			
 			
 			
 			RaycastHit hit;
 			
-			Ray ray = new Ray(mainplayer .transform.position+new Vector3(0,10,0)+ new Vector3(zz,0,xx), new Vector3(0,-1,0));
+			Ray ray = new Ray(mainplayer .transform.position+new Vector3(0,10,0)+ new Vector3(offsetX,0,offsetZ), new Vector3(0,-1,0));
 			Physics.Raycast(ray , out hit, 250.0f);
 			
 			Vector3 start=instance.mainplayer.gameObject.transform.position;
@@ -390,45 +390,45 @@ int c=0;
 			
 			if(hit.transform==null || !hit.transform.CompareTag("Wall"))
 			{
-				go.transform.position=  mainplayer.transform.position+new Vector3(zz,0,xx);
+				go.transform.position=  mainplayer.transform.position+new Vector3(offsetX,0,offsetZ);
 			}else
 			{
 				go.transform.position=  mainplayer.transform.position;
 			}
 		}
 
-		MissionControl.instance.SendMissionTargetAddItem(MISSION_TARGET.USEITEM,itemid_,MissionControl.GetPlayerSub(mainplayer.playerid),1);
+		MissionControl.instance.SendMissionTargetAddItem(MISSION_TARGET.USEITEM,itemId,MissionControl.GetPlayerSub(mainplayer.playerid),1);
 	
 		mainplayer.PlayAnimation("UseItem");
 
-		ParticleSystem e1 = 
+		ParticleSystem useEffect = 
 			(Instantiate(prefabEffectUseItem) as ParticleSystem);
-		e1.transform.parent=mainplayer.transform;
-		e1.transform.localPosition=new Vector3(0,0.7f,0);
+		useEffect.transform.parent=mainplayer.transform;
+		useEffect.transform.localPosition=new Vector3(0,0.7f,0);
 
 	}
 
 	/// <summary>
-	/// Replaces the player with the prefab Player&lt;n&gt;, keeping the old position, or using the
+	/// Replaces the player with the prefab Player&lt;number&gt;, keeping the old position, or using the
 	/// start grid when there is no player yet. Returns without changes if the prefab cannot be
 	/// loaded.
 	/// </summary>
-	public void ChangeCharater(PLAYERID playerid_)
-	{int n=(int)playerid_;
-		GameObject goplayer= Instantiate(Resources.Load("prefabs/Player/Player"+n )) as GameObject;
+	public void ChangeCharater(PLAYERID playerId)
+	{int number=(int)playerId;
+		GameObject goplayer= Instantiate(Resources.Load("prefabs/Player/Player"+number )) as GameObject;
 		if(goplayer==null)
 			return;
-		Player p=goplayer.GetComponent<Player>();
-		Vector3 pos=MazeGenerator.instance.startgrid.transform.position;
+		Player player=goplayer.GetComponent<Player>();
+		Vector3 position=MazeGenerator.instance.startgrid.transform.position;
 		if(mainplayer!=null)
-		{pos=mainplayer.transform.position;
+		{position=mainplayer.transform.position;
 			DestroyObject(mainplayer.gameObject);
 		}
-		mainplayer=p;
+		mainplayer=player;
 		mainplayer.gameObject.transform.parent=this.gameObject.transform;
 		// New characters face 180 degrees around y relative to this object.
 		mainplayer.gameObject.transform.localRotation=Quaternion.Euler(new Vector3(0,180,0));
-		mainplayer.gameObject.transform.position=pos;
+		mainplayer.gameObject.transform.position=position;
 		// Zone effects are applied again because the new player object starts without them.
 		MazeZoneEnvironmentHandler.instance.ApplyEnviromentEffect(MazeGenerator.instance.mazeinfo);
 	
@@ -481,48 +481,48 @@ int c=0;
 	/// </summary>
 	private void GoToExit()
 	{ 
-		if(fristpath)
+		if(firstPath)
 		{
 			mainline=PathFinding.FindPath(mainplayer.GetCurrentGrid() , MazeGenerator.instance.exitgrid,999,2);		
-			// Needs at least two nodes; otherwise fristpath stays true and the search runs again
+			// Needs at least two nodes; otherwise firstPath stays true and the search runs again
 			// next frame.
 			if(mainline ==null || mainline.Count<2)
 				return;
-			int ccc=mainline.Count;
+			int count=mainline.Count;
 			MazeGenerator.instance.exitgrid.GetTrap(WALLDIRECTION.UPPER).gameObject.SetActive(false);
 
-			for(int i=ccc-1;i>=0;i--)
+			for(int i=count-1;i>=0;i--)
 				mainline.Add(mainline[i]);
-			MazeGrid grid1=mainline[0] as MazeGrid;
+			MazeGrid firstGrid=mainline[0] as MazeGrid;
 			
-			ccc=mainline.Count;
+			count=mainline.Count;
 			
 			// If the first node is the grid the player stands on, it is rotated to the end so the
 			// walk starts at the next grid.
-			if(grid1==mainplayer.GetCurrentGrid())
+			if(firstGrid==mainplayer.GetCurrentGrid())
 			{
-				Path_node s=mainline[0];
+				Path_node first=mainline[0];
 				mainline.RemoveAt(0);
-				mainline.Add(s);	
+				mainline.Add(first);	
 			}
 			
 			tgrpos=mainline[0].transform.position;
-			fristpath=false;
+			firstPath=false;
 
 		}
-		Vector3 me=mainplayer.transform.position;
-		Vector3 newpos=tgrpos-me;
+		Vector3 position=mainplayer.transform.position;
+		Vector3 toTarget=tgrpos-position;
 		
-		float mag=newpos.magnitude ;
+		float distance=toTarget.magnitude ;
 		// Moves one unit per second toward the target. The target is snapped to once it is less
 		// than three frame steps away.
-		float crange=1*Time.deltaTime;
-		if(mag>=crange*3)
+		float step=1*Time.deltaTime;
+		if(distance>=step*3)
 		{
-			Debug.Log("GoToExit:"+crange);
+			Debug.Log("GoToExit:"+step);
 			
-			// Linear interpolation by crange/mag toward the target in x and z; y is kept.
-			mainplayer.transform.position=new Vector3 ((me.x*(mag-crange)+tgrpos.x*crange)/mag,me.y,(me.z*(mag-crange)+tgrpos.z*crange)/mag);
+			// Linear interpolation by step/distance toward the target in x and z; y is kept.
+			mainplayer.transform.position=new Vector3 ((position.x*(distance-step)+tgrpos.x*step)/distance,position.y,(position.z*(distance-step)+tgrpos.z*step)/distance);
 		}else
 		{
 			Debug.Log("GoToExit change tgr:"+tgrpos);
@@ -537,13 +537,13 @@ int c=0;
 			
 			if(grid==mainplayer.GetCurrentGrid())
 			{
-				Path_node s=mainline[0];
+				Path_node first=mainline[0];
 				mainline.RemoveAt(0);
-				mainline.Add(s);	
+				mainline.Add(first);	
 			}
 			tgrpos=mainline[0].transform.position;
 		}
 	}
-	bool fristpath=true;
+	bool firstPath=true;
 
 }
