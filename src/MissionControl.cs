@@ -107,27 +107,27 @@ public class MissionControl : MonoBehaviour
             return;
         }
 
-        int Zone = GameData.currentZone + 1;
-        int Mission = GameData.currentlv + 1;
+        int zoneNumber = GameData.currentZone + 1;
+        int levelNumber = GameData.currentlv + 1;
 
-        UnityEngine.Object obj = Resources.Load("prefabs/TargetSystem/Zone" + Zone + "/Target" + Mission);
-        if (obj == null)
+        UnityEngine.Object prefab = Resources.Load("prefabs/TargetSystem/Zone" + zoneNumber + "/Target" + levelNumber);
+        if (prefab == null)
         {
             return;
         }
 
-        GameObject tartslot = (GameObject)GameObject.Instantiate(obj);
+        GameObject targetSet = (GameObject)GameObject.Instantiate(prefab);
 
-        MissionTarget[] mt = tartslot.GetComponentsInChildren<MissionTarget>();
+        MissionTarget[] targets = targetSet.GetComponentsInChildren<MissionTarget>();
 
-        for (int i = 0; i < mt.Length; i++)
+        for (int i = 0; i < targets.Length; i++)
         {
-            mstarget.Add(mt[i]);
+            mstarget.Add(targets[i]);
 
             // Each goal is moved under the panel and its scale is reset to 1 so that parenting
             // does not change its size.
-            mt[i].transform.parent = Targetpanel.transform;
-            mt[i].transform.localScale = new Vector3(1f, 1f, 1f);
+            targets[i].transform.parent = Targetpanel.transform;
+            targets[i].transform.localScale = new Vector3(1f, 1f, 1f);
         }
 
         SortTarget();
@@ -139,7 +139,7 @@ public class MissionControl : MonoBehaviour
     /// </summary>
     void SortTarget()
     {
-        int subofset = 0;
+        int row = 0;
 
         for (int i = 0; i < mstarget.Count; i++)
         {
@@ -153,21 +153,21 @@ public class MissionControl : MonoBehaviour
                 GameObject cross = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/TargetSystem/cross"));
                 cross.transform.parent = Targetpanel.transform;
                 cross.transform.localScale = new Vector3(1f, 1f, 1f);
-                cross.transform.localPosition = new Vector3(mstarget[i].crossoffset, subofset * -66f, 0f);
+                cross.transform.localPosition = new Vector3(mstarget[i].crossoffset, row * -66f, 0f);
 
                 mstarget[i].parenttarget.transform.localScale = new Vector3(1f, 1f, 1f);
-                mstarget[i].transform.localPosition = new Vector3(mstarget[i].crossoffset + 50f, subofset * -66f, 0f);
+                mstarget[i].transform.localPosition = new Vector3(mstarget[i].crossoffset + 50f, row * -66f, 0f);
 
-                mstarget[i].parenttarget.transform.localPosition = new Vector3(1f, subofset * -66f, 0f);
+                mstarget[i].parenttarget.transform.localPosition = new Vector3(1f, row * -66f, 0f);
             }
             else
             {
                 mstarget[i].transform.localScale = new Vector3(1f, 1f, 1f);
-                mstarget[i].transform.localPosition = new Vector3(-35f, subofset * -66f, 0f);
+                mstarget[i].transform.localPosition = new Vector3(-35f, row * -66f, 0f);
             }
             // The row only advances for top-level goals, e.g. the third such goal sits at y =
             // -132.
-            subofset++;
+            row++;
         }
     }
 
@@ -181,13 +181,13 @@ public class MissionControl : MonoBehaviour
     /// </summary>
     public string GetTabToContinue()
     {
-        Constant.Language lange = GameData.GetLanguage();
+        Constant.Language language = GameData.GetLanguage();
 
-        if (lange == Constant.Language.CN)
+        if (language == Constant.Language.CN)
         {
             return "請按螢幕繼續";
         }
-        if (lange == Constant.Language.CNS)
+        if (language == Constant.Language.CNS)
         {
             return "请按萤幕继续";
         }
@@ -197,13 +197,13 @@ public class MissionControl : MonoBehaviour
 
     public string GetTitle()
     {
-        Constant.Language lange = GameData.GetLanguage();
+        Constant.Language language = GameData.GetLanguage();
 
-        if (lange == Constant.Language.CN)
+        if (language == Constant.Language.CN)
         {
             return "目標";
         }
-        if (lange == Constant.Language.CNS)
+        if (language == Constant.Language.CNS)
         {
             return "目标";
         }
@@ -219,76 +219,76 @@ public class MissionControl : MonoBehaviour
     /// Here an enum value of 0 acts as a wildcard on either side: an event with item 0 matches
     /// every goal, and a goal with item 0 matches every item. The same applies to the object.
     /// </summary>
-    public void SendMissionTargetAddItem(MISSION_TARGET mt, Constant.ITEMID itsub, MT_SUBTARGET object_, int val1)
+    public void SendMissionTargetAddItem(MISSION_TARGET targetType, Constant.ITEMID itemId, MT_SUBTARGET object_, int amount)
     {
         for (int i = 0; i < mstarget.Count; i++)
         {
-            if (mstarget[i].type == mt)
+            if (mstarget[i].type == targetType)
             {
-                if ((mstarget[i].itemidsub == itsub || (int)itsub == 0 || (int)mstarget[i].itemidsub == 0))
+                if ((mstarget[i].itemidsub == itemId || (int)itemId == 0 || (int)mstarget[i].itemidsub == 0))
                 {
                     if (mstarget[i].mobject == object_ || (int)object_ == 0 ||(int) mstarget[i].mobject == 0)
                     {
                         // A goal under a parent only counts while its parent goal is currently
                         // met. A goal without a parent always counts.
                         if (mstarget[i].parenttarget != null && mstarget[i].parenttarget.CheckState(0f))
-                            mstarget[i].Add(val1);
+                            mstarget[i].Add(amount);
                         else if (mstarget[i].parenttarget == null)
-                            mstarget[i].Add(val1);
+                            mstarget[i].Add(amount);
                     }
                 }
             }
         }
     }
 
-    public void SendMissionTargetAdd(MISSION_TARGET mt, MT_SUBTARGET subject_, MT_SUBTARGET object_)
+    public void SendMissionTargetAdd(MISSION_TARGET targetType, MT_SUBTARGET subject_, MT_SUBTARGET object_)
     {
-        SendMissionTargetAdd(mt, subject_, object_, 1);
+        SendMissionTargetAdd(targetType, subject_, object_, 1);
     }
     /// <summary>
-    /// Matches goals on type, object and subject, with 0 treated as a wildcard, and adds val1 to
+    /// Matches goals on type, object and subject, with 0 treated as a wildcard, and adds amount to
     /// each one that passes the parent check.
     /// </summary>
-    public void SendMissionTargetAdd(MISSION_TARGET mt, MT_SUBTARGET subject_, MT_SUBTARGET object_, int val1)
+    public void SendMissionTargetAdd(MISSION_TARGET targetType, MT_SUBTARGET subject_, MT_SUBTARGET object_, int amount)
     {
         for (int i = 0; i < mstarget.Count; i++)
         {
-            if (mstarget[i].type == mt)
+            if (mstarget[i].type == targetType)
             {
                 if ( mstarget[i].mobject == object_ || (int)object_ == 0 || (int)mstarget[i].mobject == 0)
                 {
                     if (mstarget[i].msubject == subject_ || (int)subject_ == 0 || (int)mstarget[i].msubject == 0)
                     {
                         if (mstarget[i].parenttarget != null && mstarget[i].parenttarget.CheckState(0f))
-                            mstarget[i].Add(val1);
+                            mstarget[i].Add(amount);
                         else if (mstarget[i].parenttarget == null)
-                            mstarget[i].Add(val1);
+                            mstarget[i].Add(amount);
                     }
                 }
             }
         }
     }
-    public void SendMissionTargetDone(MISSION_TARGET mt, MT_SUBTARGET subject_, MT_SUBTARGET object_)
+    public void SendMissionTargetDone(MISSION_TARGET targetType, MT_SUBTARGET subject_, MT_SUBTARGET object_)
     {
-        SendMissionTargetDone(mt, subject_, object_, 1);
+        SendMissionTargetDone(targetType, subject_, object_, 1);
     }
     /// <summary>
-    /// Same matching as the add overload, but the progress is set to val1 instead of added to.
+    /// Same matching as the add overload, but the progress is set to amount instead of added to.
     /// </summary>
-    public void SendMissionTargetDone(MISSION_TARGET mt, MT_SUBTARGET subject_, MT_SUBTARGET object_, int val1)
+    public void SendMissionTargetDone(MISSION_TARGET targetType, MT_SUBTARGET subject_, MT_SUBTARGET object_, int amount)
     {
         for (int i = 0; i < mstarget.Count; i++)
         {
-            if (mstarget[i].type == mt)
+            if (mstarget[i].type == targetType)
             {
                 if (mstarget[i].mobject == object_ || (int)object_ == 0 || (int)mstarget[i].mobject == 0)
                 {
                     if (mstarget[i].msubject == subject_ || (int)subject_ == 0 || (int)mstarget[i].msubject == 0)
                     {
                         if (mstarget[i].parenttarget != null && mstarget[i].parenttarget.CheckState(0f))
-                            mstarget[i].Done(val1);
+                            mstarget[i].Done(amount);
                         else if (mstarget[i].parenttarget == null)
-                            mstarget[i].Done(val1);
+                            mstarget[i].Done(amount);
                     }
                 }
             }
@@ -306,7 +306,7 @@ public class MissionControl : MonoBehaviour
             return false;
         }
 
-        bool goal = true;
+        bool allMet = true;
         for (int i = 0; i < mstarget.Count; i++)
         {
             if (!mstarget[i].subTraget)
@@ -314,7 +314,7 @@ public class MissionControl : MonoBehaviour
                 if (mstarget[i].CheckState(dt) == false)
                 {
                     if (!mstarget[i].subTraget)
-                        goal = false;
+                        allMet = false;
 
                     if (mstarget[i].parenttarget != null)
                     {
@@ -347,7 +347,7 @@ public class MissionControl : MonoBehaviour
             }
         }
 
-        return goal;
+        return allMet;
     }
 }
 

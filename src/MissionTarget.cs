@@ -249,198 +249,198 @@ public class MissionTarget : MonoBehaviour
         return notret ^ NOT;
     }
 
-    public void Add(int val1)
+    public void Add(int amount)
     {
         Debug.Log("Add");
-        goal[0]+= val1;
+        goal[0]+= amount;
     }
 
     /// <summary>
-    /// Both branches overwrite the count with val1. Done sets the progress, it does not accumulate.
+    /// Both branches overwrite the count with progress. Done sets the progress, it does not accumulate.
     /// </summary>
-    public void Done(int val1)
+    public void Done(int progress)
     {
         if (type == MISSION_TARGET.TRACE)
-            goal[0] = val1;
+            goal[0] = progress;
         else
-            goal[0] = val1;
+            goal[0] = progress;
     }
 
     /// <summary>
     /// Returns the panel sprite name for a subject or object. Item-type values instead instantiate
     /// the item prefab at half scale, offset 50 units from the sprite, and return an empty name.
     /// </summary>
-    string GetCharName(MT_SUBTARGET mts_, UISprite trgsp)
+    string GetCharName(MT_SUBTARGET target, UISprite sprite)
     {
-        if (mts_ == MT_SUBTARGET.MTS_ITEMS)
+        if (target == MT_SUBTARGET.MTS_ITEMS)
         {
             return "target_item";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_BOSSHEAD1)
+        if (target == MT_SUBTARGET.MTS_BOSSHEAD1)
         {
             return "target_boss_1";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_BOSSHEAD2)
+        if (target == MT_SUBTARGET.MTS_BOSSHEAD2)
         {
             return "target_boss_2";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP030)
+        if (target == MT_SUBTARGET.MTS_TRAP030)
         {
             return "target_char_1_skill_3";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP035)
+        if (target == MT_SUBTARGET.MTS_TRAP035)
         {
             return "target_bee";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_SKILLC4)
+        if (target == MT_SUBTARGET.MTS_SKILLC4)
         {
             return "target_char_4_skill_2";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP011)
+        if (target == MT_SUBTARGET.MTS_TRAP011)
         {
             return "target_door_2";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_SKILLC5)
+        if (target == MT_SUBTARGET.MTS_SKILLC5)
         {
             return "char_5_skill_1";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP023)
+        if (target == MT_SUBTARGET.MTS_TRAP023)
         {
             return "target_char_3_skill_2";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP025)
+        if (target == MT_SUBTARGET.MTS_TRAP025)
         {
             return "target_char_3_skill_3";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP029)
+        if (target == MT_SUBTARGET.MTS_TRAP029)
         {
             return "target_char_1_skill_2";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_NPC006A)
+        if (target == MT_SUBTARGET.MTS_NPC006A)
         {
             return "target_npc_6";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_NPC007A)
+        if (target == MT_SUBTARGET.MTS_NPC007A)
         {
             return "target_npc_7";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_NPC008A)
+        if (target == MT_SUBTARGET.MTS_NPC008A)
         {
             return "target_npc_8";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_NPC009A)
+        if (target == MT_SUBTARGET.MTS_NPC009A)
         {
             return "target_npc_9";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_NPC010A)
+        if (target == MT_SUBTARGET.MTS_NPC010A)
         {
             return "target_npc_10";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_ALARM)
+        if (target == MT_SUBTARGET.MTS_ALARM)
         {
             return "target_alarm";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_NPC001A)
+        if (target == MT_SUBTARGET.MTS_NPC001A)
         {
             return "target_npc_1";
         }
-        if (mts_ == MT_SUBTARGET.MTS_NPC002A)
+        if (target == MT_SUBTARGET.MTS_NPC002A)
         {
             return "target_npc_2";
         }
-        if (mts_ == MT_SUBTARGET.MTS_NPC003A)
+        if (target == MT_SUBTARGET.MTS_NPC003A)
         {
             return "target_npc_3";
         }
-        if (mts_ == MT_SUBTARGET.MTS_NPC004A)
+        if (target == MT_SUBTARGET.MTS_NPC004A)
         {
             return "target_npc_4";
         }
-        if (mts_ == MT_SUBTARGET.MTS_NPC005A)
+        if (target == MT_SUBTARGET.MTS_NPC005A)
         {
             return "target_npc_5";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_PLAYER001)
+        if (target == MT_SUBTARGET.MTS_PLAYER001)
         {
             return "target_char_1";
         }
-        if (mts_ == MT_SUBTARGET.MTS_PLAYER002)
+        if (target == MT_SUBTARGET.MTS_PLAYER002)
         {
             return "target_char_2";
         }
-        if (mts_ == MT_SUBTARGET.MTS_PLAYER003)
+        if (target == MT_SUBTARGET.MTS_PLAYER003)
         {
             return "target_char_3";
         }
-        if (mts_ == MT_SUBTARGET.MTS_PLAYER004)
+        if (target == MT_SUBTARGET.MTS_PLAYER004)
         {
             return "target_char_4";
         }
-        if (mts_ == MT_SUBTARGET.MTS_PLAYER005)
+        if (target == MT_SUBTARGET.MTS_PLAYER005)
         {
             return "target_char_5";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP007)
+        if (target == MT_SUBTARGET.MTS_TRAP007)
         {
             return "target_char_1_skill_1";
         }
-        if (mts_ == MT_SUBTARGET.MTS_TRAP029)
+        if (target == MT_SUBTARGET.MTS_TRAP029)
         {
             return "target_char_1_skill_2";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_CONTORL)
+        if (target == MT_SUBTARGET.MTS_CONTORL)
         {
             return "target_move";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_COIN)
+        if (target == MT_SUBTARGET.MTS_COIN)
         {
             return "target_coin";
         }
-        if (mts_ == MT_SUBTARGET.MTS_CLOCK)
+        if (target == MT_SUBTARGET.MTS_CLOCK)
         {
             return "target_time";
         }
-        if (mts_ == MT_SUBTARGET.MTS_CHEST)
+        if (target == MT_SUBTARGET.MTS_CHEST)
         {
             return "target_chest";
         }
-        if (mts_ == MT_SUBTARGET.MTS_STAR)
+        if (target == MT_SUBTARGET.MTS_STAR)
         {
             return "target_star";
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP004)
+        if (target == MT_SUBTARGET.MTS_TRAP004)
         {
             return "target_char_3_skill_1";
         }
-        if (mts_ == MT_SUBTARGET.MTS_DEFENCE)
+        if (target == MT_SUBTARGET.MTS_DEFENCE)
         {
             int itemid = 3;
             string path = "prefabs/item/IT" + itemid.ToString("D3");
             GameObject slot = (GameObject)GameObject.Instantiate(Resources.Load(path));
-            slot.transform.parent = trgsp.transform.parent;
-            slot.transform.localPosition = trgsp.transform.localPosition + new Vector3(50f, 0f, 0f);
+            slot.transform.parent = sprite.transform.parent;
+            slot.transform.localPosition = sprite.transform.localPosition + new Vector3(50f, 0f, 0f);
             slot.transform.localScale = new Vector3(.5f, .5f, .5f);
             // MTS_DEFENCE keeps the original sprite next to item 3. The other item cases destroy
             // it.
@@ -448,7 +448,7 @@ public class MissionTarget : MonoBehaviour
         }
 
         // If the item id is 0, nothing is spawned and the name is empty.
-        if (mts_ == MT_SUBTARGET.MTS_ITEMSUB)
+        if (target == MT_SUBTARGET.MTS_ITEMSUB)
         {
             if (itemidsub != 0)
             {
@@ -460,16 +460,16 @@ public class MissionTarget : MonoBehaviour
                 string path = "prefabs/item/IT" + itemid.ToString("D3");
 
                 GameObject slot = (GameObject)GameObject.Instantiate(Resources.Load(path));
-                slot.transform.parent = trgsp.transform.parent;
-                slot.transform.localPosition = trgsp.transform.localPosition + new Vector3(50f, 0f, 0f);
+                slot.transform.parent = sprite.transform.parent;
+                slot.transform.localPosition = sprite.transform.localPosition + new Vector3(50f, 0f, 0f);
                 slot.transform.localScale = new Vector3(.5f, .5f, .5f);
 
-                DestroyObject(trgsp.gameObject);
+                DestroyObject(sprite.gameObject);
             }
 
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_ITEMOBJ)
+        if (target == MT_SUBTARGET.MTS_ITEMOBJ)
         {
             if (itemidobj != 0)
             {
@@ -479,27 +479,27 @@ public class MissionTarget : MonoBehaviour
                 string path = "prefabs/item/IT" + itemid.ToString("D3");
 
                 GameObject slot = (GameObject)GameObject.Instantiate(Resources.Load(path));
-                slot.transform.parent = trgsp.transform.parent;
-                slot.transform.localPosition = trgsp.transform.localPosition + new Vector3(50f, 0f, 0f);
+                slot.transform.parent = sprite.transform.parent;
+                slot.transform.localPosition = sprite.transform.localPosition + new Vector3(50f, 0f, 0f);
                 slot.transform.localScale = new Vector3(.5f, .5f, .5f);
 
-                DestroyObject(trgsp.gameObject);
+                DestroyObject(sprite.gameObject);
             }
         }
 
-        if (mts_ == MT_SUBTARGET.MTS_TRAP008)
+        if (target == MT_SUBTARGET.MTS_TRAP008)
         {
             return "target_door_1";
         }
-        if (mts_ == MT_SUBTARGET.MTS_OB100)
+        if (target == MT_SUBTARGET.MTS_OB100)
         {
             int itemid = 100;
             string path = "prefabs/item/IT" + itemid.ToString("D3");
             GameObject slot = (GameObject)GameObject.Instantiate(Resources.Load(path));
-            slot.transform.parent = trgsp.transform.parent;
-            slot.transform.localPosition = trgsp.transform.localPosition + new Vector3(50f, 0f, 0f);
+            slot.transform.parent = sprite.transform.parent;
+            slot.transform.localPosition = sprite.transform.localPosition + new Vector3(50f, 0f, 0f);
             slot.transform.localScale = new Vector3(.5f, .5f, .5f);
-            DestroyObject(trgsp.gameObject);
+            DestroyObject(sprite.gameObject);
         }
 
         return string.Empty;
