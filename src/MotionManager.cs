@@ -29,37 +29,37 @@ public class MotionManager : MonoBehaviour
 	}
 
 
-	public static void Add(MotionObject a)
+	public static void Add(MotionObject motion)
 	{
 		// Duplicates are ignored so that a motion advances only once per frame.
-		if (!animlist.Contains(a))
+		if (!animlist.Contains(motion))
 		{
-			animlist.Add(a);
+			animlist.Add(motion);
 		}
 	}
 
-	public static void Remove(MotionObject a)
+	public static void Remove(MotionObject motion)
 	{
 		// Marking the motion FINISH stops hasMotionRunning from counting it.
-		a.astate = MOTIONSTATE.FINISH;
-		animlist.Remove(a);
+		motion.astate = MOTIONSTATE.FINISH;
+		animlist.Remove(motion);
 	}
 
-	public static bool IsGameObjectExsit(GameObject a)
+	public static bool IsGameObjectExsit(GameObject target)
 	{
 		for (int i = 0; i < animlist.Count; i++)
 		{
-			if (animlist[i].gameObject == a)
+			if (animlist[i].gameObject == target)
 				return true;
 		}
 		return false;
 	}
 
-	public static bool IsMotionExsit(MotionObject a)
+	public static bool IsMotionExsit(MotionObject motion)
 	{
 		for (int i = 0; i < animlist.Count; i++)
 		{
-			if (animlist[i] == a)
+			if (animlist[i] == motion)
 				return true;
 		}
 		return false;
@@ -85,76 +85,76 @@ public class MotionManager : MonoBehaviour
 	{
 		for (int i = 0; i < animlist.Count; i++)
 		{
-			MotionObject a = animlist[i];
+			MotionObject motion = animlist[i];
 			// START becomes RUNNING in the same frame, so time already advances on the first
 			// frame.
-			if (a.astate == MOTIONSTATE.START)
+			if (motion.astate == MOTIONSTATE.START)
 			{
-				a.astate = MOTIONSTATE.RUNNING;
+				motion.astate = MOTIONSTATE.RUNNING;
 			}
-			if (a.astate == MOTIONSTATE.RUNNING)
+			if (motion.astate == MOTIONSTATE.RUNNING)
 			{
 
 
-				a.curtime += dt;
+				motion.curtime += dt;
 				// Delay is included in curtime. With delay 0.5 and duration 2, the motion finishes
 				// when curtime reaches 2.5.
-				if (Mathf.Max(a.curtime - a.delay, 0) >= a.duration)
+				if (Mathf.Max(motion.curtime - motion.delay, 0) >= motion.duration)
 				{
-					a.astate = MOTIONSTATE.FINISH;
-					if (a.reverse)
+					motion.astate = MOTIONSTATE.FINISH;
+					if (motion.reverse)
 					{
-						if (a.changepos)
-							a.SetPostition(a.startpos);
-						if (a.changescale)
-							a.SetScale(a.startScale);
-						if (a.changeAphla)
-							a.SetAphla(a.startaphla);
-						if (a.changeRotation)
-							a.SetRotation(a.startrot);
+						if (motion.changepos)
+							motion.SetPostition(motion.startpos);
+						if (motion.changescale)
+							motion.SetScale(motion.startScale);
+						if (motion.changeAphla)
+							motion.SetAphla(motion.startaphla);
+						if (motion.changeRotation)
+							motion.SetRotation(motion.startrot);
 					}
 					else
 					{
-						if (a.changepos)
-							a.SetPostition(a.endposition);
+						if (motion.changepos)
+							motion.SetPostition(motion.endposition);
 
-						if (a.changescale)
-							a.SetScale(a.endScale);
+						if (motion.changescale)
+							motion.SetScale(motion.endScale);
 
-						if (a.changeAphla)
-							a.SetAphla(a.endaphla);
+						if (motion.changeAphla)
+							motion.SetAphla(motion.endaphla);
 
-						if (a.changeRotation)
-							a.SetRotation(a.endrot);
+						if (motion.changeRotation)
+							motion.SetRotation(motion.endrot);
 					}
 
 					// With reverseCycle, a loop counts only after the backward half, so one loop
 					// is forward plus back. A loop value of -1 repeats forever.
-					if ((a.reverseCycle && a.reverse) || !a.reverseCycle)
+					if ((motion.reverseCycle && motion.reverse) || !motion.reverseCycle)
 					{
-						if (a.loop != -1)
-							a.curloop++;
+						if (motion.loop != -1)
+							motion.curloop++;
 					}
 					
-					if (!a.reverseCycle)
+					if (!motion.reverseCycle)
 					{
-						if (a.loop > a.curloop || a.loop == -1)
+						if (motion.loop > motion.curloop || motion.loop == -1)
 						{
-							a.astate = MOTIONSTATE.START;
+							motion.astate = MOTIONSTATE.START;
 							// A restart sets curtime to delay, so the delay applies only before
 							// the first pass.
-							a.curtime = a.delay;
+							motion.curtime = motion.delay;
 							continue;
 						}
 					}
 
-					if (a.reverseCycle)
+					if (motion.reverseCycle)
 					{
-						if (a.loop > a.curloop || a.loop == -1)
+						if (motion.loop > motion.curloop || motion.loop == -1)
 						{
-							a.astate = MOTIONSTATE.START;
-							a.curtime = a.delay;
-							a.reverse = !a.reverse;
+							motion.astate = MOTIONSTATE.START;
+							motion.curtime = motion.delay;
+							motion.reverse = !motion.reverse;
 							continue;
 						}
 					}
@@ -165,70 +165,70 @@ public class MotionManager : MonoBehaviour
 				{
 					// For example, curtime 1.5, delay 0.5 and duration 2 give 0.5. Ease turns that
 					// into sin(pi/4), about 0.707.
-					float value = Mathf.Max(a.curtime - a.delay, 0) / a.duration;
-					if (a.reverse)
+					float value = Mathf.Max(motion.curtime - motion.delay, 0) / motion.duration;
+					if (motion.reverse)
 						value = 1 - value;
-					if (a.animtype == MOTIONTYPE.Ease)
+					if (motion.animtype == MOTIONTYPE.Ease)
 					{
 						value = Mathf.Sin(value * Mathf.PI * 0.5f);
 					}
 
-					if (a.changepos)
+					if (motion.changepos)
 					{
-						Vector3 newpos = a.endposition - a.startpos;
-						newpos = a.startpos + newpos * value;
-						a.SetPostition(newpos);
+						Vector3 newpos = motion.endposition - motion.startpos;
+						newpos = motion.startpos + newpos * value;
+						motion.SetPostition(newpos);
 					}
 
-					if (a.changeRotation)
+					if (motion.changeRotation)
 					{
-						Vector3 newrot = a.endrot - a.startrot;
-						newrot = a.startrot + newrot * value;
-						a.SetRotation(newrot);
+						Vector3 newrot = motion.endrot - motion.startrot;
+						newrot = motion.startrot + newrot * value;
+						motion.SetRotation(newrot);
 					}
 					
-					if (a.jump)
+					if (motion.jump)
 					{
                         Vector3 newy;
 						// Time is doubled here. With delay 0 and duration 2, curtime 0.5 gives
 						// 0.5.
-						float jumpvalue = Mathf.Max((a.curtime - a.delay) * 2, 0) / a.duration;
-                        if (a.reverse)
+						float jumpvalue = Mathf.Max((motion.curtime - motion.delay) * 2, 0) / motion.duration;
+                        if (motion.reverse)
                         {
                             jumpvalue = 1 - jumpvalue;
                         }
 
                         jumpvalue = Mathf.Sin(jumpvalue * Mathf.PI * 0.5f);
                         
-                        newy = a.jumpheigh * Mathf.Sin(jumpvalue);
-                        a.SetPostitionOffset(newy);
+                        newy = motion.jumpheigh * Mathf.Sin(jumpvalue);
+                        motion.SetPostitionOffset(newy);
                     }
 
-					if (a.changescale)
+					if (motion.changescale)
 					{
-						Vector3 newscale = a.endScale - a.startScale;
-						newscale = a.startScale + newscale * value;
-						a.SetScale(newscale);
+						Vector3 newscale = motion.endScale - motion.startScale;
+						newscale = motion.startScale + newscale * value;
+						motion.SetScale(newscale);
 					}
 
-					if (a.changeAphla)
+					if (motion.changeAphla)
 					{
-						float newaphla = a.endaphla - a.startaphla;
-						newaphla = a.startaphla + newaphla * value;
-						a.SetAphla(newaphla);
+						float newaphla = motion.endaphla - motion.startaphla;
+						newaphla = motion.startaphla + newaphla * value;
+						motion.SetAphla(newaphla);
 					}
 				}
 
 				// This is reached only on a final pass, because restarted loops continue above.
-				if (a.astate == MOTIONSTATE.FINISH)
+				if (motion.astate == MOTIONSTATE.FINISH)
 				{
-					if (a.motionCB != null)
-						a.motionCB.SendMessage("FinishMotion", a);
+					if (motion.motionCB != null)
+						motion.motionCB.SendMessage("FinishMotion", motion);
 
-					if (a.RemoveWhenFinish && a.curloop>= a.loop)
+					if (motion.RemoveWhenFinish && motion.curloop>= motion.loop)
 					{
-						Remove(a);
-						GameObject.Destroy(a);
+						Remove(motion);
+						GameObject.Destroy(motion);
 						// Remove shifts the later entries down by one, so the index steps back to
 						// avoid skipping the next entry.
 						i--;

@@ -80,25 +80,25 @@ public class MotionObject : MonoBehaviour
 		transform.localScale = scale;
 	}
 
-	public void SetRotation(Vector3 rot)
+	public void SetRotation(Vector3 rotation)
 	{
-		transform.localEulerAngles = rot;
+		transform.localEulerAngles = rotation;
 	}
 
-	public void SetAphla(float a)
+	public void SetAphla(float alpha)
 	{
-		UIWidget w = GetComponent<UIWidget>();
-		if (w != null)
+		UIWidget widget = GetComponent<UIWidget>();
+		if (widget != null)
 		{
-			Color c = w.color;
-			c.a = a;
-			w.color = c;
+			Color color = widget.color;
+			color.a = alpha;
+			widget.color = color;
 		}
 		else if (renderer != null)
 		{
-			Color c = renderer.material.color;
-			c.a = a;
-			renderer.material.color = c;
+			Color color = renderer.material.color;
+			color.a = alpha;
+			renderer.material.color = color;
 		}
 	}
 }

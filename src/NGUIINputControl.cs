@@ -9,13 +9,13 @@ public class NGUIINputControl : MonoBehaviour
     public string tagger = "UIPanel";
     public static bool showcontrol = false;
     private int finger = -1;
-    private float sprate = 150.0f;
+    private float keyRate = 150.0f;
     private Vector3 oldpos = new Vector3(0, 0, 0);
     private bool isdown = false;
-    private float rodentRange = 250000f;
-    private int rodentButton = 0;
+    private float rayRange = 250000f;
+    private int mouseButton = 0;
     public float inputraduis = 3.0f;
-    private float dis = 12.0f;
+    private float steerScale = 12.0f;
     private Vector3 oldBnpos = new Vector3(0, 0, 0);
     public Camera cam = null;
     public GameObject contorlpad = null;
@@ -35,16 +35,16 @@ public class NGUIINputControl : MonoBehaviour
     {
 
     }
-    bool isInsidepad(Vector3 pos_, out RaycastHit hit)
+    bool isInsidepad(Vector3 screenPos, out RaycastHit hit)
     {
-        Ray ray = cam.ScreenPointToRay(pos_);
+        Ray ray = cam.ScreenPointToRay(screenPos);
         // int.MinValue has only bit 31 set, so the ray can only hit colliders on layer 31.
         int mask = int.MinValue;
-        if (Physics.Raycast(ray, out hit, rodentRange, mask))
+        if (Physics.Raycast(ray, out hit, rayRange, mask))
         {
-            Vector3 controlpad = new Vector3(0, 0, 0);
-            controlpad = hit.point - contorlpad.transform.position;
-            float endpointdistance = controlpad.magnitude;
+            Vector3 padOffset = new Vector3(0, 0, 0);
+            padOffset = hit.point - contorlpad.transform.position;
+            float endpointdistance = padOffset.magnitude;
 
             // A press counts only if the hit point is under inputraduis world units from the pad
             // centre.
@@ -55,7 +55,7 @@ public class NGUIINputControl : MonoBehaviour
         }
         return false;
     }
-    void OnPress(bool isDown_)
+    void OnPress(bool pressed)
     {
         if (PlayerControl.instance.mainplayer == null)
         {
@@ -75,10 +75,10 @@ public class NGUIINputControl : MonoBehaviour
         Debug.Log("tapCount" + tapcount);
         for (int i = 0; i < tapcount; i++)
         {
-            Vector3 pos_ = (Vector3)Input.GetTouch(i).position;
+            Vector3 screenPos = (Vector3)Input.GetTouch(i).position;
             Debug.Log("onPress" + i);
             RaycastHit hit;
-            if (isDown_ && isInsidepad(pos_, out hit))
+            if (pressed && isInsidepad(screenPos, out hit))
             {
                 if (Input.GetTouch(i).phase == TouchPhase.Began && !uiHandler.isButtonPressing &&
                 Ingame.GameManager.instance.statusCurr == Ingame.GameManager.Status.Playing)
@@ -96,7 +96,7 @@ public class NGUIINputControl : MonoBehaviour
                         contorlpad.transform.localPosition.y, contorlpad.transform.localPosition.z - 0.02f);
                 }
             }
-            else if (!isDown_)
+            else if (!pressed)
             {
                 if (finger == Input.GetTouch(i).fingerId)
                 {
@@ -117,7 +117,7 @@ public class NGUIINputControl : MonoBehaviour
     {
         float dx = 0;
         float dy = 0;
-        float anglee = 0;
+        float keyAngle = 0;
         DebugText.Log(" before dt: " + dt);
 
         {
@@ -125,25 +125,25 @@ public class NGUIINputControl : MonoBehaviour
             {
                 // Negative dy means up, matching the inverted y in updatecontrol; S overrides W
                 // and D overrides A when both are held.
-                dy = -PlayerControl.instance.mainplayer.currentspeed * dt * sprate;
+                dy = -PlayerControl.instance.mainplayer.currentspeed * dt * keyRate;
             }
             if (Input.GetKey(KeyCode.S))
             {
-                dy = (PlayerControl.instance.mainplayer.currentspeed * dt * sprate);
+                dy = (PlayerControl.instance.mainplayer.currentspeed * dt * keyRate);
             }
             if (Input.GetKey(KeyCode.A))
             {
-                dx = -PlayerControl.instance.mainplayer.currentspeed * dt * sprate;
+                dx = -PlayerControl.instance.mainplayer.currentspeed * dt * keyRate;
             }
             if (Input.GetKey(KeyCode.D))
             {
-                dx = (PlayerControl.instance.mainplayer.currentspeed * dt * sprate);
+                dx = (PlayerControl.instance.mainplayer.currentspeed * dt * keyRate);
             }
             float atan = Mathf.Atan2(dy, dx);
             // Degrees plus 90: W gives atan2 of -90 and an angle of 0, and D gives 90. With no key
             // held, dx and dy are 0 and the angle is 90.
-            anglee = atan * 180 / Mathf.PI + 90;
-            PlayerControl.instance.mainplayer.move(dx, dy, anglee);
+            keyAngle = atan * 180 / Mathf.PI + 90;
+            PlayerControl.instance.mainplayer.move(dx, dy, keyAngle);
         }
     }
     public void UpdateObj(float dt)
@@ -171,15 +171,15 @@ public class NGUIINputControl : MonoBehaviour
         if (showcontrol)
         {
 
-            Vector3 pos_ = Vector3.zero;
+            Vector3 screenPos = Vector3.zero;
 
-            pos_ = Input.mousePosition;
+            screenPos = Input.mousePosition;
 
             int tapcount = 0;
             for (int i = 0; i < Input.touchCount; ++i)
                 if (finger == Input.GetTouch(i).fingerId)
                 {
-                    pos_ = (Vector3)Input.GetTouch(i).position;
+                    screenPos = (Vector3)Input.GetTouch(i).position;
                     tapcount++;
                     break;
                 }
@@ -189,14 +189,14 @@ public class NGUIINputControl : MonoBehaviour
                 return;
             }
 
-            Ray ray = cam.ScreenPointToRay(pos_);
+            Ray ray = cam.ScreenPointToRay(screenPos);
             RaycastHit hit;
             int mask = int.MinValue;
-            if (Physics.Raycast(ray, out hit, rodentRange, mask))
+            if (Physics.Raycast(ray, out hit, rayRange, mask))
             {
-                Vector3 controlpad = new Vector3(0, 0, 0);
-                controlpad = hit.point - contorlpad.transform.position;
-                float endpointdistance = controlpad.magnitude;
+                Vector3 padOffset = new Vector3(0, 0, 0);
+                padOffset = hit.point - contorlpad.transform.position;
+                float endpointdistance = padOffset.magnitude;
                 if (endpointdistance < inputraduis)
                 {
                     contorlbn.transform.position = new Vector3(hit.point.x, hit.point.y, hit.point.z);
@@ -205,22 +205,22 @@ public class NGUIINputControl : MonoBehaviour
                 }
                 else
                 {
-                    Vector3 padoringin = contorlpad.transform.position;
+                    Vector3 padOrigin = contorlpad.transform.position;
                     // Clamps the knob to the rim by moving from the centre toward the hit by
                     // inputraduis: centre (0,0), hit (6,0), radius 3 gives (3,0). Z comes from the
                     // hit.
-                    Vector3 movepoint = new Vector3((padoringin.x * (endpointdistance - inputraduis) + hit.point.x * inputraduis) / endpointdistance,
-                        (padoringin.y * (endpointdistance - inputraduis) + hit.point.y * inputraduis) / endpointdistance, hit.point.z);
+                    Vector3 movepoint = new Vector3((padOrigin.x * (endpointdistance - inputraduis) + hit.point.x * inputraduis) / endpointdistance,
+                        (padOrigin.y * (endpointdistance - inputraduis) + hit.point.y * inputraduis) / endpointdistance, hit.point.z);
 
                     contorlbn.transform.position = movepoint;
                     contorlbn.transform.localPosition = new Vector3(contorlbn.transform.localPosition.x,
                         contorlbn.transform.localPosition.y, contorlbn.transform.localPosition.z - 0.02f);
                     // Recomputed so the steering below uses the clamped offset.
-                    controlpad = movepoint - contorlpad.transform.position;
+                    padOffset = movepoint - contorlpad.transform.position;
                 }
                 // At the rim, 3 units times 12 gives 36.
-                float dx = controlpad.x * dis;
-                float dy = -controlpad.y * dis;
+                float dx = padOffset.x * steerScale;
+                float dy = -padOffset.y * steerScale;
                 float atan = Mathf.Atan2(dy, dx);
                 // The angle is taken before the minimum below, so small offsets keep their exact
                 // direction.
