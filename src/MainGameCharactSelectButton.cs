@@ -86,15 +86,15 @@ public class MainGameCharactSelectButton : MainGameButton {
         button.callback += callback;
         SetupButtonHandler(obj);
 
-        TweenScale tSca = obj.AddComponent<TweenScale>();
+        TweenScale scaleTween = obj.AddComponent<TweenScale>();
         // The button grows from zero to full scale over 0.2 seconds, and OnAnimationFinish then
         // enables input.
-        tSca.from = Vector3.zero;
-        tSca.to = Vector3.one;
-        tSca.duration = 0.2f;
-        tSca.tweenGroup = 1;
+        scaleTween.from = Vector3.zero;
+        scaleTween.to = Vector3.one;
+        scaleTween.duration = 0.2f;
+        scaleTween.tweenGroup = 1;
         EventDelegate ed = new EventDelegate(button.OnAnimationFinish);
-        tSca.onFinished.Add(ed);
+        scaleTween.onFinished.Add(ed);
 
         return button;
     }

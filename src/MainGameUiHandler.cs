@@ -133,11 +133,11 @@ public class MainGameUiHandler : UIHandler
 				// 10 units above the bottom edge of the root.
 				ui.transform.localPosition = new Vector2((ui.size.x*1.3f)*sftX, -root.activeHeight/2+ui.size.y*0.5f+10);
 
-				Hotkey hk = ui.gameObject.GetComponentInChildren<Hotkey>();
-				hk.functionName = "ButtonHandleClick";
-				hk.target = ui.gameObject;
+				Hotkey hotkey = ui.gameObject.GetComponentInChildren<Hotkey>();
+				hotkey.functionName = "ButtonHandleClick";
+				hotkey.target = ui.gameObject;
 				// Alpha0 + i maps slots 1..3 to the number keys 1..3.
-				hk.key1 = KeyCode.Alpha0 + i;
+				hotkey.key1 = KeyCode.Alpha0 + i;
 
 				itemUsing.Add(ui);
 
@@ -272,10 +272,10 @@ public class MainGameUiHandler : UIHandler
 				
 				itemUsing.Add(ui);
 
-				Hotkey hk = ui.gameObject.GetComponentInChildren<Hotkey>();
-				hk.functionName = "ButtonHandleClick";
-				hk.target = ui.gameObject;
-				hk.key1 = KeyCode.Alpha0 + i;
+				Hotkey hotkey = ui.gameObject.GetComponentInChildren<Hotkey>();
+				hotkey.functionName = "ButtonHandleClick";
+				hotkey.target = ui.gameObject;
+				hotkey.key1 = KeyCode.Alpha0 + i;
 
 				++sftX;
 			}
@@ -412,10 +412,10 @@ public class MainGameUiHandler : UIHandler
 		// Index 0-based, 25 per zone; the best-time key is built from it, so changing the format
 		// loses saved times.
 		int index = GameData.currentZone*25 + GameData.currentlv;
-		string g_TimeBest = string.Format("best key ({0})", index);
+		string bestTimeKey = string.Format("best key ({0})", index);
 		int star = Ingame.MainGameManager.instance.star;
 
-		var c = MissionControl.instance.UpdategoalResult(0);
+		var goalsMet = MissionControl.instance.UpdategoalResult(0);
 		
 		float bestTime = 0;
 		if(GameData.GetClotSlot(PlayerControl.instance.mainplayer.playerid) == EQ_CLOTH.EQ_9 
@@ -423,12 +423,12 @@ public class MainGameUiHandler : UIHandler
 		{
 			// Wearing EQ_9 with three stars takes one second off the time used, for the stored
 			// best as well.
-			bestTime = Mathf.Min(Ingame.MainGameManager.instance.timeUse-1, PlayerPrefs.GetFloat(g_TimeBest, float.MaxValue));
+			bestTime = Mathf.Min(Ingame.MainGameManager.instance.timeUse-1, PlayerPrefs.GetFloat(bestTimeKey, float.MaxValue));
 		}else{
-			bestTime = Mathf.Min(Ingame.MainGameManager.instance.timeUse, PlayerPrefs.GetFloat(g_TimeBest, float.MaxValue));
+			bestTime = Mathf.Min(Ingame.MainGameManager.instance.timeUse, PlayerPrefs.GetFloat(bestTimeKey, float.MaxValue));
 		}
 
-		PlayerPrefs.SetFloat(g_TimeBest, bestTime);
+		PlayerPrefs.SetFloat(bestTimeKey, bestTime);
 		PlayerPrefs.Save();
 		
 
@@ -447,7 +447,7 @@ public class MainGameUiHandler : UIHandler
 		// always gets the wheel, and the win screen follows after it closes.
 		if(GameData.lvdone[GameData.currentlv])
 		{
-			if(c)
+			if(goalsMet)
 			{
 				wheelAction();
 			}
@@ -462,7 +462,7 @@ public class MainGameUiHandler : UIHandler
 		}
 
 		//UploadScoreToServerWhenWin
-		if(c && (star >= 3))
+		if(goalsMet && (star >= 3))
 		{	
 			UserData.GetUserDataDelegate get = user=>{
 				LocalData.UploadScoreData uploadScore = new LocalData.UploadScoreData();
@@ -471,8 +471,7 @@ public class MainGameUiHandler : UIHandler
 				uploadScore.stageId	= GameData.currentlv + 1;
 				if(GameData.GetClotSlot(PlayerControl.instance.mainplayer.playerid) == EQ_CLOTH.EQ_9)//yellow cloth
 				{
-					float tempTime = Ingame.MainGameManager.instance.timeUse;
-					uploadScore.timeUsed= tempTime - 1;
+					uploadScore.timeUsed= Ingame.MainGameManager.instance.timeUse - 1;
 				}else{
 					uploadScore.timeUsed= Ingame.MainGameManager.instance.timeUse;
 				}
@@ -534,19 +533,19 @@ public class MainGameUiHandler : UIHandler
 		if(backpack != null)
 			return;
 
-		MainGameItemButton mgui = (MainGameItemButton)sender;
+		MainGameItemButton itemButton = (MainGameItemButton)sender;
 		switch(buttonEvent)
 		{
 		case MainGameButton.ButtonEvent.Press:
-			buttonOnPress.Add(mgui.gameObject);
+			buttonOnPress.Add(itemButton.gameObject);
 			break;
 		case MainGameButton.ButtonEvent.Release:
-			buttonOnPress.Remove(mgui.gameObject);
+			buttonOnPress.Remove(itemButton.gameObject);
 			break;
 		case MainGameButton.ButtonEvent.Click:
-			if(mgui.canUse)
+			if(itemButton.canUse)
 			{
-				mgui.UseItem();
+				itemButton.UseItem();
 				// Rebuilds all three buttons after each use so counts and empty slots are current.
 				UpdateItemButtons();
 			}
@@ -639,15 +638,15 @@ public class MainGameUiHandler : UIHandler
 
 	void CharacterButtonSelected(MainGameButton sender, MainGameButton.ButtonEvent buttonEvent)
 	{
-		MainGameCharactSelectButton mgcsb = (MainGameCharactSelectButton)sender;
+		MainGameCharactSelectButton charButton = (MainGameCharactSelectButton)sender;
 		switch(buttonEvent)
 		{
 		case MainGameButton.ButtonEvent.Click:
 			// Tapping the character already in use only closes the picker.
-			if(!mgcsb.selected)
+			if(!charButton.selected)
 			{
-				PlayerControl.instance.ChangeCharater(mgcsb.charId);
-				Debug.Log("select character: "+mgcsb.charId);
+				PlayerControl.instance.ChangeCharater(charButton.charId);
+				Debug.Log("select character: "+charButton.charId);
 			}
 			for(int i=buttonSelectChar.Length-1; i>=0; --i)
 			{

@@ -26,7 +26,7 @@ namespace Ingame
 
         public delegate void CoinUpdateDelegate(int value);
         /// <summary>
-        /// Starting with an empty delegate lets line 57 invoke it without a null check, even after
+        /// Starting with an empty delegate lets OnCoinHit invoke it without a null check, even after
         /// every listener has been removed.
         /// </summary>
         public CoinUpdateDelegate coinUpdateCallback = delegate { };
