@@ -36,23 +36,23 @@ public class ChangeCharPopUp : MonoBehaviour
     /// Only CHA001, CHA003, CHA004 and CHA005 have icons (sp[0..3]). Any other id changes curid but
     /// keeps the current sprite.
     /// </summary>
-    public void ChangeCharlogo(PLAYERID pid)
+    public void ChangeCharlogo(PLAYERID playerId)
     {
-        curid = pid;
+        curid = playerId;
 
-        if (pid == PLAYERID.CHA001)
+        if (playerId == PLAYERID.CHA001)
         {
             s.sprite = sp[0];
         }
-        if (pid == PLAYERID.CHA003)
+        if (playerId == PLAYERID.CHA003)
         {
             s.sprite = sp[1];
         }
-        if (pid == PLAYERID.CHA004)
+        if (playerId == PLAYERID.CHA004)
         {
             s.sprite = sp[2];
         }
-        if (pid == PLAYERID.CHA005)
+        if (playerId == PLAYERID.CHA005)
         {
             s.sprite = sp[3];
         }
@@ -62,12 +62,12 @@ public class ChangeCharPopUp : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            Ray r = PlayerControl.instance.mainplayercam.ScreenPointToRay(Input.mousePosition);
+            Ray ray = PlayerControl.instance.mainplayercam.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
             // The ray only hits layer 11, up to 25000 units away. Any hit on that layer counts as
             // a click.
             int mask = 1 << 11;
-            if (Physics.Raycast(r, out hit, 25000f, mask))
+            if (Physics.Raycast(ray, out hit, 25000f, mask))
             {
                 OnClick();
             }

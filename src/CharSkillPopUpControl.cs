@@ -32,9 +32,9 @@ public class CharSkillPopUpControl : MonoBehaviour
     /// </summary>
     void OnTriggerEnter(Collider c)
     {
-        GameData.GetPlayerLevel(pid, (int lv) =>
+        GameData.GetPlayerLevel(pid, (int playerLevel) =>
         {
-            if (c.tag.Equals("Player") && level <= lv)
+            if (c.tag.Equals("Player") && level <= playerLevel)
             {
                 if (EventControl.instance != null)
                 {
@@ -56,7 +56,7 @@ public class CharSkillPopUpControl : MonoBehaviour
                         PlayerControl.instance.playerSkillbn.SetCallBacK(this.gameObject, PLAYERID.CHA007);
                     }
                 }
-                else if (c.tag.Equals("Player") && level > lv && !PlayerPrefs.HasKey("tutorial skill upgrade"))
+                else if (c.tag.Equals("Player") && level > playerLevel && !PlayerPrefs.HasKey("tutorial skill upgrade"))
                 {
                     Ingame.GameManager.instance.statusNext = Ingame.GameManager.Status.TutorialEquip;
                     Ingame.GameManager.instance.statusCurr = Ingame.GameManager.Status.Backpack;

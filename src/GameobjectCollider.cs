@@ -49,8 +49,8 @@ public class FloorCollider : MonoBehaviour {
 		if(c.gameObject.tag == checktype && c.gameObject.transform.parent!=gameObject.transform)
 		{			
 			c.gameObject.transform.parent = gameObject.transform;
-			Player p = c.gameObject.GetComponent<Player>();
-			p.StopScratch();
+			Player player = c.gameObject.GetComponent<Player>();
+			player.StopScratch();
 		}
 	}
 	

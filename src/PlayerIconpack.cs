@@ -33,20 +33,20 @@ public class PlayerIconpack : MonoBehaviour
 			go.transform.parent=p.transform;
 			go.transform.localPosition=new Vector3(i*0.12f,0,0);
 			
-			SpriteRenderer sr=go.GetComponent<SpriteRenderer>();
+			SpriteRenderer spriteRenderer=go.GetComponent<SpriteRenderer>();
 			
 			// Types without their own sprite, including SPEEDUP2 and HIDDEN, fall back to sprite
 			// 0. itemicon needs at least five entries.
 			if(PlayerControl.instance.effectlist [i].type==StateEffect.EFFECTTYPE.SPEEDUP)
-				sr.sprite=itemicon[0];
+				spriteRenderer.sprite=itemicon[0];
 			else if(PlayerControl.instance.effectlist [i].type==StateEffect.EFFECTTYPE.SPEEDDOWN)
-				sr.sprite=itemicon[1];
+				spriteRenderer.sprite=itemicon[1];
 			else if(PlayerControl.instance.effectlist [i].type==StateEffect.EFFECTTYPE.DEFENCE)
-				sr.sprite=itemicon[3];
+				spriteRenderer.sprite=itemicon[3];
 			else if(PlayerControl.instance.effectlist [i].type==StateEffect.EFFECTTYPE.INVERT)
-				sr.sprite=itemicon[4];
+				spriteRenderer.sprite=itemicon[4];
 			else 
-				sr.sprite=itemicon[0];
+				spriteRenderer.sprite=itemicon[0];
 			
 			icons.Add(go);
 		}
