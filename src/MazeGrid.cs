@@ -480,10 +480,10 @@ public class MazeGrid : Path_node
     /// </summary>
     public void ReomverUnderground()
     {
-        MazeGrid t = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
-        MazeGrid b = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
-        MazeGrid l = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
-        MazeGrid r = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
+        MazeGrid upper = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
+        MazeGrid lower = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
+        MazeGrid left = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
+        MazeGrid right = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
         for (int i = 0; i < underfloor.Length; i++)
         {
             GameObject.DestroyObject(underfloor[i].gameObject);
@@ -498,29 +498,29 @@ public class MazeGrid : Path_node
     /// </summary>
     public void LinkSameWall()
     {
-        MazeGrid t = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
-        MazeGrid b = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
-        MazeGrid l = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
-        MazeGrid r = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
+        MazeGrid upper = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
+        MazeGrid lower = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
+        MazeGrid left = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
+        MazeGrid right = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
 
-        if (wall[0] != null && t != null && t.wall[1] == null)
+        if (wall[0] != null && upper != null && upper.wall[1] == null)
         {
-            t.wall[1] = wall[0];
+            upper.wall[1] = wall[0];
         }
 
-        if (wall[1] != null && b != null && b.wall[0] == null)
+        if (wall[1] != null && lower != null && lower.wall[0] == null)
         {
-            b.wall[0] = wall[1];
+            lower.wall[0] = wall[1];
         }
 
-        if (wall[2] != null && l != null && l.wall[3] == null)
+        if (wall[2] != null && left != null && left.wall[3] == null)
         {
-            l.wall[3] = wall[2];
+            left.wall[3] = wall[2];
         }
 
-        if (wall[3] != null && r != null && r.wall[2] == null)
+        if (wall[3] != null && right != null && right.wall[2] == null)
         {
-            r.wall[2] = wall[3];
+            right.wall[2] = wall[3];
         }
 
 
@@ -532,30 +532,30 @@ public class MazeGrid : Path_node
     /// </summary>
     public void ClearSameWall()
     {
-        MazeGrid t = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
-        MazeGrid b = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
-        MazeGrid l = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
-        MazeGrid r = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
+        MazeGrid upper = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
+        MazeGrid lower = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
+        MazeGrid left = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
+        MazeGrid right = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
 
-        if (wall[0] != null && t != null && t.wall[1] != null && t.wall[1] != wall[0])
+        if (wall[0] != null && upper != null && upper.wall[1] != null && upper.wall[1] != wall[0])
         {
             GameObject.DestroyObject(wall[0].gameObject);
             wall[0] = null;
         }
 
-        if (wall[1] != null && b != null && b.wall[0] != null && b.wall[0] != wall[1])
+        if (wall[1] != null && lower != null && lower.wall[0] != null && lower.wall[0] != wall[1])
         {
             GameObject.DestroyObject(wall[1].gameObject);
             wall[1] = null;
         }
 
-        if (wall[2] != null && l != null && l.wall[3] != null && l.wall[3] != wall[2])
+        if (wall[2] != null && left != null && left.wall[3] != null && left.wall[3] != wall[2])
         {
             GameObject.DestroyObject(wall[2].gameObject);
             wall[2] = null;
         }
 
-        if (wall[3] != null && r != null && r.wall[2] != null && r.wall[2] != wall[3])
+        if (wall[3] != null && right != null && right.wall[2] != null && right.wall[2] != wall[3])
         {
             GameObject.DestroyObject(wall[3].gameObject);
             wall[3] = null;
@@ -566,91 +566,91 @@ public class MazeGrid : Path_node
     /// <summary>
     /// Where a wall meets a perpendicular wall, it is swapped for a shorter piece so the two do not
     /// overlap. Upper and lower walls are shortened only when the side square has no matching wall.
-    /// For side walls, flag 1 means a meeting at the upper end, 2 at the lower end, and 3 at both
+    /// For side walls, endMask 1 means a meeting at the upper end, 2 at the lower end, and 3 at both
     /// ends, which uses the supershort piece.
     /// </summary>
     public void replaceWall()
     {
-        MazeGrid t = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
-        MazeGrid b = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
-        MazeGrid l = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
-        MazeGrid r = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
+        MazeGrid upper = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
+        MazeGrid lower = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
+        MazeGrid left = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
+        MazeGrid right = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
 
         // Trap walls are never swapped here, because ReplaceWall would destroy the trap's object.
-        if (wall[0] != null && !wall[0].istrap && wall[2] != null && t != null && t.wall[2] != null)
+        if (wall[0] != null && !wall[0].istrap && wall[2] != null && upper != null && upper.wall[2] != null)
         {
-            if (l == null || l.wall[0] == null)
+            if (left == null || left.wall[0] == null)
             {
                 ReplaceWall(WALLDIRECTION.UPPER, 0);
             }
         }
 
-        if (wall[0] != null && !wall[0].istrap && wall[3] != null && t != null && t.wall[3] != null)
+        if (wall[0] != null && !wall[0].istrap && wall[3] != null && upper != null && upper.wall[3] != null)
         {
-            if (r == null || r.wall[0] == null)
+            if (right == null || right.wall[0] == null)
             {
                 ReplaceWall(WALLDIRECTION.UPPER, 1);
             }
         }
 
-        if (wall[1] != null && !wall[1].istrap && wall[2] != null && b != null && b.wall[2] != null)
+        if (wall[1] != null && !wall[1].istrap && wall[2] != null && lower != null && lower.wall[2] != null)
         {
-            if (l == null || l.wall[1] == null)
+            if (left == null || left.wall[1] == null)
             {
                 ReplaceWall(WALLDIRECTION.LOWER, 0);
             }
 
         }
 
-        if (wall[1] != null && !wall[1].istrap && wall[3] != null && b != null && b.wall[3] != null)
+        if (wall[1] != null && !wall[1].istrap && wall[3] != null && lower != null && lower.wall[3] != null)
         {
-            if (r == null || r.wall[1] == null)
+            if (right == null || right.wall[1] == null)
             {
                 ReplaceWall(WALLDIRECTION.LOWER, 1);
             }
         }
 
 
-        int flag = 0;
-        if (wall[2] != null && !wall[2].istrap && wall[0] != null && l != null && l.wall[0] != null)
+        int endMask = 0;
+        if (wall[2] != null && !wall[2].istrap && wall[0] != null && left != null && left.wall[0] != null)
         {
-            flag++;
+            endMask++;
         }
-        if (wall[2] != null && !wall[2].istrap && wall[1] != null && l != null && l.wall[1] != null)
+        if (wall[2] != null && !wall[2].istrap && wall[1] != null && left != null && left.wall[1] != null)
         {
-            flag += 2;
+            endMask += 2;
         }
-        if (flag == 1)
+        if (endMask == 1)
         {
             ReplaceWall(WALLDIRECTION.LEFT, 2);
         }
-        if (flag == 2)
+        if (endMask == 2)
         {
             ReplaceWall(WALLDIRECTION.LEFT, 3);
         }
-        if (flag == 3)
+        if (endMask == 3)
         {
             ReplaceWall(WALLDIRECTION.LEFT, -1);
         }
 
-        flag = 0;
-        if (wall[3] != null && !wall[3].istrap && wall[0] != null && r != null && r.wall[0] != null)
+        endMask = 0;
+        if (wall[3] != null && !wall[3].istrap && wall[0] != null && right != null && right.wall[0] != null)
         {
-            flag++;
+            endMask++;
         }
-        if (wall[3] != null && !wall[3].istrap && wall[1] != null && r != null && r.wall[1] != null)
+        if (wall[3] != null && !wall[3].istrap && wall[1] != null && right != null && right.wall[1] != null)
         {
-            flag += 2;
+            endMask += 2;
         }
-        if (flag == 1)
+        if (endMask == 1)
         {
             ReplaceWall(WALLDIRECTION.RIGHT, 2);
         }
-        if (flag == 2)
+        if (endMask == 2)
         {
             ReplaceWall(WALLDIRECTION.RIGHT, 3);
         }
-        if (flag == 3)
+        if (endMask == 3)
         {
             ReplaceWall(WALLDIRECTION.RIGHT, -1);
         }
@@ -668,15 +668,15 @@ public class MazeGrid : Path_node
     public void calconcer()
     {
 
-        MazeGrid t = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
-        MazeGrid b = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
-        MazeGrid l = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
-        MazeGrid r = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
+        MazeGrid upper = MazeGenerator.instance.GetGrid(grid_x, grid_y + 1);
+        MazeGrid lower = MazeGenerator.instance.GetGrid(grid_x, grid_y - 1);
+        MazeGrid left = MazeGenerator.instance.GetGrid(grid_x - 1, grid_y);
+        MazeGrid right = MazeGenerator.instance.GetGrid(grid_x + 1, grid_y);
 
 
         if (wall[0] != null && wall[2] != null)
         {
-            if ((t == null || t.wall[2] == null) && (l == null || l.wall[0] == null))
+            if ((upper == null || upper.wall[2] == null) && (left == null || left.wall[0] == null))
             {
 
                 GameObject wallconcer = Makeconcer();
@@ -688,7 +688,7 @@ public class MazeGrid : Path_node
         }
         if (wall[0] != null && wall[3] != null)
         {
-            if ((t == null || t.wall[3] == null) && (r == null || r.wall[0] == null))
+            if ((upper == null || upper.wall[3] == null) && (right == null || right.wall[0] == null))
             {
                 GameObject wallconcer = Makeconcer();
 
@@ -700,7 +700,7 @@ public class MazeGrid : Path_node
         if (wall[1] != null && wall[2] != null)
         {
             {
-                if ((b == null || b.wall[2] == null) && (l == null || l.wall[1] == null))
+                if ((lower == null || lower.wall[2] == null) && (left == null || left.wall[1] == null))
                 {
                     GameObject wallconcer = Makeconcer();
 
@@ -713,7 +713,7 @@ public class MazeGrid : Path_node
         }
         if (wall[1] != null && wall[3] != null)
         {
-            if ((b == null || b.wall[3] == null) && (r == null || r.wall[1] == null))
+            if ((lower == null || lower.wall[3] == null) && (right == null || right.wall[1] == null))
             {
                 GameObject wallconcer = Makeconcer();
 
@@ -1049,21 +1049,21 @@ public class MazeGrid : Path_node
     {
         return wall[(int)WALLDIRECTION.RIGHT];
     }
-    public void SetUpperWall(MazeWall m)
+    public void SetUpperWall(MazeWall newWall)
     {
-        wall[(int)WALLDIRECTION.UPPER] = m;
+        wall[(int)WALLDIRECTION.UPPER] = newWall;
     }
-    public void SetlowerWall(MazeWall m)
+    public void SetlowerWall(MazeWall newWall)
     {
-        wall[(int)WALLDIRECTION.LOWER] = m;
+        wall[(int)WALLDIRECTION.LOWER] = newWall;
     }
-    public void SetLeftWall(MazeWall m)
+    public void SetLeftWall(MazeWall newWall)
     {
-        wall[(int)WALLDIRECTION.LEFT] = m;
+        wall[(int)WALLDIRECTION.LEFT] = newWall;
     }
 
-    public void SetRightWall(MazeWall m)
+    public void SetRightWall(MazeWall newWall)
     {
-        wall[(int)WALLDIRECTION.RIGHT] = m;
+        wall[(int)WALLDIRECTION.RIGHT] = newWall;
     }
 }

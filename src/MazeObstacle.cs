@@ -161,17 +161,17 @@ public class MazeObstacle : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Chebyshev test with a strict bound: with d = 3, a cell 2 columns and 2 rows away counts as
+	/// Chebyshev test with a strict bound: with range = 3, a cell 2 columns and 2 rows away counts as
 	/// close, but one 3 columns away does not. Returns false if either cell is unknown.
 	/// </summary>
-	public bool IsCloseToMainPlayer(int d) {
+	public bool IsCloseToMainPlayer(int range) {
 		MazeGrid trapGrid = trapgrid;
 		Player player = PlayerControl.instance.mainplayer.GetComponent<Player>();		
 		MazeGrid playerGrid = player.GetCurrentGrid();
 		if(( trapGrid == null ) || (playerGrid==null )) return false;
 		
-		if( Mathf.Abs(trapGrid.grid_x - playerGrid.grid_x ) < d &&
-		   Mathf.Abs(trapGrid.grid_y - playerGrid.grid_y ) < d ) {
+		if( Mathf.Abs(trapGrid.grid_x - playerGrid.grid_x ) < range &&
+		   Mathf.Abs(trapGrid.grid_y - playerGrid.grid_y ) < range ) {
 			return true;
 		}
 		
