@@ -270,7 +270,7 @@ public class MissionTarget : MonoBehaviour
     /// Returns the panel sprite name for a subject or object. Item-type values instead instantiate
     /// the item prefab at half scale, offset 50 units from the sprite, and return an empty name.
     /// </summary>
-    string GetCharName(MT_SUBTARGET target, UISprite sprite)
+    string GetSpriteName(MT_SUBTARGET target, UISprite sprite)
     {
         if (target == MT_SUBTARGET.MTS_ITEMS)
         {
@@ -509,8 +509,8 @@ public class MissionTarget : MonoBehaviour
     {
         // The sprites are set before the first CheckState so that the label and icons appear
         // together.
-        partA.spriteName = GetCharName(msubject, partA);
-        partB.spriteName = GetCharName(mobject, partB);
+        partA.spriteName = GetSpriteName(msubject, partA);
+        partB.spriteName = GetSpriteName(mobject, partB);
 
         if (NOTpart)
         {
