@@ -225,9 +225,9 @@ public class MissionControl : MonoBehaviour
         {
             if (mstarget[i].type == targetType)
             {
-                if ((mstarget[i].itemidsub == itemId || (int)itemId == 0 || (int)mstarget[i].itemidsub == 0))
+                if ((mstarget[i].itemidsub == itemId || itemId == Constant.ITEMID.ITEM_NONE || mstarget[i].itemidsub == Constant.ITEMID.ITEM_NONE))
                 {
-                    if (mstarget[i].mobject == object_ || (int)object_ == 0 ||(int) mstarget[i].mobject == 0)
+                    if (mstarget[i].mobject == object_ || object_ == MT_SUBTARGET.MTS_NONE ||mstarget[i].mobject == MT_SUBTARGET.MTS_NONE)
                     {
                         // A goal under a parent only counts while its parent goal is currently
                         // met. A goal without a parent always counts.
@@ -255,9 +255,9 @@ public class MissionControl : MonoBehaviour
         {
             if (mstarget[i].type == targetType)
             {
-                if ( mstarget[i].mobject == object_ || (int)object_ == 0 || (int)mstarget[i].mobject == 0)
+                if ( mstarget[i].mobject == object_ || object_ == MT_SUBTARGET.MTS_NONE || mstarget[i].mobject == MT_SUBTARGET.MTS_NONE)
                 {
-                    if (mstarget[i].msubject == subject_ || (int)subject_ == 0 || (int)mstarget[i].msubject == 0)
+                    if (mstarget[i].msubject == subject_ || subject_ == MT_SUBTARGET.MTS_NONE || mstarget[i].msubject == MT_SUBTARGET.MTS_NONE)
                     {
                         if (mstarget[i].parenttarget != null && mstarget[i].parenttarget.CheckState(0f))
                             mstarget[i].Add(amount);
@@ -281,9 +281,9 @@ public class MissionControl : MonoBehaviour
         {
             if (mstarget[i].type == targetType)
             {
-                if (mstarget[i].mobject == object_ || (int)object_ == 0 || (int)mstarget[i].mobject == 0)
+                if (mstarget[i].mobject == object_ || object_ == MT_SUBTARGET.MTS_NONE || mstarget[i].mobject == MT_SUBTARGET.MTS_NONE)
                 {
-                    if (mstarget[i].msubject == subject_ || (int)subject_ == 0 || (int)mstarget[i].msubject == 0)
+                    if (mstarget[i].msubject == subject_ || subject_ == MT_SUBTARGET.MTS_NONE || mstarget[i].msubject == MT_SUBTARGET.MTS_NONE)
                     {
                         if (mstarget[i].parenttarget != null && mstarget[i].parenttarget.CheckState(0f))
                             mstarget[i].Done(amount);

@@ -450,7 +450,7 @@ public class MissionTarget : MonoBehaviour
         // If the item id is 0, nothing is spawned and the name is empty.
         if (target == MT_SUBTARGET.MTS_ITEMSUB)
         {
-            if (itemidsub != 0)
+            if (itemidsub != Constant.ITEMID.ITEM_NONE)
             {
 
                 // The "- 1 + 1" leaves the value unchanged, e.g. item 12 loads
@@ -471,7 +471,7 @@ public class MissionTarget : MonoBehaviour
 
         if (target == MT_SUBTARGET.MTS_ITEMOBJ)
         {
-            if (itemidobj != 0)
+            if (itemidobj != Constant.ITEMID.ITEM_NONE)
             {
 
                 int itemid = (int)itemidobj - 1 + 1;
