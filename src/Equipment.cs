@@ -25,31 +25,31 @@ public class Equipment : MonoBehaviour{
 	/// this to size a cooldown bar. It has to stay in step with SetEqEffectColldown, which repeats
 	/// the same table.
 	/// </summary>
-	public float GetEqEffectColldown(EQ_EFFECT effect) {
-		int index = (int)effect;
-		if (effect == EQ_EFFECT.EQ_EFFECT_7) {
+	public float GetEqEffectColldown(EQ_EFFECT eq_) {
+		int index = (int)eq_;
+		if (eq_ == EQ_EFFECT.EQ_EFFECT_7) {
 			return 150.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_8) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_8) {
 			return 60.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_9) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_9) {
 			return 60.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_12) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_12) {
 			return 150.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_13) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_13) {
 			return 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_20) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_20) {
 			return 150.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_21) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_21) {
 			return 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_22) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_22) {
 			return 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_26) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_26) {
 			return 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_29) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_29) {
 			return 60.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_30) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_30) {
 			return 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_31) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_31) {
 			// Six times 60, so 360 in all, the longest cooldown in the table.
 			return 60.0f*6.0f;
 		} else {
@@ -61,53 +61,53 @@ public class Equipment : MonoBehaviour{
 	/// Starts an effect's cooldown by setting its slot to the full length. Any value above zero
 	/// makes hasEqEffect with the cooldown check report false.
 	/// </summary>
-	public void SetEqEffectColldown(EQ_EFFECT effect) {
-		int index = (int)effect;	
-		if (effect == EQ_EFFECT.EQ_EFFECT_7) {
+	public void SetEqEffectColldown(EQ_EFFECT eq_) {
+		int index = (int)eq_;	
+		if (eq_ == EQ_EFFECT.EQ_EFFECT_7) {
 			effetcolddown [index] = 150.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_8) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_8) {
 			effetcolddown [index] = 60.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_9) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_9) {
 			effetcolddown [index] = 60.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_12) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_12) {
 			effetcolddown [index] = 150.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_13) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_13) {
 			effetcolddown [index] = 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_20) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_20) {
 			effetcolddown [index] = 150.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_21) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_21) {
 			effetcolddown [index] = 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_22) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_22) {
 			effetcolddown [index] = 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_26) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_26) {
 			effetcolddown [index] = 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_29) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_29) {
 			effetcolddown [index] = 60.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_30) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_30) {
 			effetcolddown [index] = 90.0f;
-		} else if (effect == EQ_EFFECT.EQ_EFFECT_31) {
+		} else if (eq_ == EQ_EFFECT.EQ_EFFECT_31) {
 			effetcolddown [index] = 60.0f*6.0f;
 		} else {
 			effetcolddown [index] = 150.0f;
 		}
 	}
 	
-	public bool hasEqEffect(EQ_EFFECT effect) {
-		return hasEqEffect(effect,true);
+	public bool hasEqEffect(EQ_EFFECT eq_) {
+		return hasEqEffect(eq_,true);
 	}
 	
 	/// <summary>
 	/// With checkcooldown set, an effect still cooling down counts as absent even if it is
 	/// equipped. The equipped set is always read for the main player's id, not this instance's.
 	/// </summary>
-	public bool hasEqEffect(EQ_EFFECT effect,bool checkcooldown) {
-	        int index = (int)effect;
+	public bool hasEqEffect(EQ_EFFECT eq_,bool checkcooldown) {
+	        int index = (int)eq_;
 		if (checkcooldown && effetcolddown [index] > 0.0f) {
 			return false;
 		}
         List<EQ_EFFECT> efflist = GetEqEffect(PlayerControl.instance.mainplayer.playerid);
         for (int i = 0; i < efflist.Count; i++) {
-            if (efflist[i] == effect) {
+            if (efflist[i] == eq_) {
                 return true;
             }
         }

@@ -6,91 +6,91 @@ public class PlayerEffecthander : MonoBehaviour {
 	/// Advances one effect by dt through BEGIN, RUNNING and FINISH. cooldown is the remaining time
 	/// in seconds and counts down only while RUNNING.
 	/// </summary>
-	public static void DoEffect (Player player, StateEffect effect, float dt)
+	public static void DoEffect (Player p_, StateEffect ef_, float dt)
 	{
 
-		if(effect.type==StateEffect.EFFECTTYPE.INVERT)
+		if(ef_.type==StateEffect.EFFECTTYPE.INVERT)
 		{
-			if(effect.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
+			if(ef_.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
 			{
 				MainGameUiHandler.instance.RemoveCharacterSelector();
 
 
-				effect.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
+				ef_.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
 			
-			}else if(effect.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
+			}else if(ef_.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
 			{
-				effect.cooldown-=dt;
-				player.Revertmove();
+				ef_.cooldown-=dt;
+				p_.Revertmove();
 
-				if(effect.cooldown<=0)
+				if(ef_.cooldown<=0)
 				{
-					effect.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
+					ef_.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
 					
 				}
-			}else if (effect.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
+			}else if (ef_.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
 			{
 				
 			}
 		}else
 			
-			if(effect.type==StateEffect.EFFECTTYPE.SPEEDUP || effect.type==StateEffect.EFFECTTYPE.SPEEDUP2 ||effect.type==StateEffect.EFFECTTYPE.SPEEDDOWN )
+			if(ef_.type==StateEffect.EFFECTTYPE.SPEEDUP || ef_.type==StateEffect.EFFECTTYPE.SPEEDUP2 ||ef_.type==StateEffect.EFFECTTYPE.SPEEDDOWN )
 		{
-			if(effect.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
+			if(ef_.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
 			{
 				// v1 multiplies base speed, so 0.5 halves it and 2 doubles it; the speed goes back
 				// to base when the effect ends.
-				player.currentspeed=player.speed*effect.v1;
+				p_.currentspeed=p_.speed*ef_.v1;
 				MainGameUiHandler.instance.RemoveCharacterSelector();
 
 				
-				effect.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
-				if(effect.type==StateEffect.EFFECTTYPE.SPEEDDOWN)
-					player.painneye(3);
+				ef_.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
+				if(ef_.type==StateEffect.EFFECTTYPE.SPEEDDOWN)
+					p_.painneye(3);
 				else
-					player.fireneye();
+					p_.fireneye();
 				
-			}else if(effect.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
+			}else if(ef_.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
 			{
-				effect.cooldown-=dt;
+				ef_.cooldown-=dt;
 				
-				if(effect.cooldown<=0)
+				if(ef_.cooldown<=0)
 				{
-					effect.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
+					ef_.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
 					
-					player.currentspeed=player.speed;				
-					player.openeye();
+					p_.currentspeed=p_.speed;				
+					p_.openeye();
 				}
-			}else if (effect.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
+			}else if (ef_.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
 			{
 				
-				player.openeye();
+				p_.openeye();
 				
 			}
 			
 		}else
-			if(effect.type ==StateEffect.EFFECTTYPE.STUN)
+			if(ef_.type ==StateEffect.EFFECTTYPE.STUN)
 		{
-			if(effect.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
+			if(ef_.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
 			{
 				MainGameUiHandler.instance.RemoveCharacterSelector();
 
-				effect.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
+				ef_.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
 				
-			}else if(effect.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
+			}else if(ef_.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
 			{
-				effect.cooldown-=dt;
+				ef_.cooldown-=dt;
 				// Stun state is set again each frame so other code cannot clear it while the
 				// effect runs.
-				player.state=Player.PLAYERSTATE.ONSTUN;
+				p_.state=Player.PLAYERSTATE.ONSTUN;
 				
-				if(effect.cooldown<=0)
+				if(ef_.cooldown<=0)
 				{
-					effect.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
+					ef_.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
 					
-					player.state=Player.PLAYERSTATE.NORMAL;	
+					p_.state=Player.PLAYERSTATE.NORMAL;	
 				}
-			}else if (effect.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
+			}else if (ef_.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
 			{
 			}
 			
@@ -98,149 +98,149 @@ public class PlayerEffecthander : MonoBehaviour {
 		}else
 			
 			
-			if(effect.type ==StateEffect.EFFECTTYPE.ICED)
+			if(ef_.type ==StateEffect.EFFECTTYPE.ICED)
 			
 		{
-			if(effect.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
+			if(ef_.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
 			{
-				player.anim.Stop();
-				player.Iced();
+				p_.anim.Stop();
+				p_.Iced();
 
-				MajorAudio.Playsfx(player.gameObject,"SFX/MainGame/freeze_status");
+				MajorAudio.Playsfx(p_.gameObject,"SFX/MainGame/freeze_status");
 				
-				effect.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
+				ef_.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
 				
-			}else if(effect.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
+			}else if(ef_.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
 			{
-				effect.cooldown-=dt;
-				player.state=Player.PLAYERSTATE.ONSTUN;
+				ef_.cooldown-=dt;
+				p_.state=Player.PLAYERSTATE.ONSTUN;
 				
-				if(effect.cooldown<=0)
+				if(ef_.cooldown<=0)
 				{
-					effect.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
+					ef_.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
 					
-					player.state=Player.PLAYERSTATE.NORMAL;
+					p_.state=Player.PLAYERSTATE.NORMAL;
 					
 					// After freezing ends, the player's cloth slot is equipped again, restoring
 					// the look changed by Iced.
-					EQ_CLOTH cloth=GameData.GetClotSlot( player.playerid);
-					player.eqCloth(cloth);
+					EQ_CLOTH cloth=GameData.GetClotSlot( p_.playerid);
+					p_.eqCloth(cloth);
 				}
-			}else if (effect.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
+			}else if (ef_.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
 			{
 			}
 			
 			
 		}else
-			if(effect.type ==StateEffect.EFFECTTYPE.HITCOOLDOWN || effect.type ==StateEffect.EFFECTTYPE.SMALLHITCOOLDOWN)
+			if(ef_.type ==StateEffect.EFFECTTYPE.HITCOOLDOWN || ef_.type ==StateEffect.EFFECTTYPE.SMALLHITCOOLDOWN)
 		{
-			if(effect.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
+			if(ef_.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
 			{
 				
 				MainGameUiHandler.instance.RemoveCharacterSelector();
 
-				effect.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
+				ef_.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
 				
-			}else if(effect.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
+			}else if(ef_.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
 			{
-				effect.cooldown-=dt;
+				ef_.cooldown-=dt;
 				
 				// Blinks every 0.2 s: with 0.5 s left, blinkStep is 2, so the skin is hidden; with 0.3
 				// s left, blinkStep is 1, so it is shown.
-				int blinkStep =(int)(effect.cooldown/0.2f);
+				int blinkStep =(int)(ef_.cooldown/0.2f);
 				
 				if(blinkStep%2==0)
 				{
-					if(player.skinrend!=null)
+					if(p_.skinrend!=null)
 					{
-						for(int i=0;i<player.skinrend.Length;i++)
-						player.skinrend[i].enabled=false;
+						for(int i=0;i<p_.skinrend.Length;i++)
+						p_.skinrend[i].enabled=false;
 					}
 				}else
-				{if(player.skinrend!=null)
+				{if(p_.skinrend!=null)
 					{
-						for(int i=0;i<player.skinrend.Length;i++)
-							player.skinrend[i].enabled=true;
+						for(int i=0;i<p_.skinrend.Length;i++)
+							p_.skinrend[i].enabled=true;
 					}
 
 				}
 				
 				
-				 player.state=Player.PLAYERSTATE.HITCOOLDOWN;
+				 p_.state=Player.PLAYERSTATE.HITCOOLDOWN;
 				
-				if(effect.cooldown<=0)
+				if(ef_.cooldown<=0)
 				{
-					effect.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
+					ef_.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
 					
-					player.state=Player.PLAYERSTATE.NORMAL;
+					p_.state=Player.PLAYERSTATE.NORMAL;
 					
-					if(player.skinrend!=null)
+					if(p_.skinrend!=null)
 					{
-						for(int i=0;i<player.skinrend.Length;i++)
-							player.skinrend[i].enabled=true;
+						for(int i=0;i<p_.skinrend.Length;i++)
+							p_.skinrend[i].enabled=true;
 					}
 				}
-			}else if (effect.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
+			}else if (ef_.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
 			{
 			}
 			
 			
 		} else
-			if(effect.type ==StateEffect.EFFECTTYPE.HIDDEN )
+			if(ef_.type ==StateEffect.EFFECTTYPE.HIDDEN )
 		{
-			if(effect.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
+			if(ef_.state==StateEffect.EFFECTSTATE.EFFECT_BEGIN)
 			{
 			
-				effect.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
+				ef_.state=StateEffect.EFFECTSTATE.EFFECT_RUNNING;
 				MainGameUiHandler.instance.RemoveCharacterSelector();
 				
-			}else if(effect.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
+			}else if(ef_.state ==StateEffect.EFFECTSTATE.EFFECT_RUNNING)
 			{
-				effect.cooldown-=dt;
+				ef_.cooldown-=dt;
 				
 				// Fully invisible until the last 3 seconds, then blinking as a warning before it
 				// ends.
-				if(effect.cooldown>3)
-				{	if(player.skinrend!=null)
+				if(ef_.cooldown>3)
+				{	if(p_.skinrend!=null)
 					{
-						for(int i=0;i<player.skinrend.Length;i++)
-							player.skinrend[i].enabled=false;
+						for(int i=0;i<p_.skinrend.Length;i++)
+							p_.skinrend[i].enabled=false;
 					}
 				}else
 				{
 				
-				int blinkStep =(int)(effect.cooldown/0.2f);
+				int blinkStep =(int)(ef_.cooldown/0.2f);
 				
 				if(blinkStep%2==0)
 				{
-					if(player.skinrend!=null)
+					if(p_.skinrend!=null)
 					{
-						for(int i=0;i<player.skinrend.Length;i++)
-							player.skinrend[i].enabled=false;
+						for(int i=0;i<p_.skinrend.Length;i++)
+							p_.skinrend[i].enabled=false;
 					}
 				}else
-				{if(player.skinrend!=null)
+				{if(p_.skinrend!=null)
 					{
-						for(int i=0;i<player.skinrend.Length;i++)
-							player.skinrend[i].enabled=true;
+						for(int i=0;i<p_.skinrend.Length;i++)
+							p_.skinrend[i].enabled=true;
 					}
 				}
 				
 				}
 				
 				
-				if(effect.cooldown<=0)
+				if(ef_.cooldown<=0)
 				{
-					effect.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
+					ef_.state=StateEffect.EFFECTSTATE.EFFECT_FINISH;
 					
-					player.state=Player.PLAYERSTATE.NORMAL;
+					p_.state=Player.PLAYERSTATE.NORMAL;
 					
 					// The skin renderers are turned back on without a null check, unlike the steps
 					// above.
-					for(int i=0;i<player.skinrend.Length;i++)
-						player.skinrend[i].enabled=true;
+					for(int i=0;i<p_.skinrend.Length;i++)
+						p_.skinrend[i].enabled=true;
 				}
-			}else if (effect.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
+			}else if (ef_.state ==StateEffect.EFFECTSTATE.EFFECT_FINISH)
 			{
 			}
 			
